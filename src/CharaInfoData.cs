@@ -1,0 +1,7 @@
+/// <summary>
+/// Holds the catalogue character shown in the list view.
+/// </summary>
+public class CharaInfoData
+{
+	public Character character;
+}

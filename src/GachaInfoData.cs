@@ -1,0 +1,10 @@
+using UnityEngine;
+using UnityEngine.UI;
+
+public class GachaInfoData {
+	public GachaInfo[] gachaInfo;					//!< ドラフトガチャ情報
+
+	public GachaInfoData() {
+
+	}
+}

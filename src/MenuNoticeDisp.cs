@@ -1,0 +1,6 @@
+using UnityEngine;
+
+// お知らせ内容表示
+public class MenuNoticeDisp : MonoBehaviour {
+
+}

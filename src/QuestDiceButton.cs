@@ -1,0 +1,31 @@
+using UnityEngine;
+
+/// <summary>ボタンから直接メソッド呼び出して引数の処理</summary>
+public class QuestDiceButton : InputTouchBase {
+
+    public override Collider2D TouchCollider2d {
+        get { return GetComponent<Collider2D>(); }
+    }
+
+    /// <summary>
+    /// Holding must be enabled, or OnTouchHold never fires.
+    /// </summary>
+    public override bool IsHoldTouchEnable() {
+        return true;
+    }
+
+    /// <summary>タッチ開始し、タッチを離すと処理</summary>
+    /// <param name="info">タッチオブジェクト</param>
+    public override void OnTouchRelease(TouchInfo info) {
+
+        // Release selects the dice, and a long hold sets its id instead.
+        gameObject.GetComponent<SelectDeckDice>().SelectDeckDiceRun();
+    }
+
+    /// <summary>タッチを始めて１秒後に処理</summary>
+    /// <param name="info">タッチオブジェクト</param>
+    public override void OnTouchHold(TouchInfo info) {
+
+        gameObject.GetComponent<SetDeckDiceId>().SetId();
+    }
+}
