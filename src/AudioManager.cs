@@ -623,7 +623,7 @@ public class AudioManager : SingletonMonoBehaviour<AudioManager>
 
     #region 振動関係
     // 端末の振動開始
-    public void vibration(long time)
+    public void vibration(long time = 0)
     {
         if (false == vibrateMuteFlg && SystemInfo.supportsVibration)
         {

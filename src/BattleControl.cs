@@ -85,20 +85,22 @@ public class BattleControl : MonoBehaviour
 		Decoy = 11,			// 攻撃引きつけ
 		DiceNumCtrl = 12,	// ダイス数操作
 		ForceDratania = 13,		// ゾロ目指定
-		PositiveBorderIndex = 14,	// 正の値と負の値を判別するためのindex
+		IncreaseMiss = 14,		// ミス率アップ
+		PositiveBorderIndex = 15,	// 正の値と負の値を判別するためのindex
 
 		// デバフ
-		AttackDown = 15,		// 攻撃力ダウン
-		DefenseDown = 16,		// 防御力ダウン
-		HealDown = 17,			// 治癒力ダウン
-		AgilityDown = 18,		// 素早さダウン
-		HitpointDown = 19,		// 最大HPダウン
-		Poison = 20,			// 毒
-		Paralysis = 21,			// 麻痺
-		InstantDeath = 22,		// 即死
-		DecreaseDice = 23,		// サイコロ数減少
-		SelfDestract = 24,		// 自爆
-		BuffMaxNum = 25,        // 状態以上の最大数
+		AttackDown = 16,		// 攻撃力ダウン
+		DefenseDown = 17,		// 防御力ダウン
+		HealDown = 18,			// 治癒力ダウン
+		AgilityDown = 19,		// 素早さダウン
+		HitpointDown = 20,		// 最大HPダウン
+		Poison = 21,			// 毒
+		Paralysis = 22,			// 麻痺
+		InstantDeath = 23,		// 即死
+		DecreaseDice = 24,		// サイコロ数減少
+		SelfDestract = 25,		// 自爆
+		DecreaseMiss = 26,		// ミス率ダウン
+		BuffMaxNum = 27,        // 状態以上の最大数
 	}
 
 	/// <summary>
@@ -1200,7 +1202,7 @@ public class BattleControl : MonoBehaviour
 					// The generation stamp comes from the current action counter.
 					// GetDecoyBuffIndex uses it to let the most recently applied decoy win.
 					buffInfo.actionCounterNumber = bossPhaseBase.allActionCounter;
-					// Buff types below PositiveBorderIndex (14) go to unitBuffs and the rest go to
+					// Buff types below PositiveBorderIndex (15) go to unitBuffs and the rest go to
 					// unitDebuffs. New buff types must be numbered on the correct side of that
 					// border.
 					if (CheckPositiveState(buffInfo.buffType))
@@ -2474,7 +2476,7 @@ public class BattleControl : MonoBehaviour
 	/// <param name="buffType">行動種類</param>
 	private bool CheckPositiveState(eBuffType buffType)
 	{
-		// Values 0 through 13, including None, count as positive.
+		// Values 0 through 14, including None, count as positive.
 		if((int)buffType < (int)eBuffType.PositiveBorderIndex) {
 			return true;
 		}

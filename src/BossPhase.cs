@@ -2292,6 +2292,7 @@ public class BossPhase : MonoBehaviour
         None,
         BossPhaseWon,
         BossPhaseLost,
+        SinglePlay,
     }
 
     public enum eBossPicturePosision

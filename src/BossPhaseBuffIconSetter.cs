@@ -3,7 +3,7 @@ using System.Collections.Generic;
 using System.Linq;
 using UnityEngine;
 using UnityEngine.UI;
-using BattleControl;
+using static BattleControl;
 
 /// <summary>
 /// ボスフェイズってデータ残しすぎてメモリ大量消費してそう

@@ -52,6 +52,7 @@ public class DataContainer : SingletonMonoBehaviour<DataContainer>
 			return;
 		}
 		UnityEngine.Object.DontDestroyOnLoad(this.gameObject);
+		Init();
 	}
 
 	/// <summary>

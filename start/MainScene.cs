@@ -1,0 +1,150 @@
+using System;
+using UnityEngine;
+using UnityEngine.SceneManagement;
+
+/// <summary>
+/// What the main scene holds, built as Unity would load it: the objects ResourceManager.SetMainScene
+/// names, with the project's components on them as far as they are in the build, and the tagged
+/// objects the scripts look up. Serialized fields get the values the scene would give them.
+/// </summary>
+public static class MainScene
+{
+    public const string Name = "Main";
+
+    /// <summary>The GameController's pathArray: [0] home (known uid), [1] no uid, [2] tutorial prefab, [3] daily bonus.</summary>
+    public static readonly string[] GameControllerPaths =
+    {
+        "SamplePanels/Main/Home/Window/Home",
+        "SamplePanels/Main/Home/Window/Home",
+        "SamplePanels/Tutorial/TutorialControl",
+        "SamplePanels/Main/Home/Popup/DailyBonusPopup",
+    };
+
+    /// <summary>The popup the ConnectionManager's TransitionButton opens when a request fails.</summary>
+    public const string ConnectionErrorPopup = "SamplePanels/Common/Popup/ConnectionErrorPopup";
+
+    /// <summary>Registers the scene with the engine; loading it builds the objects. serverUrl points the game at the server.</summary>
+    public static void Register(string serverUrl, string webUrl)
+    {
+        EngineHost.RegisterScene(Name, () => Build(serverUrl, webUrl));
+    }
+
+    public static void Load()
+    {
+        SceneManager.LoadScene(Name);
+    }
+
+    private static void Build(string serverUrl, string webUrl)
+    {
+        Create("Easytouch", "HedgehogTeam.EasyTouch.EasyTouch");
+        Create("EventSystem", "UnityEngine.EventSystems.EventSystem");
+        Create("Directional light");
+        Create("GUICamera", "UnityEngine.Camera");
+        Create("ResourceManager", "ResourceManager");
+        Create("ClientPrefs", "ClientPrefs");
+        GameObject data = Create("DataContainer", "DataContainer", "SetData", "CharaListSorter", "DiceListSorter", "FriendListSorter", "HelperListSorter");
+        data.tag = "DataContainer";
+
+        GameObject audio = Create("AudioManager");
+        Component audioManager = Add(audio, "AudioManager");
+        if (audioManager != null)
+        {
+            EngineHost.SetField(audioManager, "bgmSource", Add(Create("BGM", audio.transform), "UnityEngine.AudioSource"));
+            EngineHost.SetField(audioManager, "mixer", Resources.Load("Audio/Mixer", Type.GetType("UnityEngine.Audio.AudioMixer, Game") ?? typeof(UnityEngine.Object)));
+        }
+
+        GameObject controller = Create("GameController", "GameManager", "TransitionButton", "GameController");
+        controller.tag = "GameController";
+        Set(controller, "GameManager", "serverURLSetting", serverUrl);
+        Set(controller, "GameManager", "webViewURLSetting", webUrl);
+        Set(controller, "GameController", "pathArray", (string[])GameControllerPaths.Clone());
+        SetTransitionMode(controller, "OpenPopup");
+
+        GameObject photon = Create("PhotonController", "NetworkConnector", "CommonPopupController", "PhotonController");
+        photon.tag = "PhotonController";
+
+        GameObject connection = Create("ConnectionManager", "ServerConnectionManager", "ServerRequest", "TransitionButton");
+        connection.tag = "ConnectionManager";
+        Set(connection, "TransitionButton", "path", ConnectionErrorPopup);
+        SetTransitionMode(connection, "OpenPopup");
+
+        Create("TransitionManager", "TransitionManager");
+        GameObject source = Create("TransitionSourceManager", "TransitionSource");
+        source.tag = "TransitionSourceManager";
+
+        // The canvas and the tagged objects the scripts look up.
+        GameObject canvas = EngineHost.CreateUIObject("MainCanvas");
+        canvas.tag = "MainCanvas";
+        Add(canvas, "UnityEngine.Canvas");
+        Tagged("PanelRoot", canvas.transform);
+        Tagged("SubPanelRoot", canvas.transform);
+        Tagged("Header", canvas.transform);
+        Tagged("UserParam", canvas.transform);
+        Tagged("Footer", canvas.transform);
+        GameObject subCanvas = Tagged("SubCanvas", canvas.transform);
+        Add(subCanvas, "UnityEngine.Canvas");
+
+        GameObject blocker = Tagged("ButtonBlocker", canvas.transform);
+        Component buttonBlocker = Add(blocker, "ButtonBlocker");
+        if (buttonBlocker != null) EngineHost.SetField(buttonBlocker, "blockObject", EngineHost.CreateUIObject("Block", blocker.transform));
+
+        GameObject loading = Tagged("LoadingPanel", canvas.transform);
+        Component loadingPanel = Add(loading, "LoadingPanelController");
+        if (loadingPanel != null)
+        {
+            GameObject icon = EngineHost.CreateUIObject("LoadingIcon", loading.transform);
+            GameObject background = EngineHost.CreateUIObject("Background", loading.transform);
+            icon.SetActive(false);
+            background.SetActive(false);
+            EngineHost.SetField(loadingPanel, "loadingIcon", icon);
+            EngineHost.SetField(loadingPanel, "background", background);
+        }
+    }
+
+    private static GameObject Tagged(string name, Transform parent)
+    {
+        GameObject go = EngineHost.CreateUIObject(name, parent);
+        go.tag = name;
+        return go;
+    }
+
+    private static GameObject Create(string name, Transform parent)
+    {
+        GameObject go = new GameObject(name);
+        go.transform.SetParent(parent, false);
+        return go;
+    }
+
+    /// <summary>An object with the named components, each added only if its class is in the build.</summary>
+    private static GameObject Create(string name, params string[] components)
+    {
+        GameObject go = new GameObject(name);
+        foreach (string component in components) Add(go, component);
+        return go;
+    }
+
+    private static Component Add(GameObject go, string typeName)
+    {
+        Type type = typeof(GameObject).Assembly.GetType(typeName);
+        if (type == null)
+        {
+            Debug.Log("MainScene: " + typeName + " is not in the build; " + go.name + " goes without it");
+            return null;
+        }
+        return go.AddComponent(type);
+    }
+
+    private static void Set(GameObject go, string component, string field, object value)
+    {
+        Component c = go.GetComponent(component);
+        if (c != null) EngineHost.SetField(c, field, value);
+    }
+
+    private static void SetTransitionMode(GameObject go, string mode)
+    {
+        Component c = go.GetComponent("TransitionButton");
+        if (c == null) return;
+        Type modeType = typeof(GameObject).Assembly.GetType("TransitionMode");
+        EngineHost.SetField(c, "transitionMode", Enum.Parse(modeType, mode));
+    }
+}
