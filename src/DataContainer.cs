@@ -72,6 +72,7 @@ public class DataContainer : SingletonMonoBehaviour<DataContainer>
 	/// </summary>
 	public void Init ()
 	{
+		Debug.Log("DataContainer::Init()");
 		this.userData          = new UserData();
 		this.menuData          = new MenuData();
 		this.questStartData    = new QuestStartData();

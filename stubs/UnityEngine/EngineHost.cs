@@ -15,6 +15,9 @@ namespace UnityEngine
         /// <summary>Exceptions the scripts threw inside messages and coroutines (Unity logs and goes on).</summary>
         public static IReadOnlyList<Exception> Exceptions { get { return Runtime.exceptions; } }
 
+        /// <summary>Stand-ins outside the engine (Photon, the store ...) forget their static state here.</summary>
+        internal static event Action Resetting;
+
         /// <summary>Destroys every object and forgets frames, time, assets and PlayerPrefs held in memory: a fresh start of the player.</summary>
         public static void Reset(string persistentDataPath = null)
         {
@@ -24,6 +27,9 @@ namespace UnityEngine
             SceneManager.AsyncPending.Clear();
             WebRequests.Reset();
             AssetBundle.Forget();
+            Input.Reset();
+            Handheld.Reset();
+            if (Resetting != null) Resetting();
             PlayerPrefs.Unload();
             Time.Reset();
             Application.ResetQuit();

@@ -40,6 +40,7 @@ namespace UnityEngine
                     else values[p.Name] = v.GetString();
                 }
             }
+            Debug.Log("PlayerPrefs: " + values.Count + " values read from " + FilePath);
         }
 
         /// <summary>Forgets the values held in memory, so that the next read comes from the file (a restart).</summary>
