@@ -71,7 +71,7 @@ public class SetData : MonoBehaviour
         MaintenanceData maintenanceData = dataContainer.maintenanceData;
 
         // A missing or null "maintenance" entry only logs a warning and leaves the previous
-        // maintenance status in place. Succeeded still runs.
+        // maintenance status in place.
         if (dict.ContainsKey("maintenance") == true)
         {
             if (dict["maintenance"] != null)
@@ -95,6 +95,14 @@ public class SetData : MonoBehaviour
         else
         {
             Debug.LogWarning("SetData::SetMaintenanceStatus() maintenance is None");
+        }
+
+        // Callers set isPurchase / isGacha and wait for Failed("maintenance") while the part they use is stopped.
+        MaintenanceStatus status = maintenanceData.maintenanceStatus;
+        if (0 != status.allFlg || (maintenanceData.isPurchase && 0 != status.purchaseFlg) || (maintenanceData.isGacha && 0 != status.gachaFlg))
+        {
+            Failed("maintenance");
+            return;
         }
 
         Succeeded();

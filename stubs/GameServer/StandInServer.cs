@@ -294,6 +294,12 @@ namespace GameServer
                     return null;
                 }
             }
+            // A file named exactly as the whole path (an asset bundle, which has no .json) is sent as it is.
+            string exact = Path.Combine(dataFolder, Path.Combine(segments.ToArray()));
+            if (segments.Count > 0 && File.Exists(exact))
+            {
+                return exact;
+            }
             for (int count = segments.Count; count > 0; count--)
             {
                 string candidate = Path.Combine(dataFolder, Path.Combine(segments.GetRange(0, count).ToArray()) + ".json");
