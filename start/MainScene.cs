@@ -50,6 +50,8 @@ public static class MainScene
         if (audioManager != null)
         {
             EngineHost.SetField(audioManager, "bgmSource", Add(Create("BGM", audio.transform), "UnityEngine.AudioSource"));
+            EngineHost.SetField(audioManager, "seSourceList", Sources(audio, "SE", 4));
+            EngineHost.SetField(audioManager, "voiceSourceList", Sources(audio, "Voice", 2));
             EngineHost.SetField(audioManager, "mixer", Resources.Load("Audio/Mixer", Type.GetType("UnityEngine.Audio.AudioMixer, Game") ?? typeof(UnityEngine.Object)));
         }
 
@@ -99,6 +101,14 @@ public static class MainScene
             EngineHost.SetField(loadingPanel, "loadingIcon", icon);
             EngineHost.SetField(loadingPanel, "background", background);
         }
+    }
+
+    /// <summary>AudioManager's SE and voice sources: children of the AudioManager object.</summary>
+    private static AudioSource[] Sources(GameObject audio, string name, int count)
+    {
+        AudioSource[] sources = new AudioSource[count];
+        for (int i = 0; i < count; i++) sources[i] = Create(name + (i + 1), audio.transform).AddComponent<AudioSource>();
+        return sources;
     }
 
     private static GameObject Tagged(string name, Transform parent)

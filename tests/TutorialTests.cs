@@ -1,0 +1,381 @@
+using System;
+using System.Linq;
+using UnityEngine;
+using UnityEngine.EventSystems;
+using UnityEngine.UI;
+using Xunit;
+
+/// <summary>
+/// The tutorial from the start's new-player path: GameController.LoadTutorial instantiates the
+/// TutorialControl prefab the test registers, which steps through the contents (prefabs holding
+/// TutorialContent and the screen of each part).
+/// </summary>
+public class TutorialTests
+{
+    private const string ControlPath = "SamplePanels/Tutorial/TutorialControl";
+    private const string NickNameContent = "SamplePanels/Tutorial/NickName/NickNameContent";
+    private const string NickNameScreen = "SamplePanels/Tutorial/NickName/InputNickName";
+
+    // ---- prefabs, as the tutorial's prefab files hold them ----
+
+    /// <summary>The TutorialControl prefab with its list of content prefabs.</summary>
+    private static void RegisterControl(params string[] contents)
+    {
+        GameObject control = EngineHost.CreatePrefab("TutorialControl", typeof(TutorialControl), typeof(TransitionButton));
+        control.tag = "TutorialControl";
+        control.GetComponent<TutorialControl>().contentslList = contents;
+        control.GetComponent<TransitionButton>().PathList = new System.Collections.Generic.List<string> { MainScene.GameControllerPaths[0] };
+        EngineHost.RegisterAsset(ControlPath, control);
+    }
+
+    private static TutorialContent.ContentParam Step(TutorialContent.TutorialMode mode, string path = null)
+    {
+        return new TutorialContent.ContentParam { tutorialMode = mode, displayPath = path, mateComment = "" };
+    }
+
+    /// <summary>A content prefab: TutorialContent with its steps, plus the part's own component.</summary>
+    private static GameObject RegisterContent(string path, Type part, params TutorialContent.ContentParam[] steps)
+    {
+        GameObject content = part == null
+            ? EngineHost.CreatePrefab(System.IO.Path.GetFileName(path), typeof(TutorialContent))
+            : EngineHost.CreatePrefab(System.IO.Path.GetFileName(path), typeof(TutorialContent), part);
+        content.GetComponent<TutorialContent>().stepList = steps;
+        EngineHost.RegisterAsset(path, content);
+        return content;
+    }
+
+    /// <summary>The nickname content: one screen step with InputNickName, its field and button wired as the prefab does.</summary>
+    private static void RegisterNickName()
+    {
+        RegisterContent(NickNameContent, null, Step(TutorialContent.TutorialMode.TutorialScreen, NickNameScreen));
+        GameObject screen = EngineHost.CreatePrefab("InputNickName", typeof(RectTransform), typeof(InputNickName), typeof(CheckNgWord), typeof(TutorialNickName));
+        EngineHost.CreateUIObject("Title", screen.transform).AddComponent<Animation>();
+        EngineHost.CreateUIObject("Window", screen.transform).AddComponent<Animation>();
+        InputField field = EngineHost.CreateUIObject("InputField", screen.transform).AddComponent<InputField>();
+        Button apply = EngineHost.CreateUIObject("ApplyButton", screen.transform).AddComponent<Button>();
+        InputNickName input = screen.GetComponent<InputNickName>();
+        EngineHost.SetField(input, "LimitStringLength", 10);
+        EngineHost.SetField(input, "inputField", field);
+        EngineHost.SetField(input, "applyButton", apply);
+        EngineHost.RegisterAsset(NickNameScreen, screen);
+    }
+
+    private static GameObject Find(string name)
+    {
+        Transform t = UnityEngine.Object.FindObjectsOfType<Transform>().FirstOrDefault(x => x.name == name);
+        return t == null ? null : t.gameObject;
+    }
+
+    /// <summary>Types a name and presses the apply button, with the listeners the prefab wires.</summary>
+    private static void EnterName(string name)
+    {
+        InputNickName input = Find("InputNickName").GetComponent<InputNickName>();
+        InputField field = input.GetComponentInChildren<InputField>();
+        Button apply = input.GetComponentInChildren<Button>();
+        field.onValueChanged.AddListener(input.OnValueChanged);
+        apply.onClick.AddListener(input.SaveText);
+        field.text = name;
+        apply.OnPointerClick(new PointerEventData(EventSystem.current));
+    }
+
+
+    private const string GuideContent = "SamplePanels/Tutorial/Guide/GuideContent";
+    private const string MateScreen = "SamplePanels/Tutorial/MateScreen";
+
+    /// <summary>The mate's message window: the children TutorialMateScreen looks up.</summary>
+    private static void RegisterMateScreen()
+    {
+        GameObject mate = EngineHost.CreatePrefab("MateScreen", typeof(RectTransform), typeof(TutorialMateScreen), typeof(Animation));
+        EngineHost.CreateUIObject("MateImage", mate.transform).AddComponent<Image>();
+        GameObject area = EngineHost.CreateUIObject("MessageArea", EngineHost.CreateUIObject("TextMessage", mate.transform).transform);
+        Text text = EngineHost.CreateUIObject("Text", area.transform).AddComponent<Text>();
+        EngineHost.CreateUIObject("BlockScreen", mate.transform);
+        EngineHost.CreateUIObject("BlackScreen", mate.transform).AddComponent<Image>();
+        EngineHost.SetField(mate.GetComponent<TutorialMateScreen>(), "messageText", text);
+        EngineHost.SetField(mate.GetComponent<TutorialMateScreen>(), "mateSprites", new Sprite[0]);
+        EngineHost.RegisterAsset(MateScreen, mate);
+    }
+
+    /// <summary>A guide content: the mate says two messages.</summary>
+    private static void RegisterGuide()
+    {
+        RegisterMateScreen();
+        TutorialContent.ContentParam first = Step(TutorialContent.TutorialMode.TutorialScreen, MateScreen);
+        first.mateComment = "Welcome!";
+        TutorialContent.ContentParam second = Step(TutorialContent.TutorialMode.MateMessageUpdate);
+        second.mateComment = "Go!";
+        RegisterContent(GuideContent, null, first, second);
+    }
+
+    /// <summary>Waits for the mate's message to be typed out and taps it (pointer down and up, as its event trigger sends).</summary>
+    private static void TapMate(GameHarness game, string message)
+    {
+        Assert.True(game.RunUntil(() => Find("MateScreen") != null && Find("MateScreen").GetComponentInChildren<Text>().text == message));
+        EngineHost.RunSeconds(0.2f);
+        TutorialMateScreen mate = Find("MateScreen").GetComponent<TutorialMateScreen>();
+        mate.OnClickDownMessage();
+        mate.OnClickUpMessage();
+    }
+
+    private static bool Exists(string name) { return Find(name) != null; }
+
+
+    private const string GachaContent = "SamplePanels/Tutorial/Gacha/GachaContent";
+
+    private static string Chara(int id, string name)
+    {
+        return "{\"id\":\"" + id + "\",\"character_id\":\"" + (10 + id) + "\",\"character_name\":\"" + name + "\",\"job_name\":\"Knight\",\"hitpoint\":\"" + (100 + id) + "\",\"image1\":\"Chara/" + name + "\"}";
+    }
+
+    /// <summary>The tutorial's three characters: the list (out of id order) and each one's detail.</summary>
+    private static void AnswerTutorialCharacters(GameHarness game)
+    {
+        game.SetAnswer("user/characters/tutorial", "{\"user_characters\":[" + Chara(3, "Alice") + "," + Chara(1, "Becky") + "," + Chara(2, "Ado") + "]}");
+        game.SetAnswer("user/characters/get/U0001/1", "{\"user_character\":" + Chara(1, "Becky") + "}");
+        game.SetAnswer("user/characters/get/U0001/2", "{\"user_character\":" + Chara(2, "Ado") + "}");
+        game.SetAnswer("user/characters/get/U0001/3", "{\"user_character\":" + Chara(3, "Alice") + "}");
+    }
+
+    /// <summary>
+    /// The parts of the gacha screen TutorialGacha looks up once the draw is shown: the result list
+    /// with its back button and the waiting character (its own show, the shop's GachaCharaListDisp,
+    /// is left off).
+    /// </summary>
+    private static TransitionButton ShowGachaResult()
+    {
+        Transform panelRoot = GameObject.FindWithTag("PanelRoot").transform;
+        GameObject performance = EngineHost.CreateUIObject("GachaPerformance", EngineHost.CreateUIObject("GachaBookSelect", panelRoot).transform);
+        GameObject list = EngineHost.CreateUIObject("GachaCharaList", performance.transform);
+        GameObject align = EngineHost.CreateUIObject("AlignmentPanel", list.transform);
+        TransitionButton back = EngineHost.CreateUIObject("BackButton", align.transform).AddComponent<TransitionButton>();
+        GameObject index = EngineHost.CreateUIObject("Index:5", EngineHost.CreateUIObject("CharaList", align.transform).transform);
+        GachaCharaListDisp disp = list.AddComponent<GachaCharaListDisp>();
+        disp.enabled = false;
+        GameObject top = EngineHost.CreateUIObject("gotoTopButton", list.transform);
+        EngineHost.SetField(disp, "topButton", top);
+        EngineHost.CreateUIObject("Character:2", index.transform);
+        return back;
+    }
+
+
+    private const string QuestContent = "SamplePanels/Tutorial/ReleasePhase/ReleasePhaseContent";
+
+    private static string QuestChara(int characterId, int position)
+    {
+        return "{\"character_id\":\"" + characterId + "\",\"character_level\":\"1\",\"hitpoint\":\"" + (100 + characterId) + "\",\"battle_position\":\"" + position + "\",\"job_name\":\"Knight\","
+            + "\"dice\":{\"id\":\"" + characterId + "\",\"numbers\":[{\"number\":\"5\",\"actions\":[]}]},\"skills\":[]}";
+    }
+
+    /// <summary>The tutorial quest: its stage with one boss, the player's three characters and the helper.</summary>
+    private const string TutorialQuest = "{\"stage\":{\"id\":\"1\",\"reward_exp\":\"10\",\"reward_coin\":\"100\",\"time_limit\":\"120\",\"bomb_count\":\"5\",\"tigereye_count\":\"1\","
+        + "\"dungeon_name\":\"First Cave\",\"stage_name\":\"Stage 1\",\"bosses\":[{\"id\":\"9\",\"name\":\"Dragon\",\"hitpoint\":\"500\",\"attack\":\"20\",\"battle_conditions\":[],\"weaks\":[]}]},\"characters\":[";
+
+    /// <summary>The release phase content and the help button it puts beside the menu.</summary>
+    private static void RegisterReleasePhase(params TutorialContent.ContentParam[] steps)
+    {
+        RegisterContent(QuestContent, typeof(TutorialReleasePhase), steps);
+        GameObject help = EngineHost.CreatePrefab("Tutorial_ReleasePhase_HelpButton", typeof(RectTransform), typeof(TutorialHelpButtonDisp));
+        EngineHost.SetField(help.GetComponent<TutorialHelpButtonDisp>(), "helpButton", EngineHost.CreateUIObject("HelpButton", help.transform).AddComponent<DrataniaButton>());
+        EngineHost.RegisterAsset("SamplePanels/Tutorial/ReleasePhase/Tutorial_ReleasePhase_HelpButton", help);
+    }
+
+    // ---- jobs ----
+
+    [Fact]
+    public void NewPlayerRegistersANickNameKeepsTheUidAndMovesOn()
+    {
+        using (GameHarness game = new GameHarness())
+        {
+            RegisterControl(NickNameContent, "SamplePanels/Tutorial/Next");
+            RegisterNickName();
+            game.Boot();
+            Assert.True(game.RunUntil(() => Find("InputNickName") != null));
+
+            EnterName("Hero");
+
+            Assert.True(game.RunUntil(() => Find("Next") != null));
+            GameServer.ReceivedPost post = game.Server.ReceivedPosts.Single(p => p.Path == "auth/add_user");
+            Assert.Equal("Hero", post.Fields["name"]);
+            Assert.Equal(PlayerPrefs.GetString("uuid"), post.Fields["uuid"]);
+            Assert.Equal("U0001", PlayerPrefs.GetString("uid"));
+            Assert.Equal("U0001", DataContainer.Instance.userData.Uid);
+            Assert.Equal(1, ClientPrefs.Instance.tutorialProgress);
+            Assert.Null(Find("NickNameContent"));
+            Assert.Empty(EngineHost.Exceptions);
+        }
+    }
+
+    [Fact]
+    public void ARestartResumesAtTheSavedContent()
+    {
+        using (GameHarness game = new GameHarness())
+        {
+            RegisterControl(NickNameContent, GuideContent);
+            RegisterNickName();
+            RegisterGuide();
+            game.Boot();
+            Assert.True(game.RunUntil(() => Exists("InputNickName")));
+            EnterName("Hero");
+            Assert.True(game.RunUntil(() => Exists("GuideContent")));
+
+            game.Restart();
+            RegisterControl(NickNameContent, GuideContent);
+            RegisterNickName();
+            RegisterGuide();
+
+            Assert.True(game.RunUntil(() => Exists("GuideContent")));
+            Assert.False(Exists("InputNickName"));
+            Assert.Equal("sample-access-token-0001", DataContainer.Instance.userData.AccessToken);
+            Assert.Single(game.Server.ReceivedPosts, p => p.Path == "auth/add_user");
+        }
+    }
+
+    [Fact]
+    public void FinishingTheLastContentSavesTheEndAndLeadsToHome()
+    {
+        using (GameHarness game = new GameHarness())
+        {
+            game.SetAnswer("daily/bonuses/get", "{\"daily_bonus_acquired_flag\":\"false\",\"acquired_daily_bonus\":{},\"daily_bonuses_histories\":[],\"special_daily_bonuses\":[]}");
+            RegisterControl(NickNameContent, GuideContent);
+            RegisterGuide();
+            PlayerPrefs.SetString("uid", "U0001");
+            PlayerPrefs.SetInt("Tutorial", 1);
+            game.Boot();
+
+            TapMate(game, "Welcome!");
+            TapMate(game, "Go!");
+
+            Assert.True(game.RunUntil(() => Exists("Home")));
+            Assert.Equal(-1, ClientPrefs.Instance.tutorialProgress);
+            Assert.False(Exists("TutorialControl"));
+            Assert.Equal(MainScene.GameControllerPaths[0], GameObject.FindWithTag("GameController").GetComponent<TransitionButton>().Path);
+            Assert.Empty(EngineHost.Exceptions);
+        }
+    }
+
+    [Fact]
+    public void TheTutorialGachaShowsTheThreeStartingCharactersAndMovesOn()
+    {
+        using (GameHarness game = new GameHarness())
+        {
+            AnswerTutorialCharacters(game);
+            RegisterControl(NickNameContent, GachaContent, GuideContent);
+            RegisterGuide();
+            TutorialContent.ContentParam wait = Step(TutorialContent.TutorialMode.TutorialScreen, MateScreen);
+            wait.mateComment = "Drawing";
+            TutorialContent.ContentParam look = Step(TutorialContent.TutorialMode.TutorialScreen, MateScreen);
+            look.mateComment = "Look";
+            RegisterContent(GachaContent, typeof(TutorialGacha), wait, look);
+            PlayerPrefs.SetString("uid", "U0001");
+            PlayerPrefs.SetInt("Tutorial", 1);
+            game.Boot();
+
+            Assert.True(game.RunUntil(() => Exists("MateScreen") && Find("MateScreen").GetComponentInChildren<Text>().text == "Look"));
+            GachaChara[] drawn = DataContainer.Instance.gachaData.gachaCharaList;
+            Assert.Equal(new[] { "Becky", "Ado", "Alice" }, drawn.Select(c => c.characterName));
+            Assert.All(drawn, c => Assert.True(c.isNew && c.isFirst));
+            Assert.Equal(102, drawn[1].hitpoint);
+
+            TransitionButton back = ShowGachaResult();
+            Assert.True(game.RunUntil(() => Exists("GuideContent")));
+            Assert.Equal(new[] { "SamplePanels/Tutorial/Dummy" }, back.PathList);
+            Assert.False(Exists("gotoTopButton") && GameObject.FindWithTag("PanelRoot").transform.Find("GachaBookSelect/GachaPerformance/GachaCharaList/gotoTopButton").gameObject.activeSelf);
+            Assert.Equal(2, ClientPrefs.Instance.tutorialProgress);
+            Assert.Empty(EngineHost.Exceptions);
+        }
+    }
+
+    [Fact]
+    public void TheTutorialQuestIsFetchedAndTurnedIntoTheSingleQuestItStarts()
+    {
+        using (GameHarness game = new GameHarness())
+        {
+            game.SetAnswer("tutorial/start", TutorialQuest + QuestChara(18, 1) + "," + QuestChara(30, 2) + "," + QuestChara(72, 3) + "," + QuestChara(36, 4) + "]}");
+            RegisterControl(NickNameContent, QuestContent);
+            RegisterMateScreen();
+            TutorialContent.ContentParam wait = Step(TutorialContent.TutorialMode.TutorialScreen, MateScreen);
+            wait.mateComment = "Wait";
+            TutorialContent.ContentParam hello = Step(TutorialContent.TutorialMode.TutorialScreen, MateScreen);
+            hello.mateComment = "{name}, go!";
+            RegisterReleasePhase(wait, hello);
+            PlayerPrefs.SetString("uid", "U0001");
+            PlayerPrefs.SetInt("Tutorial", 1);
+            game.Boot();
+
+            Assert.True(game.RunUntil(() => Exists("MateScreen") && Find("MateScreen").GetComponentInChildren<Text>().text == "Tester, go!"));
+            QuestStartData quest = DataContainer.Instance.questStartData;
+            Assert.Equal("Dragon", quest.bosses.Single().bossName);
+            Assert.Equal(120, quest.timeLimit);
+            Assert.Equal(new[] { 18, 30, 72 }, quest.MemberUsers[0].character.Select(c => c.characterId));
+            Assert.Equal(36, quest.MemberUsers[1].character.Single().characterId);
+            Assert.Equal(5, quest.MemberUsers[0].character[0].characterDice.numbers[0].number);
+            Assert.Equal(eQuestType.single, DataContainer.Instance.questData.questType);
+            Assert.Equal("First Cave", DataContainer.Instance.questData.selectDungeonName);
+            Assert.True(game.RunUntil(() => Exists("MateScreen") && Find("MateScreen").GetComponentInChildren<Text>().text == "Tester, go!"));
+            Assert.Empty(EngineHost.Exceptions);
+        }
+    }
+
+    // ---- rules the jobs rest on ----
+
+    [Theory]
+    [InlineData("Mr.sex")]
+    [InlineData("死神")]
+    [InlineData(" Hero")]
+    [InlineData("A\U0001F600")]
+    public void AnNgNameIsRefusedBeforeAnyRequest(string name)
+    {
+        using (GameHarness game = new GameHarness())
+        {
+            RegisterControl(NickNameContent, GuideContent);
+            RegisterNickName();
+            game.Boot();
+            Assert.True(game.RunUntil(() => Exists("InputNickName")));
+
+            EnterName(name);
+            EngineHost.RunFrames(30);
+
+            Assert.Contains(UnityEngine.Object.FindObjectsOfType<Transform>(), t => t.name.StartsWith("NickNameNGPopup"));
+            Assert.Empty(game.Server.ReceivedPosts);
+            Assert.Equal("", Find("InputNickName").GetComponentInChildren<InputField>().text);
+            Assert.False(Find("InputNickName").GetComponentInChildren<Button>().interactable);
+            Assert.Equal(0, ClientPrefs.Instance.tutorialProgress);
+        }
+    }
+
+    [Fact]
+    public void AFailedRegistrationOpensTheErrorPopupAndStaysOnTheNickName()
+    {
+        using (GameHarness game = new GameHarness())
+        {
+            game.SetAnswer("auth/add_user", "{\"error_code\":\"500\",\"error_message\":\"down\"}");
+            RegisterControl(NickNameContent, GuideContent);
+            RegisterNickName();
+            game.Boot();
+            Assert.True(game.RunUntil(() => Exists("InputNickName")));
+
+            EnterName("Hero");
+
+            Assert.True(game.RunUntil(() => Exists("ConnectionErrorPopup")));
+            Assert.True(Exists("InputNickName"));
+            Assert.Equal("", PlayerPrefs.GetString("uid"));
+            Assert.Equal(0, ClientPrefs.Instance.tutorialProgress);
+        }
+    }
+
+    [Fact]
+    public void ASavedProgressPastTheListRestartsAtTheFirstContent()
+    {
+        using (GameHarness game = new GameHarness())
+        {
+            RegisterControl(NickNameContent, GuideContent);
+            RegisterNickName();
+            PlayerPrefs.SetString("uid", "U0001");
+            PlayerPrefs.SetInt("Tutorial", 7);
+            game.Boot();
+
+            Assert.True(game.RunUntil(() => Exists("InputNickName")));
+            Assert.False(Exists("GuideContent"));
+        }
+    }
+}
