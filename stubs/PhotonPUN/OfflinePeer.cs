@@ -26,6 +26,8 @@ internal interface IPunPeer
     void SendDestroy(PhotonView view);
     /// <summary>Changed properties of a player, or of the current room when player is null.</summary>
     void SendProperties(PhotonPlayer player, Hashtable changed);
+    /// <summary>The current room's open and visible flags, changed by the master.</summary>
+    void SendRoomFlags(bool open, bool visible);
 }
 
 /// <summary>PUN's offline mode: one local room at a time, this client alone in it as player 1 and master; nothing leaves the client.</summary>
@@ -68,6 +70,7 @@ internal class OfflinePeer : IPunPeer
     public void SendInstantiate(string prefabName, Vector3 position, Quaternion rotation, byte group, int[] viewIds, object[] data, bool sceneObject) { }
     public void SendDestroy(PhotonView view) { }
     public void SendProperties(PhotonPlayer player, Hashtable changed) { }
+    public void SendRoomFlags(bool open, bool visible) { }
 }
 
 /// <summary>PUN's callbacks: a method called by name on every script of every active object, as Unity's SendMessage does.</summary>

@@ -32,6 +32,8 @@ namespace ExitGames.Client.Photon
         /// <summary>Keeps a custom type's code and (de)serializers; false when the type or the code is taken already.</summary>
         public static bool RegisterType(Type customType, byte code, SerializeMethod serializeMethod, DeserializeMethod constructor)
         {
+            // Unity's runtime lets the scripts' serializers use BinaryFormatter (PhotonSerializer); .NET needs this switch for it.
+            AppContext.SetSwitch("System.Runtime.Serialization.EnableUnsafeBinaryFormatterSerialization", true);
             if (customType == null || customTypes.Exists(t => t.type == customType || t.code == code)) return false;
             customTypes.Add(new CustomType { type = customType, code = code, serialize = serializeMethod, deserialize = constructor });
             return true;

@@ -1,7 +1,8 @@
 // Stand-in for Photon PUN 1 (PhotonNetwork): the client's state (connection, room, players, view
 // ids) and its operations. Offline mode works as PUN's does: connected at once, rooms made locally
-// with this client as master, RPCs run here. The room and lobby operations go through IPunPeer, so a
-// server connection can take the offline one's place.
+// with this client as master, RPCs run here. The room and lobby operations go through IPunPeer: the
+// offline one, or OnlinePeer connected to the Photon server stand-in (stubs/PhotonServer) that
+// PhotonServerSettings or PHOTON_SERVER names. EngineHost.Reset clears this static state.
 using System;
 using System.Collections.Generic;
 using System.Diagnostics;
@@ -15,8 +16,10 @@ public static class PhotonNetwork
 
     private static bool isOfflineMode;
     private static readonly IPunPeer offlinePeer = new OfflinePeer();
-    /// <summary>The connection to a Photon server; none is plugged in yet.</summary>
+    /// <summary>The connection to the Photon server (stubs/PhotonServer) PhotonServerSettings names; made by ConnectUsingSettings.</summary>
     internal static IPunPeer online;
+    /// <summary>Where ConnectUsingSettings connects; empty: the PHOTON_SERVER environment variable ("127.0.0.1:PORT").</summary>
+    public static ServerSettings PhotonServerSettings = new ServerSettings();
     internal static ClientState state = ClientState.PeerCreated;
     internal static Room currentRoom;
     internal static readonly PhotonPlayer localPlayer = new PhotonPlayer(-1, "");
@@ -49,6 +52,33 @@ public static class PhotonNetwork
             state = value ? ClientState.ConnectedToMaster : ClientState.PeerCreated;
             if (value) PunCallbacks.Send("OnConnectedToMaster");
         }
+    }
+
+    static PhotonNetwork() { EngineHost.Resetting += ResetState; }
+
+    /// <summary>EngineHost.Reset: the connection is closed silently and PUN's static state forgotten.</summary>
+    private static void ResetState()
+    {
+        OnlinePeer peer = online as OnlinePeer;
+        if (peer != null) peer.Close();
+        online = null;
+        PhotonServerSettings = new ServerSettings();
+        isOfflineMode = false;
+        state = ClientState.PeerCreated;
+        currentRoom = null;
+        localPlayer.id = -1;
+        localPlayer.NickName = "";
+        localPlayer.customProperties.Clear();
+        roomList = new RoomInfo[0];
+        roomCount = 0;
+        Friends = null;
+        friendsFetchedAt = 0;
+        serverTimeOffset = 0;
+        views.Clear();
+        lastViewSubIds.Clear();
+        BackgroundTimeout = 60f;
+        sendRate = 20;
+        ExitGames.Client.Photon.PhotonPeer.customTypes.Clear();
     }
 
     public static bool connected { get { return state != ClientState.PeerCreated; } }
@@ -96,8 +126,13 @@ public static class PhotonNetwork
         }
         if (online == null)
         {
-            Debug.LogError("ConnectUsingSettings failed: no Photon server connection is available.");
-            return false;
+            string address = PhotonServerSettings.Resolve();
+            if (string.IsNullOrEmpty(address))
+            {
+                Debug.LogError("ConnectUsingSettings failed: no Photon server is set (PhotonNetwork.PhotonServerSettings or PHOTON_SERVER).");
+                return false;
+            }
+            online = new OnlinePeer(address);
         }
         return online.Connect(gameVersion);
     }
@@ -237,6 +272,39 @@ public static class PhotonNetwork
         Peer.SendInstantiate(prefabName, position, rotation, group, ids, data, sceneObject);
         PunCallbacks.SendTo(go, "OnPhotonInstantiate", new PhotonMessageInfo(goViews[0]));
         return go;
+    }
+
+    /// <summary>Another client's PhotonNetwork.Instantiate: the same prefab with the view ids it gave, and OnPhotonInstantiate.</summary>
+    internal static void InstantiateReceived(string prefabName, Vector3 position, Quaternion rotation, int[] ids)
+    {
+        GameObject prefab = Resources.Load(prefabName, typeof(GameObject)) as GameObject;
+        if (prefab == null)
+        {
+            Debug.LogError("Failed to Instantiate prefab: " + prefabName + ". Verify the Prefab is in a Resources folder.");
+            return;
+        }
+        GameObject go = UnityEngine.Object.Instantiate(prefab, position, rotation);
+        PhotonView[] goViews = go.GetComponentsInChildren<PhotonView>(true);
+        if (goViews.Length == 0) goViews = new[] { go.AddComponent<PhotonView>() };
+        for (int i = 0; i < goViews.Length && i < ids.Length; i++)
+        {
+            goViews[i].instantiationId = ids[0];
+            goViews[i].viewID = ids[i];
+        }
+        PunCallbacks.SendTo(go, "OnPhotonInstantiate", new PhotonMessageInfo(goViews[0]));
+    }
+
+    /// <summary>Another client's PhotonNetwork.Destroy.</summary>
+    internal static void DestroyReceived(GameObject go)
+    {
+        foreach (PhotonView v in go.GetComponentsInChildren<PhotonView>(true)) UnregisterView(v);
+        UnityEngine.Object.Destroy(go);
+    }
+
+    internal static PhotonView FindView(int viewId)
+    {
+        PhotonView view;
+        return views.TryGetValue(viewId, out view) && view != null ? view : null;
     }
 
     private static int AllocateViewId(int owner)

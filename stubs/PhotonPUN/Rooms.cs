@@ -62,8 +62,22 @@ public class Room : RoomInfo
         PhotonNetwork.MergeProperties(customProperties, options.CustomRoomProperties);
     }
 
-    public bool IsOpen { get; set; } = true;
-    public bool IsVisible { get; set; } = true;
+    internal bool open = true, visible = true;
+
+    /// <summary>Changing a flag of the current room sends it to the other clients and the lobby.</summary>
+    public bool IsOpen
+    {
+        get { return open; }
+        set { if (open == value) return; open = value; SendFlags(); }
+    }
+
+    public bool IsVisible
+    {
+        get { return visible; }
+        set { if (visible == value) return; visible = value; SendFlags(); }
+    }
+
+    private void SendFlags() { if (this == PhotonNetwork.room) PhotonNetwork.Peer.SendRoomFlags(open, visible); }
 
     internal void AddPlayer(PhotonPlayer p)
     {
