@@ -8,9 +8,9 @@ public class DebugSizeCheckView : MonoBehaviour {
 
 	// Use this for initialization
 	void Start () {
-		// Starting at Length makes the first step wrap round to index 0. An empty array would
+		// Starting at Length-1 makes the first step wrap round to index 0. An empty array would
 		// throw DivideByZeroException here.
-		nowViewing = viewObject.Length;
+		nowViewing = viewObject.Length - 1;
 		SwitchViewObjectDown();
 	}
 

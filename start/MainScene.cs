@@ -50,10 +50,12 @@ public static class MainScene
         if (audioManager != null)
         {
             EngineHost.SetField(audioManager, "bgmSource", Add(Create("BGM", audio.transform), "UnityEngine.AudioSource"));
+            EngineHost.SetField(audioManager, "seSourceList", Sources(audio.transform, "SE", 4));
+            EngineHost.SetField(audioManager, "voiceSourceList", Sources(audio.transform, "Voice", 2));
             EngineHost.SetField(audioManager, "mixer", Resources.Load("Audio/Mixer", Type.GetType("UnityEngine.Audio.AudioMixer, Game") ?? typeof(UnityEngine.Object)));
         }
 
-        GameObject controller = Create("GameController", "GameManager", "TransitionButton", "GameController");
+        GameObject controller = Create("GameController", "GameManager", "TransitionButton", "GameController", "AppPauseManager");
         controller.tag = "GameController";
         Set(controller, "GameManager", "serverURLSetting", serverUrl);
         Set(controller, "GameManager", "webViewURLSetting", webUrl);
@@ -80,7 +82,8 @@ public static class MainScene
         Tagged("SubPanelRoot", canvas.transform);
         Tagged("Header", canvas.transform);
         Tagged("UserParam", canvas.transform);
-        Tagged("Footer", canvas.transform);
+        // No Footer here: the footer is the panel SamplePanels/Main/Footer, loaded into PanelRoot
+        // (Home finds it by name and does without it when it is not open).
         GameObject subCanvas = Tagged("SubCanvas", canvas.transform);
         Add(subCanvas, "UnityEngine.Canvas");
 
@@ -99,6 +102,14 @@ public static class MainScene
             EngineHost.SetField(loadingPanel, "loadingIcon", icon);
             EngineHost.SetField(loadingPanel, "background", background);
         }
+    }
+
+    /// <summary>The AudioManager's SE or voice sources, one child object each.</summary>
+    private static AudioSource[] Sources(Transform parent, string name, int count)
+    {
+        AudioSource[] sources = new AudioSource[count];
+        for (int i = 0; i < count; i++) sources[i] = Create(name + (i + 1).ToString("00"), parent).AddComponent<AudioSource>();
+        return sources;
     }
 
     private static GameObject Tagged(string name, Transform parent)

@@ -40,7 +40,7 @@ namespace UnityEngine
         public static void RegisterAsset(string path, Object asset)
         {
             GameObject go = asset as GameObject;
-            if (go != null && !go.isAsset) MakeAsset(go);
+            if (go != null) MakeAsset(go);   // children added under a CreatePrefab root become part of the asset too
             Resources.Register(path, asset);
         }
 

@@ -1,0 +1,691 @@
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using TMPro;
+using UnityEngine;
+using UnityEngine.EventSystems;
+using UnityEngine.UI;
+using Xunit;
+
+/// <summary>The ui area's jobs: transitions, header and home, options, audio, common popup, pause, debug views.</summary>
+public class UiTests
+{
+    private const string PopupPath = "SamplePanels/Test/Popup/SamplePopup";
+
+    // ---- start and objects --------------------------------------------------------------------
+
+    /// <summary>Boots a returning player without the daily bonus and waits until the home screen is open.</summary>
+    private static void BootToHome(GameHarness game, bool tutorialSeen = true)
+    {
+        game.SetAnswer("daily/bonuses/get", "{\"daily_bonus_acquired_flag\":\"false\",\"acquired_daily_bonus\":{\"image1\":\"Item/item_coin\"},\"daily_bonuses_histories\":[],\"special_daily_bonuses\":[]}");
+        PlayerPrefs.SetString("uid", "U0001");
+        PlayerPrefs.SetInt("Tutorial", -1);
+        if (tutorialSeen) PlayerPrefs.SetInt(ConstantValue.Common.TakeOverFlg, 1);
+        game.Boot();
+        Assert.True(game.RunUntil(() => Find("Home") != null && !TransitionManager.Instance.IsTransitioning));
+    }
+
+    private static GameObject Find(string name)
+    {
+        return UnityEngine.Object.FindObjectsOfType<Transform>().Select(t => t.gameObject).FirstOrDefault(g => g.name == name);
+    }
+
+    private static void Click(GameObject go)
+    {
+        go.GetComponent<Button>().OnPointerClick(new PointerEventData(EventSystem.current));
+    }
+
+    private static GameObject Prefab(string path, params Type[] components)
+    {
+        GameObject go = EngineHost.CreatePrefab(path.Substring(path.LastIndexOf('/') + 1), new[] { typeof(RectTransform) }.Concat(components).ToArray());
+        go.layer = LayerMask.NameToLayer("UI");
+        return go;
+    }
+
+    private static GameObject Child(GameObject parent, string name, params Type[] components)
+    {
+        GameObject go = EngineHost.CreateUIObject(name, parent.transform);
+        foreach (Type t in components) go.AddComponent(t);
+        return go;
+    }
+
+    /// <summary>Sets each named serialized field of component to a new child holding T.</summary>
+    private static void Fields<T>(Component component, params string[] names) where T : Component
+    {
+        foreach (string name in names) EngineHost.SetField(component, name, Child(component.gameObject, name, typeof(T)).GetComponent<T>());
+    }
+
+    private static TransitionButton Transition(GameObject go, TransitionMode mode, string path = null, GameObject close = null, params string[] pathList)
+    {
+        TransitionButton button = go.GetComponent<TransitionButton>() ?? go.AddComponent<TransitionButton>();
+        EngineHost.SetField(button, "transitionMode", mode);
+        if (path != null) EngineHost.SetField(button, "path", path);
+        if (close != null) EngineHost.SetField(button, "closePopup", close);
+        if (pathList.Length > 0) EngineHost.SetField(button, "pathList", pathList.ToList());
+        return button;
+    }
+
+    private static GameObject TransitionButtonObject(GameObject parent, string name, TransitionMode mode, string path = null, GameObject close = null, params string[] pathList)
+    {
+        GameObject go = Child(parent, name, typeof(Button));
+        Transition(go, mode, path, close, pathList);
+        return go;
+    }
+
+    /// <summary>Clicks a button whose onClick runs its TransitionButton, as the prefab's (persistent) onClick entry does.</summary>
+    private static void ClickTransition(GameObject go)
+    {
+        Button button = go.GetComponent<Button>();
+        button.onClick.RemoveAllListeners();
+        button.onClick.AddListener(go.GetComponent<TransitionButton>().DoTransition);
+        Click(go);
+    }
+
+    /// <summary>A popup with an opening animation and a close button that closes it.</summary>
+    private static void RegisterPopup(string path)
+    {
+        GameObject popup = Prefab(path);
+        Child(popup, "Window", typeof(Animation), typeof(TransitionAnimation));
+        TransitionButtonObject(popup, "Close", TransitionMode.ClosePopup, close: popup);
+        EngineHost.RegisterAsset(path, popup);
+    }
+
+    private static bool Blocked()
+    {
+        return GameObject.FindWithTag("ButtonBlocker").transform.Find("Block").gameObject.activeSelf;
+    }
+
+    // ---- transitions ----------------------------------------------------------------------------
+
+    [Fact]
+    public void TransitionButtonOpensAndClosesAPopupBlockingInputWhileItRuns()
+    {
+        using (GameHarness game = new GameHarness())
+        {
+            RegisterPopup(PopupPath);
+            BootToHome(game);
+            GameObject open = TransitionButtonObject(GameObject.FindWithTag("PanelRoot"), "Open", TransitionMode.OpenPopup, PopupPath);
+
+            ClickTransition(open);
+            Assert.True(TransitionManager.Instance.IsTransitioning);
+            Assert.True(Blocked());
+            Assert.False(TransitionManager.Instance.CloseNotification);
+            GameObject popup = Find("SamplePopup");
+            Assert.Same(GameObject.FindWithTag("PanelRoot").transform, popup.transform.parent);
+            Assert.True(game.RunUntil(() => !TransitionManager.Instance.IsTransitioning));
+            Assert.False(Blocked());
+
+            ClickTransition(popup.transform.Find("Close").gameObject);
+            Assert.True(Blocked());
+            Assert.True(game.RunUntil(() => TransitionManager.Instance.CloseNotification));
+            EngineHost.RunFrames(1);
+            Assert.Null(Find("SamplePopup"));
+            Assert.False(Blocked());
+            Assert.Empty(EngineHost.Exceptions);
+        }
+    }
+
+    [Fact]
+    public void ScreenTransitionKeepsAPanelStillListedClosesTheRestAndDropsARequestWhileRunning()
+    {
+        using (GameHarness game = new GameHarness())
+        {
+            BootToHome(game);
+            foreach (string name in new[] { "A", "B", "C" }) RegisterPopup("SamplePanels/Test/Window/" + name);
+            TransitionManager manager = TransitionManager.Instance;
+            GameObject from = GameObject.FindWithTag("PanelRoot");
+            manager.StartTransition(new List<string> { "SamplePanels/Test/Window/A", "SamplePanels/Test/Window/B" }, from);
+            Assert.True(game.RunUntil(() => !manager.IsTransitioning));
+            GameObject b = Find("B");
+
+            manager.StartTransition(new List<string> { "SamplePanels/Test/Window/B", "SamplePanels/Test/Window/C" }, from);
+            manager.OpenPopup(PopupPath, from);
+            Assert.True(game.RunUntil(() => !manager.IsTransitioning));
+            EngineHost.RunFrames(1);
+
+            Assert.Null(Find("A"));
+            Assert.Same(b, Find("B"));
+            Assert.NotNull(Find("C"));
+            Assert.Null(Find("SamplePopup"));
+            Assert.False(Blocked());
+        }
+    }
+
+    [Fact]
+    public void UserDataErrorReleasesTheTransitionAndOpensTheConnectionErrorPopup()
+    {
+        using (GameHarness game = new GameHarness())
+        {
+            BootToHome(game);
+            RegisterHeader();
+            game.SetAnswer("users/get", "{\"error_code\":\"500\"}");
+
+            OpenHeader(game);
+
+            Assert.True(game.RunUntil(() => Find("ConnectionErrorPopup") != null));
+            Assert.Equal("", Shown("textRank"));
+            Assert.False(GameObject.FindWithTag("LoadingPanel").transform.Find("LoadingIcon").gameObject.activeSelf);
+            Assert.True(game.RunUntil(() => !TransitionManager.Instance.IsTransitioning));
+        }
+    }
+
+    // ---- header and home ------------------------------------------------------------------------
+
+    private const string HeaderPath = "SamplePanels/Main/Header";
+
+    /// <summary>The header panel: GetUserData and Header on it, the user's numbers on its UserParam child.</summary>
+    private static void RegisterHeader()
+    {
+        GameObject header = Prefab(HeaderPath, typeof(GetUserData), typeof(Header));
+        EngineHost.SetField(header.GetComponent<Header>(), "HeaderButtonBlocker", Child(header, "HeaderButtonBlocker"));
+        GameObject param = Child(header, "UserParam", typeof(DispUserData));
+        EngineHost.SetField(header.GetComponent<GetUserData>(), "UserParam", param);
+        DispUserData disp = param.GetComponent<DispUserData>();
+        Fields<TextMeshProUGUI>(disp, "textRank", "textCoin", "textSapphire", "textExp", "textStamina", "textMaxStamina", "textStaminaMaxDate");
+        Fields<Text>(disp, "textName");
+        Fields<Image>(disp, "expGauge", "StaminaGauge");
+        EngineHost.RegisterAsset(HeaderPath, header);
+    }
+
+    private static string Shown(string field)
+    {
+        return GameObject.FindWithTag("PanelRoot").transform.Find("Header/UserParam/" + field).GetComponent<TextMeshProUGUI>().text;
+    }
+
+    private static long Now()
+    {
+        return (long)DateTime.UtcNow.Subtract(ConstantValue.Common.UTCDate).TotalSeconds;
+    }
+
+    private static string UserAnswer(int stamina, int untilReset, long resetTime)
+    {
+        return "{\"user\":{\"name\":\"Tester\",\"rank\":\"7\",\"coin\":\"0\",\"sapphire\":\"30\",\"ability_stone\":\"150\",\"stamina\":\"" + stamina
+            + "\",\"max_stamina\":\"25\",\"until_reset_stamina\":\"" + untilReset + "\",\"reset_stamina_time\":\"" + resetTime
+            + "\",\"exp\":\"420\",\"current_rank_exp\":\"350\",\"next_rank_exp\":\"500\",\"until_next_rank_exp\":\"80\",\"max_deck\":\"5\",\"max_character\":\"100\",\"max_friend\":\"30\",\"max_item\":\"100\",\"status\":\"0\",\"friend_code\":\"1\",\"user_character_count\":\"6\",\"migration_code\":\"A\"}}";
+    }
+
+    /// <summary>Opens the header panel through a screen transition, which fetches the user's data.</summary>
+    private static void OpenHeader(GameHarness game)
+    {
+        GameObject from = TransitionButtonObject(GameObject.FindWithTag("PanelRoot"), "ToHeader", TransitionMode.Transition, null, null, HeaderPath);
+        ClickTransition(from);
+        Assert.True(game.RunUntil(() => !TransitionManager.Instance.IsTransitioning));
+    }
+
+    private const string HomePath = "SamplePanels/Main/Home/Window/Home";
+
+    /// <summary>A badge with its background, text and exclamation mark.</summary>
+    private static Badge BadgeObject(GameObject parent, string name)
+    {
+        Badge badge = Child(parent, name, typeof(Badge)).GetComponent<Badge>();
+        Fields<Image>(badge, "baseImage", "exclamationMark");
+        Fields<Text>(badge, "badgeText");
+        return badge;
+    }
+
+    /// <summary>The home screen prefab, with its badges.</summary>
+    private static void RegisterHome()
+    {
+        GameObject home = Prefab(HomePath, typeof(Home), typeof(HomeBadgeController), typeof(TransitionButton));
+        HomeBadgeController badges = home.GetComponent<HomeBadgeController>();
+        foreach (string name in new[] { "presentBadge", "achievementBadge", "friendBadge", "gachaBadge", "shopBadge" })
+            EngineHost.SetField(badges, name, BadgeObject(home, name));
+        EngineHost.RegisterAsset(HomePath, home);
+    }
+
+    private const string FooterPath = "SamplePanels/Main/Footer";
+
+    /// <summary>The footer panel with its buttons' badges.</summary>
+    private static void RegisterFooter()
+    {
+        GameObject footer = Prefab(FooterPath, typeof(Footer));
+        GameObject row = Child(footer, "Horizontal");
+        foreach (string name in new[] { "FootHome", "FootQuest", "FootParty", "FootMate", "FootGacha", "FootBattle" })
+            BadgeObject(Child(row, name), "Badge");
+        EngineHost.SetField(footer.GetComponent<Footer>(), "FooterButtonBlocker", Child(footer, "FooterButtonBlocker"));
+        EngineHost.RegisterAsset(FooterPath, footer);
+    }
+
+    private static bool BadgeShows(string path, string part)
+    {
+        return UnityEngine.Object.FindObjectOfType<Home>().transform.Find(path + "/" + part).gameObject.activeSelf;
+    }
+
+    [Fact]
+    public void HomeScreenShowsTheUsersDataAndBadgesAndPlaysTheMainTheme()
+    {
+        using (GameHarness game = new GameHarness())
+        {
+            BootToHome(game);
+            RegisterFooter();
+            RegisterHeader();
+            RegisterHome();
+            game.SetAnswer("users/get", UserAnswer(20, 5, Now() + 4 * 180 + 80));
+            game.SetAnswer("user/badges/get", "{\"user_badges\":{\"unreceived_present_count\":3,\"new_achievement_count\":1,\"new_friend_count\":0,\"new_gacha_event_flag\":0,\"new_quest_flag\":1,\"new_shop_dice_flag\":0}}");
+            GameObject toHome = TransitionButtonObject(GameObject.FindWithTag("PanelRoot"), "ToHome", TransitionMode.Transition, null, null, FooterPath, HeaderPath, HomePath);
+
+            ClickTransition(toHome);
+            Assert.True(game.RunUntil(() => !TransitionManager.Instance.IsTransitioning));
+
+            Assert.Equal("7", Shown("textRank"));
+            Assert.Equal("0", Shown("textCoin"));
+            Assert.Equal(Color.red, GameObject.FindWithTag("PanelRoot").transform.Find("Header/UserParam/textCoin").GetComponent<TextMeshProUGUI>().color);
+            Assert.Equal("30", Shown("textSapphire"));
+            Assert.Equal("46", Shown("textExp"));
+            Assert.Equal("20", Shown("textStamina"));
+            Assert.Equal("/25", Shown("textMaxStamina"));
+            EngineHost.RunSeconds(1.1f);
+            Assert.Matches("^あと1:(19|18)$", Shown("textStaminaMaxDate"));
+            Assert.False(GameObject.FindWithTag("PanelRoot").transform.Find("Header/HeaderButtonBlocker").gameObject.activeSelf);
+
+            Assert.True(game.RunUntil(() => BadgeShows("presentBadge", "badgeText")));
+            Assert.Equal("3", UnityEngine.Object.FindObjectOfType<Home>().transform.Find("presentBadge/badgeText").GetComponent<Text>().text);
+            Assert.True(BadgeShows("achievementBadge", "exclamationMark"));
+            Assert.False(BadgeShows("friendBadge", "baseImage"));
+            Assert.False(BadgeShows("shopBadge", "baseImage"));
+            Assert.Equal("NEW", Find("Footer").transform.Find("Horizontal/FootQuest/Badge/badgeText").GetComponent<Text>().text);
+
+            AudioSource bgm = GameObject.Find("AudioManager").transform.Find("BGM").GetComponent<AudioSource>();
+            Assert.True(game.RunUntil(() => bgm.isPlaying));
+            Assert.Equal("MainTheme", bgm.clip.name);
+            Assert.True(bgm.loop);
+            Assert.Empty(EngineHost.Exceptions);
+        }
+    }
+
+    [Fact]
+    public void BackButtonReturnsToTheWindowTheScreenWasOpenedFrom()
+    {
+        using (GameHarness game = new GameHarness())
+        {
+            BootToHome(game);
+            RegisterFooter();
+            RegisterHeader();
+            RegisterPopup("SamplePanels/Main/Quest/Window/Quest");
+            RegisterPopup("SamplePanels/Test/Window/Deck");
+            GameObject root = GameObject.FindWithTag("PanelRoot");
+            GameObject toDeck = TransitionButtonObject(root, "ToDeck", TransitionMode.Transition, null, null, "SamplePanels/Test/Window/Deck");
+            RegistTransitionSource regist = toDeck.AddComponent<RegistTransitionSource>();
+            regist.thisWindowType = eTransitionSource.Quest;
+            regist.nextWindowType = eTransitionSource.Deck;
+            GameObject back = TransitionButtonObject(root, "Back", TransitionMode.Transition);
+            back.AddComponent<ReplaceTransitionPath>().ThisWindowType = eTransitionSource.Deck;
+            EngineHost.RunFrames(1);
+
+            ClickTransition(toDeck);
+            Assert.True(game.RunUntil(() => !TransitionManager.Instance.IsTransitioning));
+            back.GetComponent<ReplaceTransitionPath>().GetTransitionPathRun();
+            Assert.True(game.RunUntil(() => !TransitionManager.Instance.IsTransitioning));
+            EngineHost.RunFrames(1);
+
+            Assert.NotNull(Find("Quest"));
+            Assert.NotNull(UnityEngine.Object.FindObjectOfType<Footer>());
+            Assert.Null(Find("Deck"));
+        }
+    }
+
+    [Theory]
+    [InlineData(true, "HomeGuide(Clone)")]
+    [InlineData(false, "FirstTutorial")]
+    public void HomeShowsTheFirstTutorialOnceAndAfterwardsTheHomeGuide(bool tutorialSeen, string shown)
+    {
+        using (GameHarness game = new GameHarness())
+        {
+            RegisterHome();
+            TransitionButton toTutorial = Resources.Load<GameObject>(HomePath).GetComponent<TransitionButton>();
+            Transition(toTutorial.gameObject, TransitionMode.OpenPopup, "SamplePanels/Test/Popup/FirstTutorial");
+            game.SetAnswer("user/badges/get", "{\"user_badges\":{\"new_quest_flag\":1}}");
+            BootToHome(game, tutorialSeen);
+
+            Assert.True(game.RunUntil(() => Find(shown) != null));
+            Assert.Equal(1, PlayerPrefs.GetInt(ConstantValue.Common.TakeOverFlg));
+            Assert.True(game.RunUntil(() => DataContainer.Instance.badgeData.userBadges.newQuestFlag == 1));
+            EngineHost.RunFrames(2);
+            Assert.Empty(EngineHost.Exceptions);
+        }
+    }
+
+    // ---- options and audio ----------------------------------------------------------------------
+
+    private const string OptionPath = "SamplePanels/Main/Menu/Popup/OptionPopup";
+    private static readonly string[] OptionRows = { "Vibration", "Skill", "Effect" };
+
+    /// <summary>The option popup: three sliders with their texts, and an On and Off button for each setting.</summary>
+    private static void RegisterOption()
+    {
+        GameObject popup = Prefab(OptionPath, typeof(MenuOption));
+        MenuOption option = popup.GetComponent<MenuOption>();
+        Fields<Slider>(option, "bgmSlider", "seSlider", "voiceSlider");
+        Fields<Text>(option, "bgmVolumeText", "seVolumeText", "voiceVolumeText");
+        GameObject list = Child(Child(popup, "Window"), "OptionList");
+        foreach (string row in OptionRows)
+        {
+            GameObject buttons = Child(Child(list, row), "Button");
+            Child(buttons, "On", typeof(Button));
+            Child(buttons, "Off", typeof(Button));
+        }
+        EngineHost.RegisterAsset(OptionPath, popup);
+    }
+
+    /// <summary>Opens the option popup and wires its sliders and buttons as the prefab does.</summary>
+    private static MenuOption OpenOption(GameHarness game)
+    {
+        TransitionManager.Instance.OpenPopup(OptionPath, GameObject.FindWithTag("PanelRoot"));
+        Assert.True(game.RunUntil(() => !TransitionManager.Instance.IsTransitioning));
+        MenuOption option = Find("OptionPopup").GetComponent<MenuOption>();
+        Slider("bgmSlider").onValueChanged.AddListener(option.OnValueChangeBGMVolume);
+        Slider("seSlider").onValueChanged.AddListener(option.OnValueChangeSEVolume);
+        Slider("voiceSlider").onValueChanged.AddListener(option.OnValueChangeVoiceVolume);
+        UnityEngine.Events.UnityAction[] clicks = { option.OnClickVibrate, option.OnClickSkill, option.OnClickEffect };
+        for (int i = 0; i < OptionRows.Length; i++)
+            foreach (string state in new[] { "On", "Off" })
+                OptionButton(OptionRows[i], state).GetComponent<Button>().onClick.AddListener(clicks[i]);
+        return option;
+    }
+
+    private static Slider Slider(string name) { return Find("OptionPopup").transform.Find(name).GetComponent<Slider>(); }
+
+    private static GameObject OptionButton(string row, string state)
+    {
+        return Find("OptionPopup").transform.Find("Window/OptionList/" + row + "/Button/" + state).gameObject;
+    }
+
+    private static AudioManager Audio() { return AudioManager.Instance; }
+
+    private static float Mixer(string name)
+    {
+        float value;
+        Assert.True(((UnityEngine.Audio.AudioMixer)typeof(AudioManager).GetField("mixer", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic).GetValue(Audio())).GetFloat(name, out value));
+        return value;
+    }
+
+    private static AudioSource Source(string name) { return GameObject.Find("AudioManager").transform.Find(name).GetComponent<AudioSource>(); }
+
+    [Fact]
+    public void OptionsAreKeptThroughClientPrefsAndAppliedByTheAudioManagerAfterARestart()
+    {
+        using (GameHarness game = new GameHarness())
+        {
+            BootToHome(game);
+            RegisterOption();
+            OpenOption(game);
+            Assert.Equal(1f, Slider("bgmSlider").value);
+
+            Slider("bgmSlider").value = 0.5f;
+            Slider("seSlider").value = 0f;
+            Click(OptionButton("Vibration", "On"));
+            Click(OptionButton("Skill", "On"));
+
+            Assert.Equal("50", Find("OptionPopup").transform.Find("bgmVolumeText").GetComponent<Text>().text);
+            Assert.Equal(-20f, Mixer("BGM"), 3);
+            Assert.True(Source("SE01").mute);
+            Assert.True(OptionButton("Vibration", "Off").activeSelf);
+            Assert.False(OptionButton("Vibration", "On").activeSelf);
+            Assert.Equal(ConstantValue.Menu.Option.OFF, ClientPrefs.Instance.optionKey.SkillSetting);
+            Assert.Equal(ConstantValue.Menu.Option.ON, ClientPrefs.Instance.optionKey.EffectSetting);
+
+            game.Restart();
+            EngineHost.RunFrames(2);
+            Assert.Equal(-20f, Mixer("BGM"), 3);
+            Assert.True(Source("SE02").mute);
+            Assert.False(Source("Voice01").mute);
+            Audio().vibration();
+            Assert.Equal(0, Handheld.vibrateCount);
+            Assert.Equal(ConstantValue.Menu.Option.OFF, ClientPrefs.Instance.optionKey.SkillSetting);
+            Assert.Empty(EngineHost.Exceptions);
+        }
+    }
+
+    [Fact]
+    public void AudioManagerPlaysBgmSeAndVoiceThroughItsSources()
+    {
+        using (GameHarness game = new GameHarness())
+        {
+            BootToHome(game);
+            AudioSource bgm = Source("BGM");
+            Audio().PlayBGM("BGM/Battle", true, 0.2f, 0.2f);
+            Assert.True(game.RunUntil(() => bgm.isPlaying && bgm.clip.name == "Battle" && bgm.volume == 1f));
+
+            AudioSource se = Audio().PlaySE("SE/Tap", 0.7f);
+            AudioSource voice = Audio().PlayVoice("Voice/Hello");
+            Assert.Same(Source("SE01"), se);
+            Assert.Equal(0.7f, se.volume);
+            Assert.Equal("Tap", se.clip.name);
+            Assert.Same(Source("Voice01"), voice);
+            Assert.True(Audio().IsSEPlaying("SE/Tap"));
+            Assert.True(Audio().IsVoicePlaying());
+
+            Audio().StopVoice();
+            EngineHost.RunFrames(2);
+            Assert.False(Audio().IsVoicePlaying());
+            EngineHost.RunSeconds(1.1f);
+            Assert.False(Audio().IsSEPlaying("SE/Tap"));
+
+            Audio().StopBGM(0.2f);
+            Assert.True(game.RunUntil(() => bgm.volume == 0f));
+            Assert.Empty(EngineHost.Exceptions);
+        }
+    }
+
+    [Theory]
+    [InlineData(1f, 0f, false)]
+    [InlineData(0.5f, -20f, false)]
+    [InlineData(0.0625f, -80f, false)]
+    [InlineData(0f, -80f, true)]
+    public void VolumeSetsTheMixerInDecibelsAndMutesOnlyAtZero(float volume, float db, bool muted)
+    {
+        using (GameHarness game = new GameHarness())
+        {
+            game.Boot();
+            EngineHost.RunFrames(2);
+            Audio().SetBGMVolume(volume);
+            Audio().SetVoiceVolume(volume);
+            Assert.Equal(db, Mixer("BGM"), 3);
+            Assert.Equal(db, Mixer("VoiceMaster"), 3);
+            Assert.Equal(muted, Source("BGM").mute);
+            Assert.Equal(muted, Source("Voice02").mute);
+        }
+    }
+
+    [Fact]
+    public void SeWithEverySourceBusyTakesOverTheOldestOne()
+    {
+        using (GameHarness game = new GameHarness())
+        {
+            game.Boot();
+            EngineHost.RunFrames(2);
+            AudioSource first = Audio().PlaySE("SE/A", 1f, true);
+            for (int i = 0; i < 3; i++) Audio().PlaySE("SE/B" + i, 1f, true);
+
+            AudioSource next = Audio().PlaySE("SE/C");
+
+            Assert.Same(first, next);
+            Assert.Equal("C", next.clip.name);
+            Assert.False(Audio().IsSEPlaying("SE/A"));
+            Assert.True(Audio().IsSEPlaying("SE/B0"));
+        }
+    }
+
+    [Fact]
+    public void CharacterVoiceLowersTheBgmWhileItPlaysAndRaisesItAgain()
+    {
+        using (GameHarness game = new GameHarness())
+        {
+            game.Boot();
+            EngineHost.RunFrames(2);
+            Audio().playCharactorVoice("Voice/Attack");
+            Assert.True(Audio().IsCharactorVoicePlayingState());
+            Assert.True(game.RunUntil(() => Audio().IsVoicePlaying("Voice/Attack")));
+            Assert.Equal(-20f, Mixer("BGM"), 3);
+
+            Assert.True(game.RunUntil(() => !Audio().IsCharactorVoicePlayingState()));
+            Assert.True(game.RunUntil(() => Mixer("BGM") == 0f));
+            Assert.Empty(EngineHost.Exceptions);
+        }
+    }
+
+    // ---- common popup and pause ------------------------------------------------------------------
+
+    /// <summary>The common popup and button prefabs of Resources/GeneralPopup.</summary>
+    private static void RegisterCommonPopup()
+    {
+        GameObject popup = Prefab("GeneralPopup/CommonBasePopup", typeof(CommonPopupOpen));
+        CommonPopupOpen open = popup.GetComponent<CommonPopupOpen>();
+        Fields<RectTransform>(open, "window", "horizontal");
+        Fields<Text>(open, "mainText");
+        Fields<LayoutElement>(open, "marginTop", "marginMiddle", "marginBottom");
+        Transition(popup, TransitionMode.ClosePopup, close: popup);
+        EngineHost.RegisterAsset("GeneralPopup/CommonBasePopup", popup);
+
+        GameObject button = Prefab("GeneralPopup/CommonBaseButton", typeof(CommonButton));
+        CommonButton common = button.GetComponent<CommonButton>();
+        EngineHost.SetField(common, "button", Child(button, "Button", typeof(Button)).GetComponent<Button>());
+        EngineHost.SetField(common, "rectTransform", button.GetComponent<RectTransform>());
+        Fields<Text>(common, "text");
+        EngineHost.RegisterAsset("GeneralPopup/CommonBaseButton", button);
+    }
+
+    private static CommonButtonParam ButtonParam(string name, float width)
+    {
+        return new CommonButtonParam { name = name, size = new Vector2(width, 100), unityEvent = new UnityEngine.Events.UnityEvent() };
+    }
+
+    /// <summary>A CommonPopupController with its popups set as in the inspector.</summary>
+    private static CommonPopupController PopupController(params CommonPopupParam[] popups)
+    {
+        GameObject go = new GameObject("Popups");
+        go.SetActive(false);
+        CommonPopupController controller = go.AddComponent<CommonPopupController>();
+        controller.commonPopupParam = popups;
+        go.SetActive(true);
+        EngineHost.RunFrames(1);
+        return controller;
+    }
+
+    [Fact]
+    public void CommonPopupIsBuiltFromItsParametersAndItsCloseButtonClosesIt()
+    {
+        using (GameHarness game = new GameHarness())
+        {
+            BootToHome(game);
+            RegisterCommonPopup();
+            CommonPopupController controller = PopupController(new CommonPopupParam
+            {
+                message = "Retry?",
+                marginTop = 30,
+                commonButtonParam = new[] { ButtonParam("", 0), ButtonParam("OK", 300) },
+            });
+
+            controller.OpenCommonPopup(0);
+            Assert.True(game.RunUntil(() => !TransitionManager.Instance.IsTransitioning));
+
+            GameObject popup = Find("CommonBasePopup");
+            Assert.Equal("Retry?", popup.transform.Find("mainText").GetComponent<Text>().text);
+            Assert.Equal(850f, popup.transform.Find("window").GetComponent<RectTransform>().sizeDelta.x);
+            Assert.Equal(30f, popup.transform.Find("marginTop").GetComponent<LayoutElement>().preferredHeight);
+            CommonButton[] buttons = popup.GetComponentsInChildren<CommonButton>();
+            Assert.Equal(new[] { "閉じる", "OK" }, buttons.Select(b => b.transform.Find("text").GetComponent<Text>().text));
+            Assert.Equal(new Vector2(240, 120), buttons[0].GetComponent<RectTransform>().sizeDelta);
+
+            Click(buttons[0].transform.Find("Button").gameObject);
+            Assert.True(game.RunUntil(() => TransitionManager.Instance.CloseNotification && Find("CommonBasePopup") == null));
+            Assert.Empty(EngineHost.Exceptions);
+        }
+    }
+
+    [Theory]
+    [InlineData("", 1, 0)]
+    [InlineData("Retry?", 0, 0)]
+    [InlineData("Retry?", 1, 1)]
+    public void CommonPopupWithoutMessageOrButtonsOrOutOfRangeOpensNothing(string message, int buttons, int popupNum)
+    {
+        using (GameHarness game = new GameHarness())
+        {
+            BootToHome(game);
+            RegisterCommonPopup();
+            CommonPopupController controller = PopupController(new CommonPopupParam
+            {
+                message = message,
+                commonButtonParam = Enumerable.Range(0, buttons).Select(i => ButtonParam("OK", 0)).ToArray(),
+            });
+
+            controller.OpenCommonPopup(popupNum);
+            EngineHost.RunFrames(2);
+
+            Assert.Null(Find("CommonBasePopup"));
+            Assert.False(TransitionManager.Instance.IsTransitioning);
+        }
+    }
+
+    [Theory]
+    [InlineData(1 * 180 + 80, "23")]
+    [InlineData(-10, "25")]
+    public void ResumeRecountsTheStaminaRecoveredWhileTheAppWasPaused(long resetAfterPause, string stamina)
+    {
+        using (GameHarness game = new GameHarness())
+        {
+            BootToHome(game);
+            RegisterHeader();
+            game.SetAnswer("users/get", UserAnswer(20, 5, Now() + 4 * 180 + 80));
+            OpenHeader(game);
+            Assert.Equal("20", Shown("textStamina"));
+
+            EngineHost.Pause(true);
+            DataContainer.Instance.userData.ResetStaminaTime = (int)(Now() + resetAfterPause);
+            EngineHost.Pause(false);
+
+            Assert.Equal(stamina, Shown("textStamina"));
+            Assert.Empty(EngineHost.Exceptions);
+        }
+    }
+
+    // ---- debug views and samples ------------------------------------------------------------------
+
+    /// <summary>
+    /// The debug views and samples run as components on objects of the main scene. DebugInputGUI
+    /// sits on the battle screen: its BossPhase is there (disabled, so only its own Awake runs).
+    /// PostTest is not run: it posts to a fixed server address of its own.
+    /// </summary>
+    [Fact]
+    public void DebugViewsAndSamplesRunAsComponents()
+    {
+        using (GameHarness game = new GameHarness())
+        {
+            BootToHome(game);
+            GameObject battle = new GameObject("BossPhaseBase");
+            battle.SetActive(false);
+            battle.tag = "BossPhaseBase";
+            battle.AddComponent<BossPhase>().enabled = false;
+            battle.SetActive(true);
+            int before = EngineHost.Exceptions.Count;
+
+            GameObject root = GameObject.FindWithTag("PanelRoot");
+            GameObject debug = Child(root, "DebugInput");
+            Child(debug, "forceAlive", typeof(Toggle)).GetComponent<Toggle>().isOn = true;
+            debug.AddComponent<DebugInputGUI>();
+
+            GameObject sizeCheck = Child(root, "SizeCheck");
+            sizeCheck.SetActive(false);
+            EngineHost.SetField(sizeCheck.AddComponent<DebugSizeCheckView>(), "viewObject", new[] { Child(sizeCheck, "A"), Child(sizeCheck, "B") });
+            sizeCheck.SetActive(true);
+
+            GameObject fps = Child(root, "Fps", typeof(FPSController));
+            fps.GetComponent<FPSController>().fpsLabel = Child(fps, "Label", typeof(Text)).GetComponent<Text>();
+
+            GameObject sample = Child(root, "Sample", typeof(GeneralPopup), typeof(GeneralPopupSample), typeof(NewBehaviourScript), typeof(TestScript), typeof(StopGetUserData));
+
+            EngineHost.RunSeconds(1.2f);
+            sample.GetComponent<GeneralPopupSample>().ShowPopup();
+            HedgehogTeam.EasyTouch.EasyTouch.RaiseTouchStart(new HedgehogTeam.EasyTouch.Gesture { pickedObject = sample });
+            sizeCheck.GetComponent<DebugSizeCheckView>().SwitchViewObjectUp();
+            Assert.True(game.RunUntil(() => !TransitionManager.Instance.IsTransitioning));
+
+            Assert.False(debug.transform.Find("forceAlive").GetComponent<Toggle>().isOn);
+            Assert.True(sizeCheck.transform.Find("B").gameObject.activeSelf);
+            Assert.False(sizeCheck.transform.Find("A").gameObject.activeSelf);
+            Assert.StartsWith("Fps:", fps.transform.Find("Label").GetComponent<Text>().text);
+            Assert.NotNull(Find("OneButtonPopup"));
+            Assert.Equal(before, EngineHost.Exceptions.Count);
+        }
+    }
+}
