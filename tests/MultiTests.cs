@@ -32,6 +32,8 @@ public class MultiTests
         UserDeckCharacters leader = new UserDeckCharacters { level = 12, potentialLevel = "2", image2 = "Chara/c2", baseJobId = 1, diceImage1 = "Dice/d2", jobImage = "Job/j2" };
         DataContainer.Instance.deckData.userDecks = new[] { new UserDecks { id = 3, userDeckCharacters = new[] { leader } } };
         EngineHost.RegisterAsset(PhotonManagerPath, EngineHost.CreatePrefab("PhotonManager", typeof(PhotonView), typeof(PhotonManager)));
+        // The footer panel the quest screens are opened beside.
+        EngineHost.CreateUIObject("Footer", GameObject.FindWithTag("PanelRoot").transform).tag = "Footer";
         return game;
     }
 
