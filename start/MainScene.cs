@@ -50,6 +50,8 @@ public static class MainScene
         if (audioManager != null)
         {
             EngineHost.SetField(audioManager, "bgmSource", Add(Create("BGM", audio.transform), "UnityEngine.AudioSource"));
+            EngineHost.SetField(audioManager, "seSourceList", new[] { (AudioSource)Add(Create("SE", audio.transform), "UnityEngine.AudioSource") });
+            EngineHost.SetField(audioManager, "voiceSourceList", new[] { (AudioSource)Add(Create("Voice", audio.transform), "UnityEngine.AudioSource") });
             EngineHost.SetField(audioManager, "mixer", Resources.Load("Audio/Mixer", Type.GetType("UnityEngine.Audio.AudioMixer, Game") ?? typeof(UnityEngine.Object)));
         }
 
