@@ -1,7 +1,8 @@
 // Stand-in for the Unity engine (UnityEngine.Networking: UnityWebRequest, its download and upload
 // handlers, UnityWebRequestAssetBundle): real HTTP through System.Net.Http.HttpClient on a background
 // task. The request is registered with WebRequests while under way; its outcome is taken over on the
-// main thread, when isDone is asked or the frame polls the requests, never from the background task.
+// main thread, when isDone is asked or the frame polls the requests, never from the background task,
+// and never in the frame the request was sent (as in Unity, an answer is seen on a later frame).
 // file:// urls are read from disk. Asset bundles asked with a hash come from Caching when cached there
 // and are stored there after a download.
 using System;
@@ -29,6 +30,7 @@ namespace UnityEngine.Networking
         private string verb = "GET";
         private int timeoutSeconds;
         private bool sent, done, disposed;
+        private int sentFrame;
         private Transfer transfer;
         private UnityWebRequestAsyncOperation operation;
 
@@ -99,6 +101,7 @@ namespace UnityEngine.Networking
             if (disposed) throw new ObjectDisposedException("UnityWebRequest");
             if (sent) throw new InvalidOperationException("UnityWebRequest has already been sent; its state cannot be changed");
             sent = true;
+            sentFrame = Time.frameCount;
             operation = new UnityWebRequestAsyncOperation(this);
             operation.doneWhen = TryComplete;
 
@@ -171,7 +174,7 @@ namespace UnityEngine.Networking
         private bool TryComplete()
         {
             if (done) return true;
-            if (transfer == null || !transfer.task.IsCompleted) return false;
+            if (transfer == null || !transfer.task.IsCompleted || Time.frameCount == sentFrame) return false;
             Complete(transfer.task.Result);
             return true;
         }

@@ -1,0 +1,131 @@
+using System.Linq;
+using com.adjust.sdk;
+using UnityEngine;
+using UnityEngine.UI;
+using Xunit;
+using static ShopScreens;
+
+/// <summary>The gacha job: its list, the box and sapphire checks, the draw and the result screen.</summary>
+public class GachaTests
+{
+    private const string GachaInfo = "{\"time\":1700000000,\"gachas\":[{\"id\":\"1\",\"name\":\"Draft\",\"sapphire\":\"5\",\"sapphire_ten_times\":\"50\",\"description\":\"d\",\"image1\":\"Gacha/g1\",\"gacha_characters\":[" +
+        "{\"character_id\":\"7\",\"character_name\":\"Aria\",\"species_name\":\"Elf\",\"job_id\":\"1\",\"job_name\":\"Knight\",\"job_image1\":\"Job/1\",\"hitpoint\":\"10\",\"attack\":\"5\",\"defense\":\"4\",\"heal\":\"3\",\"agility\":\"2\",\"battle_position\":\"1\",\"image1\":\"C/7a\",\"image2\":\"C/7b\"}," +
+        "{\"character_id\":\"8\",\"character_name\":\"Bram\",\"species_name\":\"Human\",\"job_id\":\"2\",\"job_name\":\"Mage\",\"job_image1\":\"Job/2\",\"hitpoint\":\"8\",\"attack\":\"7\",\"defense\":\"2\",\"heal\":\"4\",\"agility\":\"3\",\"battle_position\":\"2\",\"image1\":\"C/8a\",\"image2\":\"C/8b\"}]}]}";
+
+    private static string Drawn(string name, int level)
+    {
+        return "{\"id\":\"90" + level + "\",\"character_id\":\"7\",\"character_name\":\"" + name + "\",\"description\":\"desc\",\"image1\":\"C/7a\",\"image2\":\"C/7b\",\"image3\":\"\",\"image4\":\"\",\"image5\":\"\"," +
+            "\"job_id\":\"1\",\"job_name\":\"Knight\",\"job_image1\":\"Job/1\",\"hitpoint\":\"10\",\"attack\":\"5\",\"defense\":\"4\",\"heal\":\"3\",\"agility\":\"2\",\"potential_level_id\":\"" + level + "\"," +
+            "\"user_dice_id\":\"3\",\"dice_count\":\"1\",\"is_new\":true,\"is_first\":false,\"sound4\":\"VOICE/aria\",\"character_voice\":\"Voice Actor\"}";
+    }
+
+    /// <summary>The gacha window (top and checks, with its three outcome buttons) and the draw popup.</summary>
+    private static GachaExcuteCheck OpenGacha(GameHarness game)
+    {
+        BootToHome(game);
+        Prefab(Gacha, root =>
+        {
+            Route(Child(root, "ReadyGacha"), TransitionMode.OpenPopup, ReadyGacha);
+            Route(Child(root, "NotEnough"), TransitionMode.OpenPopup, NotEnough);
+            Route(Child(root, "OverCharacter"), TransitionMode.OpenPopup, OverCharacter);
+        }, typeof(GachaTopDisp), typeof(GachaExcuteCheck));
+        Prefab(ReadyGacha, root => Route(Child(root, "ExcuteOK"), TransitionMode.OpenPopup, GachaPerformance), typeof(GachaExcute));
+        game.SetAnswer("gacha/all", GachaInfo);
+        Show(game, Gacha);
+        Settle(game);
+        return GameObject.Find("Gacha").GetComponent<GachaExcuteCheck>();
+    }
+
+    [Fact]
+    public void GachaListsItsCharactersDrawsOnceAndShowsTheDrawnCharacter()
+    {
+        using (GameHarness game = new GameHarness())
+        {
+            GachaExcuteCheck check = OpenGacha(game);
+            Assert.Equal(new[] { "Aria", "Bram" }, DataContainer.Instance.gachaInfoData.gachaInfo[0].gachaCharacters.Select(c => c.characterName));
+            Assert.True(((Button)Field(check.GetComponent<GachaTopDisp>(), "oneGachaButton")).interactable);
+
+            // The list of characters the gacha gives.
+            Prefab("SamplePanels/Main/Gacha/Popup/Card", root =>
+            {
+                GameObject back = Child(root, "BackGround");
+                Child(Child(back, "Name"), "Text", typeof(Text));
+                Child(Child(back, "ImageMask"), "Image", typeof(Image));
+                GameObject job = Child(back, "Job");
+                Child(job, "Text", typeof(Text));
+                Child(job, "Image", typeof(Image));
+            });
+            GameObject info = EngineHost.CreateUIObject("GachaInfoMordal");
+            GameObject content = Child(Child(Child(Child(info, "Window"), "CharacterList"), "Mask"), "Content");
+            info.AddComponent<GachaInfoMordal>();
+            EngineHost.RunFrames(1);
+            Assert.Equal(new[] { "Aria", "Bram" }, content.transform.Cast<Transform>().Select(c => c.Find("BackGround/Name/Text").GetComponent<Text>().text));
+
+            // One draw with sapphires: box and balance checked, maintenance checked, then the post.
+            game.SetAnswer("gacha/call", "{\"got_characters\":[" + Drawn("Aria", 6) + "]}");
+            Adjust.trackedEvents.Clear();
+            check.DefaultGachaCheck(1);
+            Assert.True(game.RunUntil(() => Exists("ReadyGachaPopup")));
+            Settle(game);
+            GameObject.Find("ReadyGachaPopup").GetComponent<GachaExcute>().DefaultGachaExcute(1);
+            Assert.True(game.RunUntil(() => Exists("GachaPerformance")));
+            GameServer.ReceivedPost post = game.Server.ReceivedPosts.Last(p => p.Path == "gacha/call/U0001");
+            Assert.Equal(new[] { "1", "1", "1" }, new[] { post.Fields["gid"], post.Fields["ctype"], post.Fields["ptype"] });
+            Assert.Equal(new[] { "YOUR_ADJUST_EVENT_TOKEN_ONE" }, Adjust.trackedEvents.Select(e => e.eventToken));
+            Assert.Equal(1, DataContainer.Instance.gachaTransitionData.gachaType);
+
+            // The result screen of the drawn character.
+            DataContainer.Instance.gachaTransitionData.charaDispIndex = 0;
+            GameObject result = EngineHost.CreateUIObject("CharacterStatus");
+            result.SetActive(false);
+            GachaCharacterDisp disp = result.AddComponent<GachaCharacterDisp>();
+            Fill(disp);
+            EngineHost.SetField(disp, "statusChart", Child(result, "Chart", typeof(UseStatusChart)).GetComponent<UseStatusChart>());
+            result.SetActive(true);
+            EngineHost.RunFrames(2);
+            Assert.Equal("Aria", ((Text)Field(disp, "characterName")).text);
+            Assert.Equal("CV: Voice Actor", ((Text)Field(disp, "characterVoiceText")).text);
+            Assert.Empty(EngineHost.Exceptions);
+        }
+    }
+
+    [Theory]
+    [InlineData(1, "100", "6", "ReadyGachaPopup")]      // one draw: 5 of 30 sapphires
+    [InlineData(2, "100", "6", "NotEnoughPopup")]       // ten draws: 50 of 30 sapphires
+    [InlineData(1, "100", "100", "OverCharacterPopup")] // the box is full on the server
+    public void DrawIsCheckedForBoxSpaceThenForTheSapphiresOfItsCount(int gachaType, string maxCharacter, string count, string popup)
+    {
+        using (GameHarness game = new GameHarness())
+        {
+            GachaExcuteCheck check = OpenGacha(game);
+            string user = System.IO.File.ReadAllText(System.IO.Path.Combine(game.DataDir, "users/get.json"));
+            game.SetAnswer("users/get", user.Replace("\"max_character\": \"100\"", "\"max_character\": \"" + maxCharacter + "\"").Replace("\"user_character_count\": \"6\"", "\"user_character_count\": \"" + count + "\""));
+
+            check.DefaultGachaCheck(gachaType);
+
+            Assert.True(game.RunUntil(() => Exists(popup)));
+            Settle(game);
+            Assert.Equal(1, new[] { "ReadyGachaPopup", "NotEnoughPopup", "OverCharacterPopup" }.Count(Exists));
+            Assert.Equal(gachaType, DataContainer.Instance.gachaTransitionData.gachaType);
+            Assert.Empty(EngineHost.Exceptions);
+        }
+    }
+
+    [Fact]
+    public void FullBoxKnownBeforehandIsRefusedWithoutAsking()
+    {
+        using (GameHarness game = new GameHarness())
+        {
+            GachaExcuteCheck check = OpenGacha(game);
+            // The server would answer with room in the box, so only the local check refuses here.
+            DataContainer.Instance.userData.UserCharacterCount = DataContainer.Instance.userData.MaxCharacter;
+
+            check.DefaultGachaCheck(1);
+
+            Assert.True(game.RunUntil(() => Exists("OverCharacterPopup")));
+            Settle(game);
+            Assert.False(Exists("ReadyGachaPopup"));
+            Assert.Empty(EngineHost.Exceptions);
+        }
+    }
+}
