@@ -190,6 +190,8 @@ public class TutorialTests
             RegisterNickName();
             game.Boot();
             Assert.True(game.RunUntil(() => Find("InputNickName") != null));
+            AudioSource bgm = GameObject.Find("AudioManager").transform.Find("BGM").GetComponent<AudioSource>();
+            Assert.True(game.RunUntil(() => bgm.isPlaying && bgm.clip.name == "MainTheme" && bgm.loop));
 
             EnterName("Hero");
 
@@ -376,6 +378,326 @@ public class TutorialTests
 
             Assert.True(game.RunUntil(() => Exists("InputNickName")));
             Assert.False(Exists("GuideContent"));
+        }
+    }
+
+    // ---- help and modal screens ----
+
+    private const string HomeGuide = "SamplePanels/Tutorial/Guide/HomeGuide";
+
+    /// <summary>
+    /// A guide prefab: TutorialHelpContent waiting for TutorialGuide to start it, and its pages
+    /// (hidden until shown), each a TutorialHelpModalScreen; the last page has the close button.
+    /// </summary>
+    private static void RegisterHelp(string path, int pages)
+    {
+        GameObject guide = EngineHost.CreatePrefab(System.IO.Path.GetFileName(path), typeof(RectTransform), typeof(TutorialHelpContent));
+        GameObject[] list = new GameObject[pages];
+        for (int i = 0; i < pages; i++)
+        {
+            list[i] = EngineHost.CreateUIObject("Page" + i, guide.transform);
+            list[i].AddComponent<Animation>();
+            TutorialHelpModalScreen page = list[i].AddComponent<TutorialHelpModalScreen>();
+            EngineHost.SetField(page, "firstModal", i == 0);
+            EngineHost.SetField(page, "lastModal", i == pages - 1);
+            list[i].SetActive(false);
+        }
+        EngineHost.CreateUIObject("CloseButton", list[pages - 1].transform).AddComponent<Button>();
+        EngineHost.SetField(guide.GetComponent<TutorialHelpContent>(), "pageList", list);
+        EngineHost.SetField(guide.GetComponent<TutorialHelpContent>(), "isAutoStart", false);
+        EngineHost.RegisterAsset(path, guide);
+    }
+
+    /// <summary>The home screen prefab, with the parts Home reads.</summary>
+    private static void RegisterHome()
+    {
+        EngineHost.RegisterAsset(MainScene.GameControllerPaths[0], EngineHost.CreatePrefab("Home", typeof(Home), typeof(TransitionButton), typeof(HomeBadgeController)));
+    }
+
+    /// <summary>A player past the tutorial, booted to the home screen.</summary>
+    private static void BootHome(GameHarness game)
+    {
+        game.SetAnswer("daily/bonuses/get", "{\"daily_bonus_acquired_flag\":\"false\",\"acquired_daily_bonus\":{},\"daily_bonuses_histories\":[],\"special_daily_bonuses\":[]}");
+        PlayerPrefs.SetString("uid", "U0001");
+        PlayerPrefs.SetInt("Tutorial", -1);
+        game.Boot();
+        Assert.True(game.RunUntil(() => Exists("Home") && !TransitionManager.Instance.IsTransitioning));
+    }
+
+    private static TutorialHelpContent Help() { return UnityEngine.Object.FindObjectOfType<TutorialHelpContent>(); }
+
+    /// <summary>Waits until the shown page has finished entering and the buttons are free again.</summary>
+    private static GameObject ShownPage(GameHarness game, int index)
+    {
+        Assert.True(game.RunUntil(() => Help() != null && Help().transform.Find("Page" + index).gameObject.activeSelf && !Blocked()));
+        EngineHost.RunFrames(2);
+        return Help().transform.Find("Page" + index).gameObject;
+    }
+
+    private static bool Blocked() { return GameObject.FindWithTag("ButtonBlocker").transform.Find("Block").gameObject.activeSelf; }
+
+    /// <summary>A finger put down on the page and lifted dx pixels to the side.</summary>
+    private static void Flick(GameObject page, float dx)
+    {
+        InputTouchBase touch = page.GetComponent<InputTouchBase>();
+        touch.OnPointerDown(new PointerEventData(EventSystem.current) { position = new Vector2(540, 960) });
+        touch.OnPointerUp(new PointerEventData(EventSystem.current) { position = new Vector2(540 + dx, 960) });
+    }
+
+    private static void Click(GameObject button, UnityEngine.Events.UnityAction handler)
+    {
+        button.GetComponent<Button>().onClick.AddListener(handler);
+        button.GetComponent<Button>().OnPointerClick(new PointerEventData(EventSystem.current));
+    }
+
+    [Fact]
+    public void HomeShowsItsGuideOnceItsPagesTurnByFlickAndTheButtonClosesIt()
+    {
+        using (GameHarness game = new GameHarness())
+        {
+            RegisterHome();
+            RegisterHelp(HomeGuide, 2);
+            PlayerPrefs.SetInt(ConstantValue.Common.TakeOverFlg, 1);
+            BootHome(game);
+
+            GameObject first = ShownPage(game, 0);
+            Assert.Equal(GameObject.FindWithTag("SubPanelRoot").transform, Help().transform.parent);
+            Assert.Equal(ClientPrefs.TutorialGuide.READ, PlayerPrefs.GetInt(ConstantValue.TutorialGuide.Home));
+            Flick(first, -300);
+            first.GetComponent<TutorialHelpModalScreen>().ScreenOutEvent();   // the event at the end of its MordalOut clip
+            GameObject last = ShownPage(game, 1);
+            Assert.False(first.activeSelf);
+
+            Click(last.transform.Find("CloseButton").gameObject, last.GetComponent<TutorialHelpModalScreen>().OnClickCloseModal);
+            Assert.True(game.RunUntil(() => Help() == null));
+            Assert.False(Blocked());
+
+            UnityEngine.Object.FindObjectOfType<Home>().ShowTutorialGuide();
+            EngineHost.RunFrames(5);
+            Assert.Null(Help());
+            Assert.Empty(EngineHost.Exceptions);
+        }
+    }
+
+    [Theory]
+    [InlineData(1, -300f, 2)]  // leftward: the next page
+    [InlineData(1, 300f, 0)]   // rightward: the page before
+    [InlineData(1, -90f, 1)]   // a drag of 100 or less turns no page
+    [InlineData(0, 300f, 0)]   // nothing before the first page
+    [InlineData(2, -300f, 2)]  // nothing after the last page
+    public void AGuidePageTurnsByTheFlicksDirectionWithinItsPages(int from, float dx, int to)
+    {
+        using (GameHarness game = new GameHarness())
+        {
+            RegisterHelp("SamplePanels/Tutorial/Guide/QuestGuide", 3);
+            BootHome(game);
+            TutorialGuide.ShowModal(TransitionManager.Instance, ConstantValue.TutorialGuide.Quest);
+            GameObject page = ShownPage(game, 0);
+            for (int i = 0; i < from; i++)
+            {
+                Flick(page, -300);
+                page = ShownPage(game, i + 1);
+            }
+
+            Flick(page, dx);
+            EngineHost.RunSeconds(1.2f);
+
+            Assert.Equal(to, Help().currentIndex);
+            Assert.True(ShownPage(game, to).activeSelf);
+            Assert.Empty(EngineHost.Exceptions);
+        }
+    }
+
+    private const string ModalScreen = "SamplePanels/Tutorial/Modal/ExplainModal";
+
+    /// <summary>The red modal with its out clip and the button over it that takes the tap.</summary>
+    private static void RegisterModal()
+    {
+        GameObject modal = EngineHost.CreatePrefab("ExplainModal", typeof(RectTransform), typeof(Animation), typeof(TutorialMordalScreen), typeof(Button));
+        EngineHost.RegisterAsset(ModalScreen, modal);
+    }
+
+    private static TutorialContent.ContentParam Mate(string comment)
+    {
+        TutorialContent.ContentParam step = Step(TutorialContent.TutorialMode.TutorialScreen, MateScreen);
+        step.mateComment = comment;
+        return step;
+    }
+
+    [Fact]
+    public void AModalStepOpensOverTheMateAndOneTapOnItMovesToTheNextStep()
+    {
+        using (GameHarness game = new GameHarness())
+        {
+            RegisterControl(NickNameContent, GuideContent);
+            RegisterMateScreen();
+            RegisterModal();
+            RegisterContent(GuideContent, null, Mate("Look"), Step(TutorialContent.TutorialMode.MordalScreen, ModalScreen), Mate("Next"), Mate("End"));
+            PlayerPrefs.SetString("uid", "U0001");
+            PlayerPrefs.SetInt("Tutorial", 1);
+            game.Boot();
+
+            TapMate(game, "Look");
+            Assert.True(game.RunUntil(() => Exists("ExplainModal") && !Blocked()));
+            Assert.True(Exists("MateScreen"));
+            TutorialMordalScreen modal = Find("ExplainModal").GetComponent<TutorialMordalScreen>();
+            Click(modal.gameObject, modal.OnClickMordalEvent);
+            Click(modal.gameObject, modal.OnClickMordalEvent);
+            modal.ScreenOutEvent();   // the event at the end of its MordalOut clip
+
+            Assert.True(game.RunUntil(() => !Exists("ExplainModal") && Exists("MateScreen") && Find("MateScreen").GetComponentInChildren<Text>().text == "Next"));
+            Assert.Equal(2, Find("GuideContent").GetComponent<TutorialContent>().currentIndex);
+            Assert.True(game.RunUntil(() => !Blocked()));
+            Assert.Empty(EngineHost.Exceptions);
+        }
+    }
+
+    private const string BlankScreen = "SamplePanels/Tutorial/BlankScreen";
+
+    [Theory]
+    [InlineData(1f, false)]   // moves on by itself after its time
+    [InlineData(0f, true)]    // without a time, waits for the tap
+    public void ABlankStepShowsTheNextStepsModalAndMovesOnAfterItsTimeOrATap(float seconds, bool tap)
+    {
+        using (GameHarness game = new GameHarness())
+        {
+            RegisterControl(NickNameContent, GuideContent);
+            RegisterMateScreen();
+            RegisterModal();
+            EngineHost.RegisterAsset(BlankScreen, EngineHost.CreatePrefab("BlankScreen", typeof(RectTransform), typeof(TutorialBlankScreen), typeof(Button)));
+            TutorialContent.ContentParam blank = Step(TutorialContent.TutorialMode.BlankScreen, BlankScreen);
+            blank.autoTransitionTimer = seconds;
+            RegisterContent(GuideContent, null, blank, Step(TutorialContent.TutorialMode.MordalScreen, ModalScreen), Mate("Next"));
+            PlayerPrefs.SetString("uid", "U0001");
+            PlayerPrefs.SetInt("Tutorial", 1);
+            game.Boot();
+
+            Assert.True(game.RunUntil(() => Exists("BlankScreen") && Exists("ExplainModal")));
+            EngineHost.RunSeconds(1.5f);
+            if (tap)
+            {
+                Assert.True(Exists("BlankScreen"));
+                Click(Find("BlankScreen"), Find("BlankScreen").GetComponent<TutorialBlankScreen>().OnClickScreenEvent);
+            }
+
+            Assert.True(game.RunUntil(() => !Exists("BlankScreen") && Exists("MateScreen") && Find("MateScreen").GetComponentInChildren<Text>().text == "Next"));
+            Assert.True(game.RunUntil(() => !Blocked()));
+            Assert.Empty(EngineHost.Exceptions);
+        }
+    }
+
+    [Fact]
+    public void TheMateDimsTheBackgroundWhenAskedAndChangesItsPictureOnAGraphicStep()
+    {
+        using (GameHarness game = new GameHarness())
+        {
+            RegisterControl(NickNameContent, GuideContent);
+            RegisterMateScreen();
+            Sprite[] faces = Enumerable.Range(0, 4).Select(i => Sprite.Create(null, new Rect(0, 0, 1, 1), Vector2.zero)).ToArray();
+            EngineHost.SetField(Resources.Load<GameObject>(MateScreen).GetComponent<TutorialMateScreen>(), "mateSprites", faces);
+            TutorialContent.ContentParam hello = Mate("Hi");
+            hello.enableBlackGround = true;
+            TutorialContent.ContentParam smile = Step(TutorialContent.TutorialMode.MateGraphicUpdate);
+            smile.mateGraphicState = TutorialMateScreen.MateGraphicState.diff2;
+            TutorialContent.ContentParam bye = Step(TutorialContent.TutorialMode.MateMessageUpdate);
+            bye.mateComment = "Bye";
+            RegisterContent(GuideContent, null, hello, smile, bye);
+            PlayerPrefs.SetString("uid", "U0001");
+            PlayerPrefs.SetInt("Tutorial", 1);
+            game.Boot();
+
+            TapMate(game, "Hi");
+            Transform mate = Find("MateScreen").transform;
+            Assert.Equal(0.5f, mate.Find("BlackScreen").GetComponent<Image>().color.a);
+            Assert.True(game.RunUntil(() => mate.Find("MateImage").GetComponent<Image>().sprite == faces[2]));
+            Assert.False(mate.Find("BlockScreen").gameObject.activeSelf);
+            TapMate(game, "Hi");
+            Assert.True(game.RunUntil(() => mate.GetComponentInChildren<Text>().text == "Bye"));
+            Assert.Empty(EngineHost.Exceptions);
+        }
+    }
+
+    private const string LeadPointScreen = "SamplePanels/Tutorial/LeadPoint/LeadPointScreen";
+
+    /// <summary>The pointing screen: the mark, the black mask in four parts around the area, and the block screen.</summary>
+    private static void RegisterLeadPoint()
+    {
+        GameObject screen = EngineHost.CreatePrefab("LeadPointScreen", typeof(RectTransform), typeof(TutorialLeadPointScreen));
+        TutorialLeadPointScreen lead = screen.GetComponent<TutorialLeadPointScreen>();
+        GameObject black = EngineHost.CreateUIObject("BlackScreen", screen.transform);
+        foreach (string part in new[] { "Top", "Bottom", "Right", "Left" }) EngineHost.CreateUIObject(part, black.transform);
+        RectTransform view = EngineHost.CreateUIObject("ViewRect", screen.transform).GetComponent<RectTransform>();
+        view.localPosition = new Vector3(100, 300, 0);
+        view.sizeDelta = new Vector2(200, 100);
+        EngineHost.SetField(lead, "pointMark", EngineHost.CreateUIObject("PointMark", screen.transform));
+        EngineHost.SetField(lead, "blockScreen", EngineHost.CreateUIObject("BlockScreen", screen.transform));
+        EngineHost.SetField(lead, "blackScreen", black);
+        lead.viewRect = view;
+        lead.enableCancelling = true;
+        EngineHost.RegisterAsset(LeadPointScreen, screen);
+    }
+
+    [Theory]
+    [InlineData(650f, 1270f, true)]    // inside the area: the mask opens while the finger stays
+    [InlineData(900f, 1270f, false)]   // beside it: nothing opens
+    public void ThePointingScreenMasksAroundItsAreaAndOpensWhileTheAreaIsTouched(float x, float y, bool opens)
+    {
+        using (GameHarness game = new GameHarness())
+        {
+            RegisterControl(NickNameContent, GuideContent);
+            RegisterLeadPoint();
+            RegisterContent(GuideContent, null, Step(TutorialContent.TutorialMode.TutorialScreen, LeadPointScreen));
+            PlayerPrefs.SetString("uid", "U0001");
+            PlayerPrefs.SetInt("Tutorial", 1);
+            game.Boot();
+            // The screen-space canvas takes the screen's size.
+            GameObject.FindWithTag("MainCanvas").GetComponent<RectTransform>().sizeDelta = new Vector2(Screen.width, Screen.height);
+            Assert.True(game.RunUntil(() => Exists("LeadPointScreen")));
+            EngineHost.RunFrames(2);
+            Transform screen = Find("LeadPointScreen").transform;
+            Assert.Equal(new Vector3(0, 350, 0), screen.Find("BlackScreen/Top").localPosition);
+            Assert.Equal(new Vector3(200, 300, 0), screen.Find("BlackScreen/Right").localPosition);
+            Assert.Equal(100f, screen.Find("BlackScreen/Left").GetComponent<RectTransform>().sizeDelta.y);
+
+            EngineHost.SetTouches(new Vector2(x, y));
+            EngineHost.RunFrames(2);
+            Assert.Equal(!opens, screen.Find("BlackScreen").gameObject.activeSelf);
+            Assert.Equal(!opens, screen.Find("PointMark").gameObject.activeSelf);
+            Assert.Equal(opens, screen.Find("BlockScreen").gameObject.activeSelf);
+
+            EngineHost.SetTouches();
+            EngineHost.RunFrames(2);
+            Assert.True(screen.Find("BlackScreen").gameObject.activeSelf);
+            Assert.False(screen.Find("BlockScreen").gameObject.activeSelf);
+            Assert.Empty(EngineHost.Exceptions);
+        }
+    }
+
+    private const string InternalPopup = "SamplePanels/Tutorial/InternalPopup";
+
+    [Fact]
+    public void AnInternalPopupBlocksTheScreenWhileItOpensAndItsButtonClosesIt()
+    {
+        using (GameHarness game = new GameHarness())
+        {
+            GameObject prefab = EngineHost.CreatePrefab("InternalPopup", typeof(RectTransform), typeof(Animation), typeof(TutorialInternalPopup));
+            EngineHost.SetField(prefab.GetComponent<TutorialInternalPopup>(), "anim", prefab.GetComponent<Animation>());
+            EngineHost.CreateUIObject("CloseButton", prefab.transform).AddComponent<Button>();
+            EngineHost.RegisterAsset(InternalPopup, prefab);
+            BootHome(game);
+
+            GameObject popup = ResourceManager.Instance.GetPrefab(InternalPopup);
+            popup.transform.SetParent(GameObject.FindWithTag("PanelRoot").transform, false);
+            EngineHost.RunFrames(2);
+            Assert.True(Blocked());
+            Assert.True(game.RunUntil(() => !Blocked()));
+
+            Click(popup.transform.Find("CloseButton").gameObject, popup.GetComponent<TutorialInternalPopup>().OnClickClose);
+            EngineHost.RunSeconds(0.5f);
+            Assert.True(Blocked());
+            Assert.True(game.RunUntil(() => popup == null));
+            Assert.False(Blocked());
+            Assert.Empty(EngineHost.Exceptions);
         }
     }
 }

@@ -83,6 +83,9 @@ namespace UnityEngine
             return go;
         }
 
+        /// <summary>Puts fingers on the screen at these positions, as Input.touches reads them; none lifts them all.</summary>
+        public static void SetTouches(params Vector2[] positions) { Input.SetTouches(positions); }
+
         public static void Frame() { Runtime.Frame(FrameTime); }
         public static void Frame(float deltaTime) { Runtime.Frame(deltaTime); }
         public static void RunFrames(int count) { for (int i = 0; i < count; i++) Frame(); }
