@@ -50,6 +50,8 @@ public static class MainScene
         if (audioManager != null)
         {
             EngineHost.SetField(audioManager, "bgmSource", Add(Create("BGM", audio.transform), "UnityEngine.AudioSource"));
+            EngineHost.SetField(audioManager, "seSourceList", Sources(audio.transform, "SE", 4));
+            EngineHost.SetField(audioManager, "voiceSourceList", Sources(audio.transform, "Voice", 2));
             EngineHost.SetField(audioManager, "mixer", Resources.Load("Audio/Mixer", Type.GetType("UnityEngine.Audio.AudioMixer, Game") ?? typeof(UnityEngine.Object)));
         }
 
@@ -99,6 +101,14 @@ public static class MainScene
             EngineHost.SetField(loadingPanel, "loadingIcon", icon);
             EngineHost.SetField(loadingPanel, "background", background);
         }
+    }
+
+    /// <summary>The AudioManager's SE and voice channels: one AudioSource child each.</summary>
+    private static AudioSource[] Sources(Transform parent, string name, int count)
+    {
+        AudioSource[] sources = new AudioSource[count];
+        for (int i = 0; i < count; i++) sources[i] = Create(name + (i + 1), parent).AddComponent<AudioSource>();
+        return sources;
     }
 
     private static GameObject Tagged(string name, Transform parent)

@@ -22,6 +22,8 @@ namespace HedgehogTeam.EasyTouch
 
         private static EasyTouch instance;
 
+        static EasyTouch() { EngineHost.Resetting += () => { On_TouchStart = null; instance = null; }; }
+
         /// <summary>The scene's EasyTouch; like EasyTouch's own accessor it creates one when the scene has none.</summary>
         private static EasyTouch Instance
         {

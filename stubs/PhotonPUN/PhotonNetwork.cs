@@ -35,6 +35,25 @@ public static class PhotonNetwork
 
     internal static IPunPeer Peer { get { return isOfflineMode ? offlinePeer : online; } }
 
+    static PhotonNetwork() { EngineHost.Resetting += Forget; }
+
+    /// <summary>A fresh start of the player: no connection, room, views or fetched lists are kept.</summary>
+    private static void Forget()
+    {
+        isOfflineMode = false;
+        state = ClientState.PeerCreated;
+        currentRoom = null;
+        localPlayer.id = -1;
+        localPlayer.NickName = "";
+        localPlayer.customProperties.Clear();
+        roomList = new RoomInfo[0];
+        roomCount = 0;
+        friendsFetchedAt = 0;
+        Friends = null;
+        views.Clear();
+        lastViewSubIds.Clear();
+    }
+
     /// <summary>Setting true connects at once (OnConnectedToMaster); setting false drops the offline room silently.</summary>
     public static bool offlineMode
     {

@@ -83,6 +83,9 @@ namespace UnityEngine
             return go;
         }
 
+        /// <summary>Moves the mouse (the first finger) to a screen position, as Input.mousePosition reports it.</summary>
+        public static void SetMousePosition(Vector3 position) { Input.mousePosition = position; }
+
         public static void Frame() { Runtime.Frame(FrameTime); }
         public static void Frame(float deltaTime) { Runtime.Frame(deltaTime); }
         public static void RunFrames(int count) { for (int i = 0; i < count; i++) Frame(); }
