@@ -85,6 +85,8 @@ namespace UnityEngine
 
         /// <summary>Puts fingers on the screen at these positions, as Input.touches reads them; none lifts them all.</summary>
         public static void SetTouches(params Vector2[] positions) { Input.SetTouches(positions); }
+        /// <summary>Moves the mouse (the first finger) to a screen position, as Input.mousePosition reports it.</summary>
+        public static void SetMousePosition(Vector3 position) { Input.mousePosition = position; }
 
         public static void Frame() { Runtime.Frame(FrameTime); }
         public static void Frame(float deltaTime) { Runtime.Frame(deltaTime); }
