@@ -225,6 +225,24 @@ public class MultiTests
         EngineHost.RegisterAsset("SamplePanels/Main/Quest/MultiQuest/Window/MultiPlayerLabel", label);
     }
 
+    /// <summary>The master's standby room (MultiQuestAccept) with its start button (QuestStart), which moves on to the release phase.</summary>
+    private static MultiQuestAccept StandbyScreen()
+    {
+        RegisterPlayerLabel();
+        GameObject accept = EngineHost.CreateUIObject("MultiQuestAccept", GameObject.FindWithTag("PanelRoot").transform);
+        GameObject startButton = EngineHost.CreateUIObject("QuestStartButton", accept.transform);
+        startButton.AddComponent<Button>();
+        startButton.AddComponent<TransitionButton>().PathList = new System.Collections.Generic.List<string> { "SamplePanels/Main/Quest/Window/Dungeon/ReleasePhase/ReleasePhase" };
+        startButton.AddComponent<QuestStart>();
+        EngineHost.CreateUIObject("PlayerListVertical", accept.transform);
+        MultiQuestAccept screen = accept.AddComponent<MultiQuestAccept>();
+        EngineHost.SetField(screen, "roomIdText", EngineHost.CreateUIObject("RoomId", accept.transform).AddComponent<Text>());
+        EngineHost.SetField(screen, "cancelButton", UI<TransitionButton>("Cancel").gameObject);
+        EngineHost.SetField(screen, "dechSelectButton", EngineHost.CreateUIObject("DeckSelect"));
+        EngineHost.RunFrames(2);
+        return screen;
+    }
+
     [Fact]
     public void StandbyRoomListsTheMembersAndTheMastersStartReachesAllAndPostsTheMultiQuestStart()
     {
@@ -238,19 +256,10 @@ public class MultiTests
             DataContainer.Instance.questData.stageId = 31;
             string number = MakeRoomAsMaster();
 
-            RegisterPlayerLabel();
-            GameObject accept = EngineHost.CreateUIObject("MultiQuestAccept", GameObject.FindWithTag("PanelRoot").transform);
-            GameObject startButton = EngineHost.CreateUIObject("QuestStartButton", accept.transform);
-            Button start = startButton.AddComponent<Button>();
-            startButton.AddComponent<QuestStart>();
-            EngineHost.CreateUIObject("PlayerListVertical", accept.transform);
-            MultiQuestAccept screen = accept.AddComponent<MultiQuestAccept>();
-            Text roomId = UI<Text>("RoomId");
-            EngineHost.SetField(screen, "roomIdText", roomId);
-            EngineHost.SetField(screen, "cancelButton", UI<TransitionButton>("Cancel").gameObject);
-            EngineHost.SetField(screen, "dechSelectButton", EngineHost.CreateUIObject("DeckSelect"));
-            EngineHost.RunFrames(2);
-            Assert.Equal(number, roomId.text);
+            MultiQuestAccept screen = StandbyScreen();
+            GameObject accept = screen.gameObject;
+            Button start = accept.transform.Find("QuestStartButton").GetComponent<Button>();
+            Assert.Equal(number, accept.transform.Find("RoomId").GetComponent<Text>().text);
             Assert.False(start.interactable);
 
             guest.Send(new JsonObject { ["op"] = "join", ["room"] = number, ["name"] = "U0002", ["pprops"] = PhotonTestClient.PlayerProps("Guest") });
@@ -267,6 +276,224 @@ public class MultiTests
             Assert.Equal("7", post.Fields["mudids"]);
             Assert.NotNull(guest.Last("rpc", m => (string)m["method"] == "PhotonMoveReleasePhase"));
             Assert.Equal(new[] { "U0001", "U0002" }, DataContainer.Instance.dungeonMultiData.PlayerUIds);
+            Assert.Empty(EngineHost.Exceptions);
+        }
+        photon.Stop();
+    }
+
+    private const int ManagerView = 1001;   // the master's (actor 1) PhotonManager
+
+    /// <summary>
+    /// The game as master of a two-player room started from the standby room: the quest start's
+    /// data shared with the guest (PhotonManager), the raw guest answering each barrier as the
+    /// guest's game would.
+    /// </summary>
+    private static void StartMultiQuest(GameHarness game, PhotonTestClient guest, string questStart)
+    {
+        game.SetAnswer("multi/quests/start", questStart);
+        string number = MakeRoomAsMaster();
+        MultiQuestAccept standby = StandbyScreen();
+        guest.Send(new JsonObject { ["op"] = "join", ["room"] = number, ["name"] = "U0002", ["pprops"] = PhotonTestClient.PlayerProps("U0002") });
+        Assert.True(Until(() => Photon.RoomMenberCount == 2));
+        standby.OnClickPlayStartButton();
+        // The quest start shared: each member reports ready, gets the stage and statuses, and reports back.
+        Assert.True(Until(() => guest.Last("rpc", m => (string)m["method"] == "PhotonRcvWaitMultiDataReady") != null));
+        guest.Rpc(ManagerView, "PhotonRcvWaitMultiData", "MasterClient", PhotonTestClient.Int(2), PhotonTestClient.Bool(false));
+        Assert.True(Until(() => guest.Last("rpc", m => (string)m["method"] == "PhotonReceiveMultiData") != null));
+        guest.Rpc(ManagerView, "PhotonServerDataComp", "MasterClient", PhotonTestClient.Int(2));
+        Assert.True(Until(() => UnityEngine.Object.FindObjectsOfType<Transform>().Any(t => t.name.StartsWith("ReleasePhase"))));
+        Assert.Equal(new[] { 1, 2, 1, 2 }, DataContainer.Instance.dungeonMultiData.PlayerNumToPIdList);
+    }
+
+    /// <summary>The multi quest started as above, then the boss phase screen made, with the guest answering its barriers.</summary>
+    private static BossPhase StartMultiBossPhase(GameHarness game, PhotonTestClient guest, string questStart)
+    {
+        StartMultiQuest(game, guest, questStart);
+        BossScreen.RegisterPrefabs();
+        BossPhase phase = BossScreen.Screen();
+        guest.Rpc(ManagerView, "PhotonInitCompBossPhase", "MasterClient", PhotonTestClient.Int(2), PhotonTestClient.Bool(false));
+        Assert.True(Until(() => guest.Last("inst", m => ((string)m["prefab"]).EndsWith("BossPhoton")) != null));
+        int bossView = (int)guest.Last("inst", m => ((string)m["prefab"]).EndsWith("BossPhoton"))["ids"][0];
+        guest.Rpc(bossView, "PhotonConnectingClient", "MasterClient", PhotonTestClient.Int(2));
+        Assert.True(Until(() => guest.Last("rpc", m => (string)m["method"] == "PhotonBossPhaseAllDataSync") != null));
+        guest.Rpc(bossView, "PhotonBossPhaseHostSyncCheck", "MasterClient", PhotonTestClient.Bool(false));
+        Assert.True(Until(() => phase.mainState == BossPhase.BossPhaseMainState.EnemyTurn));
+        return phase;
+    }
+
+    [Fact]
+    public void SyncedBossPhaseRunsTheGuestsThrowOnTheMasterSendsTheActionToAllAndEndsInTheMultiResult()
+    {
+        StandInPhotonServer photon = new StandInPhotonServer(0);
+        photon.Start();
+        using (GameHarness game = Boot(photon))
+        using (PhotonTestClient guest = new PhotonTestClient(photon.Address, "U0002"))
+        {
+            game.SetAnswer("multi/quests/result", "{\"rank_up\":0,\"before_user_exp\":0,\"before_next_rank_exp\":0,\"before_current_rank_exp\":0}");
+            DataContainer.Instance.questData.questType = eQuestType.multi;
+            DataContainer.Instance.questData.stageId = 2;
+            BossScreen.RegisterResult();
+            // A boss of 30 HP; the fastest hero (1) is the guest's.
+            BossPhase phase = StartMultiBossPhase(game, guest, Battle.QuestStartJson.Replace("\"hitpoint\": \"500\"", "\"hitpoint\": \"30\""));
+            BattleControl control = phase.GetComponent<BattleControl>();
+            Assert.Equal(1, phase.nextChara);
+            int bossView = (int)guest.Last("inst", m => ((string)m["prefab"]).EndsWith("BossPhoton"))["ids"][0];
+
+            // The guest throws attack and heal; the master works out the turn and sends it to all.
+            guest.Rpc(bossView, "PhotonDiceThrow", "MasterClient", PhotonTestClient.Int(2), PhotonTestClient.Int(1), PhotonTestClient.Ints(1, 2),
+                PhotonTestClient.Float(1f), PhotonTestClient.Int(0), PhotonTestClient.Bools(false, false, false, false));
+            Assert.True(Until(() => guest.Last("rpc", m => (string)m["method"] == "PhotonDiceResult") != null));
+            JsonArray result = guest.Last("rpc", m => (string)m["method"] == "PhotonDiceResult")["args"].AsArray();
+            Assert.Equal(1, (int)result[1]["v"]);
+            Assert.Equal("X", (string)result[4]["t"]);
+            Assert.True(Until(() => phase.phaseStatus == BossPhase.ePhaseStatus.BossPhaseWon));
+            Assert.Equal(0, control.GetUnitCurrentHp(Battle.Boss));
+
+            // The guest's animation done: the master ends the phase for all and gathers the members for the result.
+            guest.Rpc(bossView, "PhotonPhaseSyncSet", "MasterClient", PhotonTestClient.Int(2));
+            Assert.True(Until(() => guest.Last("rpc", m => (string)m["method"] == "PhotonBossPhaseWon") != null));
+            Assert.True(EngineHost.RunUntil(() => { System.Threading.Thread.Sleep(1); return guest.Last("rpc", m => (string)m["method"] == "PhotonSaveMenberPhotonID") != null; }, 20000));
+            guest.Rpc(ManagerView, "PhotonSaveMenberPhotonIdComp", "MasterClient", PhotonTestClient.Int(2), PhotonTestClient.Bool(false), PhotonTestClient.Int(1));
+            Assert.True(Until(() => game.Server.ReceivedPosts.Any(p => p.Path.StartsWith("multi/quests/result/U0001"))));
+
+            GameServer.ReceivedPost post = game.Server.ReceivedPosts.Single(p => p.Path.StartsWith("multi/quests/result/"));
+            Assert.Equal(("QC-0001", "1", "U0002"), (post.Fields["code"], post.Fields["result"], post.Fields["uids"]));
+            Assert.NotNull(guest.Last("rpc", m => (string)m["method"] == "PhotonMoveResult"));
+            Assert.Empty(EngineHost.Exceptions);
+        }
+        photon.Stop();
+    }
+
+    private static int ViewOf(PhotonTestClient client, string prefabEnd)
+    {
+        Assert.True(Until(() => client.Last("inst", m => ((string)m["prefab"]).EndsWith(prefabEnd)) != null));
+        return (int)client.Last("inst", m => ((string)m["prefab"]).EndsWith(prefabEnd))["ids"][0];
+    }
+
+    private static JsonObject LastRpc(PhotonTestClient client, string method, Func<JsonArray, bool> args = null)
+    {
+        return client.Last("rpc", m => (string)m["method"] == method && (args == null || args(m["args"].AsArray())));
+    }
+
+    /// <summary>In a multi release phase the master holds the board: a guest's touch is opened there and sent to all; the count-down follows the lowest time any player reports.</summary>
+    [Fact]
+    public void MultiReleasePhaseOpensTheGuestsTouchOnTheMasterAndTheCountDownFollowsTheLowestTime()
+    {
+        StandInPhotonServer photon = new StandInPhotonServer(0);
+        photon.Start();
+        using (GameHarness game = Boot(photon))
+        using (PhotonTestClient guest = new PhotonTestClient(photon.Address, "U0002"))
+        {
+            DataContainer.Instance.questData.questType = eQuestType.multi;
+            DataContainer.Instance.questData.stageId = 2;
+            StartMultiQuest(game, guest, Battle.QuestStartJson);
+            ReleaseScreen.RegisterPrefabs();
+            ReleasePhaseController controller = ReleaseScreen.Screen();
+            controller.gameObject.SetActive(true);
+            guest.Rpc(ManagerView, "PhotonMoveCompReleasePhase", "MasterClient", PhotonTestClient.Int(2), PhotonTestClient.Bool(false));
+            Assert.True(Until(() => controller.InitState == ReleasePhaseController.releasePhaseInitState.done && LastRpc(guest, "PhotonUpdateQuestCode") != null));
+            int boardView = ViewOf(guest, "MineSweeper"), timerView = ViewOf(guest, "CountDownTimer");
+            ReleasePhasePhoton board = UnityEngine.Object.FindObjectOfType<ReleasePhasePhoton>();
+            CountDownTimer timer = UnityEngine.Object.FindObjectOfType<CountDownTimer>();
+
+            controller.StartCountEnd();                             // the start count's end, as its animation calls it
+            Assert.True(Until(() => LastRpc(guest, "PhotonStartCountEnd") != null && LastRpc(guest, "UpdateCountTime") != null));
+            guest.Rpc(timerView, "UpdateMasterCountTime", "MasterClient", PhotonTestClient.Float(20f));
+            Assert.True(Until(() => LastRpc(guest, "UpdateCountTime", a => (float)a[0]["v"] <= 20f) != null));
+            Assert.True(timer.MasterTime <= 20f);
+
+            bool[] bombs = new bool[81];
+            bombs[1 * 9 + 1] = true;
+            board.SetFixedPattern(bombs, new int[0]);
+            guest.Rpc(boardView, "PanelCheck", "MasterClient", PhotonTestClient.Int(1), PhotonTestClient.Int(1), PhotonTestClient.Int(2), PhotonTestClient.Int(0));
+            Assert.True(Until(() => LastRpc(guest, "PhotonPanelOpen") != null));
+            JsonArray open = LastRpc(guest, "PhotonPanelOpen")["args"].AsArray();
+            Assert.Equal(new[] { 1, 1, (int)PanelState.Mine, 0, 2, 1 }, open.Select(a => (int)a["v"]));
+            Assert.Empty(EngineHost.Exceptions);
+        }
+        photon.Stop();
+    }
+
+    /// <summary>The multi release phase started with the guest, its count-down running (the master's board and timer).</summary>
+    private static ReleasePhaseController StartMultiReleasePhase(GameHarness game, PhotonTestClient guest)
+    {
+        DataContainer.Instance.questData.questType = eQuestType.multi;
+        DataContainer.Instance.questData.stageId = 2;
+        StartMultiQuest(game, guest, Battle.QuestStartJson);
+        ReleaseScreen.RegisterPrefabs();
+        ReleasePhaseController controller = ReleaseScreen.Screen();
+        controller.gameObject.SetActive(true);
+        guest.Rpc(ManagerView, "PhotonMoveCompReleasePhase", "MasterClient", PhotonTestClient.Int(2), PhotonTestClient.Bool(false));
+        Assert.True(Until(() => controller.InitState == ReleasePhaseController.releasePhaseInitState.done && LastRpc(guest, "PhotonUpdateQuestCode") != null));
+        controller.StartCountEnd();                                 // the start count's end, as its animation calls it
+        Assert.True(Until(() => LastRpc(guest, "PhotonStartCountEnd") != null));
+        return controller;
+    }
+
+    [Fact]
+    public void MasterLosingTheRoomInTheReleasePhaseGoesOnAsSingleWithTheSalvagedBoardAndTime()
+    {
+        StandInPhotonServer photon = new StandInPhotonServer(0);
+        photon.Start();
+        using (GameHarness game = Boot(photon))
+        using (PhotonTestClient guest = new PhotonTestClient(photon.Address, "U0002"))
+        {
+            EngineHost.RegisterAsset("Photon/MasterDropToSinglePopup", EngineHost.CreatePrefab("MasterDropToSinglePopup", typeof(RectTransform), typeof(MasterDropToSinglePopup)));
+            ReleasePhaseController controller = StartMultiReleasePhase(game, guest);
+            EngineHost.RegisterAsset("Prefabs/MineSweeperRestore", Resources.Load("Prefabs/MineSweeper", typeof(GameObject)));
+            ReleasePhasePhoton board = UnityEngine.Object.FindObjectOfType<ReleasePhasePhoton>();
+            bool[] bombs = new bool[81];
+            bombs[1 * 9 + 1] = true;
+            board.SetFixedPattern(bombs, new[] { 7 * 9 + 7 });
+            guest.Rpc(ViewOf(guest, "MineSweeper"), "PanelCheck", "MasterClient", PhotonTestClient.Int(1), PhotonTestClient.Int(1), PhotonTestClient.Int(2), PhotonTestClient.Int(0));
+            Assert.True(Until(() => LastRpc(guest, "PhotonPanelOpen") != null && LastRpc(guest, "UpdateCountTime") != null));
+
+            photon.Stop();                                          // the room is gone under the master
+            Assert.True(Until(() => UnityEngine.Object.FindObjectOfType<MasterDropToSinglePopup>() != null && !TransitionManager.Instance.IsTransitioning));
+            Assert.True(PhotonNetwork.offlineMode && PhotonNetwork.inRoom);
+            Assert.Equal(eQuestType.single, DataContainer.Instance.questData.questType);
+            float left = UnityEngine.Object.FindObjectOfType<CountDownTimer>().MasterTime;
+            Assert.InRange(left, 1f, 59f);
+
+            UnityEngine.Object.FindObjectOfType<MasterDropToSinglePopup>().OnButtonClick();
+            EngineHost.RunFrames(3);
+            ReleasePhasePhoton restored = UnityEngine.Object.FindObjectOfType<ReleasePhasePhoton>();
+            Assert.NotSame(board, restored);
+            Func<int, int, string> state = (x, y) => typeof(MineSweeperPanel).GetField("currentState", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic).GetValue(restored.panelArray[x, y].GetComponent<MineSweeperPanel>()).ToString();
+            Assert.Equal("Mine", state(1, 1));
+            // Play goes on alone: a touch opens the far corner's tiger's eye on this client.
+            HedgehogTeam.EasyTouch.EasyTouch.RaiseTouchStart(new HedgehogTeam.EasyTouch.Gesture { pickedObject = restored.panelArray[7, 7] });
+            Assert.Equal("Opened", state(7, 7));
+            Assert.InRange(UnityEngine.Object.FindObjectOfType<CountDownTimer>().MasterTime, 1f, left);
+            Assert.Empty(EngineHost.Exceptions);
+        }
+        photon.Stop();
+    }
+
+    /// <summary>The master losing the room in the boss phase: with the release phase's salvage role it takes all heroes and goes on offline; without it, it is sent out.</summary>
+    [Theory]
+    [InlineData(true, "MasterDropToSinglePopup")]
+    [InlineData(false, "PhotonDisconnectPopup")]
+    public void MasterLosingTheRoomInTheBossPhaseGoesOnAsSingleOnlyWithTheSalvageRole(bool salvage, string popup)
+    {
+        StandInPhotonServer photon = new StandInPhotonServer(0);
+        photon.Start();
+        using (GameHarness game = Boot(photon))
+        using (PhotonTestClient guest = new PhotonTestClient(photon.Address, "U0002"))
+        {
+            foreach (string name in new[] { "MasterDropToSinglePopup", "PhotonDisconnectPopup" })
+                EngineHost.RegisterAsset("Photon/" + name, EngineHost.CreatePrefab(name, typeof(RectTransform)));
+            DataContainer.Instance.questData.questType = eQuestType.multi;
+            DataContainer.Instance.questData.stageId = 2;
+            BossPhase phase = StartMultiBossPhase(game, guest, Battle.QuestStartJson);
+            Photon.doSalvage = salvage;                             // what the release phase's board handed on (MakeReleaseToBoss)
+            BossPhoton before = phase.bossPhoton;
+
+            photon.Stop();
+            Assert.True(Until(() => UnityEngine.Object.FindObjectsOfType<Transform>().Any(t => t.name.StartsWith(popup))));
+            Assert.Equal(salvage, DataContainer.Instance.questData.questType == eQuestType.single && PhotonNetwork.offlineMode);
+            if (salvage) Assert.True(Until(() => phase.bossPhoton != null && phase.bossPhoton != before));
+            if (salvage) Assert.All(phase.GetComponent<BattleControl>().charaStatuses, c => Assert.Equal(phase.userPId, c.userPId));
             Assert.Empty(EngineHost.Exceptions);
         }
         photon.Stop();

@@ -29,6 +29,16 @@ public sealed class PhotonTestClient : IDisposable
 
     public static JsonObject Str(string s) { return new JsonObject { ["t"] = "s", ["v"] = s }; }
     public static JsonObject Int(int i) { return new JsonObject { ["t"] = "i", ["v"] = i }; }
+    public static JsonObject Bool(bool b) { return new JsonObject { ["t"] = "b", ["v"] = b }; }
+    public static JsonObject Float(float f) { return new JsonObject { ["t"] = "f", ["v"] = f }; }
+    public static JsonObject Ints(params int[] a) { return new JsonObject { ["t"] = "I", ["v"] = new JsonArray(a.Select(i => (JsonNode)Int(i)).ToArray()) }; }
+    public static JsonObject Bools(params bool[] a) { return new JsonObject { ["t"] = "Z", ["v"] = new JsonArray(a.Select(b => (JsonNode)Bool(b)).ToArray()) }; }
+
+    /// <summary>An RPC of this player on a view, to the master (or "All", "Others" ...).</summary>
+    public void Rpc(int view, string method, string target, params JsonNode[] args)
+    {
+        Send(new JsonObject { ["op"] = "rpc", ["view"] = view, ["method"] = method, ["target"] = target, ["args"] = new JsonArray(args) });
+    }
 
     /// <summary>The player properties NetworkConnector.InitPlayerCustomProp sets.</summary>
     public static JsonObject PlayerProps(string name)
