@@ -275,7 +275,7 @@ public class ReleasePhaseTests
     }
 
     /// <summary>The networked prefabs of the release phase, as the project's Resources folders hold them.</summary>
-    private static void RegisterPrefabs()
+    internal static void RegisterPrefabs()
     {
         EngineHost.RegisterAsset(Dungeon + "PhotonManager", EngineHost.CreatePrefab("PhotonManager", typeof(PhotonView), typeof(PhotonManager)));
         GameObject panel = EngineHost.CreatePrefab("MineSweeperPanel", typeof(MineSweeperPanel));
@@ -286,6 +286,7 @@ public class ReleasePhaseTests
         foreach (string field in new[] { "tigersEyeObject", "tigersEyeEffect", "itemEffect" })
             EngineHost.SetField(panel.GetComponent<MineSweeperPanel>(), field, Child(panel, field));
         EngineHost.SetField(panel.GetComponent<MineSweeperPanel>(), "panelOpenAnim", panel.AddComponent<Animation>());
+        Child(panel, "MineSweeperPanel", typeof(Animation));
         GameObject board = EngineHost.CreatePrefab("MineSweeper", typeof(PhotonView), typeof(ReleasePhasePhoton));
         EngineHost.SetField(board.GetComponent<ReleasePhasePhoton>(), "panelPrefab", panel);
         EngineHost.RegisterAsset("Prefabs/MineSweeper", board);
@@ -303,11 +304,12 @@ public class ReleasePhaseTests
         EngineHost.RegisterAsset(Dungeon + "ReleasePhase/ReleaseToBoss", EngineHost.CreatePrefab("ReleaseToBoss", typeof(ReleaseToBoss)));
     }
 
-    /// <summary>The release phase screen as its prefab holds it.</summary>
-    private static ReleasePhaseController Screen()
+    /// <summary>The release phase screen as its prefab holds it: under the panel root, or without a parent for a prefab.</summary>
+    internal static ReleasePhaseController Screen(Transform parent)
     {
-        GameObject root = EngineHost.CreateUIObject("ReleasePhase", GameObject.FindWithTag("PanelRoot").transform);
-        root.SetActive(false);
+        GameObject root = parent == null ? EngineHost.CreatePrefab("ReleasePhase", typeof(RectTransform)) : EngineHost.CreateUIObject("ReleasePhase", parent);
+        if (parent != null) root.SetActive(false);
+        root.layer = LayerMask.NameToLayer("UI");   // the transition puts a UI-layer panel under the panel root
         root.tag = "ReleasePhase";
         root.AddComponent<Animation>();
         TransitionButton toBoss = root.AddComponent<TransitionButton>();
@@ -321,7 +323,7 @@ public class ReleasePhaseTests
         for (int i = 0; i < 6; i++) Child(gauges, "Gauge" + i, typeof(Image));
         EngineHost.SetField(controller, "easyTouch", UnityEngine.Object.FindObjectOfType<HedgehogTeam.EasyTouch.EasyTouch>());
         EngineHost.SetField(controller, "charaIconsHorizontal", icons);
-        EngineHost.SetField(controller, "flagToggle", Child(root, "FlagToggle", typeof(Toggle)).GetComponent<Toggle>());
+        EngineHost.SetField(controller, "flagToggle", Child(Child(root, "Footer"), "FlagToggle", typeof(Toggle)).GetComponent<Toggle>());
         Child(GameObject.FindWithTag("SubCanvas"), "RenderGuard");
         return controller;
     }
@@ -333,7 +335,7 @@ public class ReleasePhaseTests
         {
             Battle.StartQuest(game);
             RegisterPrefabs();
-            ReleasePhaseController controller = Screen();
+            ReleasePhaseController controller = Screen(GameObject.FindWithTag("PanelRoot").transform);
             controller.gameObject.SetActive(true);
 
             Assert.True(game.RunUntil(() => controller.InitState == ReleasePhaseController.releasePhaseInitState.done));
@@ -452,7 +454,7 @@ internal static class BossScreen
         return EngineHost.CreateUIObject(name, parent.transform);
     }
 
-    private static void RegisterPrefabs()
+    internal static void RegisterPrefabs()
     {
         EngineHost.RegisterAsset(Dungeon + "PhotonManager", EngineHost.CreatePrefab("PhotonManager", typeof(PhotonView), typeof(PhotonManager)));
         EngineHost.RegisterAsset(Dungeon + "BossPhase/BossPhoton", EngineHost.CreatePrefab("BossPhoton", typeof(PhotonView), typeof(BossPhoton)));
@@ -513,9 +515,17 @@ internal static class BossScreen
         // What the release phase leaves: its transition object, and the quest type it started with.
         DataContainer.Instance.dungeonMultiData.ReleaseToBoss = new GameObject("ReleaseToBoss", typeof(ReleaseToBoss));
         DataContainer.Instance.questData.startQuestType = DataContainer.Instance.questData.questType;
+        BossPhase phase = Screen(GameObject.FindWithTag("PanelRoot").transform);
+        phase.gameObject.SetActive(true);
+        return phase;
+    }
 
-        GameObject root = EngineHost.CreateUIObject("BossPhase", GameObject.FindWithTag("PanelRoot").transform);
-        root.SetActive(false);
+    /// <summary>The boss phase screen's objects: under the panel root (inactive until started), or without a parent for a prefab.</summary>
+    internal static BossPhase Screen(Transform parent)
+    {
+        GameObject root = parent == null ? EngineHost.CreatePrefab("BossPhase", typeof(RectTransform)) : EngineHost.CreateUIObject("BossPhase", parent);
+        if (parent != null) root.SetActive(false);
+        root.layer = LayerMask.NameToLayer("UI");
         root.tag = "BossPhaseBase";
         BossPhase phase = root.AddComponent<BossPhase>();
         BattleControl control = root.AddComponent<BattleControl>();
@@ -542,7 +552,6 @@ internal static class BossScreen
         Transition(phase, "resultTransition", TransitionMode.Transition, ResultPath);
         Transition(phase, "continueTransition", TransitionMode.OpenPopup, ContinuePath);
         Transition(phase, "GiveupTransition", TransitionMode.Transition, QuestTopPath);
-        root.SetActive(true);
         return phase;
     }
 }

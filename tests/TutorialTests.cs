@@ -318,6 +318,115 @@ public class TutorialTests
         }
     }
 
+    private const string BossContent = "SamplePanels/Tutorial/BossPhase/BossPhaseContent";
+    private const string ReleasePath = "SamplePanels/Main/Quest/Window/Dungeon/ReleasePhase/ReleasePhase";
+    private const string BossPath = "SamplePanels/Main/Quest/Window/Dungeon/BossPhase/BossPhase";
+
+    /// <summary>A tutorial character with a die whose every face attacks once, and one attacking skill.</summary>
+    private static string FullChara(int characterId, int position)
+    {
+        string faces = string.Join(",", Enumerable.Range(1, 6).Select(n => "{\"number\":\"" + n + "\",\"dice_number_id\":\"" + n + "\",\"actions\":[{\"action_id\":\"1\",\"action_name\":\"a1\",\"action_type_id\":\"1\",\"action_point\":\"1.0\",\"action_point_type\":\"1\",\"use_hp\":\"0\",\"turn_count\":\"0\",\"battle_action_type_id\":\"1\"}]}"));
+        return "{\"character_id\":\"" + characterId + "\",\"character_name\":\"C" + characterId + "\",\"character_level\":\"1\",\"hitpoint\":\"100\",\"attack\":\"40\",\"defense\":\"10\",\"heal\":\"20\",\"agility\":\"" + (60 - position * 10) + "\","
+            + "\"battle_position\":\"" + position + "\",\"job_name\":\"Knight\",\"image1\":\"Chara/c1\",\"image2\":\"Chara/c2\",\"image3\":\"Chara/c3\",\"image4\":\"Chara/c4\",\"image5\":\"Chara/c5\",\"job_image1\":\"Job/j1\",\"dice\":{\"id\":\"" + characterId + "\",\"name\":\"d\",\"level\":\"1\",\"count\":\"6\",\"image1\":\"Dice/dice_1\",\"numbers\":[" + faces + "]},"
+            + "\"skills\":[{\"id\":\"1\",\"skill_id\":\"1\",\"name\":\"Slash\",\"description\":\"hits\",\"secret_flag\":\"0\",\"image1\":\"\",\"skill_actions\":[{\"id\":\"1\",\"action_id\":\"1\",\"action_type_id\":\"1\",\"battle_action_type_id\":\"1\",\"action_point_type\":\"1\",\"action_point\":\"1.0\",\"action_name\":\"a1\",\"times\":\"1\",\"rate\":\"100\",\"value\":\"0\",\"use_hp\":\"0\",\"turn_count\":\"0\"}]}]}";
+    }
+
+    /// <summary>
+    /// The tutorial quest: the release phase content (the mate, a blank that moves the game to the
+    /// release phase behind it, the description, the panel to open, the help button) and the boss
+    /// phase content (its steps round the forced dice, the skill and the result).
+    /// </summary>
+    private static void RegisterTutorialQuest()
+    {
+        RegisterMateScreen();
+        EngineHost.RegisterAsset("SamplePanels/Tutorial/ReleasePhase/ReleasePhaseDescription2", Resources.Load<GameObject>(MateScreen));
+        EngineHost.RegisterAsset(BlankScreen, EngineHost.CreatePrefab("BlankScreen", typeof(RectTransform), typeof(TutorialBlankScreen), typeof(Button)));
+        TutorialContent.ContentParam blank = Step(TutorialContent.TutorialMode.BlankScreen, BlankScreen);
+        blank.autoTransitionTimer = 0.5f;
+        RegisterReleasePhase(Mate("Wait"), Mate("{name}, go!"), blank, Step(TutorialContent.TutorialMode.GameScreenBackground),
+            Described("SamplePanels/Tutorial/ReleasePhase/ReleasePhaseDescription2", "The board"),
+            Mate("Open this panel"), Update("Well done"), Update("Help is here"), Update("Use it"), Step(TutorialContent.TutorialMode.GameScreen), Mate("The boss!"));
+        RegisterContent(BossContent, typeof(TutorialBossPhase), Mate("Fight!"), Mate("Throw the dice"));
+        GameObject release = Resources.Load<GameObject>(QuestContent);
+        TransitionButton toRelease = release.AddComponent<TransitionButton>();
+        toRelease.PathList = new System.Collections.Generic.List<string> { ReleasePath };
+        foreach (TutorialContent.ContentParam step in release.GetComponent<TutorialContent>().stepList) step.transitionButton = toRelease;
+    }
+
+    /// <summary>The release and boss phase screens (they reach for the scene's EasyTouch and canvases as they are built).</summary>
+    private static void RegisterQuestScreens()
+    {
+        ReleasePhaseTests.RegisterPrefabs();
+        EngineHost.RegisterAsset(ReleasePath, ReleasePhaseTests.Screen(null).gameObject);
+        BossScreen.RegisterPrefabs();
+        BossPhase boss = BossScreen.Screen(null);
+        EngineHost.CreateUIObject("MenuButton", boss.transform);
+        EngineHost.RegisterAsset(BossPath, boss.gameObject);
+        foreach (string help in new[] { "Tutorial_BossPhase_HelpButton", "Tutorial_BossPhase_HelpButtonImage" })
+        {
+            GameObject button = EngineHost.CreatePrefab(help, typeof(RectTransform), typeof(TutorialHelpButtonDisp));
+            EngineHost.SetField(button.GetComponent<TutorialHelpButtonDisp>(), "helpButton", EngineHost.CreateUIObject("HelpButton", button.transform).AddComponent<DrataniaButton>());
+            EngineHost.RegisterAsset("SamplePanels/Tutorial/BossPhase/" + help, button);
+        }
+    }
+
+    private static TutorialContent.ContentParam Described(string path, string comment)
+    {
+        TutorialContent.ContentParam step = Step(TutorialContent.TutorialMode.TutorialScreen, path);
+        step.mateComment = comment;
+        return step;
+    }
+
+    private static TutorialContent.ContentParam Update(string comment)
+    {
+        TutorialContent.ContentParam step = Step(TutorialContent.TutorialMode.MateMessageUpdate);
+        step.mateComment = comment;
+        return step;
+    }
+
+    [Fact]
+    public void TheTutorialReleasePhaseOpensThePointedPanelOfTheFixedBoardAndLeadsToTheBossPhase()
+    {
+        using (GameHarness game = new GameHarness())
+        {
+            game.SetAnswer("tutorial/start", TutorialQuest.Replace("\"time_limit\":\"120\"", "\"time_limit\":\"30\"").Replace("\"name\":\"Dragon\"", "\"name\":\"Dragon\",\"image1\":\"Boss/b1\",\"image2\":\"Boss/b2\"").Replace("\"bosses\"", "\"image1\":\"Stage/s1\",\"bosses\"") + FullChara(18, 1) + "," + FullChara(30, 2) + "," + FullChara(72, 3) + "," + FullChara(36, 4) + "]}");
+            game.SetAnswer("tutorial/result", "{}");
+            RegisterControl(NickNameContent, QuestContent, BossContent, GuideContent);
+            RegisterGuide();
+            RegisterTutorialQuest();
+            PlayerPrefs.SetString("uid", "U0001");
+            PlayerPrefs.SetInt("Tutorial", 1);
+            game.Boot();
+            RegisterQuestScreens();
+
+            TapMate(game, "Tester, go!");
+            Assert.True(game.RunUntil(() => Exists("ReleasePhaseDescription2") && Find("ReleasePhaseDescription2").GetComponentInChildren<Text>().text == "The board", 3000));
+            EngineHost.RunSeconds(0.2f);
+            Find("ReleasePhaseDescription2").GetComponent<TutorialMateScreen>().OnClickDownMessage();
+            Find("ReleasePhaseDescription2").GetComponent<TutorialMateScreen>().OnClickUpMessage();
+            Assert.True(game.RunUntil(() => Exists("MateScreen") && Find("MateScreen").GetComponentInChildren<Text>().text == "Open this panel"));
+            UnityEngine.Object.FindObjectOfType<ReleasePhaseController>().StartCountEnd();   // the end of its start count, as its animation calls it
+            ReleasePhasePhoton board = UnityEngine.Object.FindObjectOfType<ReleasePhasePhoton>();
+            HedgehogTeam.EasyTouch.EasyTouch.RaiseTouchStart(new HedgehogTeam.EasyTouch.Gesture { pickedObject = board.panelArray[4, 3] });
+            Assert.True(game.RunUntil(() => Exists("MateScreen") && Find("MateScreen").GetComponentInChildren<Text>().text == "Well done"));
+            Assert.NotNull(UnityEngine.Object.FindObjectOfType<TutorialHelpButtonDisp>());
+            TapMate(game, "Well done");
+            TapMate(game, "Help is here");
+            TapMate(game, "Use it");
+            // The player plays on until the time is up; the boss phase comes and the help button goes.
+            Assert.True(game.RunUntil(() => Exists("BossPhase"), 3000));
+            Assert.True(game.RunUntil(() => UnityEngine.Object.FindObjectOfType<TutorialHelpButtonDisp>() == null, 10));
+            Assert.Equal(1, DataContainer.Instance.dungeonMultiData.TigersEyeCount.Sum());   // the fixed pattern's one tiger's eye, under the pointed panel
+            TapMate(game, "The boss!");
+
+            // The boss phase content follows, on the quest the release phase turned into a single quest.
+            Assert.True(game.RunUntil(() => Exists("BossPhaseContent") && Exists("MateScreen") && Find("MateScreen").GetComponentInChildren<Text>().text == "Throw the dice"));
+            Assert.Equal(2, ClientPrefs.Instance.tutorialProgress);
+            Assert.Equal(eQuestType.single, DataContainer.Instance.questData.questType);
+            Assert.Empty(EngineHost.Exceptions);
+        }
+    }
+
     // ---- rules the jobs rest on ----
 
     [Theory]
