@@ -184,9 +184,17 @@ internal static class BossScreen
         // What the release phase leaves: its transition object, and the quest type it started with.
         DataContainer.Instance.dungeonMultiData.ReleaseToBoss = new GameObject("ReleaseToBoss", typeof(ReleaseToBoss));
         DataContainer.Instance.questData.startQuestType = DataContainer.Instance.questData.questType;
+        BossPhase phase = Screen(GameObject.FindWithTag("PanelRoot").transform);
+        phase.gameObject.SetActive(true);
+        return phase;
+    }
 
-        GameObject root = EngineHost.CreateUIObject("BossPhase", GameObject.FindWithTag("PanelRoot").transform);
-        root.SetActive(false);
+    /// <summary>The boss phase screen as its prefab holds it: under a parent (inactive), or without one as a prefab.</summary>
+    public static BossPhase Screen(Transform parent)
+    {
+        GameObject root = parent == null ? EngineHost.CreatePrefab("BossPhase", typeof(RectTransform)) : EngineHost.CreateUIObject("BossPhase", parent);
+        if (parent != null) root.SetActive(false);
+        root.layer = LayerMask.NameToLayer("UI");   // the transition puts a UI-layer panel under the panel root
         root.tag = "BossPhaseBase";
         BossPhase phase = root.AddComponent<BossPhase>();
         BattleControl control = root.AddComponent<BattleControl>();
@@ -213,7 +221,6 @@ internal static class BossScreen
         Transition(phase, "resultTransition", TransitionMode.Transition, ResultPath);
         Transition(phase, "continueTransition", TransitionMode.OpenPopup, ContinuePath);
         Transition(phase, "GiveupTransition", TransitionMode.Transition, QuestTopPath);
-        root.SetActive(true);
         return phase;
     }
 }
@@ -242,6 +249,7 @@ internal static class ReleaseScreen
         foreach (string field in new[] { "tigersEyeObject", "tigersEyeEffect", "itemEffect" })
             EngineHost.SetField(panel.GetComponent<MineSweeperPanel>(), field, Child(panel, field));
         EngineHost.SetField(panel.GetComponent<MineSweeperPanel>(), "panelOpenAnim", panel.AddComponent<Animation>());
+        Child(panel, "MineSweeperPanel", typeof(Animation));
         GameObject board = EngineHost.CreatePrefab("MineSweeper", typeof(PhotonView), typeof(ReleasePhasePhoton));
         EngineHost.SetField(board.GetComponent<ReleasePhasePhoton>(), "panelPrefab", panel);
         EngineHost.RegisterAsset("Prefabs/MineSweeper", board);
@@ -259,11 +267,18 @@ internal static class ReleaseScreen
         EngineHost.RegisterAsset(Dungeon + "ReleasePhase/ReleaseToBoss", EngineHost.CreatePrefab("ReleaseToBoss", typeof(ReleaseToBoss)));
     }
 
-    /// <summary>The release phase screen as its prefab holds it.</summary>
+    /// <summary>The release phase screen as its prefab holds it, under the panel root (inactive).</summary>
     public static ReleasePhaseController Screen()
     {
-        GameObject root = EngineHost.CreateUIObject("ReleasePhase", GameObject.FindWithTag("PanelRoot").transform);
-        root.SetActive(false);
+        return Screen(GameObject.FindWithTag("PanelRoot").transform);
+    }
+
+    /// <summary>The release phase screen under a parent (inactive), or without one as a prefab.</summary>
+    public static ReleasePhaseController Screen(Transform parent)
+    {
+        GameObject root = parent == null ? EngineHost.CreatePrefab("ReleasePhase", typeof(RectTransform)) : EngineHost.CreateUIObject("ReleasePhase", parent);
+        if (parent != null) root.SetActive(false);
+        root.layer = LayerMask.NameToLayer("UI");   // the transition puts a UI-layer panel under the panel root
         root.tag = "ReleasePhase";
         root.AddComponent<Animation>();
         TransitionButton toBoss = root.AddComponent<TransitionButton>();
@@ -277,7 +292,7 @@ internal static class ReleaseScreen
         for (int i = 0; i < 6; i++) Child(gauges, "Gauge" + i, typeof(Image));
         EngineHost.SetField(controller, "easyTouch", UnityEngine.Object.FindObjectOfType<HedgehogTeam.EasyTouch.EasyTouch>());
         EngineHost.SetField(controller, "charaIconsHorizontal", icons);
-        EngineHost.SetField(controller, "flagToggle", Child(root, "FlagToggle", typeof(Toggle)).GetComponent<Toggle>());
+        EngineHost.SetField(controller, "flagToggle", Child(Child(root, "Footer"), "FlagToggle", typeof(Toggle)).GetComponent<Toggle>());
         Child(GameObject.FindWithTag("SubCanvas"), "RenderGuard");
         return controller;
     }
