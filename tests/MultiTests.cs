@@ -511,6 +511,28 @@ public class MultiTests
         return master;
     }
 
+    /// <summary>A guest's standby room (MultiQuestAccept): its start button (QuestStart, hidden for a guest) moves on to the release phase.</summary>
+    private static MultiQuestAccept GuestStandbyScreen()
+    {
+        RegisterPlayerLabel();
+        GameObject accept = EngineHost.CreateUIObject("MultiQuestAccept", GameObject.FindWithTag("PanelRoot").transform);
+        GameObject startButton = EngineHost.CreateUIObject("QuestStartButton", accept.transform);
+        startButton.AddComponent<Button>();
+        startButton.AddComponent<TransitionButton>().PathList = new System.Collections.Generic.List<string> { "SamplePanels/Main/Quest/Window/Dungeon/ReleasePhase/ReleasePhase" };
+        startButton.AddComponent<QuestStart>();
+        EngineHost.CreateUIObject("PlayerListVertical", accept.transform);
+        MultiQuestAccept screen = accept.AddComponent<MultiQuestAccept>();
+        GameObject cancel = EngineHost.CreateUIObject("Cancel");
+        cancel.AddComponent<TransitionButton>();
+        cancel.AddComponent<ReplaceTransitionPath>();
+        EngineHost.CreateUIObject("TextImage", cancel.transform).AddComponent<Image>();
+        EngineHost.SetField(screen, "roomIdText", UI<Text>("RoomId"));
+        EngineHost.SetField(screen, "cancelButton", cancel);
+        EngineHost.SetField(screen, "dechSelectButton", EngineHost.CreateUIObject("DeckSelect"));
+        EngineHost.RunFrames(2);
+        return screen;
+    }
+
     [Fact]
     public void MasterDissolvingTheStandbyRoomSendsTheGuestOutWithTheMasterAwayPopup()
     {
@@ -520,26 +542,70 @@ public class MultiTests
         using (PhotonTestClient master = JoinAsGuest(photon))
         {
             EngineHost.RegisterAsset("Photon/MasterAwayPopup", EngineHost.CreatePrefab("MasterAwayPopup", typeof(MasterAwayPopup)));
-            RegisterPlayerLabel();
-            GameObject accept = EngineHost.CreateUIObject("MultiQuestAccept", GameObject.FindWithTag("PanelRoot").transform);
-            GameObject startButton = EngineHost.CreateUIObject("QuestStartButton", accept.transform);
-            startButton.AddComponent<Button>();
-            startButton.AddComponent<QuestStart>();
-            EngineHost.CreateUIObject("PlayerListVertical", accept.transform);
-            MultiQuestAccept screen = accept.AddComponent<MultiQuestAccept>();
-            GameObject cancel = EngineHost.CreateUIObject("Cancel");
-            cancel.AddComponent<TransitionButton>();
-            cancel.AddComponent<ReplaceTransitionPath>();
-            EngineHost.CreateUIObject("TextImage", cancel.transform).AddComponent<Image>();
-            EngineHost.SetField(screen, "roomIdText", UI<Text>("RoomId"));
-            EngineHost.SetField(screen, "cancelButton", cancel);
-            EngineHost.SetField(screen, "dechSelectButton", EngineHost.CreateUIObject("DeckSelect"));
-            EngineHost.RunFrames(2);
+            GuestStandbyScreen();
             Assert.False(Photon.IsMasterClient);
 
             master.Send(new JsonObject { ["op"] = "rpc", ["view"] = 1001, ["method"] = "PhotonDissolutionRoom", ["target"] = "Others", ["args"] = new JsonArray() });
             Assert.True(Until(() => UnityEngine.Object.FindObjectOfType<MasterAwayPopup>() != null));
             Assert.True(Until(() => !Photon.InRoom && master.Last("leave") != null));
+            Assert.Empty(EngineHost.Exceptions);
+        }
+        photon.Stop();
+    }
+
+    /// <summary>A value of a type registered with PhotonPeer.RegisterType (PhotonSerializer's code), as the master's PUN sends it.</summary>
+    private static JsonObject Custom(char code, object value)
+    {
+#pragma warning disable SYSLIB0011
+        using (System.IO.MemoryStream stream = new System.IO.MemoryStream())
+        {
+            new System.Runtime.Serialization.Formatters.Binary.BinaryFormatter().Serialize(stream, value);
+            return new JsonObject { ["t"] = "X", ["code"] = (int)code, ["v"] = Convert.ToBase64String(stream.ToArray()) };
+        }
+#pragma warning restore SYSLIB0011
+    }
+
+    private static JsonObject Customs(char code, params object[] values)
+    {
+        return new JsonObject { ["t"] = "XA", ["code"] = (int)code, ["v"] = new JsonArray(values.Select(v => Custom(code, v)["v"].DeepClone()).ToArray()) };
+    }
+
+    [Fact]
+    public void MasterDroppingOutInTheGuestsReleasePhaseOpensTheMasterDropoutPopup()
+    {
+        StandInPhotonServer photon = new StandInPhotonServer(0);
+        photon.Start();
+        using (GameHarness game = Boot(photon))
+        {
+            EngineHost.RegisterAsset("Photon/MasterDropoutPopup", EngineHost.CreatePrefab("MasterDropoutPopup", typeof(RectTransform), typeof(MasterDropoutPopup)));
+            PhotonTestClient master = JoinAsGuest(photon);
+            DataContainer.Instance.questData.questType = eQuestType.multi;
+            DataContainer.Instance.questData.stageId = 2;
+            GuestStandbyScreen();
+
+            // The master's start, then the quest start's data shared (what the master's PhotonManager sends).
+            master.Rpc(ManagerView, "PhotonMoveReleasePhase", "All");
+            master.Rpc(ManagerView, "PhotonRcvWaitMultiDataReady", "All");
+            Assert.True(Until(() => LastRpc(master, "PhotonRcvWaitMultiData") != null));
+            DungeonMultiData.StageData stage = new DungeonMultiData.StageData { stageName = "S", timeLimit = 60, bombCount = 10, tigereyeCount = 3 };
+            object[] heroes = Enumerable.Range(0, 4).Select(i => (object)new DungeonMultiData.CharaStatus { image2 = "Chara/c" + i }).ToArray();
+            master.Rpc(ManagerView, "PhotonReceiveMultiData", "All", Custom('S', stage),
+                new JsonObject { ["t"] = "S", ["v"] = new JsonArray(PhotonTestClient.Str("")) }, new JsonObject { ["t"] = "S", ["v"] = new JsonArray(Enumerable.Range(0, 4).Select(i => (JsonNode)PhotonTestClient.Str("")).ToArray()) },
+                Customs('C', heroes), Customs('E', new DungeonMultiData.EnemyStatus { hitpoint = 500, hitpointMAX = 500 }),
+                PhotonTestClient.Ints(1, 2), new JsonObject { ["t"] = "S", ["v"] = new JsonArray(PhotonTestClient.Str("U0009"), PhotonTestClient.Str("U0001")) });
+            Assert.True(Until(() => LastRpc(master, "PhotonServerDataComp") != null));
+            Assert.Equal(new[] { 1, 2, 1, 2 }, DataContainer.Instance.dungeonMultiData.PlayerNumToPIdList);
+            master.Rpc(ManagerView, "PhotonRcvServerDataComp", "All");
+            Assert.True(Until(() => UnityEngine.Object.FindObjectsOfType<Transform>().Any(t => t.name.StartsWith("ReleasePhase"))));
+
+            ReleaseScreen.RegisterPrefabs();
+            ReleasePhaseController controller = ReleaseScreen.Screen();
+            controller.gameObject.SetActive(true);
+            Assert.True(Until(() => LastRpc(master, "PhotonMoveCompReleasePhase") != null));
+            Assert.False(Photon.IsMasterClient);
+
+            master.Dispose();                                       // the master drops out
+            Assert.True(Until(() => UnityEngine.Object.FindObjectOfType<MasterDropoutPopup>() != null));
             Assert.Empty(EngineHost.Exceptions);
         }
         photon.Stop();
