@@ -114,6 +114,9 @@ internal static class BossScreen
         chara.transform.Find("turnFrame").gameObject.AddComponent<Button>();
         Child(Child(chara, "CharaInfo"), "CharaImage").AddComponent<Image>().gameObject.AddComponent<ObjectShaker>();
         Child(chara.transform.Find("CharaInfo").gameObject, "CharaIcon");
+        TransitionButton skill = chara.transform.Find("transitionButton").GetComponent<TransitionButton>();   // the skill popup it opens
+        skill.TransitionMode = TransitionMode.OpenPopup;
+        skill.Path = SkillPopupPath;
         EngineHost.RegisterAsset(Dungeon + "BossPhase/CharaLabel", chara);
         GameObject enemy = EngineHost.CreatePrefab("EnemyLabel", typeof(RectTransform), typeof(EnemyLabel));
         Battle.Wire(enemy.GetComponent<EnemyLabel>());
@@ -148,6 +151,54 @@ internal static class BossScreen
         GameObject pull = EngineHost.CreatePrefab("PullLightning", typeof(PullEffectControl));
         EngineHost.SetField(pull.GetComponent<PullEffectControl>(), "target", Child(pull, "Fulcrum").transform);
         EngineHost.RegisterAsset("Bossphase/Pull/PullLightning", pull);
+    }
+
+    public const string SkillPopupPath = Dungeon + "BossPhase/SkillOugiPopup";
+    public const string SkillConfirmPath = Dungeon + "BossPhase/CharaSkillConfirmPopup";
+
+    /// <summary>The skill popup with its confirm popup, and the cut-in the skill plays (with RegisterPrefabs).</summary>
+    public static void RegisterSkillPrefabs()
+    {
+        GameObject popup = EngineHost.CreatePrefab("SkillOugiPopup", typeof(RectTransform), typeof(TransitionButton), typeof(SkillOugiPopup));
+        popup.GetComponent<TransitionButton>().TransitionMode = TransitionMode.ClosePopup;
+        popup.GetComponent<TransitionButton>().ClosePopup = popup;
+        TransitionButton confirm = Child(popup, "TransitionConfirm").AddComponent<TransitionButton>();
+        confirm.TransitionMode = TransitionMode.OpenPopup;
+        confirm.Path = SkillConfirmPath;
+        string[] slots = { "Skill1", "Skill2", "Ougi" };
+        EngineHost.SetField(popup.GetComponent<SkillOugiPopup>(), "SkillOugiObj", slots.Select(s => Child(popup, s)).ToArray());
+        EngineHost.SetField(popup.GetComponent<SkillOugiPopup>(), "SkillOugiButton", slots.Select(s => popup.transform.Find(s).gameObject.AddComponent<Button>()).ToArray());
+        EngineHost.SetField(popup.GetComponent<SkillOugiPopup>(), "SkillOugiText", slots.Select(s => Child(popup.transform.Find(s).gameObject, "Text").AddComponent<Text>()).ToArray());
+        EngineHost.RegisterAsset(SkillPopupPath, popup);
+        GameObject confirmPopup = EngineHost.CreatePrefab("CharaSkillConfirmPopup", typeof(RectTransform), typeof(TransitionButton), typeof(SkillConfirmPopup));
+        confirmPopup.GetComponent<TransitionButton>().TransitionMode = TransitionMode.ClosePopup;
+        confirmPopup.GetComponent<TransitionButton>().ClosePopup = confirmPopup;
+        Battle.Wire(confirmPopup.GetComponent<SkillConfirmPopup>());
+        Child(confirmPopup, "ExecuteButton").AddComponent<Button>();
+        EngineHost.RegisterAsset(SkillConfirmPath, confirmPopup);
+        GameObject cutIn = EngineHost.CreatePrefab("CutInDisp", typeof(RectTransform), typeof(CutInControl));
+        CutInControl control = cutIn.GetComponent<CutInControl>();
+        GameObject background = Child(cutIn, "Background");   // the skill cut-in's background, touched to skip it
+        background.AddComponent<CutInSkipCtrl>();
+        background.AddComponent<Button>();
+        EngineHost.SetField(control, "backgroundObject", background);
+        EngineHost.SetField(control, "masteryCutinText", Battle.Wire(Child(cutIn, "MasteryCutinText").AddComponent<MasteryCutinText>()));
+        Battle.Wire(control);
+        Sprite[] frames = { Sprite.Create(null, new Rect(0, 0, 10, 10), Vector2.zero) };
+        foreach (string kind in new[] { "", "mastery" })
+        {
+            Func<string, GameObject> part = name => (GameObject)typeof(CutInControl).GetField(kind == "" ? name : kind + char.ToUpper(name[0]) + name.Substring(1), System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic).GetValue(control);
+            GameObject images = Child(part("backgroundObject"), "Images");
+            foreach (string image in new[] { "bgImage1", "bgImage2" }) Child(images, image).AddComponent<Image>();
+            foreach (string animated in new[] { "backgroundObject", "characterObject" }) part(animated).AddComponent<Animation>();
+            foreach (string imaged in new[] { "frameObject", "maskObject" }) part(imaged).AddComponent<Image>();
+            Child(part("characterObject"), "CharaImage").AddComponent<Image>();
+            foreach (string list in new[] { "FrameImages", "MaskImages" }) EngineHost.SetField(control, kind == "" ? char.ToLower(list[0]) + list.Substring(1) : kind + list, frames);
+            EngineHost.SetField(control, kind == "" ? "frameTime" : "masteryFrameTime", 0.1f);
+        }
+        cutIn.transform.Find("masteryCutInObject").gameObject.AddComponent<Animation>();
+        EngineHost.RegisterAsset("BossPhase/CutIn/MateryCutInEffect", EngineHost.CreatePrefab("MateryCutInEffect", typeof(ParticleSystem)));
+        EngineHost.RegisterAsset(Dungeon + "BossPhase/CutInDisp", cutIn);
     }
 
     /// <summary>The result screen (GetResultData, DispResult) with the header and user panel its chain updates.</summary>

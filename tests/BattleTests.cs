@@ -320,6 +320,79 @@ public class BossPhaseTests
         }
     }
 
+    private static void Click(Component button) { button.GetComponent<Button>().OnPointerClick(new UnityEngine.EventSystems.PointerEventData(UnityEngine.EventSystems.EventSystem.current)); }
+
+    private static T Opened<T>(GameHarness game) where T : Component
+    {
+        Assert.True(game.RunUntil(() => UnityEngine.Object.FindObjectOfType<T>() != null && !TransitionManager.Instance.IsTransitioning));
+        return UnityEngine.Object.FindObjectOfType<T>();
+    }
+
+    /// <summary>The hero's turn frame (its skill button, wired as the prefab does) opens the skill popup, a slot's button the confirm popup, whose
+    /// execute button uses the skill. Answers the slots the skill popup showed.</summary>
+    private static string[] UseSkill(GameHarness game, int hero, string slot, BossPhase.eBossPhaseSkill skill)
+    {
+        CharaLabel label = CharaLabel.GetCharaLabel(hero);
+        Button frame = label.transform.Find("turnFrame").GetComponent<Button>();
+        frame.onClick.AddListener(label.OnClickIcon);
+        Click(frame);
+        SkillOugiPopup popup = Opened<SkillOugiPopup>(game);
+        Button button = popup.transform.Find(slot).GetComponent<Button>();
+        Assert.True(button.interactable);
+        button.onClick.AddListener(() => popup.OnClickSkillOugiButton((int)skill));
+        string[] shown = new[] { "Skill1", "Skill2", "Ougi" }.Where(s => popup.transform.Find(s).gameObject.activeSelf).ToArray();
+        Click(button);
+        SkillConfirmPopup confirm = Opened<SkillConfirmPopup>(game);   // the skill setting asks first
+        Button execute = confirm.transform.Find("ExecuteButton").GetComponent<Button>();
+        execute.onClick.AddListener(confirm.OnClickExecuteButton);
+        Click(execute);
+        return shown;
+    }
+
+    [Fact]
+    public void HeroesUseASkillAndTheOugiThroughThePopupsAndTheCutIns()
+    {
+        using (GameHarness game = new GameHarness())
+        {
+            Battle.StartQuest(game);
+            BossScreen.RegisterSkillPrefabs();
+            BossPhase phase = BossScreen.Build(game);
+            Assert.True(game.RunUntil(() => phase.mainState == BossPhase.BossPhaseMainState.Update && phase.userControls, 1500));
+            BattleControl control = phase.GetComponent<BattleControl>();
+
+            Assert.Equal(new[] { "Skill1" }, UseSkill(game, 1, "Skill1", BossPhase.eBossPhaseSkill.Skill1));   // hero 1 has one skill
+
+            // The cut-in plays (a touch ends it once its first 3 seconds are over), then the skill hits: attack 40 x 2.0.
+            CutInControl cutIn = Opened<CutInControl>(game);
+            Assert.True(game.RunUntil(() => cutIn.IsCutInPlaying));
+            Assert.Equal("Rush", ((Text)typeof(CutInControl).GetField("skillNameText", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic).GetValue(cutIn)).text);
+            Button background = cutIn.transform.Find("Background").GetComponent<Button>();
+            background.onClick.AddListener(background.GetComponent<CutInSkipCtrl>().TouchCutIn);
+            Click(background);
+            Assert.True(game.RunUntil(() => control.GetUnitCurrentHp(Battle.Boss) < 500));
+            Assert.Equal(420, control.GetUnitCurrentHp(Battle.Boss));
+            Assert.True(control.charaStatuses[1].skillUsed[0]);
+            EngineHost.RunSeconds(1.5f);                             // the skill's sync, then its end
+
+            // The skill leaves the hero its turn: its dice come next.
+            Assert.Null(UnityEngine.Object.FindObjectOfType<CutInControl>());
+            Assert.Equal(1, phase.nextChara);
+            phase.SetForceDiceNumberDebug(new[] { 1, 2 });
+            Throw(phase);
+            Assert.True(game.RunUntil(() => phase.nextChara == 2 && phase.userControls, 3000));
+            Assert.Equal(380, control.GetUnitCurrentHp(Battle.Boss));
+
+            // Hero 2 plays its ougi (the third skill): the mastery cut-in plays out, then attack 40 x 3.0.
+            Assert.Equal(new[] { "Skill1", "Skill2", "Ougi" }, UseSkill(game, 2, "Ougi", BossPhase.eBossPhaseSkill.Ougi));
+            CutInControl mastery = Opened<CutInControl>(game);
+            Assert.Equal("Finale", ((Text)typeof(CutInControl).GetField("masteryNameText", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic).GetValue(mastery)).text);
+            Assert.True(game.RunUntil(() => control.GetUnitCurrentHp(Battle.Boss) < 380));
+            Assert.Equal(260, control.GetUnitCurrentHp(Battle.Boss));
+            Assert.True(control.charaStatuses[2].skillUsed[2]);
+            Assert.Empty(EngineHost.Exceptions);
+        }
+    }
+
     /// <summary>Heroes with 5 HP, and a boss that strikes first at them all.</summary>
     public static string LosingQuest { get { return File.ReadAllText(Path.Combine(AppContext.BaseDirectory, "data", "battle", "quest_start_losing.json")); } }
 }
