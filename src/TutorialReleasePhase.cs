@@ -561,12 +561,12 @@ public class TutorialReleasePhase : MonoBehaviour
 
     // Polls once per frame until the ReleaseToBoss transition object is gone, then adds a
     // half-second pause before the next step.
-    Transform checkTrans = mainCanvas.transform.Find("ReleaseToBoss(Clone)");
+    Transform checkTrans = GameObject.FindWithTag("SubCanvas").transform.Find("ReleaseToBoss(Clone)");
 
 
     while(null != checkTrans)
     {
-      checkTrans = mainCanvas.transform.Find("ReleaseToBoss(Clone)");
+      checkTrans = GameObject.FindWithTag("SubCanvas").transform.Find("ReleaseToBoss(Clone)");
       yield return null;
     }
 

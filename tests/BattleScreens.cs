@@ -150,7 +150,7 @@ internal static class BossScreen
         EngineHost.RegisterAsset("Bossphase/Pull/PullLightning", pull);
     }
 
-    /// <summary>The result screen (GetResultData, DispResult) with the header and user panel its chain updates.</summary>
+    /// <summary>The result screen (GetResultData, DispResult, SwitchFriendRequest on its TransitionButton) with the header and user panel its chain updates.</summary>
     public static void RegisterResult()
     {
         GameObject.FindWithTag("GameController").AddComponent<AppPauseManager>();
@@ -158,7 +158,7 @@ internal static class BossScreen
         Battle.Wire(header.AddComponent<Header>());
         header.AddComponent<GetUserData>();
         Battle.Wire(GameObject.FindWithTag("UserParam").AddComponent<DispUserData>());
-        GameObject result = EngineHost.CreatePrefab("Result", typeof(GetResultData), typeof(DispResult));
+        GameObject result = EngineHost.CreatePrefab("Result", typeof(GetResultData), typeof(DispResult), typeof(TransitionButton), typeof(SwitchFriendRequest));
         Battle.Wire(result.GetComponent<DispResult>());
         foreach (string reward in new[] { "rewardChara", "rewardItem" })
             EngineHost.CreateUIObject("IconImage", result.transform.Find(reward)).AddComponent<Image>();

@@ -119,6 +119,8 @@ public class TutorialTests
 
     private static bool Exists(string name) { return Find(name) != null; }
 
+    private static bool MateSays(string message) { return Exists("MateScreen") && Find("MateScreen").GetComponentInChildren<Text>().text == message; }
+
 
     private const string GachaContent = "SamplePanels/Tutorial/Gacha/GachaContent";
 
@@ -322,12 +324,12 @@ public class TutorialTests
     private const string ReleasePath = "SamplePanels/Main/Quest/Window/Dungeon/ReleasePhase/ReleasePhase";
     private const string BossPath = "SamplePanels/Main/Quest/Window/Dungeon/BossPhase/BossPhase";
 
-    /// <summary>A tutorial character with a die whose every face attacks once, and one attacking skill.</summary>
+    /// <summary>A tutorial character with a die whose every face attacks once, and one attacking skill; the second is the fastest.</summary>
     private static string FullChara(int characterId, int position)
     {
-        string faces = string.Join(",", Enumerable.Range(1, 6).Select(n => "{\"number\":\"" + n + "\",\"dice_number_id\":\"" + n + "\",\"actions\":[{\"action_id\":\"1\",\"action_name\":\"a1\",\"action_type_id\":\"1\",\"action_point\":\"1.0\",\"action_point_type\":\"1\",\"use_hp\":\"0\",\"turn_count\":\"0\",\"battle_action_type_id\":\"1\"}]}"));
-        return "{\"character_id\":\"" + characterId + "\",\"character_name\":\"C" + characterId + "\",\"character_level\":\"1\",\"hitpoint\":\"100\",\"attack\":\"40\",\"defense\":\"10\",\"heal\":\"20\",\"agility\":\"" + (60 - position * 10) + "\","
-            + "\"battle_position\":\"" + position + "\",\"job_name\":\"Knight\",\"image1\":\"Chara/c1\",\"image2\":\"Chara/c2\",\"image3\":\"Chara/c3\",\"image4\":\"Chara/c4\",\"image5\":\"Chara/c5\",\"job_image1\":\"Job/j1\",\"dice\":{\"id\":\"" + characterId + "\",\"name\":\"d\",\"level\":\"1\",\"count\":\"6\",\"image1\":\"Dice/dice_1\",\"numbers\":[" + faces + "]},"
+        string faces = string.Join(",", Enumerable.Range(1, 6).Select(n => "{\"number\":\"" + n + "\",\"dice_number_id\":\"" + n + "\",\"actions\":[{\"action_id\":\"1\",\"action_name\":\"a" + n + "\",\"action_type_id\":\"1\",\"action_point\":\"1.0\",\"action_point_type\":\"1\",\"use_hp\":\"0\",\"turn_count\":\"0\",\"battle_action_type_id\":\"1\"}]}"));
+        return "{\"character_id\":\"" + characterId + "\",\"character_name\":\"C" + characterId + "\",\"character_level\":\"1\",\"hitpoint\":\"100\",\"attack\":\"40\",\"defense\":\"10\",\"heal\":\"20\",\"agility\":\"" + (position == 2 ? 70 : 60 - position * 10) + "\","
+            + "\"battle_position\":\"" + position + "\",\"job_name\":\"Knight\",\"image1\":\"Chara/c1\",\"image2\":\"Chara/c2\",\"image3\":\"Chara/c3\",\"image4\":\"Chara/c4\",\"image5\":\"Chara/c5\",\"job_image1\":\"Job/j1\",\"dice\":{\"id\":\"" + characterId + "\",\"name\":\"d\",\"level\":\"1\",\"count\":\"6\",\"image1\":\"Dice/dice_1\",\"image2\":\"0\",\"numbers\":[" + faces + "]},"
             + "\"skills\":[{\"id\":\"1\",\"skill_id\":\"1\",\"name\":\"Slash\",\"description\":\"hits\",\"secret_flag\":\"0\",\"image1\":\"\",\"skill_actions\":[{\"id\":\"1\",\"action_id\":\"1\",\"action_type_id\":\"1\",\"battle_action_type_id\":\"1\",\"action_point_type\":\"1\",\"action_point\":\"1.0\",\"action_name\":\"a1\",\"times\":\"1\",\"rate\":\"100\",\"value\":\"0\",\"use_hp\":\"0\",\"turn_count\":\"0\"}]}]}";
     }
 
@@ -346,7 +348,14 @@ public class TutorialTests
         RegisterReleasePhase(Mate("Wait"), Mate("{name}, go!"), blank, Step(TutorialContent.TutorialMode.GameScreenBackground),
             Described("SamplePanels/Tutorial/ReleasePhase/ReleasePhaseDescription2", "The board"),
             Mate("Open this panel"), Update("Well done"), Update("Help is here"), Update("Use it"), Step(TutorialContent.TutorialMode.GameScreen), Mate("The boss!"));
-        RegisterContent(BossContent, typeof(TutorialBossPhase), Mate("Fight!"), Mate("Throw the dice"));
+        // The boss content: a mate step ends with a game screen step (the screens go, the play goes on).
+        TutorialContent.ContentParam back = Step(TutorialContent.TutorialMode.GameScreen);
+        RegisterContent(BossContent, typeof(TutorialBossPhase), Mate("Fight!"), Mate("Throw the dice"), back, Mate("Throw now"), Update("Next hero"),
+            Mate("Now a skill"), back, Mate("Tap the hero"), Face(), Face(), Face(), Update("Tap it"), Update("Watch"), Mate("Help is here"), back);
+        GameObject boss = Resources.Load<GameObject>(BossContent);
+        TransitionButton toGame = boss.AddComponent<TransitionButton>();
+        toGame.TransitionMode = TransitionMode.ClosePopup;   // closes nothing: back to the game screen
+        foreach (TutorialContent.ContentParam step in boss.GetComponent<TutorialContent>().stepList) step.transitionButton = toGame;
         GameObject release = Resources.Load<GameObject>(QuestContent);
         TransitionButton toRelease = release.AddComponent<TransitionButton>();
         toRelease.PathList = new System.Collections.Generic.List<string> { ReleasePath };
@@ -362,6 +371,21 @@ public class TutorialTests
         BossPhase boss = BossScreen.Screen(null);
         EngineHost.CreateUIObject("MenuButton", boss.transform);
         EngineHost.RegisterAsset(BossPath, boss.gameObject);
+        // A hero's icon opens the skill popup, which closes itself once a skill is chosen.
+        TransitionButton icon = (TransitionButton)typeof(CharaLabel).GetField("transitionButton", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic)
+            .GetValue(Resources.Load<GameObject>(BossScreen.Dungeon + "BossPhase/CharaLabel").GetComponent<CharaLabel>());
+        icon.TransitionMode = TransitionMode.OpenPopup;
+        icon.Path = BossScreen.Dungeon + "BossPhase/SkillOugiPopup";
+        GameObject skills = EngineHost.CreatePrefab("SkillOugiPopup", typeof(RectTransform), typeof(Animation), typeof(TransitionButton), typeof(SkillOugiPopup));
+        skills.GetComponent<TransitionButton>().TransitionMode = TransitionMode.ClosePopup;
+        skills.GetComponent<TransitionButton>().ClosePopup = skills;
+        EngineHost.CreateUIObject("TransitionConfirm", skills.transform).AddComponent<TransitionButton>();
+        GameObject[] slots = Enumerable.Range(0, 3).Select(i => EngineHost.CreateUIObject("Skill" + i, skills.transform)).ToArray();
+        EngineHost.SetField(skills.GetComponent<SkillOugiPopup>(), "SkillOugiObj", slots);
+        EngineHost.SetField(skills.GetComponent<SkillOugiPopup>(), "SkillOugiButton", slots.Select(o => o.AddComponent<Button>()).ToArray());
+        EngineHost.SetField(skills.GetComponent<SkillOugiPopup>(), "SkillOugiText", slots.Select(o => EngineHost.CreateUIObject("Text", o.transform).AddComponent<Text>()).ToArray());
+        EngineHost.RegisterAsset(icon.Path, skills);
+        BossScreen.RegisterResult();
         foreach (string help in new[] { "Tutorial_BossPhase_HelpButton", "Tutorial_BossPhase_HelpButtonImage" })
         {
             GameObject button = EngineHost.CreatePrefab(help, typeof(RectTransform), typeof(TutorialHelpButtonDisp));
@@ -377,6 +401,13 @@ public class TutorialTests
         return step;
     }
 
+    private static TutorialContent.ContentParam Face()
+    {
+        TutorialContent.ContentParam step = Step(TutorialContent.TutorialMode.MateGraphicUpdate);
+        step.mateGraphicState = TutorialMateScreen.MateGraphicState.diff1;
+        return step;
+    }
+
     private static TutorialContent.ContentParam Update(string comment)
     {
         TutorialContent.ContentParam step = Step(TutorialContent.TutorialMode.MateMessageUpdate);
@@ -385,17 +416,19 @@ public class TutorialTests
     }
 
     [Fact]
-    public void TheTutorialReleasePhaseOpensThePointedPanelOfTheFixedBoardAndLeadsToTheBossPhase()
+    public void TheTutorialQuestIsPlayedOnTheFixedBoardAndDiceToItsResult()
     {
         using (GameHarness game = new GameHarness())
         {
             game.SetAnswer("tutorial/start", TutorialQuest.Replace("\"time_limit\":\"120\"", "\"time_limit\":\"30\"").Replace("\"name\":\"Dragon\"", "\"name\":\"Dragon\",\"image1\":\"Boss/b1\",\"image2\":\"Boss/b2\"").Replace("\"bosses\"", "\"image1\":\"Stage/s1\",\"bosses\"") + FullChara(18, 1) + "," + FullChara(30, 2) + "," + FullChara(72, 3) + "," + FullChara(36, 4) + "]}");
-            game.SetAnswer("tutorial/result", "{}");
+            game.SetAnswer("tutorial/result", "{\"rank_up\":0,\"got_rewards\":{\"reward_exp\":\"10\",\"reward_coin\":\"100\",\"reward_ability_stone\":\"1\"}}");
             RegisterControl(NickNameContent, QuestContent, BossContent, GuideContent);
             RegisterGuide();
             RegisterTutorialQuest();
             PlayerPrefs.SetString("uid", "U0001");
             PlayerPrefs.SetInt("Tutorial", 1);
+            PlayerPrefs.SetInt(ConstantValue.Common.KeySkill, ConstantValue.Menu.Option.OFF);
+            PlayerPrefs.SetInt(ConstantValue.Common.KeyEffect, ConstantValue.Menu.Option.OFF);
             game.Boot();
             RegisterQuestScreens();
 
@@ -417,12 +450,63 @@ public class TutorialTests
             Assert.True(game.RunUntil(() => Exists("BossPhase"), 3000));
             Assert.True(game.RunUntil(() => UnityEngine.Object.FindObjectOfType<TutorialHelpButtonDisp>() == null, 10));
             Assert.Equal(1, DataContainer.Instance.dungeonMultiData.TigersEyeCount.Sum());   // the fixed pattern's one tiger's eye, under the pointed panel
+            // The mate comes back once the move to the boss has played out.
+            Assert.True(game.RunUntil(() => Exists("MateScreen")));
+            Assert.Null(UnityEngine.Object.FindObjectOfType<ReleaseToBoss>());
             TapMate(game, "The boss!");
 
             // The boss phase content follows, on the quest the release phase turned into a single quest.
             Assert.True(game.RunUntil(() => Exists("BossPhaseContent") && Exists("MateScreen") && Find("MateScreen").GetComponentInChildren<Text>().text == "Throw the dice"));
             Assert.Equal(2, ClientPrefs.Instance.tutorialProgress);
             Assert.Equal(eQuestType.single, DataContainer.Instance.questData.questType);
+            BossPhase phase = Find("BossPhase").GetComponent<BossPhase>();
+            Assert.False(phase.transform.Find("MenuButton").gameObject.activeSelf);
+            TapMate(game, "Throw the dice");
+
+            // The first throw shows the tutorial's fixed dice: both fives.
+            Assert.True(game.RunUntil(() => MateSays("Throw now") && phase.mainState == BossPhase.BossPhaseMainState.Update && phase.userControls, 1500));
+            BossPhaseTests.Throw(phase);
+            Assert.True(game.RunUntil(() => UnityEngine.Object.FindObjectsOfType<Text>().Any(t => t.name == "DiceMessage" && t.text != "")));
+            Assert.All(UnityEngine.Object.FindObjectsOfType<Text>().Where(t => t.name == "DiceMessage" && t.text != ""), t => Assert.Equal("a5 ", t.text));   // each face's action is named after it
+            Assert.True(game.RunUntil(() => MateSays("Now a skill"), 3000));
+            TapMate(game, "Now a skill");
+
+            // The skill: the hero's icon opens the popup, a skill is chosen (no confirmation, no cut-in: both options off).
+            Assert.True(game.RunUntil(() => MateSays("Tap the hero")));
+            Assert.Equal(0, phase.nextChara);   // the owner of the one tiger's eye, whose first skill it frees
+            CharaLabel.GetCharaLabel(phase.nextChara).OnClickIcon();
+            Assert.True(game.RunUntil(() => MateSays("Tap it") && Exists("SkillOugiPopup")));
+            Assert.Equal(GameObject.FindWithTag("SubPanelRoot").transform, Find("SkillOugiPopup").transform.parent);
+            SkillOugiPopup popup = Find("SkillOugiPopup").GetComponent<SkillOugiPopup>();
+            Button first = popup.transform.Find("Skill0").GetComponent<Button>();
+            Assert.False(popup.transform.Find("Skill1").gameObject.activeSelf);
+            first.onClick.AddListener(() => popup.OnClickSkillOugiButton(0));
+            first.OnPointerClick(new PointerEventData(EventSystem.current));
+            TapMate(game, "Help is here");
+            Assert.True(game.RunUntil(() => UnityEngine.Object.FindObjectOfType<TutorialHelpButtonDisp>() != null));
+
+            // The player throws on until the boss falls; the result comes.
+            DiceShoot shoot = phase.transform.Find("DiceShootTrigger").GetComponent<DiceShoot>();
+            for (int i = 0; i < 40 && game.RunUntil(() => Exists("Result") || shoot.IsDiceEnable && phase.IsPlayerTurn && !phase.isSkillRunning, 3000) && !Exists("Result"); i++)
+            {
+                BossPhaseTests.Throw(phase);
+                EngineHost.RunFrames(2);
+            }
+            Assert.True(game.RunUntil(() => Exists("Result") && !TransitionManager.Instance.IsTransitioning, 3000));
+            Assert.Equal(BossPhase.ePhaseStatus.BossPhaseWon, phase.phaseStatus);
+            GameServer.ReceivedPost post = game.Server.ReceivedPosts.Single(p => p.Path.StartsWith("tutorial/result"));
+            Assert.Equal("1", post.Fields["result"]);
+            Assert.Null(UnityEngine.Object.FindObjectOfType<TutorialHelpButtonDisp>());
+            Assert.Equal(GameObject.FindWithTag("SubPanelRoot").transform, Find("Result").transform.parent);
+            Assert.Equal("100", ((Text)typeof(DispResult).GetField("rewardCoinParam", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic).GetValue(Find("Result").GetComponent<DispResult>())).text);
+            SwitchFriendRequest friend = Find("Result").GetComponent<SwitchFriendRequest>();
+            Assert.Equal(new[] { "SamplePanels/Tutorial/Dummy" }, friend.friendConfirmPath);
+
+            // The result's button leaves it; the tutorial moves on to its next content.
+            friend.SwitchFriendRequestPath();
+            Assert.True(game.RunUntil(() => Exists("GuideContent") && !Exists("Result"), 3000));
+            Assert.Equal(3, ClientPrefs.Instance.tutorialProgress);
+            Assert.Equal(3, PlayerPrefs.GetInt("Tutorial"));
             Assert.Empty(EngineHost.Exceptions);
         }
     }
