@@ -80,8 +80,9 @@ public class MultiTests
             Assert.NotNull(Photon.photonManager);
 
             guest.Send(new JsonObject { ["op"] = "lobby", ["lobby"] = Lobby });
-            Assert.True(Until(() => guest.Last("rooms", m => m["rooms"].AsArray().Any(r => (string)r["name"] == number)) != null));
-            JsonNode listed = guest.Last("rooms").AsObject()["rooms"].AsArray().First(r => (string)r["name"] == number);
+            // The lobby's answer carries its room list.
+            Assert.True(Until(() => guest.Last("lobby", m => m["rooms"].AsArray().Any(r => (string)r["name"] == number)) != null));
+            JsonNode listed = guest.Last("lobby").AsObject()["rooms"].AsArray().First(r => (string)r["name"] == number);
             Assert.Equal("Tester", (string)listed["props"]["userName"]["v"]);
 
             guest.Send(new JsonObject { ["op"] = "join", ["room"] = number, ["name"] = "U0002", ["pprops"] = PhotonTestClient.PlayerProps("Guest") });

@@ -227,6 +227,20 @@ internal class OnlinePeer : IPunPeer
     private static string Str(JsonObject m, string key) { JsonNode n = m[key]; return n == null ? null : n.GetValue<string>(); }
     private static int Int(JsonObject m, string key) { JsonNode n = m[key]; return n == null ? 0 : n.GetValue<int>(); }
 
+    private static void SetRoomList(JsonObject msg)
+    {
+        List<RoomInfo> list = new List<RoomInfo>();
+        foreach (JsonNode n in msg["rooms"].AsArray())
+        {
+            JsonObject r = n.AsObject();
+            RoomInfo info = new RoomInfo { name = Str(r, "name"), playerCount = Int(r, "count"), maxPlayers = (byte)Int(r, "max") };
+            PhotonNetwork.MergeProperties(info.customProperties, DecodeProps(r["props"] as JsonObject));
+            list.Add(info);
+        }
+        PhotonNetwork.roomList = list.ToArray();
+        PhotonNetwork.roomCount = list.Count;
+    }
+
     private void Handle(JsonObject msg)
     {
         Room room = PhotonNetwork.currentRoom;
@@ -237,24 +251,16 @@ internal class OnlinePeer : IPunPeer
                 PunCallbacks.Send("OnConnectedToMaster");
                 break;
             case "lobby":
+                // The answer carries the lobby's room list: both callbacks come in the same frame.
+                SetRoomList(msg);
                 PhotonNetwork.state = ClientState.JoinedLobby;
                 PunCallbacks.Send("OnJoinedLobby");
+                PunCallbacks.Send("OnReceivedRoomListUpdate");
                 break;
             case "rooms":
-                {
-                    List<RoomInfo> list = new List<RoomInfo>();
-                    foreach (JsonNode n in msg["rooms"].AsArray())
-                    {
-                        JsonObject r = n.AsObject();
-                        RoomInfo info = new RoomInfo { name = Str(r, "name"), playerCount = Int(r, "count"), maxPlayers = (byte)Int(r, "max") };
-                        PhotonNetwork.MergeProperties(info.customProperties, DecodeProps(r["props"] as JsonObject));
-                        list.Add(info);
-                    }
-                    PhotonNetwork.roomList = list.ToArray();
-                    PhotonNetwork.roomCount = list.Count;
-                    if (PhotonNetwork.insideLobby) PunCallbacks.Send("OnReceivedRoomListUpdate");
-                    break;
-                }
+                SetRoomList(msg);
+                if (PhotonNetwork.insideLobby) PunCallbacks.Send("OnReceivedRoomListUpdate");
+                break;
             case "joined":
                 {
                     JsonObject r = msg["room"].AsObject();

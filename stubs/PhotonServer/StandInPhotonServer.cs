@@ -10,7 +10,7 @@
 // rpc {view, method, target, to, args}; inst {prefab, pos, rot, group, ids, data, scene};
 // destroy {view}; props {actor (0: the room), set}; flags {open, visible}; kick {actor};
 // friends {ids}; time.
-// Server -> client ("ev"): connected; lobby; rooms {rooms:[{name, count, max, open, props}]};
+// Server -> client ("ev"): connected; lobby {rooms}; rooms {rooms:[{name, count, max, open, props}]};
 // joined {created, actor, master, room {name, max, open, visible, props}, players:[{actor, name,
 // props}]} followed by the room's cached events; fail {op, code, msg}; left; enter {player};
 // leave {actor, master}; rpc {sender, view, method, args}; inst {sender, ...}; destroy {sender, view};
@@ -157,8 +157,10 @@ namespace PhotonServer
                     break;
                 case "lobby":
                     c.lobby = Str(msg, "lobby") ?? "";
-                    Send(c, Ev("lobby"));
-                    Send(c, RoomList(c.lobby));
+                    // The lobby's room list comes with the answer, as Photon delivers both in one dispatch.
+                    JsonObject joinedLobby = RoomList(c.lobby);
+                    joinedLobby["ev"] = "lobby";
+                    Send(c, joinedLobby);
                     break;
                 case "create": Create(c, msg); break;
                 case "join":
