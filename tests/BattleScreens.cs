@@ -308,7 +308,7 @@ internal static class ReleaseScreen
         foreach (string field in new[] { "timerBGLeft", "timerBGRight", "timerImageLeft", "timerImageRight" })
             EngineHost.SetField(timer.GetComponent<CountDownTimer>(), field, Child(timer, field, typeof(Image)).GetComponent<Image>());
         EngineHost.RegisterAsset("Prefabs/ReleasePhase/CountDownTimer", timer);
-        EngineHost.RegisterAsset("Prefabs/ReleasePhaseStartCount", EngineHost.CreatePrefab("ReleasePhaseStartCount", typeof(PhotonView)));
+        EngineHost.RegisterAsset("Prefabs/ReleasePhaseStartCount", EngineHost.CreatePrefab("ReleasePhaseStartCount", typeof(PhotonView), typeof(ReleasePhaseStartCount)));
         GameObject homing = EngineHost.CreatePrefab("TigersEyeHomingEffectStarter", typeof(HomingStarter));
         GameObject effect = EngineHost.CreatePrefab("TigersEyeHomingEffect", typeof(HomingEffect));
         EngineHost.SetField(effect.GetComponent<HomingEffect>(), "mainEffect", Child(effect, "Main"));
@@ -316,6 +316,12 @@ internal static class ReleaseScreen
         EngineHost.RegisterAsset("ReleasePhase/Prefabs/TigersEyeHomingEffect", effect);
         EngineHost.RegisterAsset("ReleasePhase/Prefabs/TigersEyeHomingEffectStarter", homing);
         EngineHost.RegisterAsset(Dungeon + "ReleasePhase/ReleaseToBoss", EngineHost.CreatePrefab("ReleaseToBoss", typeof(ReleaseToBoss)));
+    }
+
+    /// <summary>The event at the end of the start count's clip.</summary>
+    public static void EndStartCount()
+    {
+        UnityEngine.Object.FindObjectOfType<ReleasePhaseStartCount>().CountEndEvent();
     }
 
     /// <summary>The release phase screen as its prefab holds it, under the panel root (inactive).</summary>

@@ -206,7 +206,14 @@ public class ReleasePhaseTests
             ReleasePhasePhoton board = UnityEngine.Object.FindObjectOfType<ReleasePhasePhoton>();
             Assert.Equal(49, board.panelArray.Cast<GameObject>().Count(p => p != null));
 
-            controller.StartCountEnd();                             // the start count's end, as its animation calls it
+            // The timer waits for the start count; the event at the end of its clip starts it.
+            CountDownTimer timer = UnityEngine.Object.FindObjectOfType<CountDownTimer>();
+            float limit = timer.MasterTime;
+            EngineHost.RunSeconds(1.5f);
+            Assert.Equal(limit, timer.MasterTime);
+            ReleaseScreen.EndStartCount();
+            EngineHost.RunSeconds(1.5f);
+            Assert.InRange(timer.MasterTime, 1f, limit - 1f);
             // A fixed layout: one mine in the corner, tiger's eyes along the far row.
             bool[] bombs = new bool[81];
             bombs[1 * 9 + 1] = true;
@@ -218,6 +225,7 @@ public class ReleasePhaseTests
             Assert.True(game.RunUntil(() => UnityEngine.Object.FindObjectsOfType<Transform>().Any(t => t.name.StartsWith("BossPhase"))));
 
             Assert.Null(UnityEngine.Object.FindObjectOfType<ReleasePhasePhoton>());
+            Assert.Null(UnityEngine.Object.FindObjectOfType<ReleasePhaseStartCount>());
             Assert.Equal(8, DataContainer.Instance.dungeonMultiData.TigersEyeCount.Sum());
             Assert.True(DataContainer.Instance.questData.questResultParam.allTigersEysFlag);
             Assert.False(DataContainer.Instance.questData.questResultParam.perfectFlag);

@@ -397,7 +397,7 @@ public class MultiTests
             ReleasePhasePhoton board = UnityEngine.Object.FindObjectOfType<ReleasePhasePhoton>();
             CountDownTimer timer = UnityEngine.Object.FindObjectOfType<CountDownTimer>();
 
-            controller.StartCountEnd();                             // the start count's end, as its animation calls it
+            ReleaseScreen.EndStartCount();
             Assert.True(Until(() => LastRpc(guest, "PhotonStartCountEnd") != null && LastRpc(guest, "UpdateCountTime") != null));
             guest.Rpc(timerView, "UpdateMasterCountTime", "MasterClient", PhotonTestClient.Float(20f));
             Assert.True(Until(() => LastRpc(guest, "UpdateCountTime", a => (float)a[0]["v"] <= 20f) != null));
@@ -426,7 +426,7 @@ public class MultiTests
         controller.gameObject.SetActive(true);
         guest.Rpc(ManagerView, "PhotonMoveCompReleasePhase", "MasterClient", PhotonTestClient.Int(2), PhotonTestClient.Bool(false));
         Assert.True(Until(() => controller.InitState == ReleasePhaseController.releasePhaseInitState.done && LastRpc(guest, "PhotonUpdateQuestCode") != null));
-        controller.StartCountEnd();                                 // the start count's end, as its animation calls it
+        ReleaseScreen.EndStartCount();
         Assert.True(Until(() => LastRpc(guest, "PhotonStartCountEnd") != null));
         return controller;
     }

@@ -438,7 +438,6 @@ public class TutorialTests
             Find("ReleasePhaseDescription2").GetComponent<TutorialMateScreen>().OnClickDownMessage();
             Find("ReleasePhaseDescription2").GetComponent<TutorialMateScreen>().OnClickUpMessage();
             Assert.True(game.RunUntil(() => Exists("MateScreen") && Find("MateScreen").GetComponentInChildren<Text>().text == "Open this panel"));
-            UnityEngine.Object.FindObjectOfType<ReleasePhaseController>().StartCountEnd();   // the end of its start count, as its animation calls it
             ReleasePhasePhoton board = UnityEngine.Object.FindObjectOfType<ReleasePhasePhoton>();
             HedgehogTeam.EasyTouch.EasyTouch.RaiseTouchStart(new HedgehogTeam.EasyTouch.Gesture { pickedObject = board.panelArray[4, 3] });
             Assert.True(game.RunUntil(() => Exists("MateScreen") && Find("MateScreen").GetComponentInChildren<Text>().text == "Well done"));
