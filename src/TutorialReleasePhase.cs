@@ -10,7 +10,7 @@ using HedgehogTeam.EasyTouch;
 public class TutorialReleasePhase : MonoBehaviour
 {
   // 残り時間用タイマーの位置
-  private const string timerPath = "Header/CountDownTimer";
+  private const string timerPath = "CountDownTimer(Clone)";
 
   // 丸印スプライト
   private const string fingerIconSprite = "SamplePanels/Tutorial/TutorialFingerIconSprite";

@@ -425,6 +425,7 @@ public class TutorialTests
             RegisterControl(NickNameContent, QuestContent, BossContent, GuideContent);
             RegisterGuide();
             RegisterTutorialQuest();
+            RegisterHelp("SamplePanels/Tutorial/ReleasePhase/Tutorial_ReleasePhase_Help", 1, true);
             PlayerPrefs.SetString("uid", "U0001");
             PlayerPrefs.SetInt("Tutorial", 1);
             PlayerPrefs.SetInt(ConstantValue.Common.KeySkill, ConstantValue.Menu.Option.OFF);
@@ -445,6 +446,17 @@ public class TutorialTests
             TapMate(game, "Well done");
             TapMate(game, "Help is here");
             TapMate(game, "Use it");
+            // The help button stops the count until its page is closed.
+            DrataniaButton help = Find("HelpButton").GetComponent<DrataniaButton>();
+            Assert.True(game.RunUntil(() => help.interactable));
+            help.OnPointerClick(new PointerEventData(EventSystem.current));
+            GameObject page = ShownPage(game, 0);
+            CountDownTimer timer = UnityEngine.Object.FindObjectOfType<CountDownTimer>();
+            float left = timer.MasterTime;
+            EngineHost.RunSeconds(2f);
+            Assert.Equal(left, timer.MasterTime);
+            Click(page.transform.Find("CloseButton").gameObject, page.GetComponent<TutorialHelpModalScreen>().OnClickCloseModal);
+            Assert.True(game.RunUntil(() => Help() == null));
             // The player plays on until the time is up; the boss phase comes and the help button goes.
             Assert.True(game.RunUntil(() => Exists("BossPhase"), 3000));
             Assert.True(game.RunUntil(() => UnityEngine.Object.FindObjectOfType<TutorialHelpButtonDisp>() == null, 10));
@@ -581,7 +593,7 @@ public class TutorialTests
     /// A guide prefab: TutorialHelpContent waiting for TutorialGuide to start it, and its pages
     /// (hidden until shown), each a TutorialHelpModalScreen; the last page has the close button.
     /// </summary>
-    private static void RegisterHelp(string path, int pages)
+    private static void RegisterHelp(string path, int pages, bool autoStart = false)
     {
         GameObject guide = EngineHost.CreatePrefab(System.IO.Path.GetFileName(path), typeof(RectTransform), typeof(TutorialHelpContent));
         GameObject[] list = new GameObject[pages];
@@ -596,7 +608,7 @@ public class TutorialTests
         }
         EngineHost.CreateUIObject("CloseButton", list[pages - 1].transform).AddComponent<Button>();
         EngineHost.SetField(guide.GetComponent<TutorialHelpContent>(), "pageList", list);
-        EngineHost.SetField(guide.GetComponent<TutorialHelpContent>(), "isAutoStart", false);
+        EngineHost.SetField(guide.GetComponent<TutorialHelpContent>(), "isAutoStart", autoStart);
         EngineHost.RegisterAsset(path, guide);
     }
 
