@@ -77,6 +77,12 @@ public static class CharaScreens
         EngineHost.SetField(scroll, "bottomSpaceElement", bottom);
     }
 
+    /// <summary>The points of a status chart (its mesh's vertices after the centre), to a tenth.</summary>
+    public static (double, double)[] ChartPoints(MeshFilter chart)
+    {
+        return chart.mesh.vertices.Skip(1).Select(v => (Math.Round(v.x, 1), Math.Round(v.y, 1))).ToArray();
+    }
+
     /// <summary>Registers a prefab at path with the given components, their UI fields filled.</summary>
     public static GameObject Prefab(string path, params Type[] components)
     {

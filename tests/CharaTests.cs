@@ -696,8 +696,11 @@ public class CharaTests
         using (GameHarness game = new GameHarness())
         {
             BootToHome(game);
-            game.SetAnswer("user/characters/all", CharaData.CharaList(CharaData.Chara(3, 5, 2, 1, "2020-01-01")));
-            game.SetAnswer("user/characters/get", "{\"user_character\":" + CharaData.UserChara(3, 7, 1).Replace("\"description\"", "\"skills\":[{\"id\":\"1\",\"name\":\"Guard\",\"description\":\"\",\"secret_flag\":\"0\",\"learned_flag\":\"1\"}],\"description\"") + "}");
+            // The chart's limits are 30000 hit points and 7500 of the others: half, full, half, none, full.
+            const string stats = "\"hitpoint\":\"100\",\"attack\":\"20\",\"defense\":\"10\",\"heal\":\"5\",\"agility\":\"7\"";
+            const string chart = "\"hitpoint\":\"15000\",\"attack\":\"7500\",\"defense\":\"3750\",\"heal\":\"0\",\"agility\":\"7500\"";
+            game.SetAnswer("user/characters/all", CharaData.CharaList(CharaData.Chara(3, 5, 2, 1, "2020-01-01")).Replace(stats, chart));
+            game.SetAnswer("user/characters/get", "{\"user_character\":" + CharaData.UserChara(3, 7, 1).Replace(stats, chart).Replace("\"description\"", "\"skills\":[{\"id\":\"1\",\"name\":\"Guard\",\"description\":\"\",\"secret_flag\":\"0\",\"learned_flag\":\"1\"}],\"description\"") + "}");
             CharaListPrefabs();
             ListCharaBase cellPrefab = ((GameObject)Resources.Load("SamplePanels/Main/Party/Window/CharaBase")).GetComponent<ListCharaBase>();
             cellPrefab.GetComponent<TransitionButton>().PathList = new System.Collections.Generic.List<string> { "", "" };
@@ -714,11 +717,14 @@ public class CharaTests
 
             Cell(3).CharaBaseAction();
 
-            Assert.True(game.RunUntil(() => Object.FindObjectOfType<CharacterStatusDisp>() != null && Object.FindObjectOfType<UseStatusChart>() != null
-                && Field(Object.FindObjectOfType<UseStatusChart>(), "statusValues") != null && !TransitionManager.Instance.IsTransitioning));
+            Assert.True(game.RunUntil(() => Object.FindObjectOfType<MeshFilter>() != null && !TransitionManager.Instance.IsTransitioning));
             CharacterStatusDisp status = Object.FindObjectOfType<CharacterStatusDisp>();
             Assert.Equal(new[] { "Chara3", "Lv.7", "Knight", "Guard" }, new[] { Text(status, "characterNameText"), Text(status, "characterLevelText"), Text(status, "jobNameText"), Text(status, "skill1NameText") });
-            Assert.Equal(new[] { 100, 20, 10, 5, 7 }, (int[])Field(status.GetComponent<UseStatusChart>(), "statusValues"));
+            // The chart sits at the place of the screen's chart object, just before it; its points go clockwise from the top.
+            GameObject place = (GameObject)Field(status, "statusChartObject");
+            MeshFilter drawn = Object.FindObjectOfType<MeshFilter>();
+            Assert.Equal((place.transform.parent, place.transform.localPosition + new Vector3(0, 0, -1)), (drawn.transform.parent, drawn.transform.localPosition));
+            Assert.Equal(new[] { (0d, 90d), (171.2, 55.6), (52.9, -72.8), (0d, 0d), (-171.2, 55.6) }, ChartPoints(drawn));
             Assert.True(((GameObject)Field(status, "lockStateObject")).GetComponent<Toggle>().isOn);
             Assert.Equal(eTransitionSource.ListWindow, TransitionSource.Instance.GetTransitionSource(eTransitionSource.CharaStatus));
             Assert.Empty(EngineHost.Exceptions);

@@ -15,7 +15,7 @@ public class GachaTests
     private static string Drawn(string name, int level)
     {
         return "{\"id\":\"90" + level + "\",\"character_id\":\"7\",\"character_name\":\"" + name + "\",\"description\":\"desc\",\"image1\":\"C/7a\",\"image2\":\"C/7b\",\"image3\":\"\",\"image4\":\"\",\"image5\":\"\"," +
-            "\"job_id\":\"1\",\"job_name\":\"Knight\",\"job_image1\":\"Job/1\",\"hitpoint\":\"10\",\"attack\":\"5\",\"defense\":\"4\",\"heal\":\"3\",\"agility\":\"2\",\"potential_level_id\":\"" + level + "\"," +
+            "\"job_id\":\"1\",\"job_name\":\"Knight\",\"job_image1\":\"Job/1\",\"hitpoint\":\"30000\",\"attack\":\"1500\",\"defense\":\"7500\",\"heal\":\"3750\",\"agility\":\"0\",\"potential_level_id\":\"" + level + "\"," +
             "\"user_dice_id\":\"3\",\"dice_count\":\"1\",\"is_new\":true,\"is_first\":false,\"sound4\":\"VOICE/aria\",\"character_voice\":\"Voice Actor\"}";
     }
 
@@ -74,17 +74,26 @@ public class GachaTests
             Assert.Equal(new[] { "YOUR_ADJUST_EVENT_TOKEN_ONE" }, Adjust.trackedEvents.Select(e => e.eventToken));
             Assert.Equal(1, DataContainer.Instance.gachaTransitionData.gachaType);
 
-            // The result screen of the drawn character.
-            DataContainer.Instance.gachaTransitionData.charaDispIndex = 0;
-            GameObject result = EngineHost.CreateUIObject("CharacterStatus");
-            result.SetActive(false);
-            GachaCharacterDisp disp = result.AddComponent<GachaCharacterDisp>();
-            Fill(disp);
-            EngineHost.SetField(disp, "statusChart", Child(result, "Chart", typeof(UseStatusChart)).GetComponent<UseStatusChart>());
-            result.SetActive(true);
-            EngineHost.RunFrames(2);
+            // The drawn character's card in the result list opens its detail, with the status chart.
+            const string detail = "SamplePanels/Main/Gacha/Popup/CharacterStatus";
+            Prefab(detail, root =>
+            {
+                EngineHost.SetField(root.GetComponent<GachaCharacterDisp>(), "statusChart", root.GetComponent<UseStatusChart>());
+                Child(Child(Child(root, "CharacterData"), "CharacterStatus"), "Abillity");
+            }, typeof(GachaCharacterDisp), typeof(UseStatusChart));
+            GameObject card = Child(GameObject.Find("GachaPerformance"), "Character:0", typeof(OnTouchCharacter));
+            Route(card, TransitionMode.OpenPopup, detail);
+            GameObject button = Child(card, "Button", typeof(Button));
+            button.GetComponent<Button>().onClick.AddListener(card.GetComponent<OnTouchCharacter>().OnTouch);
+            Settle(game);
+            Click(button);
+            Assert.True(game.RunUntil(() => Object.FindObjectOfType<MeshFilter>() != null));
+            GachaCharacterDisp disp = Object.FindObjectOfType<GachaCharacterDisp>();
             Assert.Equal("Aria", ((Text)Field(disp, "characterName")).text);
             Assert.Equal("CV: Voice Actor", ((Text)Field(disp, "characterVoiceText")).text);
+            MeshFilter chart = Object.FindObjectOfType<MeshFilter>();
+            Assert.Equal((disp.transform.Find("CharacterData/CharacterStatus"), new Vector3(0, 0, -1)), (chart.transform.parent, chart.transform.localPosition));
+            Assert.Equal(new[] { (0d, 180d), (34.2, 11.1), (105.8, -145.6), (-52.9, -72.8), (0d, 0d) }, CharaScreens.ChartPoints(chart));
             Assert.Empty(EngineHost.Exceptions);
         }
     }

@@ -1,8 +1,9 @@
-// Stand-in for the Unity engine (Renderer, SpriteRenderer, MeshRenderer, Mesh, ParticleSystem,
-// Camera, Collider2D, Gizmos, LayerMask): nothing is drawn, emitted or collided. Renderers keep
-// what they are told; a particle system plays (on Play, or when first seen active as Unity's "play
-// on awake" does) for its duration, 1 s for a placeholder; the camera maps screen to world as the
-// identity and world to viewport by the screen size.
+// Stand-in for the Unity engine (Renderer, SpriteRenderer, MeshRenderer, Mesh, MeshFilter,
+// ParticleSystem, Camera, Collider2D, Gizmos, LayerMask): nothing is drawn, emitted or collided.
+// Renderers, meshes and mesh filters keep what they are told; a particle system plays (on Play,
+// or when first seen active as Unity's "play on awake" does) for its duration, 1 s for a
+// placeholder; the camera maps screen to world as the identity and world to viewport by the
+// screen size.
 using System;
 
 namespace UnityEngine
@@ -42,7 +43,20 @@ namespace UnityEngine
 
     public class MeshRenderer : Renderer { }
 
-    public class Mesh : Object { }
+    public class Mesh : Object
+    {
+        private Vector3[] vertexArray = new Vector3[0];
+        private int[] triangleArray = new int[0];
+
+        /// <summary>A copy of the vertices in and out, as Unity gives.</summary>
+        public Vector3[] vertices { get { return (Vector3[])vertexArray.Clone(); } set { vertexArray = (Vector3[])value.Clone(); } }
+        public int[] triangles { get { return (int[])triangleArray.Clone(); } set { triangleArray = (int[])value.Clone(); } }
+    }
+
+    public class MeshFilter : Component
+    {
+        public Mesh mesh { get; set; }
+    }
 
     public class Collider2D : Behaviour { }
 
