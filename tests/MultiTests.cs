@@ -2,6 +2,7 @@ using System;
 using System.Linq;
 using System.Text.Json.Nodes;
 using PhotonServer;
+using UnityEditor.Events;
 using UnityEngine;
 using UnityEngine.UI;
 using Xunit;
@@ -471,11 +472,11 @@ public class MultiTests
         photon.Stop();
     }
 
-    /// <summary>The master losing the room in the boss phase: with the release phase's salvage role it takes all heroes and goes on offline; without it, it is sent out.</summary>
+    /// <summary>The master losing the room in the boss phase: with the release phase's salvage role it takes all heroes and throws on offline; without it, it is sent out.</summary>
     [Theory]
     [InlineData(true, "MasterDropToSinglePopup")]
     [InlineData(false, "PhotonDisconnectPopup")]
-    public void MasterLosingTheRoomInTheBossPhaseGoesOnAsSingleOnlyWithTheSalvageRole(bool salvage, string popup)
+    public void MasterLosingTheRoomInTheBossPhaseThrowsOnOfflineOnlyWithTheSalvageRole(bool salvage, string popup)
     {
         StandInPhotonServer photon = new StandInPhotonServer(0);
         photon.Start();
@@ -483,7 +484,16 @@ public class MultiTests
         using (PhotonTestClient guest = new PhotonTestClient(photon.Address, "U0002"))
         {
             foreach (string name in new[] { "MasterDropToSinglePopup", "PhotonDisconnectPopup" })
-                EngineHost.RegisterAsset("Photon/" + name, EngineHost.CreatePrefab(name, typeof(RectTransform)));
+            {
+                // Each popup's close button, its onClick wired in the inspector to the popup's closing transition.
+                GameObject prefab = EngineHost.CreatePrefab(name, typeof(RectTransform));
+                GameObject close = EngineHost.CreateUIObject("Close", prefab.transform);
+                TransitionButton closing = close.AddComponent<TransitionButton>();
+                closing.TransitionMode = TransitionMode.ClosePopup;
+                closing.ClosePopup = prefab;
+                UnityEventTools.AddPersistentListener(close.AddComponent<Button>().onClick, closing.DoTransition);
+                EngineHost.RegisterAsset("Photon/" + name, prefab);
+            }
             DataContainer.Instance.questData.questType = eQuestType.multi;
             DataContainer.Instance.questData.stageId = 2;
             BossPhase phase = StartMultiBossPhase(game, guest, Battle.QuestStartJson);
@@ -493,8 +503,19 @@ public class MultiTests
             photon.Stop();
             Assert.True(Until(() => UnityEngine.Object.FindObjectsOfType<Transform>().Any(t => t.name.StartsWith(popup))));
             Assert.Equal(salvage, DataContainer.Instance.questData.questType == eQuestType.single && PhotonNetwork.offlineMode);
-            if (salvage) Assert.True(Until(() => phase.bossPhoton != null && phase.bossPhoton != before));
-            if (salvage) Assert.All(phase.GetComponent<BattleControl>().charaStatuses, c => Assert.Equal(phase.userPId, c.userPId));
+            if (salvage)
+            {
+                Assert.True(Until(() => phase.bossPhoton != null && phase.bossPhoton != before));
+                Assert.All(phase.GetComponent<BattleControl>().charaStatuses, c => Assert.Equal(phase.userPId, c.userPId));
+                // The master closes the popup and throws alone, offline: the boss takes the hit.
+                Transform shown = UnityEngine.Object.FindObjectsOfType<Transform>().First(t => t.name.StartsWith(popup));
+                Assert.True(Until(() => !TransitionManager.Instance.IsTransitioning));
+                shown.Find("Close").GetComponent<Button>().OnPointerClick(new UnityEngine.EventSystems.PointerEventData(UnityEngine.EventSystems.EventSystem.current));
+                Assert.True(Until(() => shown == null));
+                phase.SetForceDiceNumberDebug(new[] { 1, 1 });
+                BossPhaseTests.Throw(phase);
+                Assert.True(Until(() => phase.GetComponent<BattleControl>().GetUnitCurrentHp(Battle.Boss) < 500));
+            }
             Assert.Empty(EngineHost.Exceptions);
         }
         photon.Stop();

@@ -124,12 +124,13 @@ public class ShopTests
             Assert.Equal("3", Post(game, "users/age_type/U0001").Fields["at"]);
             Assert.Equal(ConstantValue.Shop.BuyLimitType.Under16, DataContainer.Instance.shopData.buyLimitType);
             Settle(game);
-            GameObject.Find("PurchaseConfirmationPopup").GetComponent<PurchaseConfirmation>().OnclickExecuteButton();
+            Click(GameObject.Find("PurchaseConfirmationPopup").transform.Find("ExecuteButton").gameObject);
             Settle(game);
             EngineHost.RunFrames(10);
 
-            // The store stand-in never initialised, so nothing was bought and no receipt was posted.
+            // The store declined the payment: the loading overlay is gone, nothing was bought and no receipt was posted.
             Assert.False(Exists("PurchaseConfirmationPopup"));
+            Assert.False(GameObject.FindWithTag("LoadingPanel").GetComponent<LoadingPanelController>().IsLoading);
             Assert.Equal(0, DataContainer.Instance.shopData.selectSapphireNum);
             Assert.False(shop.isConnecting);
             Assert.Empty(TestStore.CompletedPurchases);

@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using TMPro;
+using UnityEditor.Events;
 using UnityEngine;
 using UnityEngine.EventSystems;
 using UnityEngine.UI;
@@ -563,20 +564,28 @@ public class UiTests
     }
 
     [Fact]
-    public void CommonPopupIsBuiltFromItsParametersAndItsCloseButtonClosesIt()
+    public void CommonPopupIsBuiltFromItsParametersItsActionButtonRunsItsActionAndItsBareButtonClosesIt()
     {
         using (GameHarness game = new GameHarness())
         {
             BootToHome(game);
             RegisterCommonPopup();
+            RegisterPopup(PopupPath);
+            // As the inspector wires them: the second button's action opens the sample popup, and a
+            // button of the scene opens common popup 0.
+            GameObject root = GameObject.FindWithTag("PanelRoot");
+            CommonButtonParam action = ButtonParam("", 300);
+            UnityEventTools.AddPersistentListener(action.unityEvent, Transition(Child(root, "Retry"), TransitionMode.OpenPopup, PopupPath).DoTransition);
             CommonPopupController controller = PopupController(new CommonPopupParam
             {
                 message = "Retry?",
                 marginTop = 30,
-                commonButtonParam = new[] { ButtonParam("", 0), ButtonParam("OK", 300) },
+                commonButtonParam = new[] { ButtonParam("", 0), action },
             });
+            GameObject open = Child(root, "Open", typeof(Button));
+            UnityEventTools.AddIntPersistentListener(open.GetComponent<Button>().onClick, controller.OpenCommonPopup, 0);
 
-            controller.OpenCommonPopup(0);
+            Click(open);
             Assert.True(game.RunUntil(() => !TransitionManager.Instance.IsTransitioning));
 
             GameObject popup = Find("CommonBasePopup");
@@ -584,8 +593,12 @@ public class UiTests
             Assert.Equal(850f, popup.transform.Find("window").GetComponent<RectTransform>().sizeDelta.x);
             Assert.Equal(30f, popup.transform.Find("marginTop").GetComponent<LayoutElement>().preferredHeight);
             CommonButton[] buttons = popup.GetComponentsInChildren<CommonButton>();
-            Assert.Equal(new[] { "閉じる", "OK" }, buttons.Select(b => b.transform.Find("text").GetComponent<Text>().text));
+            Assert.Equal(new[] { "閉じる", "未設定" }, buttons.Select(b => b.transform.Find("text").GetComponent<Text>().text));
             Assert.Equal(new Vector2(240, 120), buttons[0].GetComponent<RectTransform>().sizeDelta);
+
+            Click(buttons[1].transform.Find("Button").gameObject);
+            Assert.True(game.RunUntil(() => Find("SamplePopup") != null && !TransitionManager.Instance.IsTransitioning));
+            Assert.NotNull(Find("CommonBasePopup"));
 
             Click(buttons[0].transform.Find("Button").gameObject);
             Assert.True(game.RunUntil(() => TransitionManager.Instance.CloseNotification && Find("CommonBasePopup") == null));

@@ -102,7 +102,7 @@ internal class OnlinePeer : IPunPeer
         if (tcp == null) return;
         Close();
         if (PhotonNetwork.inRoom) PhotonNetwork.LeftRoom(ClientState.PeerCreated);
-        PhotonNetwork.state = ClientState.PeerCreated;
+        else PhotonNetwork.state = ClientState.PeerCreated;
         PunCallbacks.Send("OnDisconnectedFromPhoton");
     }
 
@@ -381,8 +381,9 @@ internal class OnlinePeer : IPunPeer
                 if (tcp == null || Int(msg, "tcp") != tcp.GetHashCode()) break;
                 Close();
                 leaving = false;
+                // OnLeftRoom may switch to offline mode, which sets the state of its own.
                 if (PhotonNetwork.inRoom) PhotonNetwork.LeftRoom(ClientState.PeerCreated);
-                PhotonNetwork.state = ClientState.PeerCreated;
+                else PhotonNetwork.state = ClientState.PeerCreated;
                 PunCallbacks.Send("OnDisconnectedFromPhoton");
                 break;
         }

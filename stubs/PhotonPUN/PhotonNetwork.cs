@@ -81,7 +81,8 @@ public static class PhotonNetwork
         ExitGames.Client.Photon.PhotonPeer.customTypes.Clear();
     }
 
-    public static bool connected { get { return state != ClientState.PeerCreated; } }
+    /// <summary>True in offline mode, as PUN's is.</summary>
+    public static bool connected { get { return isOfflineMode || state != ClientState.PeerCreated; } }
     public static ConnectionState connectionState { get { return connected ? ConnectionState.Connected : ConnectionState.Disconnected; } }
     public static ClientState connectionStateDetailed { get { return state; } }
     public static bool inRoom { get { return currentRoom != null; } }

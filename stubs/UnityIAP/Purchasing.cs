@@ -1,8 +1,8 @@
 // Stand-in for Unity IAP (UnityEngine.Purchasing): the store as the game's Purchaser uses it.
-// It is a billing stand-in and answers UNPAID: UnityPurchasing.Initialize reports
-// OnInitializeFailed(InitializationFailureReason.PurchasingUnavailable), and InitiatePurchase on a
-// controller reports OnPurchaseFailed(product, PurchaseFailureReason.PurchasingUnavailable).
-// Only a test's own call to TestStore.AllowPurchases(true) makes it succeed (see TestStore.cs).
+// It is a billing stand-in and answers UNPAID: UnityPurchasing.Initialize reports OnInitialized
+// with the added products, and InitiatePurchase on its controller reports
+// OnPurchaseFailed(product, PurchaseFailureReason.PaymentDeclined). Only a test's own call to
+// TestStore.AllowPurchases(true) makes a purchase succeed (see TestStore.cs).
 // Every answer to the listener is delivered on the NEXT frame, as the real store answers
 // asynchronously: a hidden object "IAPUtil" (kept across scene loads) holds the queued answers and
 // delivers them from its Update once a later frame has begun.
@@ -17,7 +17,7 @@ namespace UnityEngine.Purchasing
 
     public enum PurchaseProcessingResult { Complete, Pending }
 
-    public enum PurchaseFailureReason { PurchasingUnavailable }
+    public enum PurchaseFailureReason { ProductUnavailable, PaymentDeclined }
 
     public enum InitializationFailureReason { PurchasingUnavailable }
 
@@ -116,29 +116,20 @@ namespace UnityEngine.Purchasing
 
     public static class UnityPurchasing
     {
-        /// <summary>
-        /// Answers on the next frame: OnInitializeFailed(PurchasingUnavailable), unless a test has
-        /// called TestStore.AllowPurchases(true), in which case OnInitialized with every added product
-        /// available.
-        /// </summary>
+        /// <summary>Answers on the next frame: OnInitialized with every added product available.</summary>
         public static void Initialize(IStoreListener listener, ConfigurationBuilder builder)
         {
             if (listener == null) throw new ArgumentNullException("listener");
             List<ProductDefinition> definitions = builder.products.ToList();
             StoreAnswers.Queue(() =>
             {
-                if (!TestStore.purchasesAllowed)
-                {
-                    listener.OnInitializeFailed(InitializationFailureReason.PurchasingUnavailable);
-                    return;
-                }
                 TestStoreController controller = new TestStoreController(listener, definitions);
                 listener.OnInitialized(controller, controller);
             });
         }
     }
 
-    /// <summary>The controller a test store hands out once a test has allowed purchases.</summary>
+    /// <summary>The store's controller: it declines every payment unless a test has allowed purchases.</summary>
     internal class TestStoreController : IStoreController, IExtensionProvider, IAppleExtensions
     {
         private readonly IStoreListener listener;
@@ -154,17 +145,23 @@ namespace UnityEngine.Purchasing
         public ProductCollection products { get; private set; }
 
         /// <summary>
-        /// Next frame: OnPurchaseFailed(PurchasingUnavailable) when purchases are not allowed (any
-        /// more); otherwise the product gets TestStore.Receipt and ProcessPurchase is called. A
-        /// Pending answer keeps the purchase pending until ConfirmPendingPurchase.
+        /// Next frame: OnPurchaseFailed(ProductUnavailable) for a product not of this store,
+        /// OnPurchaseFailed(PaymentDeclined) when purchases are not allowed; otherwise the product
+        /// gets TestStore.Receipt and ProcessPurchase is called. A Pending answer keeps the purchase
+        /// pending until ConfirmPendingPurchase.
         /// </summary>
         public void InitiatePurchase(Product product, string payload)
         {
             StoreAnswers.Queue(() =>
             {
-                if (!TestStore.purchasesAllowed || product == null || !list.Contains(product))
+                if (product == null || !list.Contains(product))
                 {
-                    listener.OnPurchaseFailed(product, PurchaseFailureReason.PurchasingUnavailable);
+                    listener.OnPurchaseFailed(product, PurchaseFailureReason.ProductUnavailable);
+                    return;
+                }
+                if (!TestStore.purchasesAllowed)
+                {
+                    listener.OnPurchaseFailed(product, PurchaseFailureReason.PaymentDeclined);
                     return;
                 }
                 // Pending from the start, so a confirmation made inside ProcessPurchase counts.

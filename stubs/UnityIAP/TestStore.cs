@@ -15,9 +15,9 @@ namespace UnityEngine.Purchasing
         internal static readonly List<string> completed = new List<string>();
 
         /// <summary>
-        /// FOR TESTS ONLY. true: Initialize succeeds and InitiatePurchase calls ProcessPurchase with
-        /// the product carrying Receipt. false (the start state): both report failure. Either call
-        /// forgets the purchases recorded so far.
+        /// FOR TESTS ONLY. true: InitiatePurchase calls ProcessPurchase with the product carrying
+        /// Receipt. false (the start state): it reports the payment declined. Either call forgets the
+        /// purchases recorded so far.
         /// </summary>
         public static void AllowPurchases(bool allow)
         {
