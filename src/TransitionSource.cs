@@ -26,8 +26,6 @@ public class TransitionSource : SingletonMonoBehaviour<TransitionSource>
 		public List<string> pathList;
 	}
 
-	private const string FooterPath = "SamplePanels/Main/Footer";
-	private const string HeaderPath = "SamplePanels/Main/Header";
 	private const string DungeonPrefabPath = "SamplePanels/Main/Quest/DungeonPrefab/";
 
 	[SerializeField]
@@ -77,15 +75,6 @@ public class TransitionSource : SingletonMonoBehaviour<TransitionSource>
 			return;
 		}
 		DontDestroyOnLoad(gameObject);
-
-		if (sourcePathList == null)
-		{
-			sourcePathList = new List<SourcePath>();
-		}
-		// The two quest tops are needed by the quest back buttons even when the Inspector does not
-		// list them: footer, header and the quest top window, whose entry QuestTransition rewrites.
-		AddDefaultPathList(eTransitionSource.Quest, "SamplePanels/Main/Quest/Window/Quest");
-		AddDefaultPathList(eTransitionSource.MultiQuest, "SamplePanels/Main/Quest/MultiQuest/Window/MultiQuest");
 	}
 
 	/// <summary>
@@ -138,13 +127,14 @@ public class TransitionSource : SingletonMonoBehaviour<TransitionSource>
 	}
 
 	/// <summary>
-	/// Points the quest top of the current quest type (single or multi) at the world screen worldNum
-	/// of map mapNum. Called by the world screen when it opens.
+	/// Records the world screen worldNum of map mapNum as WorldPath and points the quest top of the
+	/// current quest type (single or multi) at it. Called by the world screen when it opens.
 	/// </summary>
 	public void QuestTransition(int mapNum, int worldNum)
 	{
 		Debug.Log("TransitionSource::QuestTransition() mapNum:" + mapNum + ", worldNum:" + worldNum);
-		SetQuestTopPath(DungeonPrefabPath + "Map" + mapNum + "_World" + worldNum);
+		WorldPath = DungeonPrefabPath + "Map" + mapNum + "_World" + worldNum;
+		SetQuestTopPath(WorldPath);
 	}
 
 	/// <summary>
@@ -182,21 +172,5 @@ public class TransitionSource : SingletonMonoBehaviour<TransitionSource>
 			return null;
 		}
 		return sourcePathList.Find(x => x != null && x.windowType == windowType);
-	}
-
-	private void AddDefaultPathList(eTransitionSource windowType, string windowPath)
-	{
-		SourcePath sourcePath = FindSourcePath(windowType);
-		if (sourcePath != null && sourcePath.pathList != null && 0 < sourcePath.pathList.Count)
-		{
-			return;
-		}
-		if (sourcePath == null)
-		{
-			sourcePath = new SourcePath();
-			sourcePath.windowType = windowType;
-			sourcePathList.Add(sourcePath);
-		}
-		sourcePath.pathList = new List<string> { FooterPath, HeaderPath, windowPath };
 	}
 }

@@ -73,19 +73,19 @@ public static class MainScene
         Create("TransitionManager", "TransitionManager");
         GameObject source = Create("TransitionSourceManager", "TransitionSource");
         source.tag = "TransitionSourceManager";
+        SetSourcePaths(source);
 
         // The canvas and the tagged objects the scripts look up.
         GameObject canvas = EngineHost.CreateUIObject("MainCanvas");
         canvas.tag = "MainCanvas";
         Add(canvas, "UnityEngine.Canvas");
         Tagged("PanelRoot", canvas.transform);
-        Tagged("SubPanelRoot", canvas.transform);
-        Tagged("Header", canvas.transform);
-        Tagged("UserParam", canvas.transform);
-        // No Footer here: the footer is the panel SamplePanels/Main/Footer, loaded into PanelRoot
-        // (Home finds it by name and does without it when it is not open).
+        // No Footer, Header or UserParam here: they are the panels SamplePanels/Main/Footer and
+        // SamplePanels/Main/Header (tagged Header, its child UserParam), loaded into PanelRoot.
         GameObject subCanvas = Tagged("SubCanvas", canvas.transform);
         Add(subCanvas, "UnityEngine.Canvas");
+        // Scripts look it up as SubCanvas/SubPanelRoot; the tutorial goes right after it.
+        Tagged("SubPanelRoot", subCanvas.transform);
 
         GameObject blocker = Tagged("ButtonBlocker", canvas.transform);
         Component buttonBlocker = Add(blocker, "ButtonBlocker");
@@ -102,6 +102,34 @@ public static class MainScene
             EngineHost.SetField(loadingPanel, "loadingIcon", icon);
             EngineHost.SetField(loadingPanel, "background", background);
         }
+    }
+
+    /// <summary>
+    /// The panels that open each window the scripts record as a source or return to, as the
+    /// TransitionSource's sourcePathList holds them. The last entry of Quest and MultiQuest is the
+    /// quest top that TransitionSource.QuestTransition rewrites.
+    /// </summary>
+    private static readonly (string window, string path)[] SourcePaths =
+    {
+        ("Quest", "SamplePanels/Main/Quest/Window/Quest"),
+        ("MultiQuest", "SamplePanels/Main/Quest/MultiQuest/Window/MultiQuest"),
+        ("MultiPlayStandby", "SamplePanels/Main/Quest/NormalQuest/Window/MultiPlayStandby"),
+    };
+
+    private static void SetSourcePaths(GameObject go)
+    {
+        Component c = go.GetComponent("TransitionSource");
+        Type sourcePath = typeof(GameObject).Assembly.GetType("TransitionSource+SourcePath");
+        if (c == null || sourcePath == null) return;
+        System.Collections.IList list = (System.Collections.IList)Activator.CreateInstance(typeof(System.Collections.Generic.List<>).MakeGenericType(sourcePath));
+        foreach ((string window, string path) in SourcePaths)
+        {
+            object entry = Activator.CreateInstance(sourcePath);
+            EngineHost.SetField(entry, "windowType", Enum.Parse(typeof(GameObject).Assembly.GetType("eTransitionSource"), window));
+            EngineHost.SetField(entry, "pathList", new System.Collections.Generic.List<string> { "SamplePanels/Main/Footer", "SamplePanels/Main/Header", path });
+            list.Add(entry);
+        }
+        EngineHost.SetField(c, "sourcePathList", list);
     }
 
     /// <summary>The AudioManager's SE or voice sources, one child object each.</summary>

@@ -89,12 +89,12 @@ internal static class BossScreen
     public const string QuestTopPath = "SamplePanels/Main/Quest/Window/QuestTop";
 
     /// <summary>A TransitionButton of the prefab with the path its inspector gives.</summary>
-    private static void Transition(Component owner, string field, TransitionMode mode, string path)
+    private static void Transition(Component owner, string field, TransitionMode mode, params string[] paths)
     {
         TransitionButton button = (TransitionButton)owner.GetType().GetField(field, System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic).GetValue(owner);
         button.TransitionMode = mode;
-        if (mode == TransitionMode.Transition) button.PathList = new List<string> { path };
-        else button.Path = path;
+        if (mode == TransitionMode.Transition) button.PathList = new List<string>(paths);
+        else button.Path = paths[0];
     }
 
     private static GameObject Child(GameObject parent, string name)
@@ -201,14 +201,10 @@ internal static class BossScreen
         EngineHost.RegisterAsset(Dungeon + "BossPhase/CutInDisp", cutIn);
     }
 
-    /// <summary>The result screen (GetResultData, DispResult, SwitchFriendRequest on its TransitionButton) with the header and user panel its chain updates.</summary>
+    /// <summary>The result screen (GetResultData, DispResult, SwitchFriendRequest on its TransitionButton) and the header panel opened with it, which its chain updates.</summary>
     public static void RegisterResult()
     {
-        GameObject.FindWithTag("GameController").AddComponent<AppPauseManager>();
-        GameObject header = GameObject.FindWithTag("Header");
-        Battle.Wire(header.AddComponent<Header>());
-        header.AddComponent<GetUserData>();
-        Battle.Wire(GameObject.FindWithTag("UserParam").AddComponent<DispUserData>());
+        HeaderPanel.Register();
         GameObject result = EngineHost.CreatePrefab("Result", typeof(GetResultData), typeof(DispResult), typeof(TransitionButton), typeof(SwitchFriendRequest));
         Battle.Wire(result.GetComponent<DispResult>());
         foreach (string reward in new[] { "rewardChara", "rewardItem" })
@@ -269,7 +265,7 @@ internal static class BossScreen
         EngineHost.SetField(gameOver, "fireworkList", new List<GameObject> { EngineHost.CreatePrefab("Firework", typeof(ParticleSystem)) });
         EngineHost.SetField(phase, "bossPhaseGameOver", gameOver);
         Battle.Wire(phase);
-        Transition(phase, "resultTransition", TransitionMode.Transition, ResultPath);
+        Transition(phase, "resultTransition", TransitionMode.Transition, HeaderPanel.Path, ResultPath);
         Transition(phase, "continueTransition", TransitionMode.OpenPopup, ContinuePath);
         Transition(phase, "GiveupTransition", TransitionMode.Transition, QuestTopPath);
         return phase;

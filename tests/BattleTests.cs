@@ -205,6 +205,7 @@ public class ReleasePhaseTests
             Assert.True(PhotonNetwork.offlineMode && PhotonNetwork.inRoom && PhotonNetwork.isMasterClient);
             ReleasePhasePhoton board = UnityEngine.Object.FindObjectOfType<ReleasePhasePhoton>();
             Assert.Equal(49, board.panelArray.Cast<GameObject>().Count(p => p != null));
+            Assert.Same(GameObject.FindWithTag("SubPanelRoot").transform, GameObject.Find("TigersEyeHorizontal").transform.parent);   // the front panel over the board
 
             controller.StartCountEnd();                             // the start count's end, as its animation calls it
             // A fixed layout: one mine in the corner, tiger's eyes along the far row.

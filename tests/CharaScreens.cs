@@ -86,6 +86,51 @@ public static class CharaScreens
         return prefab;
     }
 
+    /// <summary>Adds children along "a/b/c" under root, the last holding component type t (if any).</summary>
+    public static GameObject Child(Transform root, string path, Type t = null)
+    {
+        Transform parent = root;
+        foreach (string name in path.Split('/'))
+            parent = parent.Find(name) ?? EngineHost.CreateUIObject(name, parent).transform;
+        if (t != null && parent.GetComponent(t) == null) parent.gameObject.AddComponent(t);
+        return parent.gameObject;
+    }
+
+    /// <summary>
+    /// A deck screen at path (the party's, or a quest's standby window with more components): three
+    /// DeckList prefabs on the strip under it, a pager and a page title. Each slot's chara and dice
+    /// buttons record their window for the screen they open; the chara button opens the chara select.
+    /// </summary>
+    public static GameObject DeckPrefabs(string path, eShowDeckType type, string stripPath, params Type[] more)
+    {
+        GameObject deck = Prefab("SamplePanels/Main/Party/Window/DeckList");
+        for (int i = 1; i <= 3; i++)
+        {
+            Transform slot = Child(deck.transform, "DeckBase" + i).transform;
+            GameObject chara = Child(slot, "CharaButton", typeof(Button));
+            Child(slot, "DiceButton", typeof(Button)).AddComponent<RegistTransitionSource>().nextWindowType = eTransitionSource.ChangeDice;
+            chara.AddComponent<RegistTransitionSource>().nextWindowType = eTransitionSource.SingleCharaSelect;
+            TransitionButton open = chara.AddComponent<TransitionButton>();
+            open.PathList = new System.Collections.Generic.List<string> { "", "", "" };
+            EngineHost.SetField(chara.AddComponent<SelectDeckChara>(), "transitionButton", open);
+            foreach (string text in new[] { "CharaButton/CharaIdParam", "CharaButton/CharaLevelParam", "CharaButton/DeckBaseNum", "DiceButton/DiceLevelParam", "DiceButton/DiceLevelText", "DiceButton/DiceIdParam" })
+                Child(slot, text, typeof(Text));
+            foreach (string image in new[] { "CharaButton/ImageMask/CharaImage", "CharaButton/JobImage", "CharaButton/Flame", "DiceButton/ImageMask/DiceImage", "DiceButton/Flame" })
+                Child(slot, image, typeof(Image));
+            Child(slot, "CharaButton/ImageMask/BackPattern");
+        }
+        Child(Prefab("SamplePanels/Main/Party/Window/PagerDot").transform, "PagerOn");
+        GameObject screen = Prefab(path, new[] { typeof(GetDeckData), typeof(DispDeckData), typeof(TouchEvent), typeof(ShiftDeckList) }.Concat(more).ToArray());
+        GameObject strip = Child(screen.transform, stripPath);
+        Child(screen.transform, "Pager");
+        Child(screen.transform, "ButtonBlocker");
+        Child(screen.transform, "PageTitle/Text", typeof(Text));
+        EngineHost.SetField(screen.GetComponent<ShiftDeckList>(), "DeckList", strip);
+        screen.GetComponent<DispDeckData>().type = type;
+        EngineHost.SetField(screen.GetComponent<DispDeckData>(), "shiftDeckList", screen.GetComponent<ShiftDeckList>());
+        return screen;
+    }
+
     /// <summary>Opens the panel at path through the game's TransitionManager, as a button set to OpenPopup does.</summary>
     public static void Open(string path)
     {

@@ -40,15 +40,6 @@ public class CharaTests
         EngineHost.SetField(audio, "seSourceList", new[] { audio.gameObject.AddComponent<AudioSource>() });
     }
 
-    private static void AddDispUserData()
-    {
-        GameObject.FindWithTag("GameController").AddComponent<AppPauseManager>();
-        GameObject userParam = GameObject.FindWithTag("UserParam");
-        userParam.SetActive(false);
-        Fill(userParam.AddComponent<DispUserData>());
-        userParam.SetActive(true);
-    }
-
     /// <summary>Levels and lock marks of the shown cells, in the order shown.</summary>
     private static string[] Cells()
     {
@@ -144,7 +135,7 @@ public class CharaTests
         {
             BootToHome(game);
             game.SetAnswer("user/stamina/recover", "{\"before_stamina\":3,\"after_stamina\":25}");
-            AddDispUserData();
+            HeaderPanel.Open(game);
             Prefab<StaminaRecovSuccessPopup>("SamplePanels/Main/Header/Popup/StaminaRecovSuccessPopup");
             RecoveryStaminaConfirmPopup popup = Build<RecoveryStaminaConfirmPopup>("RecoveryStaminaConfirmPopup", null, p =>
             {
@@ -171,7 +162,7 @@ public class CharaTests
         using (GameHarness game = new GameHarness())
         {
             BootToHome(game);
-            AddDispUserData();
+            HeaderPanel.Open(game);
             game.SetAnswer("user/characters/all", CharaData.CharaList(CharaData.Chara(1, 3, 1, 0, "2020-01-01"), CharaData.Chara(2, 9, 2, 0, "2020-01-02")));
             game.SetAnswer("user/characters/sell", "{\"before_coin\":1200,\"after_coin\":1220}");
             GameObject window = CharaListPrefabs("SamplePanels/Main/Party/Window/SellCharaWindow", eBaseType.Sell, typeof(SellButtonStateSwitching));
@@ -427,7 +418,7 @@ public class CharaTests
         using (GameHarness game = new GameHarness())
         {
             BootToHome(game);
-            AddDispUserData();
+            HeaderPanel.Open(game);
             game.SetAnswer("user/characters/all", CharaData.CharaList(CharaData.Chara(1, 3, 1, 0, "2020-01-01")));
             game.SetAnswer("user/dices/all", CharaData.DiceList(CharaData.Dice(5, 2, 2, 0)));
             game.SetAnswer("user/dices/up", "{}");
@@ -503,7 +494,7 @@ public class CharaTests
         using (GameHarness game = new GameHarness())
         {
             BootToHome(game);
-            AddDispUserData();
+            HeaderPanel.Open(game);
             game.SetAnswer("user/items/all", CharaData.ItemList(CharaData.Item(1, 2, 3, 0), CharaData.Item(2, 2, 1, 1)));
             game.SetAnswer("user/items/sell", "{\"before_coin\":1200,\"after_coin\":1300}");
             GameObject window = ItemListPrefabs("SamplePanels/Main/Party/Window/SellItemWindow", eBaseType.Sell, typeof(SellButtonStateSwitching));
@@ -725,43 +716,7 @@ public class CharaTests
         }
     }
 
-    /// <summary>Adds children along "a/b/c" under root, the last holding component type t (if any).</summary>
-    private static GameObject Child(Transform root, string path, System.Type t = null)
-    {
-        Transform parent = root;
-        foreach (string name in path.Split('/'))
-            parent = parent.Find(name) ?? EngineHost.CreateUIObject(name, parent).transform;
-        if (t != null && parent.GetComponent(t) == null) parent.gameObject.AddComponent(t);
-        return parent.gameObject;
-    }
-
     private const string DeckPath = "SamplePanels/Main/Party/Window/PartyDeck";
-
-    /// <summary>The party deck screen: three deck prefabs on a strip, a pager and a page title.</summary>
-    private static void DeckPrefabs()
-    {
-        GameObject deck = CharaScreens.Prefab("SamplePanels/Main/Party/Window/DeckList");
-        for (int i = 1; i <= 3; i++)
-        {
-            Transform slot = Child(deck.transform, "DeckBase" + i).transform;
-            Child(slot, "CharaButton", typeof(Button));
-            Child(slot, "DiceButton", typeof(Button));
-            foreach (string text in new[] { "CharaButton/CharaIdParam", "CharaButton/CharaLevelParam", "CharaButton/DeckBaseNum", "DiceButton/DiceLevelParam", "DiceButton/DiceLevelText", "DiceButton/DiceIdParam" })
-                Child(slot, text, typeof(Text));
-            foreach (string image in new[] { "CharaButton/ImageMask/CharaImage", "CharaButton/JobImage", "CharaButton/Flame", "DiceButton/ImageMask/DiceImage", "DiceButton/Flame" })
-                Child(slot, image, typeof(Image));
-            Child(slot, "CharaButton/ImageMask/BackPattern");
-        }
-        Child(CharaScreens.Prefab("SamplePanels/Main/Party/Window/PagerDot").transform, "PagerOn");
-        GameObject screen = CharaScreens.Prefab(DeckPath, typeof(GetDeckData), typeof(DispDeckData), typeof(TouchEvent), typeof(ShiftDeckList));
-        GameObject strip = Child(screen.transform, "PartyDeckMask/PartyDeckList");
-        Child(screen.transform, "Pager");
-        Child(screen.transform, "ButtonBlocker");
-        Child(screen.transform, "PageTitle/Text", typeof(Text));
-        EngineHost.SetField(screen.GetComponent<ShiftDeckList>(), "DeckList", strip);
-        screen.GetComponent<DispDeckData>().type = eShowDeckType.party;
-        EngineHost.SetField(screen.GetComponent<DispDeckData>(), "shiftDeckList", screen.GetComponent<ShiftDeckList>());
-    }
 
     /// <summary>First slot's user character id on each of the three deck prefabs, left to right.</summary>
     private static string[] DeckStrip()
@@ -776,7 +731,7 @@ public class CharaTests
         {
             BootToHome(game);
             game.SetAnswer("user/decks/all", CharaData.Decks(CharaData.DeckLine(11, 0, 0), CharaData.DeckLine(12, 0, 0), CharaData.DeckLine(13, 0, 0), CharaData.DeckLine(14, 0, 0), CharaData.DeckLine(15, 0, 0)));
-            DeckPrefabs();
+            DeckPrefabs(DeckPath, eShowDeckType.party, "PartyDeckMask/PartyDeckList");
             DataContainer.Instance.deckData.SelectDeckNum = 0;
             Open(DeckPath);
             Assert.True(game.RunUntil(() => Object.FindObjectOfType<DispDeckData>() != null && Object.FindObjectOfType<DispDeckData>().decks != null && !TransitionManager.Instance.IsTransitioning));

@@ -32,8 +32,9 @@ public class MultiTests
         UserDeckCharacters leader = new UserDeckCharacters { level = 12, potentialLevel = "2", image2 = "Chara/c2", baseJobId = 1, diceImage1 = "Dice/d2", jobImage = "Job/j2" };
         DataContainer.Instance.deckData.userDecks = new[] { new UserDecks { id = 3, userDeckCharacters = new[] { leader } } };
         EngineHost.RegisterAsset(PhotonManagerPath, EngineHost.CreatePrefab("PhotonManager", typeof(PhotonView), typeof(PhotonManager)));
-        // The footer panel the quest screens are opened beside.
+        // The footer and header panels the quest screens are opened beside.
         EngineHost.CreateUIObject("Footer", GameObject.FindWithTag("PanelRoot").transform).tag = "Footer";
+        HeaderPanel.Open(game);
         return game;
     }
 
@@ -90,6 +91,45 @@ public class MultiTests
             Assert.Equal(new[] { "Tester", "Guest" }, Photon.GetPlayerNameList());
             Assert.Equal(new[] { "U0001", "U0002" }, Photon.GetPlayerUIdList());
             Assert.Equal(1, (int)guest.Last("joined")["master"]);
+            Assert.Empty(EngineHost.Exceptions);
+        }
+        photon.Stop();
+    }
+
+    private const string StandbyPath = "SamplePanels/Main/Quest/NormalQuest/Window/MultiPlayStandby";
+
+    /// <summary>The master's deck slot opens the chara select; its back button returns to the standby window and the same room.</summary>
+    [Fact]
+    public void BackFromTheCharaSelectOpenedFromTheStandbyWindowReturnsToTheRoom()
+    {
+        StandInPhotonServer photon = new StandInPhotonServer(0);
+        photon.Start();
+        using (GameHarness game = Boot(photon))
+        {
+            game.SetAnswer("user/decks/all", CharaData.Decks(Enumerable.Repeat(CharaData.DeckLine(11, 0, 0), 5).ToArray()));
+            CharaScreens.DeckPrefabs(StandbyPath, eShowDeckType.multiHost, "MultiDeckMask/MultiDeckList", typeof(MultiPlayStandby));
+            GameObject backButton = CharaScreens.Prefab("SamplePanels/Main/Party/Window/CharaSelect", typeof(SingleCharaSelect)).transform.Find("backButton").gameObject;
+            backButton.AddComponent<Button>();
+            backButton.AddComponent<ReplaceTransitionPath>().ThisWindowType = eTransitionSource.SingleCharaSelect;
+            MultiPlayStandby.isPhaseShift = false;
+            TransitionButton toStandby = UI<TransitionButton>("ToStandby");   // the stage's button, as SetStageId points it
+            toStandby.PathList = new System.Collections.Generic.List<string> { "SamplePanels/Main/Footer", HeaderPanel.Path, StandbyPath };
+            toStandby.DoTransition();
+            Func<string> code = () => GameObject.Find("MultiPlayStandby")?.transform.Find("RoomCodeText").GetComponent<Text>().text;
+            Assert.True(Until(() => code() != null && code().StartsWith("部屋ID:") && !TransitionManager.Instance.IsTransitioning));
+            string room = code();
+
+            GameObject chara = UnityEngine.Object.FindObjectOfType<DispDeckData>().decks[1].transform.Find("DeckBase1/CharaButton").gameObject;
+            chara.GetComponent<Button>().onClick.AddListener(chara.GetComponent<RegistTransitionSource>().RegistSource);
+            chara.GetComponent<Button>().onClick.AddListener(chara.GetComponent<SelectDeckChara>().SelectDeckCharaRun);
+            CharaScreens.Click(chara);
+            Assert.True(Until(() => GameObject.Find("CharaSelect") != null && !TransitionManager.Instance.IsTransitioning));
+            GameObject back = GameObject.Find("CharaSelect").transform.Find("backButton").gameObject;
+            back.GetComponent<Button>().onClick.AddListener(UnityEngine.Object.FindObjectOfType<SingleCharaSelect>().OnClickBackButton);
+            CharaScreens.Click(back);
+
+            Assert.True(Until(() => code() == room && GameObject.Find("CharaSelect") == null && !TransitionManager.Instance.IsTransitioning));
+            Assert.True(Photon.InRoom);
             Assert.Empty(EngineHost.Exceptions);
         }
         photon.Stop();
@@ -672,9 +712,6 @@ public class MultiTests
             EngineHost.SetField(popup, "friendFlameIcon", images("Frame"));
             EngineHost.SetField(popup, "jobImage", images("Job"));
             EngineHost.SetField(popup, "flashAnime", items.Select(i => EngineHost.CreateUIObject("Flash", i.transform)).ToArray());
-            // The header panel the skip button unblocks.
-            Header header = GameObject.FindWithTag("Header").AddComponent<Header>();
-            EngineHost.SetField(header, "HeaderButtonBlocker", EngineHost.CreateUIObject("HeaderBlocker"));
             MultiFriendRequestSkip skip = popupObject.AddComponent<MultiFriendRequestSkip>();
             TransitionButton back = UI<TransitionButton>("Skip");
             EngineHost.SetField(skip, "transitionButton", back);

@@ -323,10 +323,10 @@ public class QuestTests
         return "{\"id\":\"1\",\"name\":\"" + name + "\",\"single_cleared_flag\":\"" + cleared + "\",\"single_selectable_flag\":\"" + selectable + "\",\"multi_cleared_flag\":\"0\",\"multi_selectable_flag\":\"0\",\"limited_remaining_time\":" + limit + ",\"" + children + "\":[" + inner + "]}";
     }
 
-    /// <summary>Map 0: world 0 cleared with dungeons cleared / open and time-limited / locked; world 1 open for a limited time.</summary>
+    /// <summary>Map 0: world 0 cleared with dungeons cleared / open and time-limited / locked; world 1 open for a limited time, its dungeon open.</summary>
     private static readonly string QuestProgress = "{\"maps\":[" + Node("Plains", "0", "1", 0, "worlds",
         Node("Meadow Road", "1", "1", 0, "dungeons", Node("Old Well", "1", "1", 0, "stages", Stage("1")) + "," + Node("Dark Cave", "0", "1", 3600, "stages", Stage("0")) + "," + Node("Sky Tower", "0", "0", 0, "stages", Stage("0")))
-        + "," + Node("Fire Hills", "0", "1", 7200, "dungeons", Node("Ash Pit", "0", "0", 0, "stages", Stage("0")))) + "]}";
+        + "," + Node("Fire Hills", "0", "1", 7200, "dungeons", Node("Ash Pit", "0", "1", 0, "stages", Stage("0")))) + "]}";
 
     private static TransitionButton TransitionTo(GameObject button, string path)
     {
@@ -337,11 +337,12 @@ public class QuestTests
 
     private static void Click(Selectable button) { ((Button)button).OnPointerClick(new UnityEngine.EventSystems.PointerEventData(UnityEngine.EventSystems.EventSystem.current)); }
 
-    /// <summary>World 0's dungeon list prefab with its three dungeons, each button leading to the stage list.</summary>
-    private static void RegisterDungeonList()
+    /// <summary>A world's dungeon list prefab with three dungeon buttons, each leading to the stage list.</summary>
+    private static void RegisterDungeonList(int world)
     {
-        GameObject screen = EngineHost.CreatePrefab("Map0_World0", typeof(SwitchDungeonButton));
+        GameObject screen = EngineHost.CreatePrefab("Map0_World" + world, typeof(SwitchDungeonButton));
         SwitchDungeonButton dungeons = screen.GetComponent<SwitchDungeonButton>();
+        EngineHost.SetField(dungeons, "worldNum", world);
         Button[] buttons = Many(3, i =>
         {
             Button b = UI<Button>("Dungeon" + i, screen.transform);
@@ -355,7 +356,16 @@ public class QuestTests
         EngineHost.SetField(dungeons, "worldName", UI<Text>("WorldName", screen.transform));
         EngineHost.SetField(dungeons, "dungeonButton", buttons);
         EngineHost.SetField(dungeons, "limitImage", Children(3, "Limit", screen.transform));
-        EngineHost.RegisterAsset(DungeonPrefab + "Map0_World0", screen);
+        EngineHost.RegisterAsset(DungeonPrefab + "Map0_World" + world, screen);
+    }
+
+    /// <summary>A single-play player at home with the quest progress, and the dungeon list of the world registered.</summary>
+    private static void BootToSingleQuests(GameHarness game, int world)
+    {
+        game.SetAnswer("quests/all", QuestProgress);
+        BootHome(game);
+        DataContainer.Instance.questData.questType = eQuestType.single;
+        RegisterDungeonList(world);
     }
 
     private static string Flags(Transform screen, string format, Func<Transform, bool> flag, int n)
@@ -364,14 +374,11 @@ public class QuestTests
     }
 
     [Fact]
-    public void WorldAndDungeonButtonsShowTheProgressAndLeadToTheStagesAndBack()
+    public void WorldAndDungeonButtonsShowTheProgressAndLeadToTheStages()
     {
         using (GameHarness game = new GameHarness())
         {
-            game.SetAnswer("quests/all", QuestProgress);
-            BootHome(game);
-            DataContainer.Instance.questData.questType = eQuestType.single;
-            RegisterDungeonList();
+            BootToSingleQuests(game, 0);
             TransitionSource source = GameObject.FindWithTag("TransitionSourceManager").GetComponent<TransitionSource>();
 
             GameObject map = UI("Map0");
@@ -412,15 +419,36 @@ public class QuestTests
             Assert.True(game.RunUntil(() => Exists("SelectStageWindow")));
             Assert.Equal(1, DataContainer.Instance.questData.SingleDungeonNum);
             Assert.Equal(DungeonPrefab + "SelectStageWindow", source.DungeonPath);
-            EngineHost.RunFrames(30);
+            Assert.Empty(EngineHost.Exceptions);
+        }
+    }
 
-            GameObject back = UI("Back");
-            TransitionTo(back, "");
-            BackQuestTransition backToWorld = back.AddComponent<BackQuestTransition>();
-            EngineHost.SetField(backToWorld, "backToPath", Enum.Parse(typeof(BackQuestTransition).Assembly.GetType("eCheckQuestPath"), "World"));
-            EngineHost.RunFrames(1);
-            backToWorld.BackWindow();
-            Assert.True(game.RunUntil(() => Exists("Map0_World0") && !Exists("SelectStageWindow")));
+    [Fact]
+    public void BackFromTheStageListReturnsToTheWorldItWasOpenedFrom()
+    {
+        using (GameHarness game = new GameHarness())
+        {
+            BootToSingleQuests(game, 1);
+            GameObject stages = EngineHost.CreatePrefab("SelectStageWindow");
+            Button back = UI<Button>("Back", stages.transform);
+            TransitionTo(back.gameObject, "");
+            EngineHost.SetField(back.gameObject.AddComponent<BackQuestTransition>(), "backToPath", Enum.Parse(typeof(BackQuestTransition).Assembly.GetType("eCheckQuestPath"), "World"));
+            EngineHost.RegisterAsset(DungeonPrefab + "SelectStageWindow", stages);
+            Assert.True(game.RunUntil(() => !TransitionManager.Instance.IsTransitioning));
+            TransitionTo(UI("ToWorld"), DungeonPrefab + "Map0_World1").DoTransition();
+            Assert.True(game.RunUntil(() => Exists("Map0_World1") && !TransitionManager.Instance.IsTransitioning));
+
+            SwitchDungeonButton world = UnityEngine.Object.FindObjectOfType<SwitchDungeonButton>();
+            Button dungeon = world.transform.Find("Dungeon0").GetComponent<Button>();
+            dungeon.onClick.AddListener(() => world.OnClickDungeonButton(0));
+            Click(dungeon);
+            Assert.True(game.RunUntil(() => Exists("SelectStageWindow") && !TransitionManager.Instance.IsTransitioning));
+            back = GameObject.Find("SelectStageWindow").transform.Find("Back").GetComponent<Button>();
+            back.onClick.AddListener(back.GetComponent<BackQuestTransition>().BackWindow);
+            Click(back);
+
+            Assert.True(game.RunUntil(() => Exists("Map0_World1") && !Exists("SelectStageWindow") && !TransitionManager.Instance.IsTransitioning));
+            Assert.False(Exists("Map0_World0"));
             Assert.Empty(EngineHost.Exceptions);
         }
     }
@@ -493,6 +521,41 @@ public class QuestTests
         }
     }
 
+    /// <summary>Opened with no header on screen (the main scene holds none of its own), the notice popup's close button takes its way to the top.</summary>
+    [Fact]
+    public void NoticePopupWithoutTheHeaderClosesByItsWayToTheTop()
+    {
+        using (GameHarness game = new GameHarness())
+        {
+            BootHome(game);
+            const string path = "SamplePanels/Main/Home/Popup/InformationPopup";
+            GameObject prefab = EngineHost.CreatePrefab("InformationPopup", typeof(RectTransform), typeof(InformationPopup));
+            TransitionButton close = UI<TransitionButton>("Close", prefab.transform);
+            close.TransitionMode = TransitionMode.ClosePopup;
+            close.ClosePopup = prefab;
+            close.gameObject.AddComponent<Button>();
+            TransitionButton top = UI<TransitionButton>("ToTop", prefab.transform);
+            top.PathList = new List<string> { "SamplePanels/Test/Window/Top" };
+            EngineHost.SetField(prefab.GetComponent<InformationPopup>(), "closeButton", close);
+            EngineHost.SetField(prefab.GetComponent<InformationPopup>(), "homeTransitionButton", top);
+            EngineHost.SetField(prefab.GetComponent<InformationPopup>(), "BackButton", UI("Back", prefab.transform));
+            EngineHost.RegisterAsset(path, prefab);
+            Assert.True(game.RunUntil(() => !TransitionManager.Instance.IsTransitioning));
+            TransitionButton open = UI<TransitionButton>("Notice");
+            open.TransitionMode = TransitionMode.OpenPopup;
+            open.Path = path;
+            open.DoTransition();
+            Assert.True(game.RunUntil(() => Exists("InformationPopup") && !TransitionManager.Instance.IsTransitioning));
+
+            Button closeButton = GameObject.Find("InformationPopup").transform.Find("Close").GetComponent<Button>();
+            closeButton.onClick.AddListener(UnityEngine.Object.FindObjectOfType<InformationPopup>().OnClickCloseButton);
+            Click(closeButton);
+
+            Assert.True(game.RunUntil(() => Exists("Top")));
+            Assert.Empty(EngineHost.Exceptions);
+        }
+    }
+
     // ---- name change and data transfer ----
 
     [Fact]
@@ -541,10 +604,7 @@ public class QuestTests
         using (GameHarness game = new GameHarness())
         {
             BootHome(game);
-            GameObject.FindWithTag("GameController").AddComponent<AppPauseManager>();
-            DispUserData header = GameObject.FindWithTag("UserParam").AddComponent<DispUserData>();
-            EngineHost.SetField(header, "standAlone", true);
-            EngineHost.SetField(header, "textCoin", UI<TMPro.TextMeshProUGUI>("Coin", header.transform));
+            HeaderPanel.Open(game);
             string present = "{\"id\":\"{0}\",\"count\":\"3\",\"name\":\"{1}\",\"description\":\"\",\"image1\":\"Item/item_coin\",\"time_limit\":\"2027-01-01\"}";
             game.SetAnswer("user/presents/all", "{\"user_presents\":[" + present.Replace("{0}", "11").Replace("{1}", "Coin") + "," + present.Replace("{0}", "12").Replace("{1}", "Stone") + "]}");
             game.SetAnswer("user/presents/receive", "{\"received_presents\":[{\"name\":\"Coin\",\"count\":\"3\"}],\"over_limit_presents\":[{\"name\":\"Stone\",\"count\":\"1\"}]}");
@@ -589,7 +649,7 @@ public class QuestTests
             Assert.True(game.RunUntil(() => Exists("LimitPopup")));
             Assert.Equal("11", game.Server.ReceivedPosts.Last().Fields["upis"]);
             Assert.Equal(new[] { "Stone" }, names());
-            Assert.Equal(DataContainer.Instance.userData.Coin.ToString(), header.transform.Find("Coin").GetComponent<TMPro.TextMeshProUGUI>().text);
+            Assert.Equal(DataContainer.Instance.userData.Coin.ToString(), HeaderPanel.Text("textCoin"));
             Assert.Empty(EngineHost.Exceptions);
         }
     }
@@ -600,8 +660,7 @@ public class QuestTests
         using (GameHarness game = new GameHarness())
         {
             BootHome(game);
-            GameObject.FindWithTag("GameController").AddComponent<AppPauseManager>();
-            EngineHost.SetField(GameObject.FindWithTag("UserParam").AddComponent<DispUserData>(), "standAlone", true);
+            HeaderPanel.Open(game);
             string tenWins = "{\"id\":\"4\",\"name\":\"Ten wins\",\"count\":\"10\",\"user_achievement_id\":\"0\",\"description\":\"Win ten\",\"got_count\":4}";
             game.SetAnswer("achievements/all", "{\"time\":77,\"achievements\":[" + tenWins + ",{\"id\":\"3\",\"name\":\"First clear\",\"count\":\"1\",\"user_achievement_id\":\"91\",\"description\":\"Clear once\",\"got_count\":3}]}");
             game.SetAnswer("user/achievements/receive", "{}");

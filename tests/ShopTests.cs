@@ -86,7 +86,7 @@ public class ShopTests
             Assert.True(game.RunUntil(() => !Exists("PurchaseConfirmationPopup")));
             Assert.Equal("21", Post(game, "user/coins/add/U0001").Fields["cid"]);
             Assert.Equal(1700, DataContainer.Instance.shopData.purchaseCoinAfter);
-            Assert.Equal("1700", GameObject.Find("Coin").GetComponent<TMPro.TextMeshProUGUI>().text);
+            Assert.Equal("1700", HeaderPanel.Text("textCoin"));
             Assert.Equal(new[] { "tokC1" }, Adjust.trackedEvents.Select(e => e.eventToken));
 
             // A dice for coins: the dice popup buys one; the new price shows and a level rise offers strengthening.

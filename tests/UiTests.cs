@@ -157,40 +157,18 @@ public class UiTests
         using (GameHarness game = new GameHarness())
         {
             BootToHome(game);
-            RegisterHeader();
             game.SetAnswer("users/get", "{\"error_code\":\"500\"}");
 
-            OpenHeader(game);
+            HeaderPanel.Open(game);
 
             Assert.True(game.RunUntil(() => Find("ConnectionErrorPopup") != null));
-            Assert.Equal("", Shown("textRank"));
+            Assert.Equal("", HeaderPanel.Text("textRank"));
             Assert.False(GameObject.FindWithTag("LoadingPanel").transform.Find("LoadingIcon").gameObject.activeSelf);
             Assert.True(game.RunUntil(() => !TransitionManager.Instance.IsTransitioning));
         }
     }
 
     // ---- header and home ------------------------------------------------------------------------
-
-    private const string HeaderPath = "SamplePanels/Main/Header";
-
-    /// <summary>The header panel: GetUserData and Header on it, the user's numbers on its UserParam child.</summary>
-    private static void RegisterHeader()
-    {
-        GameObject header = Prefab(HeaderPath, typeof(GetUserData), typeof(Header));
-        EngineHost.SetField(header.GetComponent<Header>(), "HeaderButtonBlocker", Child(header, "HeaderButtonBlocker"));
-        GameObject param = Child(header, "UserParam", typeof(DispUserData));
-        EngineHost.SetField(header.GetComponent<GetUserData>(), "UserParam", param);
-        DispUserData disp = param.GetComponent<DispUserData>();
-        Fields<TextMeshProUGUI>(disp, "textRank", "textCoin", "textSapphire", "textExp", "textStamina", "textMaxStamina", "textStaminaMaxDate");
-        Fields<Text>(disp, "textName");
-        Fields<Image>(disp, "expGauge", "StaminaGauge");
-        EngineHost.RegisterAsset(HeaderPath, header);
-    }
-
-    private static string Shown(string field)
-    {
-        return GameObject.FindWithTag("PanelRoot").transform.Find("Header/UserParam/" + field).GetComponent<TextMeshProUGUI>().text;
-    }
 
     private static long Now()
     {
@@ -202,14 +180,6 @@ public class UiTests
         return "{\"user\":{\"name\":\"Tester\",\"rank\":\"7\",\"coin\":\"0\",\"sapphire\":\"30\",\"ability_stone\":\"150\",\"stamina\":\"" + stamina
             + "\",\"max_stamina\":\"25\",\"until_reset_stamina\":\"" + untilReset + "\",\"reset_stamina_time\":\"" + resetTime
             + "\",\"exp\":\"420\",\"current_rank_exp\":\"350\",\"next_rank_exp\":\"500\",\"until_next_rank_exp\":\"80\",\"max_deck\":\"5\",\"max_character\":\"100\",\"max_friend\":\"30\",\"max_item\":\"100\",\"status\":\"0\",\"friend_code\":\"1\",\"user_character_count\":\"6\",\"migration_code\":\"A\"}}";
-    }
-
-    /// <summary>Opens the header panel through a screen transition, which fetches the user's data.</summary>
-    private static void OpenHeader(GameHarness game)
-    {
-        GameObject from = TransitionButtonObject(GameObject.FindWithTag("PanelRoot"), "ToHeader", TransitionMode.Transition, null, null, HeaderPath);
-        ClickTransition(from);
-        Assert.True(game.RunUntil(() => !TransitionManager.Instance.IsTransitioning));
     }
 
     private const string HomePath = "SamplePanels/Main/Home/Window/Home";
@@ -258,24 +228,24 @@ public class UiTests
         {
             BootToHome(game);
             RegisterFooter();
-            RegisterHeader();
+            HeaderPanel.Register();
             RegisterHome();
             game.SetAnswer("users/get", UserAnswer(20, 5, Now() + 4 * 180 + 80));
             game.SetAnswer("user/badges/get", "{\"user_badges\":{\"unreceived_present_count\":3,\"new_achievement_count\":1,\"new_friend_count\":0,\"new_gacha_event_flag\":0,\"new_quest_flag\":1,\"new_shop_dice_flag\":0}}");
-            GameObject toHome = TransitionButtonObject(GameObject.FindWithTag("PanelRoot"), "ToHome", TransitionMode.Transition, null, null, FooterPath, HeaderPath, HomePath);
+            GameObject toHome = TransitionButtonObject(GameObject.FindWithTag("PanelRoot"), "ToHome", TransitionMode.Transition, null, null, FooterPath, HeaderPanel.Path, HomePath);
 
             ClickTransition(toHome);
             Assert.True(game.RunUntil(() => !TransitionManager.Instance.IsTransitioning));
 
-            Assert.Equal("7", Shown("textRank"));
-            Assert.Equal("0", Shown("textCoin"));
+            Assert.Equal("7", HeaderPanel.Text("textRank"));
+            Assert.Equal("0", HeaderPanel.Text("textCoin"));
             Assert.Equal(Color.red, GameObject.FindWithTag("PanelRoot").transform.Find("Header/UserParam/textCoin").GetComponent<TextMeshProUGUI>().color);
-            Assert.Equal("30", Shown("textSapphire"));
-            Assert.Equal("46", Shown("textExp"));
-            Assert.Equal("20", Shown("textStamina"));
-            Assert.Equal("/25", Shown("textMaxStamina"));
+            Assert.Equal("30", HeaderPanel.Text("textSapphire"));
+            Assert.Equal("46", HeaderPanel.Text("textExp"));
+            Assert.Equal("20", HeaderPanel.Text("textStamina"));
+            Assert.Equal("/25", HeaderPanel.Text("textMaxStamina"));
             EngineHost.RunSeconds(1.1f);
-            Assert.Matches("^あと1:(19|18)$", Shown("textStaminaMaxDate"));
+            Assert.Matches("^あと1:(19|18)$", HeaderPanel.Text("textStaminaMaxDate"));
             Assert.False(GameObject.FindWithTag("PanelRoot").transform.Find("Header/HeaderButtonBlocker").gameObject.activeSelf);
 
             Assert.True(game.RunUntil(() => BadgeShows("presentBadge", "badgeText")));
@@ -300,7 +270,7 @@ public class UiTests
         {
             BootToHome(game);
             RegisterFooter();
-            RegisterHeader();
+            HeaderPanel.Register();
             RegisterPopup("SamplePanels/Main/Quest/Window/Quest");
             RegisterPopup("SamplePanels/Test/Window/Deck");
             GameObject root = GameObject.FindWithTag("PanelRoot");
@@ -625,16 +595,15 @@ public class UiTests
         using (GameHarness game = new GameHarness())
         {
             BootToHome(game);
-            RegisterHeader();
             game.SetAnswer("users/get", UserAnswer(20, 5, Now() + 4 * 180 + 80));
-            OpenHeader(game);
-            Assert.Equal("20", Shown("textStamina"));
+            HeaderPanel.Open(game);
+            Assert.Equal("20", HeaderPanel.Text("textStamina"));
 
             EngineHost.Pause(true);
             DataContainer.Instance.userData.ResetStaminaTime = (int)(Now() + resetAfterPause);
             EngineHost.Pause(false);
 
-            Assert.Equal(stamina, Shown("textStamina"));
+            Assert.Equal(stamina, HeaderPanel.Text("textStamina"));
             Assert.Empty(EngineHost.Exceptions);
         }
     }
