@@ -114,6 +114,9 @@ public static class MainScene
         ("Quest", "SamplePanels/Main/Quest/Window/Quest"),
         ("MultiQuest", "SamplePanels/Main/Quest/MultiQuest/Window/MultiQuest"),
         ("MultiPlayStandby", "SamplePanels/Main/Quest/NormalQuest/Window/MultiPlayStandby"),
+        ("HelperSelect", "SamplePanels/Main/Quest/NormalQuest/Window/HelperSelect"),
+        ("SingleCharaSelect", "SamplePanels/Main/Party/Window/CharaSelect"),
+        ("ChangeDice", "SamplePanels/Main/Party/Window/ChangeDice"),
     };
 
     private static void SetSourcePaths(GameObject go)
