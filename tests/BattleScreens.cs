@@ -87,6 +87,7 @@ internal static class BossScreen
     public const string ResultPath = "SamplePanels/Main/Quest/Window/Result";
     public const string ContinuePath = "SamplePanels/Main/Quest/Popup/ContinueCheckPopup";
     public const string QuestTopPath = "SamplePanels/Main/Quest/Window/QuestTop";
+    public const string DiceInfoPopupPath = Dungeon + "BossPhase/DiceInfoPopup";
 
     /// <summary>A TransitionButton of the prefab with the path its inspector gives.</summary>
     private static void Transition(Component owner, string field, TransitionMode mode, params string[] paths)
@@ -268,6 +269,8 @@ internal static class BossScreen
         Transition(phase, "resultTransition", TransitionMode.Transition, HeaderPanel.Path, ResultPath);
         Transition(phase, "continueTransition", TransitionMode.OpenPopup, ContinuePath);
         Transition(phase, "GiveupTransition", TransitionMode.Transition, QuestTopPath);
+        Transition(phase, "diceIntoPouup", TransitionMode.OpenPopup, DiceInfoPopupPath);
+        phase.transform.Find("diceIntoPouup").gameObject.AddComponent<Button>().onClick.AddListener(() => phase.OnClickDiceInfo(true));   // the dice info button
         return phase;
     }
 }
@@ -292,6 +295,12 @@ internal static class ReleaseScreen
         foreach (string field in new[] { "panelSprite", "panelReverseSprite", "numberSprite" })
             EngineHost.SetField(panel.GetComponent<MineSweeperPanel>(), field, Child(panel, field, typeof(SpriteRenderer)).GetComponent<SpriteRenderer>());
         EngineHost.SetField(panel.GetComponent<MineSweeperPanel>(), "numberImages", new Sprite[9]);
+        foreach (string field in new[] { "flagSprite", "mineSprite", "closeSprite" })   // the panel's faces, named for the tests
+        {
+            Sprite face = Sprite.Create(null, new Rect(0, 0, 10, 10), Vector2.zero);
+            face.name = field;
+            EngineHost.SetField(panel.GetComponent<MineSweeperPanel>(), field, face);
+        }
         EngineHost.SetField(panel.GetComponent<MineSweeperPanel>(), "tigersEyeSprite", panel.transform.Find("numberSprite").GetComponent<SpriteRenderer>());
         foreach (string field in new[] { "tigersEyeObject", "tigersEyeEffect", "itemEffect" })
             EngineHost.SetField(panel.GetComponent<MineSweeperPanel>(), field, Child(panel, field));
@@ -346,6 +355,7 @@ internal static class ReleaseScreen
         EngineHost.SetField(controller, "easyTouch", UnityEngine.Object.FindObjectOfType<HedgehogTeam.EasyTouch.EasyTouch>());
         EngineHost.SetField(controller, "charaIconsHorizontal", icons);
         EngineHost.SetField(controller, "flagToggle", Child(Child(root, "Footer"), "FlagToggle", typeof(Toggle)).GetComponent<Toggle>());
+        controller.transform.Find("Footer/FlagToggle").GetComponent<Toggle>().onValueChanged.AddListener(controller.OnClickToggleFlagMode);
         Child(GameObject.FindWithTag("SubCanvas"), "RenderGuard");
         return controller;
     }

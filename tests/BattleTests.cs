@@ -234,7 +234,7 @@ public class ReleasePhaseTests
         }
     }
 
-    private static void Touch(ReleasePhasePhoton board, int x, int y)
+    internal static void Touch(ReleasePhasePhoton board, int x, int y)
     {
         HedgehogTeam.EasyTouch.EasyTouch.RaiseTouchStart(new HedgehogTeam.EasyTouch.Gesture { pickedObject = board.panelArray[x, y] });
     }
@@ -413,7 +413,7 @@ public class QuestContinueTests
 
     private static bool Exists(string name) { return UnityEngine.Object.FindObjectsOfType<Transform>().Any(t => t.name == name); }
 
-    private static void RegisterPopups()
+    internal static void RegisterPopups()
     {
         GameObject popup = EngineHost.CreatePrefab("ContinueCheckPopup", typeof(RectTransform), typeof(TransitionButton), typeof(ContinueCheckPopup));
         popup.GetComponent<TransitionButton>().TransitionMode = TransitionMode.ClosePopup;
@@ -427,9 +427,18 @@ public class QuestContinueTests
         no.TransitionMode = TransitionMode.TransitionPopup;
         no.Path = GiveupPath;
         no.ClosePopup = popup;
+        UnityEditor.Events.UnityEventTools.AddPersistentListener(no.gameObject.AddComponent<Button>().onClick, no.DoTransition);
         EngineHost.RegisterAsset(BossScreen.ContinuePath, popup);
         GameObject giveup = EngineHost.CreatePrefab("GiveupConfirmPopup", typeof(RectTransform), typeof(GiveupConfirmPopup));
         Battle.Wire(giveup.GetComponent<GiveupConfirmPopup>());
+        foreach (string back in new[] { "notGiveupTransitionHost", "notGiveupTransitionSinglePlay" })   // "no": back to the continue choice
+        {
+            TransitionButton transition = giveup.transform.Find(back).GetComponent<TransitionButton>();
+            transition.TransitionMode = TransitionMode.TransitionPopup;
+            transition.Path = BossScreen.ContinuePath;
+            transition.ClosePopup = giveup;
+        }
+        UnityEditor.Events.UnityEventTools.AddPersistentListener(EngineHost.CreateUIObject("NotGiveupButton", giveup.transform).AddComponent<Button>().onClick, giveup.GetComponent<GiveupConfirmPopup>().OnClickNotGiveup);
         EngineHost.RegisterAsset(GiveupPath, giveup);
     }
 
