@@ -8,7 +8,8 @@ using UnityEngine.UI;
 /// the root (tagged Header), DispUserData with the user's numbers on its child UserParam (tagged
 /// UserParam). Scripts find both by tag while the panel is open. Use Register() when a transition of
 /// the test lists HeaderPanel.Path itself, or Open(game) to open the header on its own (after boot);
-/// Text(field) reads one of DispUserData's texts, e.g. "textCoin".
+/// Text(field) reads one of DispUserData's texts, e.g. "textCoin". Its coin and sapphire "+" buttons
+/// (CoinPlus, SapphirePlus) open the shop (ShopScreens.Shop) at that section.
 /// </summary>
 public static class HeaderPanel
 {
@@ -29,7 +30,21 @@ public static class HeaderPanel
         EngineHost.SetField(disp, "textName", EngineHost.CreateUIObject("textName", param.transform).AddComponent<Text>());
         foreach (string name in new[] { "expGauge", "StaminaGauge" })
             EngineHost.SetField(disp, name, EngineHost.CreateUIObject(name, param.transform).AddComponent<Image>());
+        Header handler = header.GetComponent<Header>();
+        PlusButton(handler, "CoinPlus", "coinButtonTransition", handler.OnClickCoinPlus);
+        PlusButton(handler, "SapphirePlus", "sapphireButtonTransition", handler.OnClickSapphirePlus);
         EngineHost.RegisterAsset(Path, header);
+    }
+
+    /// <summary>A "+" button: its onClick runs Header's handler, whose TransitionButton (the field) opens the shop.</summary>
+    private static void PlusButton(Header header, string name, string field, UnityEngine.Events.UnityAction onClick)
+    {
+        GameObject plus = EngineHost.CreateUIObject(name, header.transform);
+        TransitionButton transition = plus.AddComponent<TransitionButton>();
+        transition.TransitionMode = TransitionMode.Transition;
+        transition.PathList = new System.Collections.Generic.List<string> { "SamplePanels/Main/Footer", Path, ShopScreens.Shop };
+        EngineHost.SetField(header, field, transition);
+        UnityEditor.Events.UnityEventTools.AddPersistentListener(plus.AddComponent<Button>().onClick, onClick);
     }
 
     /// <summary>Registers the header and opens it by a button's screen transition, which fetches the user's data.</summary>
