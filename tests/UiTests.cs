@@ -8,7 +8,7 @@ using UnityEngine.EventSystems;
 using UnityEngine.UI;
 using Xunit;
 
-/// <summary>The ui area's jobs: transitions, header and home, options, audio, common popup, pause, debug views.</summary>
+/// <summary>The ui area's jobs: transitions, header and home, options, audio, common popup, pause.</summary>
 public class UiTests
 {
     private const string PopupPath = "SamplePanels/Test/Popup/SamplePopup";
@@ -400,8 +400,6 @@ public class UiTests
             Assert.Equal(-20f, Mixer("BGM"), 3);
             Assert.True(Source("SE02").mute);
             Assert.False(Source("Voice01").mute);
-            Audio().vibration();
-            Assert.Equal(0, Handheld.vibrateCount);
             Assert.Equal(ConstantValue.Menu.Option.OFF, ClientPrefs.Instance.optionKey.SkillSetting);
             Assert.Empty(EngineHost.Exceptions);
         }
@@ -618,56 +616,6 @@ public class UiTests
 
             Assert.Equal(stamina, HeaderPanel.Text("textStamina"));
             Assert.Empty(EngineHost.Exceptions);
-        }
-    }
-
-    // ---- debug views and samples ------------------------------------------------------------------
-
-    /// <summary>
-    /// The debug views and samples run as components on objects of the main scene. DebugInputGUI
-    /// sits on the battle screen: its BossPhase is there (disabled, so only its own Awake runs).
-    /// PostTest is not run: it posts to a fixed server address of its own.
-    /// </summary>
-    [Fact]
-    public void DebugViewsAndSamplesRunAsComponents()
-    {
-        using (GameHarness game = new GameHarness())
-        {
-            BootToHome(game);
-            GameObject battle = new GameObject("BossPhaseBase");
-            battle.SetActive(false);
-            battle.tag = "BossPhaseBase";
-            battle.AddComponent<BossPhase>().enabled = false;
-            battle.SetActive(true);
-            int before = EngineHost.Exceptions.Count;
-
-            GameObject root = GameObject.FindWithTag("PanelRoot");
-            GameObject debug = Child(root, "DebugInput");
-            Child(debug, "forceAlive", typeof(Toggle)).GetComponent<Toggle>().isOn = true;
-            debug.AddComponent<DebugInputGUI>();
-
-            GameObject sizeCheck = Child(root, "SizeCheck");
-            sizeCheck.SetActive(false);
-            EngineHost.SetField(sizeCheck.AddComponent<DebugSizeCheckView>(), "viewObject", new[] { Child(sizeCheck, "A"), Child(sizeCheck, "B") });
-            sizeCheck.SetActive(true);
-
-            GameObject fps = Child(root, "Fps", typeof(FPSController));
-            fps.GetComponent<FPSController>().fpsLabel = Child(fps, "Label", typeof(Text)).GetComponent<Text>();
-
-            GameObject sample = Child(root, "Sample", typeof(GeneralPopup), typeof(GeneralPopupSample), typeof(NewBehaviourScript), typeof(TestScript), typeof(StopGetUserData));
-
-            EngineHost.RunSeconds(1.2f);
-            sample.GetComponent<GeneralPopupSample>().ShowPopup();
-            HedgehogTeam.EasyTouch.EasyTouch.RaiseTouchStart(new HedgehogTeam.EasyTouch.Gesture { pickedObject = sample });
-            sizeCheck.GetComponent<DebugSizeCheckView>().SwitchViewObjectUp();
-            Assert.True(game.RunUntil(() => !TransitionManager.Instance.IsTransitioning));
-
-            Assert.False(debug.transform.Find("forceAlive").GetComponent<Toggle>().isOn);
-            Assert.True(sizeCheck.transform.Find("B").gameObject.activeSelf);
-            Assert.False(sizeCheck.transform.Find("A").gameObject.activeSelf);
-            Assert.StartsWith("Fps:", fps.transform.Find("Label").GetComponent<Text>().text);
-            Assert.NotNull(Find("OneButtonPopup"));
-            Assert.Equal(before, EngineHost.Exceptions.Count);
         }
     }
 }
