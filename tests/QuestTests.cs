@@ -9,10 +9,10 @@ using Xunit;
 /// <summary>The quest area's jobs: quest selection and start, bonuses, presents, achievements, help, badges, web pages, the asset download, name and transfer, maintenance.</summary>
 public class QuestTests
 {
-    private static bool Exists(string name) { return UnityEngine.Object.FindObjectsOfType<Transform>().Any(t => t.name == name); }
+    internal static bool Exists(string name) { return UnityEngine.Object.FindObjectsOfType<Transform>().Any(t => t.name == name); }
 
     /// <summary>A returning player booted to Home; the boot has loaded the daily bonus and the quest progress.</summary>
-    private static ServerRequest BootHome(GameHarness game)
+    internal static ServerRequest BootHome(GameHarness game)
     {
         game.SetAnswer("daily/bonuses/get", "{\"daily_bonus_acquired_flag\":\"false\",\"acquired_daily_bonus\":{},\"daily_bonuses_histories\":[],\"special_daily_bonuses\":[]}");
         PlayerPrefs.SetString("uid", "U0001");
@@ -31,12 +31,12 @@ public class QuestTests
         return result;
     }
 
-    private static GameObject UI(string name, Transform parent = null) { return EngineHost.CreateUIObject(name, parent); }
-    private static T UI<T>(string name, Transform parent = null) where T : Component { return UI(name, parent).AddComponent<T>(); }
+    internal static GameObject UI(string name, Transform parent = null) { return EngineHost.CreateUIObject(name, parent); }
+    internal static T UI<T>(string name, Transform parent = null) where T : Component { return UI(name, parent).AddComponent<T>(); }
     private static T[] Many<T>(int n, Func<int, T> make) { return Enumerable.Range(0, n).Select(make).ToArray(); }
 
     /// <summary>A CommonScroll with its scroll rect, content (vertical layout) and the two spacers.</summary>
-    private static CommonScroll Scroll(Transform parent)
+    internal static CommonScroll Scroll(Transform parent)
     {
         CommonScroll scroll = UI<CommonScroll>("Scroll", parent);
         GameObject content = UI("Content", scroll.transform);
@@ -153,7 +153,7 @@ public class QuestTests
     private static GameObject[] Children(int n, string name, Transform parent) { return Many(n, i => UI(name + i, parent)); }
 
     /// <summary>The event list's row prefab, as the list loads it for each shown event.</summary>
-    private static void RegisterEventLabel()
+    internal static void RegisterEventLabel()
     {
         GameObject row = UI("EventLabel");
         EventQuestLabel label = row.AddComponent<EventQuestLabel>();
@@ -187,7 +187,7 @@ public class QuestTests
         EngineHost.RegisterAsset(EventDifficultyPath, screen);
     }
 
-    private const string EventAnswer = "{\"event_quest_conditions\":{\"1\":[{\"id\":\"1\",\"event_quest_id\":\"7\",\"clear_count\":\"3\",\"challenge_count\":\"0\",\"is_challengeable\":1,\"cleared_flag\":0,\"clearable_count\":2,\"challengeable_count\":0,\"notice_id\":\"55\",\"image1\":\"\",\"image2\":\"\",\"note\":\"0\",\"job_ids\":\"1\",\"character_ids\":\"1\",\"dice_ids\":\"1\","
+    internal const string EventAnswer = "{\"event_quest_conditions\":{\"1\":[{\"id\":\"1\",\"event_quest_id\":\"7\",\"clear_count\":\"3\",\"challenge_count\":\"0\",\"is_challengeable\":1,\"cleared_flag\":0,\"clearable_count\":2,\"challengeable_count\":0,\"notice_id\":\"55\",\"image1\":\"\",\"image2\":\"\",\"note\":\"0\",\"job_ids\":\"1\",\"character_ids\":\"1\",\"dice_ids\":\"1\","
         + "\"event_quest\":{\"name\":\"Dragon Festival\",\"start_time\":\"\",\"end_time\":\"\",\"remaining_time\":90000},\"stages\":["
         + "{\"id\":\"71\",\"name\":\"Normal\",\"stamina\":\"5\",\"single_consume_coin\":\"0\",\"single_consume_ability_stone\":\"0\",\"name_color\":\"#ffffff\",\"cleared_flag\":1},"
         + "{\"id\":\"72\",\"name\":\"Hard\",\"stamina\":\"30\",\"single_consume_coin\":\"0\",\"single_consume_ability_stone\":\"0\",\"name_color\":\"#ff0000\",\"cleared_flag\":0}]}]}}";
@@ -315,7 +315,7 @@ public class QuestTests
 
     // ---- worlds and dungeons ----
 
-    private const string DungeonPrefab = "SamplePanels/Main/Quest/DungeonPrefab/";
+    internal const string DungeonPrefab = "SamplePanels/Main/Quest/DungeonPrefab/";
 
     private static string Stage(string cleared) { return "{\"id\":\"1\",\"name\":\"S\",\"stamina\":\"4\",\"single_cleared_flag\":\"" + cleared + "\",\"single_selectable_flag\":\"1\",\"multi_cleared_flag\":\"0\",\"multi_selectable_flag\":\"0\"}"; }
     private static string Node(string name, string cleared, string selectable, int limit, string children, string inner)
@@ -324,7 +324,7 @@ public class QuestTests
     }
 
     /// <summary>Map 0: world 0 cleared with dungeons cleared / open and time-limited / locked; world 1 open for a limited time, its dungeon open.</summary>
-    private static readonly string QuestProgress = "{\"maps\":[" + Node("Plains", "0", "1", 0, "worlds",
+    internal static readonly string QuestProgress = "{\"maps\":[" + Node("Plains", "0", "1", 0, "worlds",
         Node("Meadow Road", "1", "1", 0, "dungeons", Node("Old Well", "1", "1", 0, "stages", Stage("1")) + "," + Node("Dark Cave", "0", "1", 3600, "stages", Stage("0")) + "," + Node("Sky Tower", "0", "0", 0, "stages", Stage("0")))
         + "," + Node("Fire Hills", "0", "1", 7200, "dungeons", Node("Ash Pit", "0", "1", 0, "stages", Stage("0")))) + "]}";
 
@@ -338,7 +338,7 @@ public class QuestTests
     private static void Click(Selectable button) { ((Button)button).OnPointerClick(new UnityEngine.EventSystems.PointerEventData(UnityEngine.EventSystems.EventSystem.current)); }
 
     /// <summary>A world's dungeon list prefab with three dungeon buttons, each leading to the stage list.</summary>
-    private static void RegisterDungeonList(int world)
+    internal static void RegisterDungeonList(int world)
     {
         GameObject screen = EngineHost.CreatePrefab("Map0_World" + world, typeof(SwitchDungeonButton));
         SwitchDungeonButton dungeons = screen.GetComponent<SwitchDungeonButton>();

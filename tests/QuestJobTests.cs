@@ -1,0 +1,123 @@
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using UnityEditor.Events;
+using UnityEngine;
+using UnityEngine.Events;
+using UnityEngine.EventSystems;
+using UnityEngine.UI;
+using Xunit;
+
+/// <summary>
+/// The quest area's jobs as the user meets them: screens registered as their prefabs, opened by the
+/// game's transitions and driven by clicks, typing and pointer events.
+/// </summary>
+public class QuestJobTests
+{
+    private const string Footer = "SamplePanels/Main/Footer";
+    private const string QuestTop = "SamplePanels/Main/Quest/Window/Quest";
+    private const string MultiTop = "SamplePanels/Main/Quest/MultiQuest/Window/MultiQuest";
+
+    /// <summary>A child of the prefab with a Button whose onClick entry (as the Inspector wires it) calls action.</summary>
+    private static GameObject Button(GameObject root, string name, UnityAction action)
+    {
+        GameObject button = CharaScreens.Child(root.transform, name, typeof(Button));
+        UnityEventTools.AddPersistentListener(button.GetComponent<Button>().onClick, action);
+        return button;
+    }
+
+    /// <summary>Points a TransitionButton: a path list for the transitions, else the popup's path (or the popup to close).</summary>
+    private static TransitionButton Route(TransitionButton button, TransitionMode mode, params string[] paths)
+    {
+        button.TransitionMode = mode;
+        if (mode == TransitionMode.Transition || mode == TransitionMode.ClosePopupAndTransition) button.PathList = paths.ToList();
+        else button.Path = paths.FirstOrDefault();
+        return button;
+    }
+
+    /// <summary>A child button that opens the paths by its own TransitionButton.</summary>
+    private static GameObject Link(GameObject root, string name, TransitionMode mode, params string[] paths)
+    {
+        GameObject button = CharaScreens.Child(root.transform, name, typeof(TransitionButton));
+        return Button(root, name, Route(button.GetComponent<TransitionButton>(), mode, paths).DoTransition);
+    }
+
+    /// <summary>Clicks a button of the shown screen (found by its path from the screen) and waits until the screen change and requests are done.</summary>
+    private static void Click(GameHarness game, string screen, string button)
+    {
+        CharaScreens.Click(GameObject.Find(screen).transform.Find(button).gameObject);
+        ShopScreens.Settle(game);
+    }
+
+    /// <summary>The user's way to a screen from outside this test's screens: a button on the panel root opening the paths.</summary>
+    private static void Open(GameHarness game, TransitionMode mode, params string[] paths)
+    {
+        Assert.True(game.RunUntil(() => !TransitionManager.Instance.IsTransitioning));
+        GameObject root = GameObject.FindWithTag("PanelRoot");
+        GameObject button = EngineHost.CreateUIObject("Opener", root.transform);
+        button.AddComponent<Button>().onClick.AddListener(Route(button.AddComponent<TransitionButton>(), mode, paths).DoTransition);
+        CharaScreens.Click(button);
+        ShopScreens.Settle(game);
+    }
+
+    private static bool Shown(string name) { return GameObject.Find(name) != null; }
+
+    // ---- quest top ----
+
+    [Fact]
+    public void QuestTopOpensTheWorldOrTheMultiQuestsAndTheStageListsTopButtonReturnsToTheOneOfThatMode()
+    {
+        using (GameHarness game = new GameHarness())
+        {
+            // A limited-time area is open; world 0 of map 0 is not cleared yet, so the normal quest goes straight to it.
+            game.SetAnswer("quests/all", QuestTests.QuestProgress.Replace("{\"maps\"", "{\"limited_remaining_time\":3600,\"maps\"")
+                .Replace("\"Meadow Road\",\"single_cleared_flag\":\"1\"", "\"Meadow Road\",\"single_cleared_flag\":\"0\""));
+            QuestTests.BootHome(game);
+            HeaderPanel.Register();
+            ShopScreens.Prefab(QuestTop, top =>
+            {
+                QuestSelect select = top.GetComponent<QuestSelect>();
+                EngineHost.SetField(top.GetComponent<SetQuestType>(), "questType", eQuestType.single);
+                Route((TransitionButton)ShopScreens.Field(select, "normalQuestButton"), TransitionMode.Transition, Footer, HeaderPanel.Path, "");
+                Route((TransitionButton)ShopScreens.Field(select, "multiQuestButton"), TransitionMode.Transition, Footer, HeaderPanel.Path, MultiTop);
+                Button(top, "Normal", select.OnClickNormalQuestButton);
+                Button(top, "Multi", select.OnClickMultiQuestButton);
+            }, typeof(QuestSelect), typeof(SetQuestType));
+            QuestTests.RegisterDungeonList(0);
+            ShopScreens.Prefab(MultiTop, multi =>
+            {
+                EngineHost.SetField(multi.GetComponent<SetQuestType>(), "questType", eQuestType.multi);
+                Link(multi, "Stages", TransitionMode.Transition, Footer, HeaderPanel.Path, QuestTests.DungeonPrefab + "SelectStageWindow");
+            }, typeof(SetQuestType));
+            ShopScreens.Prefab(QuestTests.DungeonPrefab + "SelectStageWindow", stages =>
+            {
+                GameObject back = CharaScreens.Child(stages.transform, "Top", typeof(TransitionButton));
+                Button(stages, "Top", back.AddComponent<ShiftSingleOrMulti>().SingleOrMultiTopTransition);
+            });
+
+            Open(game, TransitionMode.Transition, Footer, HeaderPanel.Path, QuestTop);
+            Transform shownTop = GameObject.Find("Quest").transform;
+            Assert.True(shownTop.Find("normalLimitImage").gameObject.activeSelf);
+            Assert.True(shownTop.Find("multiLimitImage").gameObject.activeSelf);
+
+            Click(game, "Quest", "Normal");
+            Assert.True(Shown("Map0_World0"));
+            Button dungeon = GameObject.Find("Map0_World0").transform.Find("Dungeon0").GetComponent<Button>();
+            dungeon.onClick.AddListener(() => GameObject.Find("Map0_World0").GetComponent<SwitchDungeonButton>().OnClickDungeonButton(0));
+            Click(game, "Map0_World0", "Dungeon0");
+            Assert.True(Shown("SelectStageWindow"));
+            Click(game, "SelectStageWindow", "Top");
+            Assert.True(Shown("Map0_World0"));
+            Assert.False(Shown("SelectStageWindow"));
+
+            Open(game, TransitionMode.Transition, Footer, HeaderPanel.Path, QuestTop);
+            Click(game, "Quest", "Multi");
+            Assert.True(Shown("MultiQuest"));
+            Click(game, "MultiQuest", "Stages");
+            Click(game, "SelectStageWindow", "Top");
+            Assert.True(Shown("MultiQuest"));
+            Assert.False(Shown("SelectStageWindow") || Shown("Quest"));
+            Assert.Empty(EngineHost.Exceptions);
+        }
+    }
+}
