@@ -120,4 +120,85 @@ public class QuestJobTests
             Assert.Empty(EngineHost.Exceptions);
         }
     }
+
+    // ---- event quests ----
+
+    private const string EventList = "SamplePanels/Main/Quest/EventQuest/Window/EventQuest";
+
+    /// <summary>The single event of QuestTests.EventAnswer, and a multi event with 5 plays left.</summary>
+    private static readonly string SingleAndMultiEvents = QuestTests.EventAnswer.Replace("]}]}}", "]}],\"2\":"
+        + QuestTests.EventAnswer.Substring(QuestTests.EventAnswer.IndexOf('[')).Replace("\"clearable_count\":2", "\"clearable_count\":5").Replace("\"event_quest_id\":\"7\"", "\"event_quest_id\":\"8\""));
+
+    /// <summary>A player at home opens the event list (its prefab with the mode buttons wired and the row prefab registered).</summary>
+    private static void OpenEventList(GameHarness game)
+    {
+        game.SetAnswer("quests/event", SingleAndMultiEvents);
+        QuestTests.BootHome(game);
+        HeaderPanel.Register();
+        QuestTests.RegisterEventLabel();
+        ShopScreens.Prefab(EventList, window =>
+        {
+            EventListWindow list = window.GetComponent<EventListWindow>();
+            EventQuestList quests = window.GetComponent<EventQuestList>();
+            EngineHost.SetField(quests, "commonScroll", QuestTests.Scroll(window.transform));
+            quests.Content = window.transform.Find("Scroll/Content").gameObject;
+            UnityEventTools.AddIntPersistentListener(((Button)ShopScreens.Field(list, "singlePlayButton")).onClick, list.OnClickSwitchPlayModeButton, 1);
+            UnityEventTools.AddIntPersistentListener(((Button)ShopScreens.Field(list, "multiPlayButton")).onClick, list.OnClickSwitchPlayModeButton, 2);
+        }, typeof(EventListWindow), typeof(EventQuestList));
+        Open(game, TransitionMode.Transition, Footer, HeaderPanel.Path, EventList);
+    }
+
+    /// <summary>The plays left on each shown row.</summary>
+    private static string[] EventRows()
+    {
+        return GameObject.Find("EventQuest").GetComponentsInChildren<EventQuestLabel>().Select(l => l.transform.Find("limitCount").GetComponent<Text>().text).ToArray();
+    }
+
+    private static bool Interactable(string screen, string button) { return GameObject.Find(screen).transform.Find(button).GetComponent<Button>().interactable; }
+
+    [Fact]
+    public void EventListOpensOnTheSingleEventsAndItsButtonsSwitchToTheMultiEventsAndBack()
+    {
+        using (GameHarness game = new GameHarness())
+        {
+            OpenEventList(game);
+            Assert.Equal(new[] { "2" }, EventRows());
+            Assert.False(Interactable("EventQuest", "singlePlayButton"));
+            Assert.True(Interactable("EventQuest", "multiPlayButton"));
+
+            Click(game, "EventQuest", "multiPlayButton");
+            Assert.Equal(new[] { "5" }, EventRows());
+            Assert.True(Interactable("EventQuest", "singlePlayButton"));
+            Assert.False(Interactable("EventQuest", "multiPlayButton"));
+            Assert.True(GameObject.Find("EventQuest").transform.Find("singlePlayDisableImage").gameObject.activeSelf);
+
+            Click(game, "EventQuest", "singlePlayButton");
+            Assert.Equal(new[] { "2" }, EventRows());
+            Assert.Empty(EngineHost.Exceptions);
+        }
+    }
+
+    [Fact]
+    public void EventRowsDetailButtonOpensTheEventsNoticePageInAWebView()
+    {
+        using (GameHarness game = new GameHarness())
+        {
+            OpenEventList(game);
+            ShopScreens.Prefab(QuestTests.EventDetailPath, popup => Route(CharaScreens.Child(popup.transform, "Close", typeof(TransitionButton)).GetComponent<TransitionButton>(), TransitionMode.ClosePopup),
+                typeof(EventQuestWebPopup));
+
+            CharaScreens.Click(GameObject.Find("EventQuest").GetComponentInChildren<EventQuestLabel>().transform.Find("Detail").gameObject);
+
+            Assert.Equal(game.Server.BaseUrl + "web/notice/detail/55", ShownPage(game, "EventQuestWebPopup"));
+            Assert.Empty(EngineHost.Exceptions);
+        }
+    }
+
+    /// <summary>The page the popup's web view shows, once it has loaded and is shown.</summary>
+    private static string ShownPage(GameHarness game, string popup)
+    {
+        Func<DrataniaWebView> view = () => GameObject.Find(popup)?.GetComponent<DrataniaWebView>();
+        Assert.True(game.RunUntil(() => view() != null && view().IsShown));
+        return view().url;
+    }
 }

@@ -147,6 +147,7 @@ public class QuestTests
 
     // ---- event quests ----
 
+    internal const string EventDetailPath = "SamplePanels/Main/Quest/EventQuest/Popup/EventQuestWebPopup";
     private const string EventDifficultyPath = "SamplePanels/Main/Quest/EventQuest/Window/EventDifficultySelect";
 
     private static T[] Children<T>(int n, string name, Transform parent) where T : Component { return Many(n, i => UI<T>(name + i, parent)); }
@@ -164,7 +165,11 @@ public class QuestTests
         TransitionButton toDifficulty = UI<TransitionButton>("ToDifficulty", row.transform);
         toDifficulty.PathList = new List<string> { "SamplePanels/Main/Footer", "SamplePanels/Main/Header", EventDifficultyPath };
         EngineHost.SetField(label, "transitionButton", toDifficulty);
-        EngineHost.SetField(label, "detailTransitionButton", UI<TransitionButton>("ToDetail", row.transform));
+        TransitionButton toDetail = UI<TransitionButton>("ToDetail", row.transform);
+        toDetail.TransitionMode = TransitionMode.OpenPopup;
+        toDetail.Path = EventDetailPath;
+        EngineHost.SetField(label, "detailTransitionButton", toDetail);
+        UnityEditor.Events.UnityEventTools.AddPersistentListener(UI<Button>("Detail", row.transform).onClick, label.OnClickDetailButton);
         EngineHost.RegisterAsset("SamplePanels/Main/Quest/EventQuest/Window/EventLabel", row);
     }
 
