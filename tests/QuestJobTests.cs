@@ -201,4 +201,62 @@ public class QuestJobTests
         Assert.True(game.RunUntil(() => view() != null && view().IsShown));
         return view().url;
     }
+
+    // ---- web pages ----
+
+    [Theory]
+    [InlineData(typeof(CreditPopup), "SamplePanels/Main/Menu/Popup/CreditPopup", "credit")]
+    [InlineData(typeof(TermsWebPopup), "SamplePanels/Main/Menu/Popup/TermsWebPopup", "info/tos")]
+    [InlineData(typeof(TransWebPopup), "SamplePanels/Main/Shop/Popup/TransWebPopup", "info/asct")]
+    public void MenuButtonOpensThePagesPopupWhichShowsThePageFromTheGamesWebAddress(Type popup, string path, string page)
+    {
+        using (GameHarness game = new GameHarness())
+        {
+            QuestTests.BootHome(game);
+            ShopScreens.Prefab(path, null, popup);
+
+            Open(game, TransitionMode.OpenPopup, path);
+
+            Assert.Equal(game.Server.BaseUrl + "web/" + page, ShownPage(game, popup.Name));
+            Transform back = GameObject.Find(popup.Name).transform.Find("BackButton");
+            Assert.True(back == null || !back.gameObject.activeSelf);    // the credit page has no page to go back to yet
+            Assert.Empty(EngineHost.Exceptions);
+        }
+    }
+
+    [Fact]
+    public void TitleTermsAreShownAndConsentIsPossibleOnlyWhileTheBoxIsTickedAndCloseRemovesThePage()
+    {
+        using (GameHarness game = new GameHarness())
+        {
+            game.Boot();
+            const string path = "SamplePanels/Title/Popup/TitleTermsWebPopup";
+            ShopScreens.Prefab(path, popup =>
+            {
+                TitleTermsWebPopup terms = popup.GetComponent<TitleTermsWebPopup>();
+                GameObject check = (GameObject)ShopScreens.Field(terms, "checkButton");
+                CharaScreens.Child(check.transform, "CheckOn");
+                UnityEventTools.AddPersistentListener(check.AddComponent<Button>().onClick, terms.clickCheckBtn);
+                ((GameObject)ShopScreens.Field(terms, "consentButton")).AddComponent<Button>();
+                Button(popup, "Close", terms.closeWebView);
+            }, typeof(TitleTermsWebPopup));
+
+            Open(game, TransitionMode.OpenPopup, path);
+            Assert.Equal(game.Server.BaseUrl + "web/info/tos", ShownPage(game, "TitleTermsWebPopup"));
+            Func<bool> ticked = () => GameObject.Find("TitleTermsWebPopup").transform.Find("checkButton/CheckOn").gameObject.activeSelf;
+            Assert.False(ticked());
+            Assert.False(Interactable("TitleTermsWebPopup", "consentButton"));
+
+            Click(game, "TitleTermsWebPopup", "checkButton");
+            Assert.True(ticked());
+            Assert.True(Interactable("TitleTermsWebPopup", "consentButton"));
+            Click(game, "TitleTermsWebPopup", "checkButton");
+            Assert.False(ticked());
+            Assert.False(Interactable("TitleTermsWebPopup", "consentButton"));
+
+            Click(game, "TitleTermsWebPopup", "Close");
+            Assert.Null(GameObject.Find("TitleTermsWebPopup").GetComponent<DrataniaWebView>());
+            Assert.Empty(EngineHost.Exceptions);
+        }
+    }
 }

@@ -505,27 +505,6 @@ public class QuestTests
 
     // ---- web pages ----
 
-    [Fact]
-    public void TermsPopupLoadsTheTermsPageFromGameManagersWebAddressAndShowsIt()
-    {
-        using (GameHarness game = new GameHarness())
-        {
-            BootHome(game);
-            GameObject popup = UI("TermsWebPopup");
-            popup.SetActive(false);
-            WebViewController controller = popup.AddComponent<WebViewController>();
-            TermsWebPopup terms = popup.AddComponent<TermsWebPopup>();
-            EngineHost.SetField(terms, "webViewController", controller);
-            popup.SetActive(true);
-
-            Assert.True(game.RunUntil(() => controller.IsLoaded));
-
-            DrataniaWebView view = popup.GetComponent<DrataniaWebView>();
-            Assert.Equal(game.Server.BaseUrl + "web/" + ConstantValue.WebUrl.TermsPath, view.url);
-            Assert.True(view.IsShown);
-        }
-    }
-
     /// <summary>Opened with no header on screen (the main scene holds none of its own), the notice popup's close button takes its way to the top.</summary>
     [Fact]
     public void NoticePopupWithoutTheHeaderClosesByItsWayToTheTop()
