@@ -259,4 +259,30 @@ public class QuestJobTests
             Assert.Empty(EngineHost.Exceptions);
         }
     }
+
+    // ---- the LINE share ----
+
+    [Fact]
+    public void StandbyRoomsLineButtonSendsTheRoomNumberByLinesMessageScheme()
+    {
+        PhotonServer.StandInPhotonServer photon = new PhotonServer.StandInPhotonServer(0);
+        photon.Start();
+        using (GameHarness game = MultiTests.Boot(photon))
+        {
+            GameObject standby = CharaScreens.DeckPrefabs(MultiTests.StandbyPath, eShowDeckType.multiHost, "MultiDeckMask/MultiDeckList", typeof(MultiPlayStandby));
+            Button(standby, "LINEButton", CharaScreens.Child(standby.transform, "LINEButton", typeof(OpenLINEScheme)).GetComponent<OpenLINEScheme>().LINESchemeRun);
+            MultiPlayStandby.isPhaseShift = false;
+            Open(game, TransitionMode.Transition, Footer, HeaderPanel.Path, MultiTests.StandbyPath);
+            Func<string> code = () => GameObject.Find("MultiPlayStandby").transform.Find("RoomCodeText").GetComponent<Text>().text;
+            Assert.True(MultiTests.Until(() => code() != null && code().StartsWith("部屋ID:")));
+
+            Click(game, "MultiPlayStandby", "LINEButton");
+
+            const string scheme = "http://line.naver.jp/R/msg/text/?";
+            Assert.StartsWith(scheme, Application.openedURL);
+            Assert.Equal("マルチプレイ送信テスト！コード番号は『" + code().Substring("部屋ID:".Length) + "』", Uri.UnescapeDataString(Application.openedURL.Substring(scheme.Length)));
+            Assert.Empty(EngineHost.Exceptions);
+        }
+        photon.Stop();
+    }
 }
