@@ -285,4 +285,74 @@ public class QuestJobTests
         }
         photon.Stop();
     }
+
+    // ---- the transfer password ----
+
+    private const string TransferPopups = "SamplePanels/Main/Menu/Popup/";
+
+    /// <summary>The transfer screen: the code, two password fields with their messages, the register button, and the popups it opens.</summary>
+    private static void RegisterDataTransfer()
+    {
+        ShopScreens.Prefab(TransferPopups + "MenuDataTransfer", screen =>
+        {
+            MenuDataTransfer transfer = screen.GetComponent<MenuDataTransfer>();
+            Route((TransitionButton)ShopScreens.Field(transfer, "registPasswordSuccessTransiton"), TransitionMode.OpenPopup, TransferPopups + "PasswordSuccessPopup");
+            Route((TransitionButton)ShopScreens.Field(transfer, "registPasswordFailedTransiton"), TransitionMode.OpenPopup, TransferPopups + "PasswordErrorPopup");
+            Button regist = (Button)ShopScreens.Field(transfer, "registButton");
+            regist.interactable = false;
+            UnityEventTools.AddPersistentListener(regist.onClick, transfer.OnClickRegistButton);
+            Route(CharaScreens.Child(screen.transform, "Window/CloseButton", typeof(TransitionButton)).GetComponent<TransitionButton>(), TransitionMode.ClosePopup).ClosePopup = screen;
+            CharaScreens.Child(screen.transform, "Password", typeof(InputField));
+            CharaScreens.Child(screen.transform, "Confirm", typeof(InputField));
+        }, typeof(MenuDataTransfer));
+        ShopScreens.Prefab(TransferPopups + "PasswordErrorPopup", null);
+        ShopScreens.Prefab(TransferPopups + "PasswordSuccessPopup", popup => Button(popup, "Back", popup.GetComponent<SetTransferSuccessPopup>().OnClickBackButton), typeof(SetTransferSuccessPopup));
+    }
+
+    private static string Text(string screen, string path) { return GameObject.Find(screen).transform.Find(path).GetComponent<Text>().text; }
+
+    [Fact]
+    public void TransferPasswordIsCheckedAsTypedAndARegisteredOneIsPostedAndShownWithTheCode()
+    {
+        using (GameHarness game = new GameHarness())
+        {
+            QuestTests.BootHome(game);
+            HeaderPanel.Open(game);
+            game.SetAnswer("users/password", "{}");
+            RegisterDataTransfer();
+            Open(game, TransitionMode.OpenPopup, TransferPopups + "MenuDataTransfer");
+            Transform screen = GameObject.Find("MenuDataTransfer").transform;
+            MenuDataTransfer transfer = screen.GetComponent<MenuDataTransfer>();
+            InputField password = screen.Find("Password").GetComponent<InputField>(), confirm = screen.Find("Confirm").GetComponent<InputField>();
+            password.onValueChanged.AddListener(transfer.ChangePassWordText);      // the fields' Inspector entries
+            confirm.onValueChanged.AddListener(transfer.ChangeConfirmPassWordText);
+            Assert.Equal("AB12CD34", Text("MenuDataTransfer", "transferCode"));
+
+            password.text = "abc1234";
+            Assert.Equal("文字数が足りません(半角英数字8文字以上)", Text("MenuDataTransfer", "passWordErrorText"));
+            password.text = "abcd1234";
+            confirm.text = "abcd1235";
+            Assert.Equal("", Text("MenuDataTransfer", "passWordErrorText"));
+            Assert.Equal("パスワードが一致していません", Text("MenuDataTransfer", "confirmPassWordErrorText"));
+            Assert.False(Interactable("MenuDataTransfer", "registButton"));
+
+            // Capitals pass the check as typed but not the one on registering: nothing is posted.
+            password.text = confirm.text = "ABCD1234";
+            Click(game, "MenuDataTransfer", "registButton");
+            Assert.True(Shown("PasswordErrorPopup"));
+            Assert.DoesNotContain(game.Server.ReceivedPosts, p => p.Path.StartsWith("users/password"));
+
+            password.text = "abcd1234";
+            confirm.text = "abcd1234";
+            Assert.Equal("", Text("MenuDataTransfer", "confirmPassWordErrorText"));
+            Click(game, "MenuDataTransfer", "registButton");
+            Assert.Equal("abcd1234", game.Server.ReceivedPosts.Single(p => p.Path == "users/password/U0001").Fields["password"]);
+            Assert.Equal("AB12CD34", Text("PasswordSuccessPopup", "transferCodeParam"));
+            Assert.Equal("abcd1234", Text("PasswordSuccessPopup", "passwordParam"));
+
+            Click(game, "PasswordSuccessPopup", "Back");
+            Assert.False(Shown("PasswordSuccessPopup") || Shown("MenuDataTransfer"));
+            Assert.Empty(EngineHost.Exceptions);
+        }
+    }
 }
