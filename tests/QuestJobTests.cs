@@ -355,4 +355,37 @@ public class QuestJobTests
             Assert.Empty(EngineHost.Exceptions);
         }
     }
+
+    // ---- the take-over guide ----
+
+    [Fact]
+    public void FirstHomeVisitShowsTheTakeOverGuideWhoseCloseButtonLeadsToTheHomeGuide()
+    {
+        using (GameHarness game = new GameHarness())
+        {
+            const string guide = "SamplePanels/Main/Home/Popup/TakeOverGuidePopup";
+            ShopScreens.Prefab(MainScene.GameControllerPaths[0], home =>
+            {
+                Route(home.GetComponent<TransitionButton>(), TransitionMode.OpenPopup, guide);
+                foreach (string badge in new[] { "present", "achievement", "friend", "gacha", "shop" })
+                    EngineHost.SetField(home.GetComponent<HomeBadgeController>(), badge + "Badge", QuestTests.MakeBadge(badge, home.transform));
+            }, typeof(Home), typeof(TransitionButton), typeof(HomeBadgeController));
+            ShopScreens.Prefab(guide, popup =>
+            {
+                TakeOverGuideDisp disp = popup.GetComponent<TakeOverGuideDisp>();
+                Route((TransitionButton)ShopScreens.Field(disp, "closeTransition"), TransitionMode.ClosePopup).ClosePopup = popup;
+                Button(popup, "Close", disp.OnClickClose);
+            }, typeof(TakeOverGuideDisp));
+
+            QuestTests.BootHome(game);
+            Assert.True(game.RunUntil(() => Shown("TakeOverGuidePopup") && !TransitionManager.Instance.IsTransitioning));
+            Assert.Equal(1, PlayerPrefs.GetInt(ConstantValue.Common.TakeOverFlg));
+            Assert.False(Shown("HomeGuide(Clone)"));
+
+            Click(game, "TakeOverGuidePopup", "Close");
+            Assert.False(Shown("TakeOverGuidePopup"));
+            Assert.True(Shown("HomeGuide(Clone)"));
+            Assert.Empty(EngineHost.Exceptions);
+        }
+    }
 }

@@ -717,7 +717,7 @@ public class QuestTests
         }
     }
 
-    private static Badge MakeBadge(string name, Transform parent)
+    internal static Badge MakeBadge(string name, Transform parent)
     {
         GameObject go = UI(name, parent);
         go.SetActive(false);
