@@ -388,4 +388,66 @@ public class QuestJobTests
             Assert.Empty(EngineHost.Exceptions);
         }
     }
+
+    // ---- presents ----
+
+    [Fact]
+    public void ReceiveAllPostsEveryPresentThenShowsWhatWasReceivedTheEmptyBoxAndTheNewCoins()
+    {
+        using (GameHarness game = new GameHarness())
+        {
+            const string popups = "SamplePanels/Main/Home/Popup/";
+            QuestTests.BootHome(game);
+            HeaderPanel.Open(game);
+            string present = "{\"id\":\"{0}\",\"count\":\"3\",\"name\":\"{1}\",\"description\":\"\",\"image1\":\"Item/item_coin\",\"time_limit\":\"2027-01-01\"}";
+            game.SetAnswer("user/presents/all", "{\"user_presents\":[" + present.Replace("{0}", "11").Replace("{1}", "Coin") + "," + present.Replace("{0}", "12").Replace("{1}", "Stone") + "]}");
+            game.SetAnswer("user/presents/receive", "{\"received_presents\":[{\"name\":\"Coin\",\"count\":\"3\"},{\"name\":\"Stone\",\"count\":\"3\"}],\"over_limit_presents\":null}");
+            ShopScreens.Prefab("SamplePanels/Main/Home/Window/PresentLabel", null, typeof(PresentLabel));
+            ShopScreens.Prefab("SamplePanels/Main/Home/Window/PresentList", window =>
+            {
+                ShowPresentBoxWindow box = window.GetComponent<ShowPresentBoxWindow>();
+                PresentBoxList list = window.GetComponent<PresentBoxList>();
+                EngineHost.SetField(list, "commonScroll", QuestTests.Scroll(window.transform));
+                list.Content = window.transform.Find("Scroll/Content").gameObject;
+                EngineHost.SetField(box, "presentBoxList", list);
+                Route((TransitionButton)ShopScreens.Field(box, "GetAllTransition"), TransitionMode.OpenPopup, popups + "GetAllPopup");
+                Route((TransitionButton)ShopScreens.Field(box, "RecieveTransition"), TransitionMode.OpenPopup, popups + "RecievePopup");
+                Route((TransitionButton)ShopScreens.Field(box, "LimitTransition"), TransitionMode.OpenPopup, popups + "LimitPopup");
+                UnityEventTools.AddPersistentListener(((Button)ShopScreens.Field(box, "getPresentAllButton")).onClick, box.OnClickGetPresentAll);
+            }, typeof(ShowPresentBoxWindow), typeof(PresentBoxList));
+            ShopScreens.Prefab(popups + "GetAllPopup", popup =>
+            {
+                PresentGetAllConfirmPopup confirm = popup.GetComponent<PresentGetAllConfirmPopup>();
+                Route((TransitionButton)ShopScreens.Field(confirm, "closeTransition"), TransitionMode.ClosePopup).ClosePopup = popup;
+                Button(popup, "OK", confirm.OnClickOKButton);
+            }, typeof(PresentGetAllConfirmPopup));
+            ShopScreens.Prefab(popups + "RecievePopup", popup =>
+            {
+                PrecentRecieve recieve = popup.GetComponent<PrecentRecieve>();
+                Route((TransitionButton)ShopScreens.Field(recieve, "CloseTransition"), TransitionMode.ClosePopup).ClosePopup = popup;
+                Button(popup, "Close", recieve.closeButton);
+            }, typeof(PrecentRecieve));
+
+            Open(game, TransitionMode.Transition, Footer, HeaderPanel.Path, "SamplePanels/Main/Home/Window/PresentList");
+            Assert.Equal(new[] { "Coin", "Stone" }, GameObject.Find("PresentList").GetComponentsInChildren<PresentLabel>().Select(l => l.transform.Find("presentName").GetComponent<Text>().text));
+            Click(game, "PresentList", "getPresentAllButton");
+            Assert.True(Shown("GetAllPopup"));
+            Assert.DoesNotContain(game.Server.ReceivedPosts, p => p.Path.StartsWith("user/presents/receive"));
+
+            game.SetAnswer("user/presents/all", "{\"user_presents\":[]}");
+            game.SetAnswer("users/get", System.IO.File.ReadAllText(System.IO.Path.Combine(game.DataDir, "users", "get.json")).Replace("\"1200\"", "\"1500\""));
+            Click(game, "GetAllPopup", "OK");
+            Assert.True(game.RunUntil(() => Shown("RecievePopup") && !TransitionManager.Instance.IsTransitioning));
+            Assert.Equal("11,12", game.Server.ReceivedPosts.Single(p => p.Path == "user/presents/receive/U0001").Fields["upis"]);
+            Assert.Equal("Coin×3\nStone×3", Text("RecievePopup", "getListText"));
+            Assert.False(Shown("GetAllPopup"));
+            Assert.Empty(GameObject.Find("PresentList").GetComponentsInChildren<PresentLabel>());
+            Assert.True(GameObject.Find("PresentList").transform.Find("presentNoneText").gameObject.activeSelf);
+            Assert.Equal("1500", HeaderPanel.Text("textCoin"));
+
+            Click(game, "RecievePopup", "Close");
+            Assert.True(game.RunUntil(() => !Shown("RecievePopup")));
+            Assert.Empty(EngineHost.Exceptions);
+        }
+    }
 }
