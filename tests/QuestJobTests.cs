@@ -450,4 +450,100 @@ public class QuestJobTests
             Assert.Empty(EngineHost.Exceptions);
         }
     }
+
+    // ---- the asset download ----
+
+    private const string Download = "SamplePanels/Title/Window/Download";
+
+    /// <summary>
+    /// The title's cache check opens the download screen for a listed bundle (its file on the server
+    /// or not), and the user presses its start button. The download screen shows the tips, which
+    /// change only on the user's swipe here.
+    /// </summary>
+    private static void StartDownload(GameHarness game, bool bundleOnServer)
+    {
+        System.IO.File.Delete(ConstantValue.Common.CacheResourceListFilePath);
+        game.SetAnswer("asset/bundles/all", "{\"bundles\":[{\"id\":\"1\",\"category\":\"2\",\"bundle_name\":\"7\",\"hash\":\"0123456789abcdef0123456789abcdef\",\"memory_resident_flag\":\"0\",\"created_at\":\"\",\"updated_at\":\"\"}]}");
+        if (bundleOnServer) game.SetAnswer("Android/1.0/Updatable/images/image7", "{\"name\":\"7\",\"assets\":[\"Assets/Resources/images/7.png\"]}");
+        game.SetAnswer("tips/all", "{\"tips\":[{\"title\":\"Dice\",\"tips\":\"Roll high\",\"image1\":\"Tips/tips_001\",\"order_no\":\"1\",\"character_voice\":\"Aki\"},{\"title\":\"Skills\",\"tips\":\"Charge up\",\"image1\":\"Tips/tips_002\",\"order_no\":\"2\",\"character_voice\":\"Mio\"}]}");
+        QuestTests.BootHome(game);
+        GameObject managerObject = new GameObject("DownloadManager");
+        managerObject.tag = "DownloadManager";
+        managerObject.SetActive(false);
+        EngineHost.SetField(managerObject.AddComponent<DownloadManager>(), "productAssetbundlesRootUrl", game.Server.BaseUrl);
+        managerObject.SetActive(true);
+
+        const string cache = "SamplePanels/Title/Window/LoadCache";
+        ShopScreens.Prefab(cache, screen =>
+        {
+            LoadCacheDisp disp = screen.GetComponent<LoadCacheDisp>();
+            ((GameObject)ShopScreens.Field(disp, "fadeObject")).AddComponent<Image>().color = new Color(0, 0, 0, 0.99f);
+            EngineHost.SetField(disp, "toMainSceneTransition", CharaScreens.Child(screen.transform, "ToMain", typeof(SceneFade)).GetComponent<SceneFade>());
+            Route((TransitionButton)ShopScreens.Field(disp, "toDownloadTransition"), TransitionMode.Transition, Download);
+        }, typeof(LoadCacheDisp));
+        ShopScreens.Prefab(Download, screen =>
+        {
+            DownloadDisp download = screen.GetComponent<DownloadDisp>();
+            EngineHost.SetField(download, "successTransition", CharaScreens.Child(screen.transform, "ToMain", typeof(SceneFade)).GetComponent<SceneFade>());
+            Route((TransitionButton)ShopScreens.Field(download, "failedTransition"), TransitionMode.OpenPopup, "SamplePanels/Title/Popup/DownloadError");
+            EngineHost.SetField(screen.GetComponent<TipsDisp>(), "autoChangeTime", 30f);
+            Button(screen, "Start", download.OnStartDownload);
+        }, typeof(DownloadDisp), typeof(TipsDisp));
+        ShopScreens.Prefab("SamplePanels/Title/Popup/DownloadError", popup => ((Text)ShopScreens.Field(popup.GetComponent<DownloadError>(), "errorCodeText")).text = "E000", typeof(DownloadError));
+
+        Open(game, TransitionMode.Transition, cache);
+        Assert.True(game.RunUntil(() => Shown("Download") && !TransitionManager.Instance.IsTransitioning));
+        CharaScreens.Click(GameObject.Find("Download").transform.Find("Start").gameObject);
+    }
+
+    [Fact]
+    public void DownloadOfABundleMissingOnTheServerStopsAtTheDownloadErrorPopup()
+    {
+        using (GameHarness game = new GameHarness())
+        {
+            StartDownload(game, false);
+
+            Assert.True(game.RunUntil(() => Shown("DownloadError") && !TransitionManager.Instance.IsTransitioning));
+            Assert.Equal("0.0", Text("Download", "percentageDisp"));
+            Assert.Equal("", Text("DownloadError", "errorCodeText"));   // the manager's code, which nothing in the game sets
+            Assert.Empty(EngineHost.Exceptions);
+        }
+    }
+
+    /// <summary>A finger put down on the tips, dragged dx pixels to the side over two frames and lifted.</summary>
+    private static void Swipe(float dx)
+    {
+        TipsDisp tips = GameObject.Find("Download").GetComponent<TipsDisp>();
+        PointerEventData finger = new PointerEventData(EventSystem.current) { position = new Vector2(540, 960) };
+        tips.OnPointerDown(finger);
+        for (int i = 1; i <= 2; i++)
+        {
+            finger.position = new Vector2(540 + dx * i / 2, 960);
+            EngineHost.RunFrames(1);
+        }
+        tips.OnPointerUp(finger);
+        EngineHost.RunFrames(2);
+    }
+
+    [Fact]
+    public void SwipingTheDownloadScreensTipsLeftShowsTheNextOneRightThePreviousAndAShortDragNone()
+    {
+        using (GameHarness game = new GameHarness())
+        {
+            StartDownload(game, true);
+            Func<string> shown = () => Text("Download", "characterName");
+            Assert.Equal("Dice", shown());
+
+            Swipe(-300);
+            Assert.Equal("Skills", shown());
+            Assert.Equal("CV: Mio", Text("Download", "characterVoiceName"));
+            Swipe(-60);
+            Assert.Equal("Skills", shown());
+            Swipe(300);
+            Assert.Equal("Dice", shown());
+            Swipe(300);
+            Assert.Equal("Skills", shown());   // round from the first to the last
+            Assert.Empty(EngineHost.Exceptions);
+        }
+    }
 }
