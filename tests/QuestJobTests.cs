@@ -1,5 +1,4 @@
 using System;
-using System.Collections.Generic;
 using System.Linq;
 using UnityEditor.Events;
 using UnityEngine;
@@ -184,8 +183,7 @@ public class QuestJobTests
         using (GameHarness game = new GameHarness())
         {
             OpenEventList(game);
-            ShopScreens.Prefab(QuestTests.EventDetailPath, popup => Route(CharaScreens.Child(popup.transform, "Close", typeof(TransitionButton)).GetComponent<TransitionButton>(), TransitionMode.ClosePopup),
-                typeof(EventQuestWebPopup));
+            ShopScreens.Prefab(QuestTests.EventDetailPath, null, typeof(EventQuestWebPopup));
 
             CharaScreens.Click(GameObject.Find("EventQuest").GetComponentInChildren<EventQuestLabel>().transform.Find("Detail").gameObject);
 
