@@ -9,10 +9,10 @@ using Xunit;
 /// <summary>The quest area's jobs: quest selection and start, bonuses, presents, achievements, help, badges, web pages, the asset download, name and transfer, maintenance.</summary>
 public class QuestTests
 {
-    private static bool Exists(string name) { return UnityEngine.Object.FindObjectsOfType<Transform>().Any(t => t.name == name); }
+    internal static bool Exists(string name) { return UnityEngine.Object.FindObjectsOfType<Transform>().Any(t => t.name == name); }
 
     /// <summary>A returning player booted to Home; the boot has loaded the daily bonus and the quest progress.</summary>
-    private static ServerRequest BootHome(GameHarness game)
+    internal static ServerRequest BootHome(GameHarness game)
     {
         game.SetAnswer("daily/bonuses/get", "{\"daily_bonus_acquired_flag\":\"false\",\"acquired_daily_bonus\":{},\"daily_bonuses_histories\":[],\"special_daily_bonuses\":[]}");
         PlayerPrefs.SetString("uid", "U0001");
@@ -31,12 +31,12 @@ public class QuestTests
         return result;
     }
 
-    private static GameObject UI(string name, Transform parent = null) { return EngineHost.CreateUIObject(name, parent); }
-    private static T UI<T>(string name, Transform parent = null) where T : Component { return UI(name, parent).AddComponent<T>(); }
+    internal static GameObject UI(string name, Transform parent = null) { return EngineHost.CreateUIObject(name, parent); }
+    internal static T UI<T>(string name, Transform parent = null) where T : Component { return UI(name, parent).AddComponent<T>(); }
     private static T[] Many<T>(int n, Func<int, T> make) { return Enumerable.Range(0, n).Select(make).ToArray(); }
 
     /// <summary>A CommonScroll with its scroll rect, content (vertical layout) and the two spacers.</summary>
-    private static CommonScroll Scroll(Transform parent)
+    internal static CommonScroll Scroll(Transform parent)
     {
         CommonScroll scroll = UI<CommonScroll>("Scroll", parent);
         GameObject content = UI("Content", scroll.transform);
@@ -147,13 +147,14 @@ public class QuestTests
 
     // ---- event quests ----
 
+    internal const string EventDetailPath = "SamplePanels/Main/Quest/EventQuest/Popup/EventQuestWebPopup";
     private const string EventDifficultyPath = "SamplePanels/Main/Quest/EventQuest/Window/EventDifficultySelect";
 
     private static T[] Children<T>(int n, string name, Transform parent) where T : Component { return Many(n, i => UI<T>(name + i, parent)); }
     private static GameObject[] Children(int n, string name, Transform parent) { return Many(n, i => UI(name + i, parent)); }
 
     /// <summary>The event list's row prefab, as the list loads it for each shown event.</summary>
-    private static void RegisterEventLabel()
+    internal static void RegisterEventLabel()
     {
         GameObject row = UI("EventLabel");
         EventQuestLabel label = row.AddComponent<EventQuestLabel>();
@@ -164,7 +165,11 @@ public class QuestTests
         TransitionButton toDifficulty = UI<TransitionButton>("ToDifficulty", row.transform);
         toDifficulty.PathList = new List<string> { "SamplePanels/Main/Footer", "SamplePanels/Main/Header", EventDifficultyPath };
         EngineHost.SetField(label, "transitionButton", toDifficulty);
-        EngineHost.SetField(label, "detailTransitionButton", UI<TransitionButton>("ToDetail", row.transform));
+        TransitionButton toDetail = UI<TransitionButton>("ToDetail", row.transform);
+        toDetail.TransitionMode = TransitionMode.OpenPopup;
+        toDetail.Path = EventDetailPath;
+        EngineHost.SetField(label, "detailTransitionButton", toDetail);
+        UnityEditor.Events.UnityEventTools.AddPersistentListener(UI<Button>("Detail", row.transform).onClick, label.OnClickDetailButton);
         EngineHost.RegisterAsset("SamplePanels/Main/Quest/EventQuest/Window/EventLabel", row);
     }
 
@@ -187,7 +192,7 @@ public class QuestTests
         EngineHost.RegisterAsset(EventDifficultyPath, screen);
     }
 
-    private const string EventAnswer = "{\"event_quest_conditions\":{\"1\":[{\"id\":\"1\",\"event_quest_id\":\"7\",\"clear_count\":\"3\",\"challenge_count\":\"0\",\"is_challengeable\":1,\"cleared_flag\":0,\"clearable_count\":2,\"challengeable_count\":0,\"notice_id\":\"55\",\"image1\":\"\",\"image2\":\"\",\"note\":\"0\",\"job_ids\":\"1\",\"character_ids\":\"1\",\"dice_ids\":\"1\","
+    internal const string EventAnswer = "{\"event_quest_conditions\":{\"1\":[{\"id\":\"1\",\"event_quest_id\":\"7\",\"clear_count\":\"3\",\"challenge_count\":\"0\",\"is_challengeable\":1,\"cleared_flag\":0,\"clearable_count\":2,\"challengeable_count\":0,\"notice_id\":\"55\",\"image1\":\"\",\"image2\":\"\",\"note\":\"0\",\"job_ids\":\"1\",\"character_ids\":\"1\",\"dice_ids\":\"1\","
         + "\"event_quest\":{\"name\":\"Dragon Festival\",\"start_time\":\"\",\"end_time\":\"\",\"remaining_time\":90000},\"stages\":["
         + "{\"id\":\"71\",\"name\":\"Normal\",\"stamina\":\"5\",\"single_consume_coin\":\"0\",\"single_consume_ability_stone\":\"0\",\"name_color\":\"#ffffff\",\"cleared_flag\":1},"
         + "{\"id\":\"72\",\"name\":\"Hard\",\"stamina\":\"30\",\"single_consume_coin\":\"0\",\"single_consume_ability_stone\":\"0\",\"name_color\":\"#ff0000\",\"cleared_flag\":0}]}]}}";
@@ -315,7 +320,7 @@ public class QuestTests
 
     // ---- worlds and dungeons ----
 
-    private const string DungeonPrefab = "SamplePanels/Main/Quest/DungeonPrefab/";
+    internal const string DungeonPrefab = "SamplePanels/Main/Quest/DungeonPrefab/";
 
     private static string Stage(string cleared) { return "{\"id\":\"1\",\"name\":\"S\",\"stamina\":\"4\",\"single_cleared_flag\":\"" + cleared + "\",\"single_selectable_flag\":\"1\",\"multi_cleared_flag\":\"0\",\"multi_selectable_flag\":\"0\"}"; }
     private static string Node(string name, string cleared, string selectable, int limit, string children, string inner)
@@ -324,7 +329,7 @@ public class QuestTests
     }
 
     /// <summary>Map 0: world 0 cleared with dungeons cleared / open and time-limited / locked; world 1 open for a limited time, its dungeon open.</summary>
-    private static readonly string QuestProgress = "{\"maps\":[" + Node("Plains", "0", "1", 0, "worlds",
+    internal static readonly string QuestProgress = "{\"maps\":[" + Node("Plains", "0", "1", 0, "worlds",
         Node("Meadow Road", "1", "1", 0, "dungeons", Node("Old Well", "1", "1", 0, "stages", Stage("1")) + "," + Node("Dark Cave", "0", "1", 3600, "stages", Stage("0")) + "," + Node("Sky Tower", "0", "0", 0, "stages", Stage("0")))
         + "," + Node("Fire Hills", "0", "1", 7200, "dungeons", Node("Ash Pit", "0", "1", 0, "stages", Stage("0")))) + "]}";
 
@@ -338,7 +343,7 @@ public class QuestTests
     private static void Click(Selectable button) { ((Button)button).OnPointerClick(new UnityEngine.EventSystems.PointerEventData(UnityEngine.EventSystems.EventSystem.current)); }
 
     /// <summary>A world's dungeon list prefab with three dungeon buttons, each leading to the stage list.</summary>
-    private static void RegisterDungeonList(int world)
+    internal static void RegisterDungeonList(int world)
     {
         GameObject screen = EngineHost.CreatePrefab("Map0_World" + world, typeof(SwitchDungeonButton));
         SwitchDungeonButton dungeons = screen.GetComponent<SwitchDungeonButton>();
@@ -499,27 +504,6 @@ public class QuestTests
     }
 
     // ---- web pages ----
-
-    [Fact]
-    public void TermsPopupLoadsTheTermsPageFromGameManagersWebAddressAndShowsIt()
-    {
-        using (GameHarness game = new GameHarness())
-        {
-            BootHome(game);
-            GameObject popup = UI("TermsWebPopup");
-            popup.SetActive(false);
-            WebViewController controller = popup.AddComponent<WebViewController>();
-            TermsWebPopup terms = popup.AddComponent<TermsWebPopup>();
-            EngineHost.SetField(terms, "webViewController", controller);
-            popup.SetActive(true);
-
-            Assert.True(game.RunUntil(() => controller.IsLoaded));
-
-            DrataniaWebView view = popup.GetComponent<DrataniaWebView>();
-            Assert.Equal(game.Server.BaseUrl + "web/" + ConstantValue.WebUrl.TermsPath, view.url);
-            Assert.True(view.IsShown);
-        }
-    }
 
     /// <summary>Opened with no header on screen (the main scene holds none of its own), the notice popup's close button takes its way to the top.</summary>
     [Fact]
@@ -733,7 +717,7 @@ public class QuestTests
         }
     }
 
-    private static Badge MakeBadge(string name, Transform parent)
+    internal static Badge MakeBadge(string name, Transform parent)
     {
         GameObject go = UI(name, parent);
         go.SetActive(false);
