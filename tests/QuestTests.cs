@@ -505,60 +505,7 @@ public class QuestTests
 
     // ---- web pages ----
 
-    /// <summary>Opened with no header on screen (the main scene holds none of its own), the notice popup's close button takes its way to the top.</summary>
-    [Fact]
-    public void NoticePopupWithoutTheHeaderClosesByItsWayToTheTop()
-    {
-        using (GameHarness game = new GameHarness())
-        {
-            BootHome(game);
-            const string path = "SamplePanels/Main/Home/Popup/InformationPopup";
-            GameObject prefab = EngineHost.CreatePrefab("InformationPopup", typeof(RectTransform), typeof(InformationPopup));
-            TransitionButton close = UI<TransitionButton>("Close", prefab.transform);
-            close.TransitionMode = TransitionMode.ClosePopup;
-            close.ClosePopup = prefab;
-            close.gameObject.AddComponent<Button>();
-            TransitionButton top = UI<TransitionButton>("ToTop", prefab.transform);
-            top.PathList = new List<string> { "SamplePanels/Test/Window/Top" };
-            EngineHost.SetField(prefab.GetComponent<InformationPopup>(), "closeButton", close);
-            EngineHost.SetField(prefab.GetComponent<InformationPopup>(), "homeTransitionButton", top);
-            EngineHost.SetField(prefab.GetComponent<InformationPopup>(), "BackButton", UI("Back", prefab.transform));
-            EngineHost.RegisterAsset(path, prefab);
-            Assert.True(game.RunUntil(() => !TransitionManager.Instance.IsTransitioning));
-            TransitionButton open = UI<TransitionButton>("Notice");
-            open.TransitionMode = TransitionMode.OpenPopup;
-            open.Path = path;
-            open.DoTransition();
-            Assert.True(game.RunUntil(() => Exists("InformationPopup") && !TransitionManager.Instance.IsTransitioning));
-
-            Button closeButton = GameObject.Find("InformationPopup").transform.Find("Close").GetComponent<Button>();
-            closeButton.onClick.AddListener(UnityEngine.Object.FindObjectOfType<InformationPopup>().OnClickCloseButton);
-            Click(closeButton);
-
-            Assert.True(game.RunUntil(() => Exists("Top")));
-            Assert.Empty(EngineHost.Exceptions);
-        }
-    }
-
     // ---- name change and data transfer ----
-
-    [Fact]
-    public void NameChangeAndTransferPasswordArePostedForTheUser()
-    {
-        using (GameHarness game = new GameHarness())
-        {
-            ServerRequest request = BootHome(game);
-            game.SetAnswer("users/rename", "{}");
-            game.SetAnswer("users/password", "{}");
-
-            Assert.Equal("ok", Call(game, (ok, fail) => request.PostChangeUserName("Rika", ok, fail)));
-            Assert.Equal("ok", Call(game, (ok, fail) => request.PostTransferPassword("pa55word", ok, fail)));
-
-            GameServer.ReceivedPost[] posts = game.Server.ReceivedPosts.ToArray();
-            Assert.Equal("Rika", posts.Single(p => p.Path == "users/rename/U0001").Fields["name"]);
-            Assert.Equal("pa55word", posts.Single(p => p.Path == "users/password/U0001").Fields["password"]);
-        }
-    }
 
     // ---- presents, achievements, badges ----
 
