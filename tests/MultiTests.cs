@@ -14,11 +14,11 @@ using Xunit;
 /// </summary>
 public class MultiTests
 {
-    private const string PhotonManagerPath = "SamplePanels/Main/Quest/Window/Dungeon/PhotonManager";
-    private const string Lobby = "dratania";
+    internal const string PhotonManagerPath = "SamplePanels/Main/Quest/Window/Dungeon/PhotonManager";
+    internal const string Lobby = "dratania";
 
     /// <summary>A returning player at home, with one deck, the PhotonManager prefab and PUN pointed at the stand-in.</summary>
-    private static GameHarness Boot(StandInPhotonServer photon)
+    internal static GameHarness Boot(StandInPhotonServer photon)
     {
         GameHarness game = new GameHarness();
         PhotonNetwork.PhotonServerSettings.ServerAddress = photon.Address;
@@ -40,12 +40,12 @@ public class MultiTests
     }
 
     /// <summary>Runs frames until the condition holds, letting the network threads work between frames.</summary>
-    private static bool Until(Func<bool> condition)
+    internal static bool Until(Func<bool> condition)
     {
         return EngineHost.RunUntil(() => { System.Threading.Thread.Sleep(1); return condition(); }, 5000);
     }
 
-    private static PhotonController Photon { get { return GameObject.FindWithTag("PhotonController").GetComponent<PhotonController>(); } }
+    internal static PhotonController Photon { get { return GameObject.FindWithTag("PhotonController").GetComponent<PhotonController>(); } }
 
     private static T Screen<T>(string name) where T : Component
     {
@@ -97,7 +97,7 @@ public class MultiTests
         photon.Stop();
     }
 
-    private const string StandbyPath = "SamplePanels/Main/Quest/NormalQuest/Window/MultiPlayStandby";
+    internal const string StandbyPath = "SamplePanels/Main/Quest/NormalQuest/Window/MultiPlayStandby";
 
     /// <summary>The master's deck slot opens the chara select; its back button returns to the standby window and the same room.</summary>
     [Fact]
@@ -179,7 +179,7 @@ public class MultiTests
         photon.Stop();
     }
 
-    private static PhotonTestClient Host(StandInPhotonServer photon, string room, string uid, int maxPlayers, string randomFlag)
+    internal static PhotonTestClient Host(StandInPhotonServer photon, string room, string uid, int maxPlayers, string randomFlag)
     {
         PhotonTestClient host = new PhotonTestClient(photon.Address, uid);
         host.Send(new JsonObject
@@ -323,7 +323,7 @@ public class MultiTests
         photon.Stop();
     }
 
-    private const int ManagerView = 1001;   // the master's (actor 1) PhotonManager
+    internal const int ManagerView = 1001;   // the master's (actor 1) PhotonManager
 
     /// <summary>
     /// The game as master of a two-player room started from the standby room: the quest start's
@@ -412,7 +412,7 @@ public class MultiTests
         return (int)client.Last("inst", m => ((string)m["prefab"]).EndsWith(prefabEnd))["ids"][0];
     }
 
-    private static JsonObject LastRpc(PhotonTestClient client, string method, Func<JsonArray, bool> args = null)
+    internal static JsonObject LastRpc(PhotonTestClient client, string method, Func<JsonArray, bool> args = null)
     {
         return client.Last("rpc", m => (string)m["method"] == method && (args == null || args(m["args"].AsArray())));
     }
@@ -561,11 +561,18 @@ public class MultiTests
         photon.Stop();
     }
 
+    /// <summary>The raw master's room 24680, with the master's PhotonManager in its cache as the game's master makes it.</summary>
+    internal static PhotonTestClient HostWithManager(StandInPhotonServer photon)
+    {
+        PhotonTestClient master = Host(photon, "24680", "U0009", 4, "0");
+        master.Send(new JsonObject { ["op"] = "inst", ["prefab"] = PhotonManagerPath, ["ids"] = new JsonArray(ManagerView), ["pos"] = new JsonObject { ["t"] = "V3", ["v"] = new JsonArray(0, 0, 0) }, ["rot"] = new JsonObject { ["t"] = "Q", ["v"] = new JsonArray(0, 0, 0, 1) }, ["group"] = 0 });
+        return master;
+    }
+
     /// <summary>The game joins a room of the raw master (whose PhotonManager arrives from the room's cache) by its number.</summary>
     private static PhotonTestClient JoinAsGuest(StandInPhotonServer photon)
     {
-        PhotonTestClient master = Host(photon, "24680", "U0009", 4, "0");
-        master.Send(new JsonObject { ["op"] = "inst", ["prefab"] = PhotonManagerPath, ["ids"] = new JsonArray(1001), ["pos"] = new JsonObject { ["t"] = "V3", ["v"] = new JsonArray(0, 0, 0) }, ["rot"] = new JsonObject { ["t"] = "Q", ["v"] = new JsonArray(0, 0, 0, 1) }, ["group"] = 0 });
+        PhotonTestClient master = HostWithManager(photon);
         Photon.Connect();
         Assert.True(Until(() => Photon.InsideLobby && Photon.GetRoomList() != null && Photon.GetRoomList().Length == 1));
         Assert.True(Photon.JoinRoomByNumber("24680"));
@@ -632,6 +639,31 @@ public class MultiTests
         return new JsonObject { ["t"] = "XA", ["code"] = (int)code, ["v"] = new JsonArray(values.Select(v => Custom(code, v)["v"].DeepClone()).ToArray()) };
     }
 
+    /// <summary>The game as the guest of the raw master's room, in its standby room, taken by the master's start into the release phase with the quest's data shared.</summary>
+    internal static PhotonTestClient GuestStartsTheQuest(StandInPhotonServer photon)
+    {
+        PhotonTestClient master = JoinAsGuest(photon);
+        DataContainer.Instance.questData.questType = eQuestType.multi;
+        DataContainer.Instance.questData.stageId = 2;
+        GuestStandbyScreen();
+
+        // The master's start, then the quest start's data shared (what the master's PhotonManager sends).
+        master.Rpc(ManagerView, "PhotonMoveReleasePhase", "All");
+        master.Rpc(ManagerView, "PhotonRcvWaitMultiDataReady", "All");
+        Assert.True(Until(() => LastRpc(master, "PhotonRcvWaitMultiData") != null));
+        DungeonMultiData.StageData stage = new DungeonMultiData.StageData { stageName = "S", stageImage = "Stage/s1", timeLimit = 60, bombCount = 10, tigereyeCount = 3 };
+        object[] heroes = Enumerable.Range(0, 4).Select(i => (object)new DungeonMultiData.CharaStatus { image1 = "Chara/c" + i, image2 = "Chara/c" + i, image3 = "Chara/c" + i, jobImage = "Job/j1", name = "Hero" + i, level = 10, hitpoint = 100, hitpointMAX = 100 }).ToArray();
+        master.Rpc(ManagerView, "PhotonReceiveMultiData", "All", Custom('S', stage),
+            new JsonObject { ["t"] = "S", ["v"] = new JsonArray(PhotonTestClient.Str("")) }, new JsonObject { ["t"] = "S", ["v"] = new JsonArray(Enumerable.Range(0, 4).Select(i => (JsonNode)PhotonTestClient.Str("")).ToArray()) },
+            Customs('C', heroes), Customs('E', new DungeonMultiData.EnemyStatus { hitpoint = 500, hitpointMAX = 500, image1 = "Boss/b1", image2 = "Boss/b1" }),
+            PhotonTestClient.Ints(1, 2), new JsonObject { ["t"] = "S", ["v"] = new JsonArray(PhotonTestClient.Str("U0009"), PhotonTestClient.Str("U0001")) });
+        Assert.True(Until(() => LastRpc(master, "PhotonServerDataComp") != null));
+        Assert.Equal(new[] { 1, 2, 1, 2 }, DataContainer.Instance.dungeonMultiData.PlayerNumToPIdList);
+        master.Rpc(ManagerView, "PhotonRcvServerDataComp", "All");
+        Assert.True(Until(() => UnityEngine.Object.FindObjectsOfType<Transform>().Any(t => t.name.StartsWith("ReleasePhase"))));
+        return master;
+    }
+
     [Fact]
     public void MasterDroppingOutInTheGuestsReleasePhaseOpensTheMasterDropoutPopup()
     {
@@ -640,25 +672,7 @@ public class MultiTests
         using (GameHarness game = Boot(photon))
         {
             EngineHost.RegisterAsset("Photon/MasterDropoutPopup", EngineHost.CreatePrefab("MasterDropoutPopup", typeof(RectTransform), typeof(MasterDropoutPopup)));
-            PhotonTestClient master = JoinAsGuest(photon);
-            DataContainer.Instance.questData.questType = eQuestType.multi;
-            DataContainer.Instance.questData.stageId = 2;
-            GuestStandbyScreen();
-
-            // The master's start, then the quest start's data shared (what the master's PhotonManager sends).
-            master.Rpc(ManagerView, "PhotonMoveReleasePhase", "All");
-            master.Rpc(ManagerView, "PhotonRcvWaitMultiDataReady", "All");
-            Assert.True(Until(() => LastRpc(master, "PhotonRcvWaitMultiData") != null));
-            DungeonMultiData.StageData stage = new DungeonMultiData.StageData { stageName = "S", timeLimit = 60, bombCount = 10, tigereyeCount = 3 };
-            object[] heroes = Enumerable.Range(0, 4).Select(i => (object)new DungeonMultiData.CharaStatus { image2 = "Chara/c" + i }).ToArray();
-            master.Rpc(ManagerView, "PhotonReceiveMultiData", "All", Custom('S', stage),
-                new JsonObject { ["t"] = "S", ["v"] = new JsonArray(PhotonTestClient.Str("")) }, new JsonObject { ["t"] = "S", ["v"] = new JsonArray(Enumerable.Range(0, 4).Select(i => (JsonNode)PhotonTestClient.Str("")).ToArray()) },
-                Customs('C', heroes), Customs('E', new DungeonMultiData.EnemyStatus { hitpoint = 500, hitpointMAX = 500 }),
-                PhotonTestClient.Ints(1, 2), new JsonObject { ["t"] = "S", ["v"] = new JsonArray(PhotonTestClient.Str("U0009"), PhotonTestClient.Str("U0001")) });
-            Assert.True(Until(() => LastRpc(master, "PhotonServerDataComp") != null));
-            Assert.Equal(new[] { 1, 2, 1, 2 }, DataContainer.Instance.dungeonMultiData.PlayerNumToPIdList);
-            master.Rpc(ManagerView, "PhotonRcvServerDataComp", "All");
-            Assert.True(Until(() => UnityEngine.Object.FindObjectsOfType<Transform>().Any(t => t.name.StartsWith("ReleasePhase"))));
+            PhotonTestClient master = GuestStartsTheQuest(photon);
 
             ReleaseScreen.RegisterPrefabs();
             ReleasePhaseController controller = ReleaseScreen.Screen();

@@ -338,7 +338,7 @@ public class QuestTests
     private static void Click(Selectable button) { ((Button)button).OnPointerClick(new UnityEngine.EventSystems.PointerEventData(UnityEngine.EventSystems.EventSystem.current)); }
 
     /// <summary>A world's dungeon list prefab with three dungeon buttons, each leading to the stage list.</summary>
-    private static void RegisterDungeonList(int world)
+    internal static void RegisterDungeonList(int world)
     {
         GameObject screen = EngineHost.CreatePrefab("Map0_World" + world, typeof(SwitchDungeonButton));
         SwitchDungeonButton dungeons = screen.GetComponent<SwitchDungeonButton>();

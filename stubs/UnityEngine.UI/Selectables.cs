@@ -191,7 +191,10 @@ namespace UnityEngine.UI
         public OnChangeEvent onValueChanged { get { return onValueChangedEvent; } set { onValueChangedEvent = value; } }
         public SubmitEvent onEndEdit { get { return onEndEditEvent; } set { onEndEditEvent = value; } }
 
-        /// <summary>The entered text (null is kept as ""); a change fires onValueChanged.</summary>
+        /// <summary>The Text (set by the prefab) that shows the entered text.</summary>
+        public Text textComponent;
+
+        /// <summary>The entered text (null is kept as ""); a change shows it in textComponent and fires onValueChanged.</summary>
         public string text
         {
             get { return textValue; }
@@ -200,6 +203,7 @@ namespace UnityEngine.UI
                 string v = value ?? "";
                 if (textValue == v) return;
                 textValue = v;
+                if (textComponent != null) textComponent.text = v;
                 onValueChangedEvent.Invoke(v);
             }
         }
