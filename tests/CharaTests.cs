@@ -12,10 +12,10 @@ public class CharaTests
         return CharaScreens.Prefab(path, typeof(T));
     }
 
-    private const string ListWindow = "SamplePanels/Main/Party/Window/ListWindow";
+    internal const string ListWindow = "SamplePanels/Main/Party/Window/ListWindow";
 
     /// <summary>The character list window prefab and its row and cell prefabs.</summary>
-    private static GameObject CharaListPrefabs(string path = ListWindow, eBaseType baseType = eBaseType.list, params System.Type[] more)
+    internal static GameObject CharaListPrefabs(string path = ListWindow, eBaseType baseType = eBaseType.list, params System.Type[] more)
     {
         GameObject cell = Prefab<ListCharaBase>("SamplePanels/Main/Party/Window/CharaBase");
         cell.AddComponent<Image>();
@@ -28,20 +28,20 @@ public class CharaTests
         return window;
     }
 
-    private static ListCharaBase Cell(int userCharacterId)
+    internal static ListCharaBase Cell(int userCharacterId)
     {
         return Object.FindObjectsOfType<ListCharaBase>().First(c => c.gameObject.activeInHierarchy && (int)Field(c, "setId") == userCharacterId);
     }
 
     /// <summary>The main scene's sound sources for effects (MainScene.cs gives the AudioManager none).</summary>
-    private static void SoundSources()
+    internal static void SoundSources()
     {
         AudioManager audio = Object.FindObjectOfType<AudioManager>();
         EngineHost.SetField(audio, "seSourceList", new[] { audio.gameObject.AddComponent<AudioSource>() });
     }
 
     /// <summary>Levels and lock marks of the shown cells, in the order shown.</summary>
-    private static string[] Cells()
+    internal static string[] Cells()
     {
         // The list's first two row objects both show row 0 (the scroll's header slot).
         return Object.FindObjectsOfType<CharaParam>().OrderBy(r => r.transform.GetSiblingIndex())
@@ -50,7 +50,7 @@ public class CharaTests
             .Distinct().SelectMany(r => r.Split(',')).Where(c => c != "").ToArray();
     }
 
-    private static object Field(object o, string name)
+    internal static object Field(object o, string name)
     {
         for (System.Type t = o.GetType(); t != null; t = t.BaseType)
         {
@@ -60,7 +60,7 @@ public class CharaTests
         throw new System.ArgumentException(name);
     }
 
-    private static string Text(object o, string field)
+    internal static string Text(object o, string field)
     {
         object t = Field(o, field);
         return t is Text ? ((Text)t).text : ((TMPro.TextMeshProUGUI)t).text;
@@ -96,33 +96,7 @@ public class CharaTests
         }
     }
 
-    [Fact]
-    public void LockingACharacterPostsItAndRedrawsTheListFromTheServer()
-    {
-        using (GameHarness game = new GameHarness())
-        {
-            BootToHome(game);
-            game.SetAnswer("user/characters/all", CharaData.CharaList(CharaData.Chara(1, 3, 1, 0, "2020-01-01")));
-            game.SetAnswer("user/characters/lock", "{}");
-            CharaListPrefabs();
-            Open(ListWindow);
-            Assert.True(game.RunUntil(() => Cells().Length == 1));
-            CharaLock charaLock = Build<CharaLock>("CharaLock");
-            EngineHost.RunFrames(1);
-            game.SetAnswer("user/characters/all", CharaData.CharaList(CharaData.Chara(1, 3, 1, 1, "2020-01-01")));
-            bool done = false;
-
-            charaLock.PostCharaLock(1, 1, () => done = true);
-
-            Assert.True(game.RunUntil(() => done));
-            GameServer.ReceivedPost post = game.Server.ReceivedPosts.Single(p => p.Path == "user/characters/lock/U0001");
-            Assert.Equal(new[] { "1", "1" }, new[] { post.Fields["ucids"], post.Fields["flags"] });
-            Assert.Equal(new[] { "3L" }, Cells());
-            Assert.Empty(EngineHost.Exceptions);
-        }
-    }
-
-    private static void SetPath(TransitionButton button, string path, string mode = "OpenPopup")
+    internal static void SetPath(TransitionButton button, string path, string mode = "OpenPopup")
     {
         button.Path = path;
         button.TransitionMode = (TransitionMode)System.Enum.Parse(typeof(TransitionMode), mode);
@@ -463,7 +437,7 @@ public class CharaTests
     }
 
     /// <summary>The item list window (ShowItemListWindow) at path with its rows and cells.</summary>
-    private static GameObject ItemListPrefabs(string path, eBaseType baseType, params System.Type[] more)
+    internal static GameObject ItemListPrefabs(string path, eBaseType baseType, params System.Type[] more)
     {
         GameObject cell = Prefab<ListItemBase>("SamplePanels/Main/Party/Window/ItemBase");
         cell.AddComponent<TransitionButton>();
@@ -554,10 +528,10 @@ public class CharaTests
         }
     }
 
-    private const string BoardPath = "SamplePanels/Main/AbilityBoard/AbilityBoard";
+    internal const string BoardPath = "SamplePanels/Main/AbilityBoard/AbilityBoard";
 
     /// <summary>The ability board screen with its square, effect and line prefabs, and the level-up popup.</summary>
-    private static void AbilityBoardPrefabs()
+    internal static void AbilityBoardPrefabs()
     {
         GameObject mass = CharaScreens.Prefab("SamplePanels/Main/AbilityBoard/MassObject");
         GameObject massObject = EngineHost.CreateUIObject("Object", mass.transform);
@@ -635,50 +609,21 @@ public class CharaTests
         }
     }
 
-    [Fact]
-    public void UsingAPotentialItemOnAPickedCharacterPostsItAndShowsTheOldAndNewPotential()
+    /// <summary>The character list whose cells open a character's status screen, the header and the status screen prefab.</summary>
+    internal static CharacterStatusDisp CharaStatusPrefabs()
     {
-        using (GameHarness game = new GameHarness())
-        {
-            BootToHome(game);
-            game.SetAnswer("user/items/all", CharaData.ItemList(CharaData.Item(1, 1, 2, 0)));
-            game.SetAnswer("user/characters/all", CharaData.CharaList(CharaData.Chara(1, 3, 5, 0, "2020-01-01"), CharaData.Chara(2, 9, 2, 0, "2020-01-02")));
-            game.SetAnswer("user/items/use", "{\"before_coin\":1200,\"after_coin\":1200,\"before_pl_level\":2,\"after_pl_level\":3,\"user_dice_id\":0}");
-            Run(game, (ok, ng) => Request().GetItemList(ok, ng));
-            ItemListData items = DataContainer.Instance.itemListData;
-            items.selectItemListNum = 0;
-            items.useItemId = items.userItems[0].id;   // as ItemSelectPopup's use button sets it
-            const string confirmPath = "SamplePanels/Main/Party/Popup/UseItemConfirmPopup", changedPath = "SamplePanels/Main/Party/Popup/PotentialLevelChangePopup";
-            SetPath((TransitionButton)Field(Prefab<UseItemConfirmPopup>(confirmPath).GetComponent<UseItemConfirmPopup>(), "yesButton"), changedPath);
-            GameObject changed = Prefab<PotentialLevelChangePopup>(changedPath);
-            string[] grades = { "potentialE", "potentialD", "potentialC", "potentialB", "potentialA", "potentialS" };
-            foreach (string grade in grades)
-            {
-                Sprite sprite = Sprite.Create(null, new Rect(0, 0, 1, 1), Vector2.zero);
-                sprite.name = grade;
-                EngineHost.SetField(changed.GetComponent<PotentialLevelChangePopup>(), grade, sprite);
-            }
-            const string selectPath = "SamplePanels/Main/Party/Window/ItemUseCharaSelect";
-            CharaListPrefabs(selectPath, eBaseType.ItemUseCharaSelect);
-            Open(selectPath);
-            Assert.True(game.RunUntil(() => Cells().Length == 2 && !TransitionManager.Instance.IsTransitioning));
-
-            Cell(1).CharaBaseAction();   // potential A: this item cannot raise it
-            EngineHost.RunFrames(5);
-            Assert.Null(Object.FindObjectOfType<UseItemConfirmPopup>());
-            Cell(2).CharaBaseAction();
-            Assert.True(game.RunUntil(() => Object.FindObjectOfType<UseItemConfirmPopup>() != null && !TransitionManager.Instance.IsTransitioning));
-            UseItemConfirmPopup confirm = Object.FindObjectOfType<UseItemConfirmPopup>();
-            Assert.Equal(new[] { "Chara2 に", "Item1 を" }, new[] { Text(confirm, "targetName"), Text(confirm, "itemName") });
-            confirm.OnClickYesButton();
-
-            Assert.True(game.RunUntil(() => Object.FindObjectOfType<PotentialLevelChangePopup>() != null && !TransitionManager.Instance.IsTransitioning));
-            GameServer.ReceivedPost post = game.Server.ReceivedPosts.Single(p => p.Path == "user/items/use/U0001");
-            Assert.Equal(new[] { "1", "2" }, new[] { post.Fields["uiid"], post.Fields["ucid"] });
-            PotentialLevelChangePopup shown = Object.FindObjectOfType<PotentialLevelChangePopup>();
-            Assert.Equal(new[] { "potentialD", "potentialC" }, new[] { ((Image)Field(shown, "beforePotentialLevel")).sprite.name, ((Image)Field(shown, "afterPotentialLevel")).sprite.name });
-            Assert.Empty(EngineHost.Exceptions);
-        }
+        CharaListPrefabs();
+        ListCharaBase cellPrefab = ((GameObject)Resources.Load("SamplePanels/Main/Party/Window/CharaBase")).GetComponent<ListCharaBase>();
+        cellPrefab.GetComponent<TransitionButton>().PathList = new System.Collections.Generic.List<string> { "", "" };
+        RegistTransitionSource regist = cellPrefab.gameObject.AddComponent<RegistTransitionSource>();
+        regist.thisWindowType = eTransitionSource.ListWindow;
+        regist.nextWindowType = eTransitionSource.CharaStatus;
+        EngineHost.SetField(cellPrefab, "registTransitionSource", regist);
+        CharaScreens.Prefab("SamplePanels/Main/Header");
+        GameObject statusPrefab = CharaScreens.Prefab("SamplePanels/Main/Party/WIndow/CharaStatus", typeof(Animation), typeof(CharaStatusDisp), typeof(CharacterStatusDisp), typeof(TransitionAnimation));
+        EngineHost.SetField(statusPrefab.GetComponent<CharacterStatusDisp>(), "VoiceObject", null);
+        ((GameObject)Field(statusPrefab.GetComponent<CharacterStatusDisp>(), "lockStateObject")).AddComponent<Toggle>();
+        return statusPrefab.GetComponent<CharacterStatusDisp>();
     }
 
     [Fact]
@@ -692,17 +637,7 @@ public class CharaTests
             const string chart = "\"hitpoint\":\"15000\",\"attack\":\"7500\",\"defense\":\"3750\",\"heal\":\"0\",\"agility\":\"7500\"";
             game.SetAnswer("user/characters/all", CharaData.CharaList(CharaData.Chara(3, 5, 2, 1, "2020-01-01")).Replace(stats, chart));
             game.SetAnswer("user/characters/get", "{\"user_character\":" + CharaData.UserChara(3, 7, 1).Replace(stats, chart).Replace("\"description\"", "\"skills\":[{\"id\":\"1\",\"name\":\"Guard\",\"description\":\"\",\"secret_flag\":\"0\",\"learned_flag\":\"1\"}],\"description\"") + "}");
-            CharaListPrefabs();
-            ListCharaBase cellPrefab = ((GameObject)Resources.Load("SamplePanels/Main/Party/Window/CharaBase")).GetComponent<ListCharaBase>();
-            cellPrefab.GetComponent<TransitionButton>().PathList = new System.Collections.Generic.List<string> { "", "" };
-            RegistTransitionSource regist = cellPrefab.gameObject.AddComponent<RegistTransitionSource>();
-            regist.thisWindowType = eTransitionSource.ListWindow;
-            regist.nextWindowType = eTransitionSource.CharaStatus;
-            EngineHost.SetField(cellPrefab, "registTransitionSource", regist);
-            CharaScreens.Prefab("SamplePanels/Main/Header");
-            GameObject statusPrefab = CharaScreens.Prefab("SamplePanels/Main/Party/WIndow/CharaStatus", typeof(Animation), typeof(CharaStatusDisp), typeof(CharacterStatusDisp), typeof(TransitionAnimation));
-            EngineHost.SetField(statusPrefab.GetComponent<CharacterStatusDisp>(), "VoiceObject", null);
-            ((GameObject)Field(statusPrefab.GetComponent<CharacterStatusDisp>(), "lockStateObject")).AddComponent<Toggle>();
+            CharaStatusPrefabs();
             Open(ListWindow);
             Assert.True(game.RunUntil(() => Cells().Length == 1 && !TransitionManager.Instance.IsTransitioning));
 

@@ -18,7 +18,7 @@ public class MultiTests
     private const string Lobby = "dratania";
 
     /// <summary>A returning player at home, with one deck, the PhotonManager prefab and PUN pointed at the stand-in.</summary>
-    private static GameHarness Boot(StandInPhotonServer photon)
+    internal static GameHarness Boot(StandInPhotonServer photon)
     {
         GameHarness game = new GameHarness();
         PhotonNetwork.PhotonServerSettings.ServerAddress = photon.Address;
@@ -40,12 +40,12 @@ public class MultiTests
     }
 
     /// <summary>Runs frames until the condition holds, letting the network threads work between frames.</summary>
-    private static bool Until(Func<bool> condition)
+    internal static bool Until(Func<bool> condition)
     {
         return EngineHost.RunUntil(() => { System.Threading.Thread.Sleep(1); return condition(); }, 5000);
     }
 
-    private static PhotonController Photon { get { return GameObject.FindWithTag("PhotonController").GetComponent<PhotonController>(); } }
+    internal static PhotonController Photon { get { return GameObject.FindWithTag("PhotonController").GetComponent<PhotonController>(); } }
 
     private static T Screen<T>(string name) where T : Component
     {
@@ -97,7 +97,7 @@ public class MultiTests
         photon.Stop();
     }
 
-    private const string StandbyPath = "SamplePanels/Main/Quest/NormalQuest/Window/MultiPlayStandby";
+    internal const string StandbyPath = "SamplePanels/Main/Quest/NormalQuest/Window/MultiPlayStandby";
 
     /// <summary>The master's deck slot opens the chara select; its back button returns to the standby window and the same room.</summary>
     [Fact]

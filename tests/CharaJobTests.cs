@@ -1,0 +1,80 @@
+using System.Collections.Generic;
+using System.Linq;
+using UnityEditor.Events;
+using UnityEngine;
+using UnityEngine.EventSystems;
+using UnityEngine.UI;
+using Xunit;
+using static CharaScreens;
+using static CharaTests;
+
+/// <summary>The chara area's jobs driven from their screens' own buttons: locking, the deck line-up, rebirth, using an item.</summary>
+public class CharaJobTests
+{
+    /// <summary>A finger's tap on a list tile: down and up on the same spot.</summary>
+    private static void Tap(InputTouchBase tile)
+    {
+        PointerEventData e = new PointerEventData(EventSystem.current) { position = new Vector2(100, 100) };
+        tile.OnPointerDown(e);
+        tile.OnPointerUp(e);
+    }
+
+    /// <summary>A button on the prefab whose inspector-wired click calls handler.</summary>
+    private static GameObject Wire(GameObject button, UnityEngine.Events.UnityAction handler)
+    {
+        UnityEventTools.AddPersistentListener((button.GetComponent<Button>() ?? button.AddComponent<Button>()).onClick, handler);
+        return button;
+    }
+
+    /// <summary>Goes to the window at path with the footer and header, as the home screen's menu buttons do.</summary>
+    private static void GoTo(string path)
+    {
+        TransitionButton button = EngineHost.CreateUIObject("MenuButton").AddComponent<TransitionButton>();
+        button.PathList = new List<string> { "SamplePanels/Main/Footer", "SamplePanels/Main/Header", path };
+        button.TransitionMode = TransitionMode.Transition;
+        button.DoTransition();
+    }
+
+    /// <summary>Adds the scene's path list that opens window (TransitionSource's sourcePathList).</summary>
+    private static void SourcePath(eTransitionSource window, string path)
+    {
+        var list = (List<TransitionSource.SourcePath>)typeof(TransitionSource).GetField("sourcePathList", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic).GetValue(TransitionSource.Instance);
+        list.Add(new TransitionSource.SourcePath { windowType = window, pathList = new List<string> { "SamplePanels/Main/Footer", "SamplePanels/Main/Header", path } });
+    }
+
+    [Fact]
+    public void FlippingTheStatusScreensLockAndGoingBackPostsTheLockAndShowsItInTheList()
+    {
+        using (GameHarness game = new GameHarness())
+        {
+            BootToHome(game);
+            game.SetAnswer("user/characters/all", CharaData.CharaList(CharaData.Chara(3, 5, 2, 0, "2020-01-01")));
+            game.SetAnswer("user/characters/get", "{\"user_character\":" + CharaData.UserChara(3, 7, 0) + "}");
+            game.SetAnswer("user/characters/lock", "{}");
+            CharacterStatusDisp statusPrefab = CharaStatusPrefabs();
+            GameObject back = Wire((GameObject)Field(statusPrefab, "backButtonObject"), statusPrefab.BackTransition);
+            back.AddComponent<TransitionButton>().TransitionMode = TransitionMode.Transition;
+            back.AddComponent<ReplaceTransitionPath>().ThisWindowType = eTransitionSource.CharaStatus;
+            SourcePath(eTransitionSource.ListWindow, ListWindow);
+            GoTo(ListWindow);
+            Assert.True(game.RunUntil(() => Cells().Length == 1 && !TransitionManager.Instance.IsTransitioning));
+            Assert.Equal(new[] { "5" }, Cells());
+
+            Tap(Cell(3));
+            Assert.True(game.RunUntil(() => Object.FindObjectOfType<CharacterStatusDisp>() != null && !TransitionManager.Instance.IsTransitioning));
+            CharacterStatusDisp status = Object.FindObjectOfType<CharacterStatusDisp>();
+            Toggle lockToggle = ((GameObject)Field(status, "lockStateObject")).GetComponent<Toggle>();
+            lockToggle.onValueChanged.AddListener(status.ChangeLockState);   // the toggle's inspector-wired event
+            Assert.False(lockToggle.isOn);
+            lockToggle.OnPointerClick(new PointerEventData(EventSystem.current));
+            game.SetAnswer("user/characters/all", CharaData.CharaList(CharaData.Chara(3, 5, 2, 1, "2020-01-01")));   // the server now holds the lock
+            Click(GameObject.Find("CharaStatus").transform.Find("backButtonObject").gameObject);
+
+            Assert.True(game.RunUntil(() => Object.FindObjectOfType<CharacterStatusDisp>() == null && Cells().Length == 1 && !TransitionManager.Instance.IsTransitioning));
+            GameServer.ReceivedPost post = game.Server.ReceivedPosts.Single(p => p.Path == "user/characters/lock/U0001");
+            Assert.Equal(new[] { "3", "1" }, new[] { post.Fields["ucids"], post.Fields["flags"] });
+            Assert.Equal(new[] { "5L" }, Cells());
+            Assert.Empty(EngineHost.Exceptions);
+        }
+    }
+}
