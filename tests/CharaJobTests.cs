@@ -77,4 +77,55 @@ public class CharaJobTests
             Assert.Empty(EngineHost.Exceptions);
         }
     }
+
+    [Fact]
+    public void UsingAnItemFromItsDetailPicksACharacterThenPostsTheUseAndShowsTheOldAndNewPotential()
+    {
+        using (GameHarness game = new GameHarness())
+        {
+            BootToHome(game);
+            game.SetAnswer("user/items/all", CharaData.ItemList(CharaData.Item(1, 1, 2, 0)));
+            game.SetAnswer("user/characters/all", CharaData.CharaList(CharaData.Chara(1, 3, 5, 0, "2020-01-01"), CharaData.Chara(2, 9, 2, 0, "2020-01-02")));
+            game.SetAnswer("user/items/use", "{\"before_coin\":1200,\"after_coin\":1200,\"before_pl_level\":2,\"after_pl_level\":3,\"user_dice_id\":0}");
+            const string listPath = "SamplePanels/Main/Party/Window/ItemListWindow", confirmPath = "SamplePanels/Main/Party/Popup/UseItemConfirmPopup", changedPath = "SamplePanels/Main/Party/Popup/PotentialLevelChangePopup";
+            ItemListPrefabs(listPath, eBaseType.list);
+            GameObject detail = Prefab("SamplePanels/Main/Party/Popup/ItemSelectPopup", typeof(DispItemDetail), typeof(ItemSelectPopup));
+            EngineHost.SetField(detail.GetComponent<ItemSelectPopup>(), "dispItemDetail", detail.GetComponent<DispItemDetail>());
+            Wire(((TransitionButton)Field(detail.GetComponent<DispItemDetail>(), "useButton")).gameObject, detail.GetComponent<ItemSelectPopup>().UseButtonAction);
+            CharaListPrefabs("SamplePanels/Main/Party/Window/ItemUseCharaSelect", eBaseType.ItemUseCharaSelect);
+            UseItemConfirmPopup confirmPrefab = Prefab(confirmPath, typeof(UseItemConfirmPopup)).GetComponent<UseItemConfirmPopup>();
+            SetPath((TransitionButton)Field(confirmPrefab, "yesButton"), changedPath);
+            Wire(((TransitionButton)Field(confirmPrefab, "yesButton")).gameObject, confirmPrefab.OnClickYesButton);
+            PotentialLevelChangePopup changed = Prefab(changedPath, typeof(PotentialLevelChangePopup)).GetComponent<PotentialLevelChangePopup>();
+            foreach (string grade in new[] { "potentialE", "potentialD", "potentialC", "potentialB", "potentialA", "potentialS" })
+            {
+                Sprite sprite = Sprite.Create(null, new Rect(0, 0, 1, 1), Vector2.zero);
+                sprite.name = grade;
+                EngineHost.SetField(changed, grade, sprite);
+            }
+            GoTo(listPath);
+            Assert.True(game.RunUntil(() => ItemCells().Length == 1 && !TransitionManager.Instance.IsTransitioning));
+
+            Tap(ItemCell(1));
+            Assert.True(game.RunUntil(() => Object.FindObjectOfType<DispItemDetail>() != null && !TransitionManager.Instance.IsTransitioning));
+            Assert.Equal("Item1", Text(Object.FindObjectOfType<DispItemDetail>(), "itemName"));
+            Click(GameObject.Find("ItemSelectPopup").transform.Find("useButton").gameObject);
+            Assert.True(game.RunUntil(() => Cells().Length == 2 && Object.FindObjectOfType<DispItemDetail>() == null && !TransitionManager.Instance.IsTransitioning));
+            Tap(Cell(1));   // potential A: this item cannot raise it
+            EngineHost.RunFrames(5);
+            Assert.Null(Object.FindObjectOfType<UseItemConfirmPopup>());
+            Tap(Cell(2));
+            Assert.True(game.RunUntil(() => Object.FindObjectOfType<UseItemConfirmPopup>() != null && !TransitionManager.Instance.IsTransitioning));
+            UseItemConfirmPopup confirm = Object.FindObjectOfType<UseItemConfirmPopup>();
+            Assert.Equal(new[] { "Chara2 に", "Item1 を" }, new[] { Text(confirm, "targetName"), Text(confirm, "itemName") });
+            Click(confirm.transform.Find("yesButton").gameObject);
+
+            Assert.True(game.RunUntil(() => Object.FindObjectOfType<PotentialLevelChangePopup>() != null && !TransitionManager.Instance.IsTransitioning));
+            GameServer.ReceivedPost post = game.Server.ReceivedPosts.Single(p => p.Path == "user/items/use/U0001");
+            Assert.Equal(new[] { "1", "2" }, new[] { post.Fields["uiid"], post.Fields["ucid"] });
+            PotentialLevelChangePopup shown = Object.FindObjectOfType<PotentialLevelChangePopup>();
+            Assert.Equal(new[] { "potentialD", "potentialC" }, new[] { ((Image)Field(shown, "beforePotentialLevel")).sprite.name, ((Image)Field(shown, "afterPotentialLevel")).sprite.name });
+            Assert.Empty(EngineHost.Exceptions);
+        }
+    }
 }

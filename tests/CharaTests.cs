@@ -449,13 +449,13 @@ public class CharaTests
         return window;
     }
 
-    private static ListItemBase ItemCell(int userItemId)
+    internal static ListItemBase ItemCell(int userItemId)
     {
         return Object.FindObjectsOfType<ListItemBase>().First(c => c.gameObject.activeInHierarchy && Text(c, "itemIdParam") == userItemId.ToString());
     }
 
     /// <summary>Count of each shown item cell in order, "L" marking a lock.</summary>
-    private static string[] ItemCells()
+    internal static string[] ItemCells()
     {
         return Object.FindObjectsOfType<ItemParam>().OrderBy(r => r.transform.GetSiblingIndex())
             .SelectMany(r => r.GetComponentsInChildren<ListItemBase>().OrderBy(c => c.transform.GetSiblingIndex()))
