@@ -128,4 +128,74 @@ public class CharaJobTests
             Assert.Empty(EngineHost.Exceptions);
         }
     }
+
+    /// <summary>A square past the board's rings: round 4 is the evolution, round 5 the class change.</summary>
+    private static string ChangeSquare(int id, int round, int stones)
+    {
+        return "{\"id\":\"" + id + "\",\"abilityboard_round\":\"" + round + "\",\"ability_type_id\":\"0\",\"ability_name\":\"Change\",\"ability_stone\":\"" + stones + "\",\"point\":\"0\",\"learned_flag\":\"0\",\"skill_name\":\"\",\"skill_description\":\"\"}";
+    }
+
+    [Fact]
+    public void RebirthFromTheFullBoardsChangeButtonPostsTheChosenChangeAndShowsTheNewCharacter()
+    {
+        using (GameHarness game = new GameHarness())
+        {
+            BootToHome(game);
+            // Every square of the first board learned; the evolution costs 30 stones, the class change 200 (the user has 150).
+            string board = CharaData.Abilityboard(150, 3).Replace("\"learned_flag\":\"0\",\"skill_name\"", "\"learned_flag\":\"1\",\"skill_name\"");
+            game.SetAnswer("user/abilityboards/get", board.Replace("]}}", "," + ChangeSquare(517, 4, 30) + "," + ChangeSquare(518, 5, 200) + "]}}"));
+            game.SetAnswer("user/characters/get", "{\"user_character\":" + CharaData.UserChara(3, 5, 0) + "}");
+            game.SetAnswer("characters/get", "{\"character\":{\"id\":\"103\",\"name\":\"Chara3\",\"after_characters\":[{\"id\":\"104\",\"name\":\"Sage\",\"image1\":\"Chara/sage1\",\"image2\":\"Chara/sage2\"},{\"id\":\"105\",\"name\":\"Monk\",\"image1\":\"Chara/monk1\",\"image2\":\"Chara/monk2\"}]}}");
+            string sage = CharaData.UserChara(9, 1, 0).Replace("Chara9", "Sage").Replace("Knight", "Wizard");
+            game.SetAnswer("user/abilityboards/open", "{\"ability_stone\":120,\"abilityboard_round\":4,\"after_user_character\":" + sage + "}");
+            const string selectPath = "SamplePanels/Main/AbilityBoard/Popup/SelectCharacterStatus", confirmPath = "SamplePanels/Main/AbilityBoard/Popup/SelectCharacterConfirmPopup";
+            const string changedPath = "SamplePanels/Main/AbilityBoard/Window/ChangedCharacterStatus";
+            AbilityBoardPrefabs();
+            AbilityBoardTopDisp top = ((GameObject)Resources.Load(BoardPath)).GetComponent<AbilityBoardTopDisp>();
+            Wire(((Button)Field(top, "changeButton")).gameObject, top.OnClickChangeButton);
+            SetPath((TransitionButton)Field(top, "selectChangeTransition"), selectPath);
+            // The change screen opens its confirm popup from its own object, which the popup's OK acts on.
+            GameObject select = Prefab(selectPath, typeof(SelectCharacterStatus), typeof(TransitionButton));
+            SelectCharacterStatus change = select.GetComponent<SelectCharacterStatus>();
+            SetPath(select.GetComponent<TransitionButton>(), confirmPath);
+            Wire(((Button)Field(change, "executeButton")).gameObject, select.GetComponent<TransitionButton>().DoTransition);
+            Wire(((Button)Field(change, "evolutionButton")).gameObject, change.EvolutionInfoDisp);
+            Wire(((Button)Field(change, "conversionButton")).gameObject, change.ConversionInfoDisp);
+            TransitionButton changed = (TransitionButton)Field(change, "changeTransition");
+            SetPath(changed, changedPath, "TransitionPopup");
+            changed.ClosePopup = select;
+            GameObject confirm = Prefab(confirmPath, typeof(SelectCharacterConfirmDisp));
+            Wire(Child(confirm.transform, "OKButton"), confirm.GetComponent<SelectCharacterConfirmDisp>().OnClickOK);
+            GameObject result = Prefab(changedPath, typeof(ChangedCharacterStatus), typeof(CharacterStatusDisp), typeof(TransitionAnimation), typeof(Animation));
+            EngineHost.SetField(result.GetComponent<ChangedCharacterStatus>(), "charaStatusDisp", result.GetComponent<CharacterStatusDisp>());
+            EngineHost.SetField(result.GetComponent<CharacterStatusDisp>(), "VoiceObject", null);
+            ((GameObject)Field(result.GetComponent<CharacterStatusDisp>(), "lockStateObject")).AddComponent<Toggle>();
+            DataContainer.Instance.abilityBoardTransitionData.selectCharacterId = 3;
+            GoTo(BoardPath);
+            Assert.True(game.RunUntil(() => Object.FindObjectsOfType<AbilityBoardMass>().Length == 17 && !TransitionManager.Instance.IsTransitioning));
+            AbilityBoardTopDisp shownBoard = Object.FindObjectOfType<AbilityBoardTopDisp>();
+            Assert.False(((Button)Field(shownBoard, "levelUpButton")).gameObject.activeSelf);
+
+            Click(((Button)Field(shownBoard, "changeButton")).gameObject);
+            Assert.True(game.RunUntil(() => Object.FindObjectOfType<SelectCharacterStatus>() != null && !TransitionManager.Instance.IsTransitioning));
+            SelectCharacterStatus shown = Object.FindObjectOfType<SelectCharacterStatus>();
+            Button execute = (Button)Field(shown, "executeButton");
+            Assert.Equal(new[] { "30", "150" }, new[] { Text(shown, "needStoneText"), Text(shown, "currentStoneText") });
+            Assert.True(execute.interactable);
+            Click(((Button)Field(shown, "conversionButton")).gameObject);
+            Assert.Equal("200", Text(shown, "needStoneText"));
+            Assert.False(execute.interactable);
+            Click(((Button)Field(shown, "evolutionButton")).gameObject);
+            Click(execute.gameObject);
+            Assert.True(game.RunUntil(() => Object.FindObjectOfType<SelectCharacterConfirmDisp>() != null && !TransitionManager.Instance.IsTransitioning));
+            Assert.Equal("本当に進化してもよろしいですか？", Text(Object.FindObjectOfType<SelectCharacterConfirmDisp>(), "description"));
+            Click(Object.FindObjectOfType<SelectCharacterConfirmDisp>().transform.Find("OKButton").gameObject);
+
+            Assert.True(game.RunUntil(() => Object.FindObjectOfType<ChangedCharacterStatus>() != null && Object.FindObjectOfType<SelectCharacterStatus>() == null && !TransitionManager.Instance.IsTransitioning));
+            Assert.Equal("517", game.Server.ReceivedPosts.Single(p => p.Path == "user/abilityboards/open/U0001").Fields["uaaids"]);
+            CharacterStatusDisp status = Object.FindObjectOfType<ChangedCharacterStatus>().GetComponent<CharacterStatusDisp>();
+            Assert.Equal(new[] { "Sage", "Wizard", "Lv.1" }, new[] { Text(status, "characterNameText"), Text(status, "jobNameText"), Text(status, "characterLevelText") });
+            Assert.Empty(EngineHost.Exceptions);
+        }
+    }
 }
