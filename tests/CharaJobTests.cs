@@ -198,4 +198,87 @@ public class CharaJobTests
             Assert.Empty(EngineHost.Exceptions);
         }
     }
+
+    private const string LineUpPath = "SamplePanels/Main/Party/Window/MultipleCharaSelect";
+
+    /// <summary>
+    /// The line-up picker: the character list in its multiple-pick mode with the deck's three slots above it
+    /// (each slot's button takes its character out), the OK button and the back button to where it was opened from.
+    /// </summary>
+    private static void LineUpPrefabs()
+    {
+        GameObject window = CharaListPrefabs(LineUpPath, eBaseType.MultipleDeckCharaSelect, typeof(SetSelectDeckChara), typeof(MultipleCharaSelect));
+        SetSelectDeckChara slots = window.GetComponent<SetSelectDeckChara>();
+        string[] images = { "selectCharaImage", "selectCharaBackImage", "selectFlameImage", "selectJobImage" }, texts = { "selectLevelText", "selectLevelParam" };
+        var parts = new Dictionary<string, System.Collections.IList> { ["selectChara"] = new Button[3], ["selectFlash"] = new GameObject[3] };
+        foreach (string name in images) parts[name] = new Image[3];
+        foreach (string name in texts) parts[name] = new Text[3];
+        for (int i = 0; i < 3; i++)
+        {
+            GameObject slot = Child(window.transform, "SelectChara" + (i + 1));
+            RemoveMultipleSelectChara remove = slot.AddComponent<RemoveMultipleSelectChara>();
+            EngineHost.SetField(remove, "charaButtonNum", i);
+            EngineHost.SetField(remove, "setSelectDeckChara", slots);
+            parts["selectChara"][i] = Wire(slot, remove.Remove).GetComponent<Button>();
+            parts["selectFlash"][i] = Child(slot.transform, "Flash");
+            foreach (string name in images) parts[name][i] = Child(slot.transform, name, typeof(Image)).GetComponent<Image>();
+            foreach (string name in texts) parts[name][i] = Child(slot.transform, name, typeof(Text)).GetComponent<Text>();
+        }
+        foreach (var part in parts) EngineHost.SetField(slots, part.Key, part.Value);
+        EngineHost.SetField(slots, "charaList", window.GetComponent<CharaList>());
+        EngineHost.SetField(slots, "multipleCharaSelect", window.GetComponent<MultipleCharaSelect>());
+        Wire(((Button)Field(slots, "okButton")).gameObject, slots.CallSetDeck);
+        TransitionButton back = (TransitionButton)Field(window.GetComponent<MultipleCharaSelect>(), "backButton");
+        back.TransitionMode = TransitionMode.Transition;
+        back.gameObject.AddComponent<ReplaceTransitionPath>().ThisWindowType = eTransitionSource.MultipleCharaSelect;
+    }
+
+    [Fact]
+    public void TheStandbysDeckEditPicksANewLineUpThenPostsItAndReturnsToTheSameRoom()
+    {
+        PhotonServer.StandInPhotonServer photon = new PhotonServer.StandInPhotonServer(0);
+        photon.Start();
+        using (GameHarness game = MultiTests.Boot(photon))
+        {
+            game.SetAnswer("user/decks/all", CharaData.Decks(Enumerable.Repeat(CharaData.DeckLine(1, 2, 3), 5).ToArray()));
+            game.SetAnswer("user/characters/all", CharaData.CharaList(CharaData.Chara(1, 3, 1, 0, "2020-01-01"), CharaData.Chara(2, 9, 2, 0, "2020-01-02"), CharaData.Chara(3, 5, 1, 0, "2020-01-03"), CharaData.Chara(4, 7, 3, 0, "2020-01-04")));
+            game.SetAnswer("user/decks/organize", "{}");
+            GameObject standby = DeckPrefabs(MultiTests.StandbyPath, eShowDeckType.multiHost, "MultiDeckMask/MultiDeckList", typeof(MultiPlayStandby));
+            GameObject edit = Child(standby.transform, "DeckEditButton");
+            TransitionButton toLineUp = edit.AddComponent<TransitionButton>();
+            toLineUp.PathList = new List<string> { "SamplePanels/Main/Footer", HeaderPanel.Path, LineUpPath };
+            toLineUp.TransitionMode = TransitionMode.Transition;
+            RegistTransitionSource regist = edit.AddComponent<RegistTransitionSource>();
+            regist.thisWindowType = eTransitionSource.MultiPlayStandby;
+            regist.nextWindowType = eTransitionSource.MultipleCharaSelect;
+            SetMultipleSelectChara setLineUp = edit.AddComponent<SetMultipleSelectChara>();
+            EngineHost.SetField(setLineUp, "multipleSelectButton", toLineUp);
+            EngineHost.SetField(standby.GetComponent<MultiPlayStandby>(), "deckEditButton", setLineUp);
+            Wire(edit, standby.GetComponent<MultiPlayStandby>().OnClickDeckEditButton);
+            LineUpPrefabs();
+            MultiPlayStandby.isPhaseShift = false;
+            GoTo(MultiTests.StandbyPath);   // as the stage's button opens it
+            System.Func<string> code = () => GameObject.Find("MultiPlayStandby")?.transform.Find("RoomCodeText").GetComponent<Text>().text;
+            Assert.True(MultiTests.Until(() => code() != null && code().StartsWith("部屋ID:") && !TransitionManager.Instance.IsTransitioning));
+            string room = code();
+
+            Click(GameObject.Find("MultiPlayStandby").transform.Find("DeckEditButton").gameObject);
+            Assert.True(MultiTests.Until(() => Cells().Length == 4 && GameObject.Find("MultiPlayStandby") == null && !TransitionManager.Instance.IsTransitioning));
+            Transform lineUp = GameObject.Find("MultipleCharaSelect").transform;
+            Button ok = (Button)Field(lineUp.GetComponent<SetSelectDeckChara>(), "okButton");
+            Click(lineUp.Find("SelectChara2").gameObject);   // takes Chara2 out of the middle slot
+            Assert.False(ok.interactable);
+            Tap(Cell(4));
+            Assert.True(ok.interactable);
+            Assert.Equal("7", lineUp.Find("SelectChara2/selectLevelParam").GetComponent<Text>().text);
+            Click(ok.gameObject);
+
+            Assert.True(MultiTests.Until(() => code() == room && GameObject.Find("MultipleCharaSelect") == null && !TransitionManager.Instance.IsTransitioning));
+            GameServer.ReceivedPost post = game.Server.ReceivedPosts.Single(p => p.Path == "user/decks/organize/U0001");
+            Assert.Equal(new[] { "1", "1,4,3" }, new[] { post.Fields["user_deck_id"], post.Fields["user_character_ids"] });
+            Assert.True(MultiTests.Photon.InRoom);
+            Assert.Empty(EngineHost.Exceptions);
+        }
+        photon.Stop();
+    }
 }
