@@ -30,7 +30,7 @@ public class CharaJobTests
     private static void GoTo(string path)
     {
         TransitionButton button = EngineHost.CreateUIObject("MenuButton").AddComponent<TransitionButton>();
-        button.PathList = new List<string> { "SamplePanels/Main/Footer", "SamplePanels/Main/Header", path };
+        button.PathList = new List<string> { "SamplePanels/Main/Footer", HeaderPanel.Path, path };
         button.TransitionMode = TransitionMode.Transition;
         button.DoTransition();
     }
@@ -39,7 +39,7 @@ public class CharaJobTests
     private static void SourcePath(eTransitionSource window, string path)
     {
         var list = (List<TransitionSource.SourcePath>)typeof(TransitionSource).GetField("sourcePathList", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic).GetValue(TransitionSource.Instance);
-        list.Add(new TransitionSource.SourcePath { windowType = window, pathList = new List<string> { "SamplePanels/Main/Footer", "SamplePanels/Main/Header", path } });
+        list.Add(new TransitionSource.SourcePath { windowType = window, pathList = new List<string> { "SamplePanels/Main/Footer", HeaderPanel.Path, path } });
     }
 
     [Fact]
