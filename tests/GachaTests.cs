@@ -1,5 +1,7 @@
+using System.Collections.Generic;
 using System.Linq;
 using com.adjust.sdk;
+using UnityEditor.Events;
 using UnityEngine;
 using UnityEngine.UI;
 using Xunit;
@@ -12,28 +14,50 @@ public class GachaTests
         "{\"character_id\":\"7\",\"character_name\":\"Aria\",\"species_name\":\"Elf\",\"job_id\":\"1\",\"job_name\":\"Knight\",\"job_image1\":\"Job/1\",\"hitpoint\":\"10\",\"attack\":\"5\",\"defense\":\"4\",\"heal\":\"3\",\"agility\":\"2\",\"battle_position\":\"1\",\"image1\":\"C/7a\",\"image2\":\"C/7b\"}," +
         "{\"character_id\":\"8\",\"character_name\":\"Bram\",\"species_name\":\"Human\",\"job_id\":\"2\",\"job_name\":\"Mage\",\"job_image1\":\"Job/2\",\"hitpoint\":\"8\",\"attack\":\"7\",\"defense\":\"2\",\"heal\":\"4\",\"agility\":\"3\",\"battle_position\":\"2\",\"image1\":\"C/8a\",\"image2\":\"C/8b\"}]}]}";
 
-    private static string Drawn(string name, int level)
+    internal static string Drawn(string name, int level)
     {
         return "{\"id\":\"90" + level + "\",\"character_id\":\"7\",\"character_name\":\"" + name + "\",\"description\":\"desc\",\"image1\":\"C/7a\",\"image2\":\"C/7b\",\"image3\":\"\",\"image4\":\"\",\"image5\":\"\"," +
             "\"job_id\":\"1\",\"job_name\":\"Knight\",\"job_image1\":\"Job/1\",\"hitpoint\":\"30000\",\"attack\":\"1500\",\"defense\":\"7500\",\"heal\":\"3750\",\"agility\":\"0\",\"potential_level_id\":\"" + level + "\"," +
             "\"user_dice_id\":\"3\",\"dice_count\":\"1\",\"is_new\":true,\"is_first\":false,\"sound4\":\"VOICE/aria\",\"character_voice\":\"Voice Actor\"}";
     }
 
-    /// <summary>The gacha window (top and checks, with its three outcome buttons) and the draw popup.</summary>
-    private static GachaExcuteCheck OpenGacha(GameHarness game)
+    /// <summary>The gacha window (top and checks, its one and ten draw buttons, the three outcome buttons), the draw popup and the result screens.</summary>
+    internal static GachaExcuteCheck OpenGacha(GameHarness game)
     {
         BootToHome(game);
         Prefab(Gacha, root =>
         {
+            GachaExcuteCheck check = root.GetComponent<GachaExcuteCheck>();
+            UnityEventTools.AddIntPersistentListener(DrawButton(root, 1).onClick, check.DefaultGachaCheck, 1);
+            UnityEventTools.AddIntPersistentListener(DrawButton(root, 2).onClick, check.DefaultGachaCheck, 2);
             Route(Child(root, "ReadyGacha"), TransitionMode.OpenPopup, ReadyGacha);
             Route(Child(root, "NotEnough"), TransitionMode.OpenPopup, NotEnough);
             Route(Child(root, "OverCharacter"), TransitionMode.OpenPopup, OverCharacter);
         }, typeof(GachaTopDisp), typeof(GachaExcuteCheck));
-        Prefab(ReadyGacha, root => Route(Child(root, "ExcuteOK"), TransitionMode.OpenPopup, GachaPerformance), typeof(GachaExcute));
+        Prefab(ReadyGacha, root =>
+        {
+            Route(Child(root, "ExcuteOK"), TransitionMode.ClosePopupAndTransition, null, root).PathList = new List<string> { GachaBookSelect, GachaPerformance };
+            UnityEventTools.AddIntPersistentListener(Child(root, "ExecuteButton", typeof(Button)).GetComponent<Button>().onClick, root.GetComponent<GachaExcute>().DefaultGachaExcute, 1);
+        }, typeof(GachaExcute));
+        RegisterGachaResult(HeaderPanel.Path, Gacha);
         game.SetAnswer("gacha/all", GachaInfo);
         Show(game, Gacha);
         Settle(game);
         return GameObject.Find("Gacha").GetComponent<GachaExcuteCheck>();
+    }
+
+    /// <summary>The gacha window's one (1) or ten (2) draw button.</summary>
+    internal static Button DrawButton(GameObject gacha, int type)
+    {
+        return (Button)Field(gacha.GetComponent<GachaTopDisp>(), type == 1 ? "oneGachaButton" : "tenGachaButton");
+    }
+
+    /// <summary>Clicks a draw button and waits for the popup it leads to.</summary>
+    internal static void Draw(GameHarness game, int type, string popup)
+    {
+        Click(DrawButton(GameObject.Find("Gacha"), type).gameObject);
+        Assert.True(game.RunUntil(() => Exists(popup)));
+        Settle(game);
     }
 
     [Fact]
@@ -43,18 +67,10 @@ public class GachaTests
         {
             GachaExcuteCheck check = OpenGacha(game);
             Assert.Equal(new[] { "Aria", "Bram" }, DataContainer.Instance.gachaInfoData.gachaInfo[0].gachaCharacters.Select(c => c.characterName));
-            Assert.True(((Button)Field(check.GetComponent<GachaTopDisp>(), "oneGachaButton")).interactable);
+            Assert.True(DrawButton(check.gameObject, 1).interactable);
 
             // The list of characters the gacha gives.
-            Prefab("SamplePanels/Main/Gacha/Popup/Card", root =>
-            {
-                GameObject back = Child(root, "BackGround");
-                Child(Child(back, "Name"), "Text", typeof(Text));
-                Child(Child(back, "ImageMask"), "Image", typeof(Image));
-                GameObject job = Child(back, "Job");
-                Child(job, "Text", typeof(Text));
-                Child(job, "Image", typeof(Image));
-            });
+            Prefab("SamplePanels/Main/Gacha/Popup/Card", CardFace);
             GameObject info = EngineHost.CreateUIObject("GachaInfoMordal");
             GameObject content = Child(Child(Child(Child(info, "Window"), "CharacterList"), "Mask"), "Content");
             info.AddComponent<GachaInfoMordal>();
@@ -64,10 +80,8 @@ public class GachaTests
             // One draw with sapphires: box and balance checked, maintenance checked, then the post.
             game.SetAnswer("gacha/call", "{\"got_characters\":[" + Drawn("Aria", 6) + "]}");
             Adjust.trackedEvents.Clear();
-            check.DefaultGachaCheck(1);
-            Assert.True(game.RunUntil(() => Exists("ReadyGachaPopup")));
-            Settle(game);
-            GameObject.Find("ReadyGachaPopup").GetComponent<GachaExcute>().DefaultGachaExcute(1);
+            Draw(game, 1, "ReadyGachaPopup");
+            Click(GameObject.Find("ReadyGachaPopup").transform.Find("ExecuteButton").gameObject);
             Assert.True(game.RunUntil(() => Exists("GachaPerformance")));
             GameServer.ReceivedPost post = game.Server.ReceivedPosts.Last(p => p.Path == "gacha/call/U0001");
             Assert.Equal(new[] { "1", "1", "1" }, new[] { post.Fields["gid"], post.Fields["ctype"], post.Fields["ptype"] });
@@ -75,14 +89,8 @@ public class GachaTests
             Assert.Equal(1, DataContainer.Instance.gachaTransitionData.gachaType);
 
             // The drawn character's card in the result list opens its detail, with the status chart.
-            const string detail = "SamplePanels/Main/Gacha/Popup/CharacterStatus";
-            Prefab(detail, root =>
-            {
-                EngineHost.SetField(root.GetComponent<GachaCharacterDisp>(), "statusChart", root.GetComponent<UseStatusChart>());
-                Child(Child(Child(root, "CharacterData"), "CharacterStatus"), "Abillity");
-            }, typeof(GachaCharacterDisp), typeof(UseStatusChart));
             GameObject card = Child(GameObject.Find("GachaPerformance"), "Character:0", typeof(OnTouchCharacter));
-            Route(card, TransitionMode.OpenPopup, detail);
+            Route(card, TransitionMode.OpenPopup, GachaDetail);
             GameObject button = Child(card, "Button", typeof(Button));
             button.GetComponent<Button>().onClick.AddListener(card.GetComponent<OnTouchCharacter>().OnTouch);
             Settle(game);
@@ -106,14 +114,12 @@ public class GachaTests
     {
         using (GameHarness game = new GameHarness())
         {
-            GachaExcuteCheck check = OpenGacha(game);
+            OpenGacha(game);
             string user = System.IO.File.ReadAllText(System.IO.Path.Combine(game.DataDir, "users/get.json"));
             game.SetAnswer("users/get", user.Replace("\"max_character\": \"100\"", "\"max_character\": \"" + maxCharacter + "\"").Replace("\"user_character_count\": \"6\"", "\"user_character_count\": \"" + count + "\""));
 
-            check.DefaultGachaCheck(gachaType);
+            Draw(game, gachaType, popup);
 
-            Assert.True(game.RunUntil(() => Exists(popup)));
-            Settle(game);
             Assert.Equal(1, new[] { "ReadyGachaPopup", "NotEnoughPopup", "OverCharacterPopup" }.Count(Exists));
             Assert.Equal(gachaType, DataContainer.Instance.gachaTransitionData.gachaType);
             Assert.Empty(EngineHost.Exceptions);
@@ -125,14 +131,14 @@ public class GachaTests
     {
         using (GameHarness game = new GameHarness())
         {
-            GachaExcuteCheck check = OpenGacha(game);
-            // The server would answer with room in the box, so only the local check refuses here.
-            DataContainer.Instance.userData.UserCharacterCount = DataContainer.Instance.userData.MaxCharacter;
+            // The box was full when the user data was loaded; the server would now answer with room, so only the local check refuses here.
+            string user = System.IO.File.ReadAllText(System.IO.Path.Combine(game.DataDir, "users/get.json"));
+            game.SetAnswer("users/get", user.Replace("\"user_character_count\": \"6\"", "\"user_character_count\": \"100\""));
+            OpenGacha(game);
+            game.SetAnswer("users/get", user);
 
-            check.DefaultGachaCheck(1);
+            Draw(game, 1, "OverCharacterPopup");
 
-            Assert.True(game.RunUntil(() => Exists("OverCharacterPopup")));
-            Settle(game);
             Assert.False(Exists("ReadyGachaPopup"));
             Assert.Empty(EngineHost.Exceptions);
         }

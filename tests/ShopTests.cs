@@ -10,7 +10,7 @@ using static ShopScreens;
 public class ShopTests
 {
     /// <summary>Two sapphire products, one coin product, two dice (the second free, shown "-"), one extension.</summary>
-    private static string ShopAnswer(int ageType = 1, int monthly = 0, int extensionFlag = 1, string diceCount = "5", string dicePrice = "100")
+    internal static string ShopAnswer(int ageType = 1, int monthly = 0, int extensionFlag = 1, string diceCount = "5", string dicePrice = "100")
     {
         return "{\"age_type\":" + ageType + ",\"monthly_purchase\":" + monthly + "," +
             "\"sapphires\":[{\"id\":\"11\",\"platform_type\":\"1\",\"product_id\":\"sapphire_120\",\"name\":\"Sapphire x10\",\"sapphire\":\"10\",\"price\":\"120\",\"image1\":\"Shop/s1\",\"release_flag\":\"1\",\"event_token\":\"tokS1\"}," +
@@ -22,7 +22,7 @@ public class ShopTests
             "\"extensions\":[{\"id\":\"41\",\"extend_type\":\"1\",\"name\":\"キャラ拡張\",\"extend_number\":\"10\",\"sapphire\":\"5\",\"release_flag\":\"1\",\"image1\":\"Shop/e1\",\"purchasable_flg\":" + extensionFlag + ",\"event_token\":\"tokE1\"}]}";
     }
 
-    private static Shop OpenShop(GameHarness game, string answer)
+    internal static Shop OpenShop(GameHarness game, string answer)
     {
         BootToHome(game);
         RegisterShop();
@@ -32,9 +32,15 @@ public class ShopTests
         return GameObject.Find("Shop").GetComponent<Shop>();
     }
 
-    private static GameObject Section(Shop shop, string field, int index)
+    internal static GameObject Section(Shop shop, string field, int index)
     {
         return ((GameObject)Field(shop, field)).transform.GetChild(index).Find("ItemButton").gameObject;
+    }
+
+    /// <summary>Clicks a button of the popup open under that name.</summary>
+    private static void Press(string popup, string button)
+    {
+        Click(GameObject.Find(popup).transform.Find(button).gameObject);
     }
 
     private static GameServer.ReceivedPost Post(GameHarness game, string path)
@@ -82,7 +88,7 @@ public class ShopTests
             Assert.True(game.RunUntil(() => Exists("PurchaseConfirmationPopup")));
             Settle(game);
             Assert.Equal("500コインを購入します", ((Text)Field(GameObject.Find("PurchaseConfirmationPopup").GetComponent<PurchaseConfirmation>(), "popupMessageText")).text);
-            GameObject.Find("PurchaseConfirmationPopup").GetComponent<PurchaseConfirmation>().OnclickExecuteButton();
+            Press("PurchaseConfirmationPopup", "ExecuteButton");
             Assert.True(game.RunUntil(() => !Exists("PurchaseConfirmationPopup")));
             Assert.Equal("21", Post(game, "user/coins/add/U0001").Fields["cid"]);
             Assert.Equal(1700, DataContainer.Instance.shopData.purchaseCoinAfter);
@@ -95,7 +101,7 @@ public class ShopTests
             Click(Section(shop, "diceContent", 0));
             Assert.True(game.RunUntil(() => Exists("DicePurchaseConfirmationPopup")));
             Settle(game);
-            GameObject.Find("DicePurchaseConfirmationPopup").GetComponent<DicePurchaseConfirmation>().OnclickExecuteButton(1);
+            Press("DicePurchaseConfirmationPopup", "BuyOneButton");
             Assert.True(game.RunUntil(() => Exists("ShopDiceStrengthPopup") && !Exists("DicePurchaseConfirmationPopup")));
             GameServer.ReceivedPost dice = Post(game, "user/dices/add/U0001");
             Assert.Equal(new[] { "31", "1" }, new[] { dice.Fields["did"], dice.Fields["pc"] });
@@ -117,14 +123,14 @@ public class ShopTests
             Click(Section(shop, "sapphireContent", 0));
             Assert.True(game.RunUntil(() => Exists("SelectBuyLimitTypePopup")));
             Settle(game);
-            GameObject.Find("SelectBuyLimitTypePopup").GetComponent<SelectBuyLimitType>().selectBuyLimit(3);
+            Press("SelectBuyLimitTypePopup", "Under16Button");
 
             // The age goes to the server, and the purchase resumes within the under-16 limit.
             Assert.True(game.RunUntil(() => Exists("PurchaseConfirmationPopup") && !Exists("SelectBuyLimitTypePopup")));
             Assert.Equal("3", Post(game, "users/age_type/U0001").Fields["at"]);
             Assert.Equal(ConstantValue.Shop.BuyLimitType.Under16, DataContainer.Instance.shopData.buyLimitType);
             Settle(game);
-            Click(GameObject.Find("PurchaseConfirmationPopup").transform.Find("ExecuteButton").gameObject);
+            Press("PurchaseConfirmationPopup", "ExecuteButton");
             Settle(game);
             EngineHost.RunFrames(10);
 
@@ -154,7 +160,7 @@ public class ShopTests
                 Click(Section(shop, "sapphireContent", 0));
                 Assert.True(game.RunUntil(() => Exists("PurchaseConfirmationPopup")));
                 Settle(game);
-                GameObject.Find("PurchaseConfirmationPopup").GetComponent<PurchaseConfirmation>().OnclickExecuteButton();
+                Press("PurchaseConfirmationPopup", "ExecuteButton");
 
                 Assert.True(game.RunUntil(() => TestStore.CompletedPurchases.Contains("sapphire_120")));
                 Assert.Equal(TestStore.Receipt, Post(game, "purchase/google/U0001").Fields["receipt"]);
@@ -180,9 +186,8 @@ public class ShopTests
     {
         using (GameHarness game = new GameHarness())
         {
+            game.SetAnswer("users/get", System.IO.File.ReadAllText(System.IO.Path.Combine(game.DataDir, "users/get.json")).Replace("\"coin\": \"1200\"", "\"coin\": \"0\"").Replace("\"sapphire\": \"30\"", "\"sapphire\": \"0\""));
             Shop shop = OpenShop(game, ShopAnswer());
-            DataContainer.Instance.userData.Coin = 0;
-            DataContainer.Instance.userData.Sapphire = 0;
             RectTransform content = (RectTransform)Field(shop, "contentRectTransform");
             content.anchoredPosition = new Vector2(0, 500);
 
@@ -192,9 +197,8 @@ public class ShopTests
             LackPopup lack = GameObject.Find("LackPopup").GetComponent<LackPopup>();
             Assert.Equal(currency + "が不足しています\n" + currency + "を購入しますか？", ((Text)Field(lack, "popupMessageText")).text);
 
-            lack.OnClickPurchaseButton();
+            Click(((Button)Field(lack, "purchaseButton")).gameObject);
             Assert.True(game.RunUntil(() => !Exists("LackPopup") && content.anchoredPosition.y == scrolledTo, 600));
-            shop.ExecutePurchase();
             Settle(game);
             Assert.False(Exists("PurchaseConfirmationPopup") || Exists("DicePurchaseConfirmationPopup"));
             Assert.Empty(game.Server.ReceivedPosts);
@@ -218,7 +222,7 @@ public class ShopTests
             Settle(game);
             if (Exists("DicePurchaseConfirmationPopup"))
             {
-                GameObject.Find("DicePurchaseConfirmationPopup").GetComponent<DicePurchaseConfirmation>().OnclickExecuteButton(button);
+                Press("DicePurchaseConfirmationPopup", button == 1 ? "BuyOneButton" : "BuyAllButton");
                 Settle(game);
             }
 
@@ -265,7 +269,7 @@ public class ShopTests
             Click(Section(shop, "extensionContent", 0));
             Assert.True(game.RunUntil(() => Exists("PurchaseConfirmationPopup")));
             Settle(game);
-            GameObject.Find("PurchaseConfirmationPopup").GetComponent<PurchaseConfirmation>().OnclickExecuteButton();
+            Press("PurchaseConfirmationPopup", "ExecuteButton");
             Settle(game);
             EngineHost.RunFrames(5);
 
