@@ -413,7 +413,7 @@ public class QuestContinueTests
 
     private static bool Exists(string name) { return UnityEngine.Object.FindObjectsOfType<Transform>().Any(t => t.name == name); }
 
-    private static void RegisterPopups()
+    internal static void RegisterPopups()
     {
         GameObject popup = EngineHost.CreatePrefab("ContinueCheckPopup", typeof(RectTransform), typeof(TransitionButton), typeof(ContinueCheckPopup));
         popup.GetComponent<TransitionButton>().TransitionMode = TransitionMode.ClosePopup;
