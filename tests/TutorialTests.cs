@@ -126,7 +126,7 @@ public class TutorialTests
 
     private static string Chara(int id, string name)
     {
-        return "{\"id\":\"" + id + "\",\"character_id\":\"" + (10 + id) + "\",\"character_name\":\"" + name + "\",\"job_name\":\"Knight\",\"hitpoint\":\"" + (100 + id) + "\",\"image1\":\"Chara/" + name + "\"}";
+        return "{\"id\":\"" + id + "\",\"character_id\":\"" + (10 + id) + "\",\"character_name\":\"" + name + "\",\"job_name\":\"Knight\",\"hitpoint\":\"" + (100 + id) + "\",\"image1\":\"Chara/" + name + "\",\"image2\":\"Chara/" + name + "2\",\"job_image\":\"Job/1\",\"sound4\":\"VOICE/" + name + "\"}";
     }
 
     /// <summary>The tutorial's three characters: the list (out of id order) and each one's detail.</summary>
@@ -137,28 +137,6 @@ public class TutorialTests
         game.SetAnswer("user/characters/get/U0001/2", "{\"user_character\":" + Chara(2, "Ado") + "}");
         game.SetAnswer("user/characters/get/U0001/3", "{\"user_character\":" + Chara(3, "Alice") + "}");
     }
-
-    /// <summary>
-    /// The parts of the gacha screen TutorialGacha looks up once the draw is shown: the result list
-    /// with its back button and the waiting character (its own show, the shop's GachaCharaListDisp,
-    /// is left off).
-    /// </summary>
-    private static TransitionButton ShowGachaResult()
-    {
-        Transform panelRoot = GameObject.FindWithTag("PanelRoot").transform;
-        GameObject performance = EngineHost.CreateUIObject("GachaPerformance", EngineHost.CreateUIObject("GachaBookSelect", panelRoot).transform);
-        GameObject list = EngineHost.CreateUIObject("GachaCharaList", performance.transform);
-        GameObject align = EngineHost.CreateUIObject("AlignmentPanel", list.transform);
-        TransitionButton back = EngineHost.CreateUIObject("BackButton", align.transform).AddComponent<TransitionButton>();
-        GameObject index = EngineHost.CreateUIObject("Index:5", EngineHost.CreateUIObject("CharaList", align.transform).transform);
-        GachaCharaListDisp disp = list.AddComponent<GachaCharaListDisp>();
-        disp.enabled = false;
-        GameObject top = EngineHost.CreateUIObject("gotoTopButton", list.transform);
-        EngineHost.SetField(disp, "topButton", top);
-        EngineHost.CreateUIObject("Character:2", index.transform);
-        return back;
-    }
-
 
     private const string QuestContent = "SamplePanels/Tutorial/ReleasePhase/ReleasePhaseContent";
 
@@ -265,25 +243,39 @@ public class TutorialTests
             AnswerTutorialCharacters(game);
             RegisterControl(NickNameContent, GachaContent, GuideContent);
             RegisterGuide();
-            TutorialContent.ContentParam wait = Step(TutorialContent.TutorialMode.TutorialScreen, MateScreen);
-            wait.mateComment = "Drawing";
-            TutorialContent.ContentParam look = Step(TutorialContent.TutorialMode.TutorialScreen, MateScreen);
-            look.mateComment = "Look";
-            RegisterContent(GachaContent, typeof(TutorialGacha), wait, look);
+            // The mate waits while the characters load; then the game screen: the draw's performance.
+            TutorialContent.ContentParam draw = Step(TutorialContent.TutorialMode.GameScreen);
+            draw.transitionButton = RegisterContent(GachaContent, typeof(TutorialGacha), Mate("Drawing"), draw).AddComponent<TransitionButton>();
+            draw.transitionButton.PathList = new System.Collections.Generic.List<string> { ShopScreens.GachaBookSelect, ShopScreens.GachaPerformance };
+            ShopScreens.RegisterGachaResult();
             PlayerPrefs.SetString("uid", "U0001");
             PlayerPrefs.SetInt("Tutorial", 1);
             game.Boot();
 
-            Assert.True(game.RunUntil(() => Exists("MateScreen") && Find("MateScreen").GetComponentInChildren<Text>().text == "Look"));
-            GachaChara[] drawn = DataContainer.Instance.gachaData.gachaCharaList;
-            Assert.Equal(new[] { "Becky", "Ado", "Alice" }, drawn.Select(c => c.characterName));
-            Assert.All(drawn, c => Assert.True(c.isNew && c.isFirst));
-            Assert.Equal(102, drawn[1].hitpoint);
+            // The book starts the counter, which stops in the two hundreds for these first characters.
+            Assert.True(game.RunUntil(() => Exists("GachaPerformance") && !Exists("MateScreen") && !TransitionManager.Instance.IsTransitioning));
+            Transform performance = Find("GachaPerformance").transform;
+            ShopScreens.Click(performance.Find("Performance/Book").gameObject);
+            Assert.True(game.RunUntil(() => Exists("GachaCharaList")));
+            Sprite[] digits = (Sprite[])ShopScreens.Field(performance.GetComponent<GachaNumberCount>(), "numberImage");
+            Assert.Equal(2, Array.IndexOf(digits, performance.Find("Performance/Counter/Numbers").GetChild(4).Find("Image").GetComponent<Image>().sprite));
 
-            TransitionButton back = ShowGachaResult();
-            Assert.True(game.RunUntil(() => Exists("GuideContent")));
+            // Each card is dealt in id order, and each, a first character, opens its detail until the player closes it.
+            foreach (string name in new[] { "Becky", "Ado", "Alice" })
+            {
+                Assert.True(game.RunUntil(() => Exists("GachCharacterDisp") && !TransitionManager.Instance.IsTransitioning));
+                Assert.Equal(name, Find("GachCharacterDisp").GetComponentsInChildren<Text>().Single(t => t.name == "characterName").text);
+                ShopScreens.Click(Find("GachCharacterDisp").transform.Find("BackButton").gameObject);
+                Assert.True(game.RunUntil(() => !Exists("GachCharacterDisp")));
+            }
+            Transform list = performance.Find("GachaCharaList");
+            Assert.Equal(new[] { "Becky", "Ado", "Alice" }, new[] { 3, 4, 5 }.Select(i => list.Find("AlignmentPanel/CharaList/Index:" + i + "/Character:" + (i - 3) + "/BackGround/Name/Text").GetComponent<Text>().text));
+            Assert.False(list.Find("gotoTopButton").gameObject.activeSelf);
+            TransitionButton back = list.Find("AlignmentPanel/BackButton").GetComponent<TransitionButton>();
             Assert.Equal(new[] { "SamplePanels/Tutorial/Dummy" }, back.PathList);
-            Assert.False(Exists("gotoTopButton") && GameObject.FindWithTag("PanelRoot").transform.Find("GachaBookSelect/GachaPerformance/GachaCharaList/gotoTopButton").gameObject.activeSelf);
+
+            // Left alone on the list, the tutorial leaves it by the back button and moves on.
+            Assert.True(game.RunUntil(() => Exists("GuideContent") && !Exists("GachaCharaList")));
             Assert.Equal(2, ClientPrefs.Instance.tutorialProgress);
             Assert.Empty(EngineHost.Exceptions);
         }
@@ -351,7 +343,14 @@ public class TutorialTests
         // The boss content: a mate step ends with a game screen step (the screens go, the play goes on).
         TutorialContent.ContentParam back = Step(TutorialContent.TutorialMode.GameScreen);
         RegisterContent(BossContent, typeof(TutorialBossPhase), Mate("Fight!"), Mate("Throw the dice"), back, Mate("Throw now"), Update("Next hero"),
-            Mate("Now a skill"), back, Mate("Tap the hero"), Face(), Face(), Face(), Update("Tap it"), Update("Watch"), Mate("Help is here"), back);
+            Mate("Now a skill"), back, Step(TutorialContent.TutorialMode.TutorialScreen, LeadPointChara), Face(), Face(), Face(), Mate("Tap it"), Update("Watch"), Mate("Help is here"), back);
+        // The pointing screen for the hero whose turn it is: its mark over one of the four heroes' places.
+        RegisterLeadPoint(LeadPointChara, screen =>
+        {
+            GameObject heroes = EngineHost.CreateUIObject("Characters", screen.transform);
+            foreach (float x in new[] { -405f, -135f, 135f, 405f }) EngineHost.CreateUIObject("Chara", heroes.transform).transform.localPosition = new Vector3(x, 0, 0);
+            EngineHost.SetField(screen.AddComponent<TutorialBossPhaseGetActive>(), "characters", heroes);
+        });
         GameObject boss = Resources.Load<GameObject>(BossContent);
         TransitionButton toGame = boss.AddComponent<TransitionButton>();
         toGame.TransitionMode = TransitionMode.ClosePopup;   // closes nothing: back to the game screen
@@ -482,11 +481,15 @@ public class TutorialTests
             Assert.True(game.RunUntil(() => MateSays("Now a skill"), 3000));
             TapMate(game, "Now a skill");
 
+            // The pointing screen opens round the hero whose turn it is, the first (the owner of the one tiger's eye, whose first skill it frees).
+            Assert.True(game.RunUntil(() => Exists("LeadPointChara")));
+            EngineHost.RunFrames(2);
+            Transform lead = Find("LeadPointChara").transform;
+            Assert.Equal((new Vector3(-305, 300, 0), new Vector3(-505, 300, 0)), (lead.Find("BlackScreen/Right").localPosition, lead.Find("BlackScreen/Left").localPosition));
+            Assert.True(lead.Find("BlackScreen").gameObject.activeSelf && lead.Find("PointMark").gameObject.activeSelf);
             // The skill: the hero's icon opens the popup, a skill is chosen (no confirmation, no cut-in: both options off).
-            Assert.True(game.RunUntil(() => MateSays("Tap the hero")));
-            Assert.Equal(0, phase.nextChara);   // the owner of the one tiger's eye, whose first skill it frees
             CharaLabel.GetCharaLabel(phase.nextChara).OnClickIcon();
-            Assert.True(game.RunUntil(() => MateSays("Tap it") && Exists("SkillOugiPopup")));
+            Assert.True(game.RunUntil(() => MateSays("Tap it") && Exists("SkillOugiPopup") && !Exists("LeadPointChara")));
             Assert.Equal(GameObject.FindWithTag("SubPanelRoot").transform, Find("SkillOugiPopup").transform.parent);
             SkillOugiPopup popup = Find("SkillOugiPopup").GetComponent<SkillOugiPopup>();
             Button first = popup.transform.Find("Skill0").GetComponent<Button>();
@@ -822,11 +825,12 @@ public class TutorialTests
     }
 
     private const string LeadPointScreen = "SamplePanels/Tutorial/LeadPoint/LeadPointScreen";
+    private const string LeadPointChara = "SamplePanels/Tutorial/LeadPoint/LeadPointChara";
 
-    /// <summary>The pointing screen: the mark, the black mask in four parts around the area, and the block screen.</summary>
-    private static void RegisterLeadPoint()
+    /// <summary>The pointing screen: the mark, the black mask in four parts around the area, and the block screen (then build's parts).</summary>
+    private static void RegisterLeadPoint(string path = LeadPointScreen, Action<GameObject> build = null)
     {
-        GameObject screen = EngineHost.CreatePrefab("LeadPointScreen", typeof(RectTransform), typeof(TutorialLeadPointScreen));
+        GameObject screen = EngineHost.CreatePrefab(System.IO.Path.GetFileName(path), typeof(RectTransform), typeof(TutorialLeadPointScreen));
         TutorialLeadPointScreen lead = screen.GetComponent<TutorialLeadPointScreen>();
         GameObject black = EngineHost.CreateUIObject("BlackScreen", screen.transform);
         foreach (string part in new[] { "Top", "Bottom", "Right", "Left" }) EngineHost.CreateUIObject(part, black.transform);
@@ -838,7 +842,8 @@ public class TutorialTests
         EngineHost.SetField(lead, "blackScreen", black);
         lead.viewRect = view;
         lead.enableCancelling = true;
-        EngineHost.RegisterAsset(LeadPointScreen, screen);
+        if (build != null) build(screen);
+        EngineHost.RegisterAsset(path, screen);
     }
 
     [Theory]
