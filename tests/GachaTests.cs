@@ -10,6 +10,7 @@ using static ShopScreens;
 /// <summary>The gacha job: its list, the box and sapphire checks, the draw and the result screen.</summary>
 public class GachaTests
 {
+    private const string InfoPopup = "SamplePanels/Main/Gacha/Popup/GachaInfoMordal";
     private const string GachaInfo = "{\"time\":1700000000,\"gachas\":[{\"id\":\"1\",\"name\":\"Draft\",\"sapphire\":\"5\",\"sapphire_ten_times\":\"50\",\"description\":\"d\",\"image1\":\"Gacha/g1\",\"gacha_characters\":[" +
         "{\"character_id\":\"7\",\"character_name\":\"Aria\",\"species_name\":\"Elf\",\"job_id\":\"1\",\"job_name\":\"Knight\",\"job_image1\":\"Job/1\",\"hitpoint\":\"10\",\"attack\":\"5\",\"defense\":\"4\",\"heal\":\"3\",\"agility\":\"2\",\"battle_position\":\"1\",\"image1\":\"C/7a\",\"image2\":\"C/7b\"}," +
         "{\"character_id\":\"8\",\"character_name\":\"Bram\",\"species_name\":\"Human\",\"job_id\":\"2\",\"job_name\":\"Mage\",\"job_image1\":\"Job/2\",\"hitpoint\":\"8\",\"attack\":\"7\",\"defense\":\"2\",\"heal\":\"4\",\"agility\":\"3\",\"battle_position\":\"2\",\"image1\":\"C/8a\",\"image2\":\"C/8b\"}]}]}";
@@ -33,7 +34,14 @@ public class GachaTests
             Route(Child(root, "ReadyGacha"), TransitionMode.OpenPopup, ReadyGacha);
             Route(Child(root, "NotEnough"), TransitionMode.OpenPopup, NotEnough);
             Route(Child(root, "OverCharacter"), TransitionMode.OpenPopup, OverCharacter);
+            RouteButton(root, "InfoButton", TransitionMode.OpenPopup, InfoPopup);
         }, typeof(GachaTopDisp), typeof(GachaExcuteCheck));
+        Prefab(InfoPopup, root =>
+        {
+            Child(Child(Child(Child(root, "Window"), "CharacterList"), "Mask"), "Content");
+            RouteButton(root, "CloseButton", TransitionMode.ClosePopup, null, root);
+        }, typeof(GachaInfoMordal));
+        Prefab("SamplePanels/Main/Gacha/Popup/Card", CardFace);
         Prefab(ReadyGacha, root =>
         {
             Route(Child(root, "ExcuteOK"), TransitionMode.ClosePopupAndTransition, null, root).PathList = new List<string> { GachaBookSelect, GachaPerformance };
@@ -69,13 +77,13 @@ public class GachaTests
             Assert.Equal(new[] { "Aria", "Bram" }, DataContainer.Instance.gachaInfoData.gachaInfo[0].gachaCharacters.Select(c => c.characterName));
             Assert.True(DrawButton(check.gameObject, 1).interactable);
 
-            // The list of characters the gacha gives.
-            Prefab("SamplePanels/Main/Gacha/Popup/Card", CardFace);
-            GameObject info = EngineHost.CreateUIObject("GachaInfoMordal");
-            GameObject content = Child(Child(Child(Child(info, "Window"), "CharacterList"), "Mask"), "Content");
-            info.AddComponent<GachaInfoMordal>();
-            EngineHost.RunFrames(1);
-            Assert.Equal(new[] { "Aria", "Bram" }, content.transform.Cast<Transform>().Select(c => c.Find("BackGround/Name/Text").GetComponent<Text>().text));
+            // The list of characters the gacha gives, in its info popup.
+            Click(check.transform.Find("InfoButton").gameObject);
+            Assert.True(game.RunUntil(() => Exists("GachaInfoMordal") && !TransitionManager.Instance.IsTransitioning));
+            Transform info = GameObject.Find("GachaInfoMordal").transform;
+            Assert.Equal(new[] { "Aria", "Bram" }, info.Find("Window/CharacterList/Mask/Content").Cast<Transform>().Select(c => c.Find("BackGround/Name/Text").GetComponent<Text>().text));
+            Click(info.Find("CloseButton").gameObject);
+            Assert.True(game.RunUntil(() => !Exists("GachaInfoMordal") && !TransitionManager.Instance.IsTransitioning));
 
             // One draw with sapphires: box and balance checked, maintenance checked, then the post.
             game.SetAnswer("gacha/call", "{\"got_characters\":[" + Drawn("Aria", 6) + "]}");
