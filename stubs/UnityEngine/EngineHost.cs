@@ -87,6 +87,8 @@ namespace UnityEngine
         public static void SetTouches(params Vector2[] positions) { Input.SetTouches(positions); }
         /// <summary>Moves the mouse (the first finger) to a screen position, as Input.mousePosition reports it.</summary>
         public static void SetMousePosition(Vector3 position) { Input.mousePosition = position; }
+        /// <summary>Presses or releases a key (KeyCode.Mouse0: the mouse button, which a finger on the screen also holds).</summary>
+        public static void SetKey(KeyCode key, bool pressed) { Input.SetKey(key, pressed); }
 
         public static void Frame() { Runtime.Frame(FrameTime); }
         public static void Frame(float deltaTime) { Runtime.Frame(deltaTime); }
