@@ -1,4 +1,5 @@
 using System.Linq;
+using UnityEditor.Events;
 using UnityEngine;
 using UnityEngine.UI;
 using Xunit;
@@ -12,7 +13,7 @@ public class CharaTests
         return CharaScreens.Prefab(path, typeof(T));
     }
 
-    private const string ListWindow = "SamplePanels/Main/Party/Window/ListWindow";
+    internal const string ListWindow = "SamplePanels/Main/Party/Window/ListWindow";
 
     /// <summary>The character list window prefab and its row and cell prefabs.</summary>
     private static GameObject CharaListPrefabs(string path = ListWindow, eBaseType baseType = eBaseType.list, params System.Type[] more)
@@ -243,10 +244,10 @@ public class CharaTests
         }
     }
 
-    private const string ChangeDicePath = "SamplePanels/Main/Party/Window/ChangeDice";
+    internal const string ChangeDicePath = "SamplePanels/Main/Party/Window/ChangeDice";
 
     /// <summary>The change-dice window prefab with its dice list rows and cells.</summary>
-    private static void ChangeDicePrefabs(eBaseType baseType = eBaseType.DiceSelect)
+    internal static void ChangeDicePrefabs(eBaseType baseType = eBaseType.DiceSelect)
     {
         GameObject cell = Prefab<ListDiceBase>("SamplePanels/Main/Party/Window/DiceBase");
         cell.AddComponent<TransitionButton>();
@@ -258,7 +259,7 @@ public class CharaTests
         EngineHost.SetField(window.GetComponent<DiceList>(), "baseType", baseType);
     }
 
-    private static ListDiceBase DiceCell(int userDiceId)
+    internal static ListDiceBase DiceCell(int userDiceId)
     {
         return Object.FindObjectsOfType<ListDiceBase>().First(c => c.gameObject.activeInHierarchy && c.userDiceId == userDiceId);
     }
@@ -325,11 +326,12 @@ public class CharaTests
     }
 
     /// <summary>The party list window (ShowListWindow) with its dice tab only, and the dice detail popup.</summary>
-    private static void DiceListPrefabs()
+    internal static void DiceListPrefabs()
     {
         GameObject cell = Prefab<ListDiceBase>("SamplePanels/Main/Party/Window/DiceBase");
         cell.AddComponent<TransitionButton>();
         cell.AddComponent<Image>();
+        cell.AddComponent<SetListDiceId>();   // a held tile opens the detail
         Prefab<DiceParam>("SamplePanels/Main/Party/Window/DiceListBase");
         GameObject window = CharaScreens.Prefab(ListWindow, typeof(ShowListWindow), typeof(DiceList), typeof(CommonScroll), typeof(TransitionButton));
         Scroll(window.GetComponent<CommonScroll>());
@@ -348,8 +350,10 @@ public class CharaTests
         offset.AddComponent<TouchEvent>();
         offset.SetActive(true);
         GameObject order = EngineHost.CreateUIObject("OrderSelectButton", window.transform);
-        order.AddComponent<TransitionButton>();
-        order.AddComponent<Button>();
+        order.AddComponent<TransitionButton>().TransitionMode = TransitionMode.OpenPopup;
+        UnityEventTools.AddPersistentListener(order.AddComponent<Button>().onClick, show.OnClickSortButton);
+        GameObject diceTab = Child(window.transform, "DiceTabButton", typeof(Image));
+        UnityEventTools.AddPersistentListener(diceTab.AddComponent<Button>().onClick, show.shiftListWindow.ShiftDiceList);
 
         GameObject detail = Prefab<DispDiceDetail>("SamplePanels/Main/Party/Popup/DiceDetailPopup");
         GameObject face = EngineHost.CreateUIObject("Face1", detail.transform);
@@ -357,10 +361,16 @@ public class CharaTests
         EngineHost.SetField(detail.GetComponent<DispDiceDetail>(), "descriptionObj", new[] { face });
         ((TransitionButton)Field(detail.GetComponent<DispDiceDetail>(), "backButton")).TransitionMode = TransitionMode.ClosePopup;
         ((TransitionButton)Field(detail.GetComponent<DispDiceDetail>(), "backButton")).ClosePopup = detail;
+        DiceSelectPopup select = detail.AddComponent<DiceSelectPopup>();
+        EngineHost.SetField(select, "dispDiceDetail", detail.GetComponent<DispDiceDetail>());
+        UnityEventTools.AddPersistentListener(Child(detail.transform, "CloseButton", typeof(Button)).GetComponent<Button>().onClick, select.CloseWindow);
+        // What was added above belongs to the prefabs too: nothing of it wakes before they open.
+        EngineHost.RegisterAsset(ListWindow, window);
+        EngineHost.RegisterAsset("SamplePanels/Main/Party/Popup/DiceDetailPopup", detail);
     }
 
     /// <summary>Levels of the shown dice cells in order, "F" marking a favourite.</summary>
-    private static string[] DiceCells()
+    internal static string[] DiceCells()
     {
         return Object.FindObjectsOfType<DiceParam>().OrderBy(r => r.transform.GetSiblingIndex())
             .SelectMany(r => r.GetComponentsInChildren<ListDiceBase>().OrderBy(c => c.transform.GetSiblingIndex()))
@@ -807,36 +817,6 @@ public class CharaTests
             Assert.Equal(new[] { "0", "0" }, new[] { Text(buttons, "selectedNum"), Text(buttons, "sellCoinParam") });
             Assert.False(((Button)Field(buttons, "sellButton")).interactable);
             Assert.All(Object.FindObjectsOfType<ListCharaBase>().Where(c => c.gameObject.activeInHierarchy), c => Assert.False(c.isSelect));
-            Assert.Empty(EngineHost.Exceptions);
-        }
-    }
-
-    [Fact]
-    public void ChangingACharactersDieFromItsDetailOffersItsJobsDiceAndPostsTheChoice()
-    {
-        using (GameHarness game = new GameHarness())
-        {
-            BootToHome(game);
-            game.SetAnswer("user/characters/get", "{\"user_character\":" + CharaData.UserChara(3, 7, 0) + "}");
-            game.SetAnswer("user/dices/all", CharaData.DiceList(CharaData.Dice(5, 1, 1, 0), CharaData.Dice(7, 2, 2, 0, 9), CharaData.Dice(8, 2, 4, 0, 2)));
-            game.SetAnswer("user/characters/dice", "{}");
-            game.SetAnswer("user/decks/all", CharaData.Decks(CharaData.DeckLine(3, 0, 0)));
-            Run(game, (ok, ng) => Request().GetCharaDetail(3, ok, ng));
-            Run(game, (ok, ng) => Request().GetUserDecks(ok, ng));   // the party screen's decks
-            ChangeDicePrefabs();
-            SetChangeDiceParam opener = Build<SetChangeDiceParam>("ChangeDiceButton", null, b => SetPath(b.gameObject.AddComponent<TransitionButton>(), ChangeDicePath));
-            EngineHost.RunFrames(1);
-
-            opener.SetParamAndTransition();
-            Assert.True(game.RunUntil(() => Object.FindObjectsOfType<ListDiceBase>().Count(c => c.gameObject.activeInHierarchy) == 2 && !TransitionManager.Instance.IsTransitioning));
-            Assert.Equal(new[] { 5, 8 }, Object.FindObjectsOfType<ListDiceBase>().Where(c => c.gameObject.activeInHierarchy).Select(c => c.userDiceId).OrderBy(i => i));
-            DiceCell(8).DiceBaseAction();
-            Object.FindObjectOfType<ChangeDiceAction>().ChangeAction(DataContainer.Instance.diceListData.selectDiceId);
-
-            Assert.True(game.RunUntil(() => DataContainer.Instance.diceListData.equipmentDiceId == 8));
-            GameServer.ReceivedPost post = game.Server.ReceivedPosts.Single(p => p.Path == "user/characters/dice/U0001");
-            Assert.Equal(new[] { "3", "8" }, new[] { post.Fields["ucid"], post.Fields["udid"] });
-            Assert.True(((GameObject)Field(DiceCell(8), "equipmentText")).activeSelf);
             Assert.Empty(EngineHost.Exceptions);
         }
     }

@@ -10,7 +10,7 @@ using static ShopScreens;
 public class ShopTests
 {
     /// <summary>Two sapphire products, one coin product, two dice (the second free, shown "-"), one extension.</summary>
-    private static string ShopAnswer(int ageType = 1, int monthly = 0, int extensionFlag = 1, string diceCount = "5", string dicePrice = "100")
+    internal static string ShopAnswer(int ageType = 1, int monthly = 0, int extensionFlag = 1, string diceCount = "5", string dicePrice = "100")
     {
         return "{\"age_type\":" + ageType + ",\"monthly_purchase\":" + monthly + "," +
             "\"sapphires\":[{\"id\":\"11\",\"platform_type\":\"1\",\"product_id\":\"sapphire_120\",\"name\":\"Sapphire x10\",\"sapphire\":\"10\",\"price\":\"120\",\"image1\":\"Shop/s1\",\"release_flag\":\"1\",\"event_token\":\"tokS1\"}," +
