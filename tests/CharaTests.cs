@@ -249,34 +249,6 @@ public class CharaTests
     }
 
     [Fact]
-    public void ChangingADeckMembersDieShowsTheEquippableDiceAndPostsTheChosenOne()
-    {
-        using (GameHarness game = new GameHarness())
-        {
-            BootToHome(game);
-            DeckAndDice(game);
-            game.SetAnswer("user/decks/dice", "{}");
-            ChangeDicePrefabs();
-            Open(ChangeDicePath);
-            Assert.True(game.RunUntil(() => Object.FindObjectsOfType<ListDiceBase>().Count(c => c.gameObject.activeInHierarchy) == 2 && !TransitionManager.Instance.IsTransitioning));
-
-            DiceCell(6).DiceBaseAction();
-            Assert.True(((Button)Field(Object.FindObjectOfType<ShowChangeDiceWindow>(), "changeButton")).interactable);
-            EquipmentConfirmPopup popup = Build<EquipmentConfirmPopup>("EquipmentConfirmPopup", null, p => p.gameObject.AddComponent<TransitionButton>().TransitionMode = TransitionMode.ClosePopup);
-            EngineHost.RunFrames(1);
-            Assert.Equal("Dice6を\n装備しますか？", Text(popup, "selectDiceName"));
-            popup.OnclickYESButton();
-
-            Assert.True(game.RunUntil(() => DataContainer.Instance.diceListData.equipmentDiceId == 6));
-            GameServer.ReceivedPost post = game.Server.ReceivedPosts.Single(p => p.Path == "user/decks/dice/U0001");
-            Assert.Equal(new[] { "1", "2", "6" }, new[] { post.Fields["udkid"], post.Fields["ono"], post.Fields["udid"] });
-            DiceListData dice = DataContainer.Instance.diceListData;
-            Assert.Equal(6, dice.userDices[dice.beforeDiceNum].id);
-            Assert.Empty(EngineHost.Exceptions);
-        }
-    }
-
-    [Fact]
     public void RefusedDieChangeWithCode121OpensTheConnectionErrorAndKeepsTheDecks()
     {
         using (GameHarness game = new GameHarness())

@@ -85,12 +85,10 @@ namespace UnityEngine
 
         /// <summary>Puts fingers on the screen at these positions, as Input.touches reads them; none lifts them all.</summary>
         public static void SetTouches(params Vector2[] positions) { Input.SetTouches(positions); }
-        /// <summary>Presses or releases a key, as Input.GetKey/GetKeyDown/GetKeyUp read it from the next frame on.</summary>
+        /// <summary>Presses or releases a key, as Input.GetKey/GetKeyDown/GetKeyUp read it from the next frame on (KeyCode.Mouse0: the mouse button, which a finger on the screen also holds).</summary>
         public static void SetKey(KeyCode key, bool pressed) { Input.SetKey(key, pressed); }
         /// <summary>Moves the mouse (the first finger) to a screen position, as Input.mousePosition reports it.</summary>
         public static void SetMousePosition(Vector3 position) { Input.mousePosition = position; }
-        /// <summary>Presses or releases a key (KeyCode.Mouse0: the mouse button, which a finger on the screen also holds).</summary>
-        public static void SetKey(KeyCode key, bool pressed) { Input.SetKey(key, pressed); }
 
         public static void Frame() { Runtime.Frame(FrameTime); }
         public static void Frame(float deltaTime) { Runtime.Frame(deltaTime); }
