@@ -488,7 +488,10 @@ public class TutorialTests
             Assert.Equal((new Vector3(-305, 300, 0), new Vector3(-505, 300, 0)), (lead.Find("BlackScreen/Right").localPosition, lead.Find("BlackScreen/Left").localPosition));
             Assert.True(lead.Find("BlackScreen").gameObject.activeSelf && lead.Find("PointMark").gameObject.activeSelf);
             // The skill: the hero's icon opens the popup, a skill is chosen (no confirmation, no cut-in: both options off).
-            CharaLabel.GetCharaLabel(phase.nextChara).OnClickIcon();
+            CharaLabel label = CharaLabel.GetCharaLabel(phase.nextChara);
+            Button frame = label.transform.Find("turnFrame").GetComponent<Button>();
+            frame.onClick.AddListener(label.OnClickIcon);
+            frame.OnPointerClick(new PointerEventData(EventSystem.current));
             Assert.True(game.RunUntil(() => MateSays("Tap it") && Exists("SkillOugiPopup") && !Exists("LeadPointChara")));
             Assert.Equal(GameObject.FindWithTag("SubPanelRoot").transform, Find("SkillOugiPopup").transform.parent);
             SkillOugiPopup popup = Find("SkillOugiPopup").GetComponent<SkillOugiPopup>();
