@@ -17,7 +17,7 @@ public class FriendTests
 {
     // ---- the game, logged in, on the home screen ----------------------------------------------
 
-    private static GameHarness Home()
+    internal static GameHarness Home()
     {
         GameHarness game = new GameHarness();
         game.SetAnswer("daily/bonuses/get", "{\"daily_bonus_acquired_flag\":\"false\",\"acquired_daily_bonus\":{},\"daily_bonuses_histories\":[],\"special_daily_bonuses\":[]}");
@@ -32,13 +32,13 @@ public class FriendTests
         return game;
     }
 
-    private static GameObject Find(string name)
+    internal static GameObject Find(string name)
     {
         Transform t = UnityEngine.Object.FindObjectsOfType<Transform>().FirstOrDefault(x => x.name == name);
         return t == null ? null : t.gameObject;
     }
 
-    private static bool Settled(GameHarness game)
+    internal static bool Settled(GameHarness game)
     {
         return !TransitionManager.Instance.IsTransitioning && !ServerConnectionManager.Instance.IsConnecting;
     }
@@ -49,13 +49,13 @@ public class FriendTests
         Assert.True(game.RunUntil(() => Settled(game)));
     }
 
-    private static void Click(Button button, UnityAction handler)
+    internal static void Click(Button button, UnityAction handler)
     {
         button.onClick.AddListener(handler);
         button.OnPointerClick(new PointerEventData(EventSystem.current));
     }
 
-    private static ReceivedPost LastPost(GameHarness game, string path)
+    internal static ReceivedPost LastPost(GameHarness game, string path)
     {
         return game.Server.ReceivedPosts.Last(p => p.Path.StartsWith(path));
     }
@@ -67,37 +67,37 @@ public class FriendTests
 
     // ---- prefabs ------------------------------------------------------------------------------
 
-    private static GameObject Prefab(string name, params Type[] components)
+    internal static GameObject Prefab(string name, params Type[] components)
     {
         GameObject go = EngineHost.CreatePrefab(name, new[] { typeof(RectTransform) }.Concat(components).ToArray());
         go.layer = LayerMask.NameToLayer("UI");
         return go;
     }
 
-    private static GameObject Child(GameObject parent, string name, params Type[] components)
+    internal static GameObject Child(GameObject parent, string name, params Type[] components)
     {
         GameObject go = EngineHost.CreateUIObject(name, parent.transform);
         foreach (Type t in components) go.AddComponent(t);
         return go;
     }
 
-    private static T Child<T>(GameObject parent, string name) where T : Component
+    internal static T Child<T>(GameObject parent, string name) where T : Component
     {
         return Child(parent, name, typeof(T)).GetComponent<T>();
     }
 
     /// <summary>Sets each named serialized field of component to a new child holding type T.</summary>
-    private static void Fields<T>(Component component, params string[] names) where T : Component
+    internal static void Fields<T>(Component component, params string[] names) where T : Component
     {
         foreach (string name in names) EngineHost.SetField(component, name, Child<T>(component.gameObject, name));
     }
 
-    private static void Objects(Component component, params string[] names)
+    internal static void Objects(Component component, params string[] names)
     {
         foreach (string name in names) EngineHost.SetField(component, name, Child(component.gameObject, name));
     }
 
-    private static TransitionButton Transition(GameObject go, TransitionMode mode, string path = null, GameObject close = null)
+    internal static TransitionButton Transition(GameObject go, TransitionMode mode, string path = null, GameObject close = null)
     {
         TransitionButton button = go.GetComponent<TransitionButton>() ?? go.AddComponent<TransitionButton>();
         EngineHost.SetField(button, "transitionMode", mode);
@@ -128,14 +128,14 @@ public class FriendTests
         return scroll;
     }
 
-    private const string FriendListPath = "SamplePanels/Main/Friend/Window/FriendList";
+    internal const string FriendListPath = "SamplePanels/Main/Friend/Window/FriendList";
     private const string FriendLabelPath = "SamplePanels/Main/Friend/Window/FriendLabel";
     private const string FriendOrderPopupPath = "SamplePanels/Main/Friend/Popup/FriendOrderSelectPopup";
     private const string FriendSelectPopupPath = "SamplePanels/Main/Friend/Popup/FriendSelectPopup";
     private const string FriendDeletePopupPath = "SamplePanels/Main/Friend/Popup/FriendDeletePopup";
 
     /// <summary>The friend list window, its row, the sort popup and the friend's popup.</summary>
-    private static void RegisterFriendList()
+    internal static void RegisterFriendList()
     {
         GameObject window = Prefab("FriendList", typeof(ShowFriendListWindow), typeof(FriendList));
         FriendList list = window.GetComponent<FriendList>();
@@ -296,11 +296,11 @@ public class FriendTests
             + ",\"job_image\":\"Job/j3\",\"character_type\":\"1\",\"requested_at\":\"2017-05-0" + (i + 1) + "\"}")) + "]}";
     }
 
-    private const string HelperListPath = "SamplePanels/Main/Quest/NormalQuest/Window/HelperSelect";
+    internal const string HelperListPath = "SamplePanels/Main/Quest/NormalQuest/Window/HelperSelect";
     private const string HelperOrderPopupPath = "SamplePanels/Main/Quest/NormalQuest/Popup/HelperOrderSelectPopup";
 
     /// <summary>The helper list window, its row, the sort popup and the chosen helper's popup.</summary>
-    private static void RegisterHelperList()
+    internal static void RegisterHelperList()
     {
         GameObject window = Prefab("HelperSelect", typeof(ShowHelperListWindow), typeof(HelperSelect));
         EngineHost.SetField(window.GetComponent<HelperSelect>(), "commonScroll", Scroll(window));
@@ -360,7 +360,7 @@ public class FriendTests
         return "{\"time\":1700000000,\"user_friends\":[" + string.Join(",", friends) + "]}";
     }
 
-    private static readonly string ThreeFriends = Friends(Friend(11, "Alice", 30, 10, 300, 1), Friend(12, "Bob", 50, 20, 100, 2), Friend(13, "Cara", 40, 15, 200, 3));
+    internal static readonly string ThreeFriends = Friends(Friend(11, "Alice", 30, 10, 300, 1), Friend(12, "Bob", 50, 20, 100, 2), Friend(13, "Cara", 40, 15, 200, 3));
 
     private static FriendLabel[] Rows()
     {

@@ -593,7 +593,7 @@ public class TutorialTests
     /// A guide prefab: TutorialHelpContent waiting for TutorialGuide to start it, and its pages
     /// (hidden until shown), each a TutorialHelpModalScreen; the last page has the close button.
     /// </summary>
-    private static void RegisterHelp(string path, int pages, bool autoStart = false)
+    internal static void RegisterHelp(string path, int pages, bool autoStart = false)
     {
         GameObject guide = EngineHost.CreatePrefab(System.IO.Path.GetFileName(path), typeof(RectTransform), typeof(TutorialHelpContent));
         GameObject[] list = new GameObject[pages];
@@ -631,7 +631,7 @@ public class TutorialTests
     private static TutorialHelpContent Help() { return UnityEngine.Object.FindObjectOfType<TutorialHelpContent>(); }
 
     /// <summary>Waits until the shown page has finished entering and the buttons are free again.</summary>
-    private static GameObject ShownPage(GameHarness game, int index)
+    internal static GameObject ShownPage(GameHarness game, int index)
     {
         Assert.True(game.RunUntil(() => Help() != null && Help().transform.Find("Page" + index).gameObject.activeSelf && !Blocked()));
         EngineHost.RunFrames(2);
