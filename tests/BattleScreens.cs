@@ -87,6 +87,8 @@ internal static class BossScreen
     public const string ResultPath = "SamplePanels/Main/Quest/Window/Result";
     public const string ContinuePath = "SamplePanels/Main/Quest/Popup/ContinueCheckPopup";
     public const string QuestTopPath = "SamplePanels/Main/Quest/Window/QuestTop";
+    public const string FriendRequestPath = Dungeon + "FriendRequest";
+    public const string FriendConfirmPath = Dungeon + "FriendConfirm";
 
     /// <summary>A TransitionButton of the prefab with the path its inspector gives.</summary>
     private static void Transition(Component owner, string field, TransitionMode mode, params string[] paths)
@@ -206,9 +208,13 @@ internal static class BossScreen
     {
         HeaderPanel.Register();
         GameObject result = EngineHost.CreatePrefab("Result", typeof(GetResultData), typeof(DispResult), typeof(TransitionButton), typeof(SwitchFriendRequest));
-        Battle.Wire(result.GetComponent<DispResult>());
+        DispResult disp = Battle.Wire(result.GetComponent<DispResult>());
         foreach (string reward in new[] { "rewardChara", "rewardItem" })
             EngineHost.CreateUIObject("IconImage", result.transform.Find(reward)).AddComponent<Image>();
+        // The next button's inspector entry, and the friend screens of a single quest it leads to.
+        UnityEditor.Events.UnityEventTools.AddPersistentListener(result.transform.Find("nextButton").GetComponent<Button>().onClick, disp.OnClosing);
+        result.GetComponent<SwitchFriendRequest>().friendRequestPath = new List<string> { HeaderPanel.Path, FriendRequestPath };
+        result.GetComponent<SwitchFriendRequest>().friendConfirmPath = new List<string> { HeaderPanel.Path, FriendConfirmPath };
         EngineHost.RegisterAsset(ResultPath, result);
     }
 

@@ -2,6 +2,7 @@ using System.Collections.Generic;
 using System.Linq;
 using GameServer;
 using UnityEngine;
+using UnityEngine.EventSystems;
 using UnityEngine.UI;
 using Xunit;
 using static FriendTests;
@@ -56,6 +57,95 @@ public class FriendJobTests
 
             Assert.Null(Object.FindObjectOfType<TutorialHelpContent>());
             Assert.Equal(ClientPrefs.TutorialGuide.READ, PlayerPrefs.GetInt(ConstantValue.TutorialGuide.Friend));
+            Assert.Empty(EngineHost.Exceptions);
+        }
+    }
+
+    // ---- the friend request after a single quest ----------------------------------------------
+
+    private const string RequestSentPath = "SamplePanels/Main/Quest/Popup/FriendRequestSendPopup";
+
+    /// <summary>The result's friend screens: the helper with a request button, the sent popup, and the friend shown when no request can go.</summary>
+    private static void RegisterFriendRequest()
+    {
+        GameObject request = Prefab("FriendRequest", typeof(ShowSingleFriendRequestPopup));
+        Battle.Wire(request.GetComponent<ShowSingleFriendRequestPopup>());
+        GameObject yes = Child(request, "YesButton", typeof(Button), typeof(SendFriendRequest));
+        EngineHost.SetField(yes.GetComponent<SendFriendRequest>(), "selectFriendNum", 0);
+        Battle.Wire(yes.GetComponent<SendFriendRequest>());
+        Transition(yes, TransitionMode.OpenPopup, RequestSentPath);
+        EngineHost.RegisterAsset(BossScreen.FriendRequestPath, request);
+
+        GameObject sent = Prefab("FriendRequestSendPopup", typeof(ShowFriendRequestSendPopup));
+        Child<Text>(sent, "UserNameParam");
+        EngineHost.RegisterAsset(RequestSentPath, sent);
+
+        GameObject confirm = Prefab("FriendConfirm", typeof(FriendConfirm));
+        Battle.Wire(confirm.GetComponent<FriendConfirm>());
+        EngineHost.RegisterAsset(BossScreen.FriendConfirmPath, confirm);
+    }
+
+    /// <summary>
+    /// Home, helper H2 chosen from the helper list, stage 2 started and its boss (30 HP) felled by
+    /// the first throw; the result's next button is clicked once its gauge has run.
+    /// </summary>
+    private static GameHarness WinWithHelper(int requestable, int isFriend)
+    {
+        GameHarness game = Home();
+        RegisterHelperList();
+        RegisterFriendRequest();
+        BossScreen.RegisterResult();
+        game.SetAnswer("quests/helpers", ThreeHelpers);
+        game.SetAnswer("quests/start", Battle.QuestStartJson.Replace("\"hitpoint\": \"500\"", "\"hitpoint\": \"30\""));
+        game.SetAnswer("quests/result", "{\"rank_up\":0,\"before_user_exp\":10,\"before_next_rank_exp\":500,\"before_current_rank_exp\":0,"
+            + "\"got_rewards\":{\"reward_exp\":\"10\",\"reward_coin\":\"50\",\"reward_ability_stone\":\"1\"},\"cleared_quest\":{\"cleared_stage_id\":\"2\",\"user_stage_id\":\"2\"},"
+            + "\"helper_info\":{\"uid\":\"H2\",\"user_name\":\"H2\",\"rank\":\"9\",\"is_friend\":\"" + isFriend + "\",\"friend_requestable\":\"" + requestable + "\","
+            + "\"user_character_id\":\"460\",\"job_name\":\"Knight\",\"job_image\":\"Job/j1\",\"image2\":\"Chara/h\",\"potential_level_id\":\"1\",\"level\":\"60\",\"character_type\":\"1\"}}");
+        game.SetAnswer("user/friends/request", "{}");
+        game.SetAnswer("user/badges/get", "{\"user_badges\":{}}");
+        Open(game, HelperListPath);
+        ChooseHelper(game, 0);
+        ClickQuestStart(game);
+
+        BossPhase phase = BossScreen.Build(game);
+        Assert.True(game.RunUntil(() => phase.mainState == BossPhase.BossPhaseMainState.Update && phase.userControls, 1500));
+        phase.SetForceDiceNumberDebug(new[] { 1, 2 });
+        BossPhaseTests.Throw(phase);
+        Assert.True(game.RunUntil(() => Settled(game) && Find("nextButton") != null && Find("nextButton").GetComponent<Button>().interactable));
+        Find("nextButton").GetComponent<Button>().OnPointerClick(new PointerEventData(EventSystem.current));
+        Assert.True(game.RunUntil(() => Settled(game) && Find("Result") == null));
+        return game;
+    }
+
+    [Fact]
+    public void AfterASingleQuestTheResultOffersTheHelperAFriendRequestAndSendsIt()
+    {
+        using (GameHarness game = WinWithHelper(1, 0))
+        {
+            GameObject request = Find("FriendRequest");
+            Assert.Equal(new[] { "H2", "9", "60" }, new[] { "friendNameParam", "friendRank", "friendCharaLevel" }.Select(t => request.transform.Find(t).GetComponent<Text>().text));
+            Assert.Null(Find("FriendConfirm"));
+
+            SendFriendRequest yes = Find("YesButton").GetComponent<SendFriendRequest>();
+            Click(yes.GetComponent<Button>(), yes.SendFriendRequestRun);
+            Assert.True(game.RunUntil(() => Settled(game) && Find("FriendRequestSendPopup") != null));
+
+            ReceivedPost post = LastPost(game, "user/friends/request/U0001");
+            Assert.Equal("H2", post.Fields["ruid"]);
+            Assert.Equal("0", post.Fields["is_after_multi"]);
+            Assert.Equal("H2", Find("UserNameParam").GetComponent<Text>().text);
+            Assert.Empty(EngineHost.Exceptions);
+        }
+    }
+
+    [Fact]
+    public void AfterASingleQuestWithAFriendAsHelperTheResultShowsTheFriendAndSendsNothing()
+    {
+        using (GameHarness game = WinWithHelper(0, 1))
+        {
+            Assert.Equal("H2", Find("FriendConfirm").transform.Find("friendNameParam").GetComponent<Text>().text);
+            Assert.Null(Find("FriendRequest"));
+            Assert.DoesNotContain(game.Server.ReceivedPosts, p => p.Path.StartsWith("user/friends/request"));
             Assert.Empty(EngineHost.Exceptions);
         }
     }

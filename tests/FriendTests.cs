@@ -43,7 +43,7 @@ public class FriendTests
         return !TransitionManager.Instance.IsTransitioning && !ServerConnectionManager.Instance.IsConnecting;
     }
 
-    private static void Open(GameHarness game, string path)
+    internal static void Open(GameHarness game, string path)
     {
         TransitionManager.Instance.StartTransition(new List<string> { path }, null);
         Assert.True(game.RunUntil(() => Settled(game)));
@@ -340,11 +340,35 @@ public class FriendTests
             + "\",\"dice_id\":\"2\",\"dice_level\":\"3\",\"dice_image1\":\"Dice/d\",\"dice_image2\":\"Dice/d2\",\"job_image\":\"Job/j1\"}";
     }
 
-    private static readonly string ThreeHelpers = "{\"helpers\":[" + Helper("H1", 1, 20, 300, 71) + "," + Helper("H2", 0, 60, 100, 72) + "," + Helper("H3", 0, 40, 200, 73) + "]}";
+    internal static readonly string ThreeHelpers = "{\"helpers\":[" + Helper("H1", 1, 20, 300, 71) + "," + Helper("H2", 0, 60, 100, 72) + "," + Helper("H3", 0, 40, 200, 73) + "]}";
 
     private static HelperLabel[] HelperRows()
     {
         return Find("Content").GetComponentsInChildren<HelperLabel>();
+    }
+
+    /// <summary>Taps the helper shown in row of the open helper list; its popup opens.</summary>
+    internal static void ChooseHelper(GameHarness game, int row)
+    {
+        HelperLabel label = HelperRows()[row];
+        Click(label.GetComponent<Button>(), label.OnClickButton);
+        Assert.True(game.RunUntil(() => Settled(game) && Find("HelperSelectPopup") != null));
+    }
+
+    /// <summary>The party screen's start button for stage 2 with deck 7 (what the quest and party screens leave), clicked until the start is posted.</summary>
+    internal static void ClickQuestStart(GameHarness game)
+    {
+        DataContainer data = DataContainer.Instance;
+        data.questData.questType = eQuestType.single;
+        data.questData.stageId = 2;
+        data.deckData.userDecks = new[] { new UserDecks { id = 7 } };
+        GameObject start = EngineHost.CreateUIObject("QuestStartButton", GameObject.FindWithTag("PanelRoot").transform);
+        start.AddComponent<Button>();
+        start.AddComponent<TransitionButton>();
+        QuestStart questStart = start.AddComponent<QuestStart>();
+        EngineHost.RunFrames(1);
+        Click(start.GetComponent<Button>(), questStart.QuestStartRun);
+        Assert.True(game.RunUntil(() => game.Server.ReceivedPosts.Any(p => p.Path.StartsWith("quests/start")) && Settled(game)));
     }
 
     private static string Friend(int id, string name, int level, int rank, int hp, int seq, int locked = 0)
@@ -656,23 +680,11 @@ public class FriendTests
             Assert.True(game.RunUntil(() => Settled(game) && Find("HelperOrderSelectPopup") == null));
             Assert.Equal("H1,H3,H2", Texts(HelperRows(), "userName"));
 
-            HelperLabel h3 = HelperRows()[1];
-            Click(h3.GetComponent<Button>(), h3.OnClickButton);
-            Assert.True(game.RunUntil(() => Settled(game) && Find("HelperSelectPopup") != null));
+            ChooseHelper(game, 1);
             Assert.Equal("H3", Find("helperName").GetComponent<Text>().text);
 
             // The party screen's start button sends the chosen helper with the quest start.
-            DataContainer data = DataContainer.Instance;
-            data.questData.questType = eQuestType.single;
-            data.questData.stageId = 2;
-            data.deckData.userDecks = new[] { new UserDecks { id = 7 } };
-            GameObject start = EngineHost.CreateUIObject("QuestStartButton", GameObject.FindWithTag("PanelRoot").transform);
-            start.AddComponent<Button>();
-            start.AddComponent<TransitionButton>();
-            QuestStart questStart = start.AddComponent<QuestStart>();
-            EngineHost.RunFrames(1);
-            Click(start.GetComponent<Button>(), questStart.QuestStartRun);
-            Assert.True(game.RunUntil(() => game.Server.ReceivedPosts.Any(p => p.Path.StartsWith("quests/start"))));
+            ClickQuestStart(game);
 
             ReceivedPost post = LastPost(game, "quests/start/U0001");
             Assert.Equal("H3", post.Fields["huid"]);
