@@ -1,6 +1,8 @@
 using System.Collections.Generic;
 using System.Linq;
+using System.Text.Json.Nodes;
 using GameServer;
+using PhotonServer;
 using UnityEngine;
 using UnityEngine.EventSystems;
 using UnityEngine.UI;
@@ -148,5 +150,81 @@ public class FriendJobTests
             Assert.DoesNotContain(game.Server.ReceivedPosts, p => p.Path.StartsWith("user/friends/request"));
             Assert.Empty(EngineHost.Exceptions);
         }
+    }
+
+    // ---- friends' rooms in multiplayer --------------------------------------------------------
+
+    private const string MultiQuestPath = "SamplePanels/Main/Quest/MultiQuest/Window/MultiQuest";
+    private const string FriendSearchingPath = "SamplePanels/Main/Quest/MultiQuest/Window/FriendSearching";
+    private const string SelectDeckPath = "SamplePanels/Main/Quest/MultiQuest/Window/MultiPlaySelectDeck";
+
+    /// <summary>The multi quest window with its friends' rooms button, the friends' rooms window with its room label, and the deck choice window.</summary>
+    private static void RegisterFriendRooms()
+    {
+        GameObject quest = CharaScreens.Prefab(MultiQuestPath, typeof(MultiQuest));
+        Child(quest, "FriendRoomButton", typeof(Button));
+        quest.transform.Find("SearchFriendRoomButton").GetComponent<TransitionButton>().PathList = new List<string> { FriendSearchingPath };
+        GameObject rooms = CharaScreens.Prefab(FriendSearchingPath, typeof(FriendSearching), typeof(CommonScroll), typeof(TransitionButton));
+        CharaScreens.Scroll(rooms.GetComponent<CommonScroll>());
+        EngineHost.SetField(rooms.GetComponent<FriendSearching>(), "commonScroll", rooms.GetComponent<CommonScroll>());
+        rooms.GetComponent<TransitionButton>().PathList = new List<string> { SelectDeckPath };
+        GameObject label = CharaScreens.Prefab("SamplePanels/Main/Quest/MultiQuest/Window/MultiRoomLabel", typeof(MultiRoomLabel));
+        Child(label, "JoinButton", typeof(Button));
+        GameObject select = CharaScreens.DeckPrefabs(SelectDeckPath, eShowDeckType.multiMember, "MultiDeckMask/MultiDeckList", typeof(MultiPlaySelectDeck));
+        Child(select, "JoinButton", typeof(Button));
+    }
+
+    /// <summary>Another player (the test's own Photon client) who has made a room, open to friends or not.</summary>
+    private static PhotonTestClient RoomOf(StandInPhotonServer photon, string uid, string name, string room, string friendSearch)
+    {
+        PhotonTestClient host = new PhotonTestClient(photon.Address, uid);
+        host.Send(new JsonObject
+        {
+            ["op"] = "create", ["room"] = room, ["lobby"] = "dratania", ["max"] = 4, ["name"] = uid,
+            ["props"] = new JsonObject { ["userName"] = PhotonTestClient.Str(name), ["userId"] = PhotonTestClient.Str(uid), ["isFriendSearch"] = PhotonTestClient.Str(friendSearch) },
+            ["lobbyProps"] = new JsonArray("userName", "userId", "isFriendSearch"), ["pprops"] = PhotonTestClient.PlayerProps(name),
+        });
+        return host;
+    }
+
+    private static bool Until(System.Func<bool> condition)
+    {
+        return EngineHost.RunUntil(() => { System.Threading.Thread.Sleep(1); return condition(); }, 5000);
+    }
+
+    [Fact]
+    public void FriendsRoomsListsOnlyFriendsRoomsOpenToFriendsAndJoinsThePickedOne()
+    {
+        StandInPhotonServer photon = new StandInPhotonServer(0);
+        photon.Start();
+        using (GameHarness game = Home())
+        using (PhotonTestClient bob = RoomOf(photon, "F12", "Bob", "24680", "1"))
+        using (PhotonTestClient cara = RoomOf(photon, "F13", "Cara", "13579", "0"))
+        using (PhotonTestClient stranger = RoomOf(photon, "U0033", "Dan", "33333", "1"))
+        {
+            PhotonNetwork.PhotonServerSettings.ServerAddress = photon.Address;
+            game.SetAnswer("user/friends/all", ThreeFriends);
+            game.SetAnswer("user/decks/all", CharaData.Decks(Enumerable.Repeat(CharaData.DeckLine(11, 0, 0), 5).ToArray()));
+            RegisterFriendRooms();
+            Assert.True(Until(() => photon.RoomNames.Length == 3));
+            Open(game, MultiQuestPath);
+
+            Click(Find("FriendRoomButton").GetComponent<Button>(), Object.FindObjectOfType<MultiQuest>().OnClickSearchFriendRoomButton);
+            Assert.True(Until(() => Settled(game) && Find("FriendSearching") != null && Find("MultiQuest") == null));
+            MultiRoomLabel[] labels = Object.FindObjectsOfType<MultiRoomLabel>().Where(l => l.gameObject.activeInHierarchy).ToArray();
+            Assert.Equal(new[] { "ID:24680" }, labels.Select(l => l.transform.Find("roomID").GetComponent<Text>().text));
+            Assert.Equal("Bob", labels[0].transform.Find("roomMasterName").GetComponent<Text>().text);
+
+            Click(labels[0].transform.Find("JoinButton").GetComponent<Button>(), labels[0].OnclickJoinRoomButton);
+            Assert.True(Until(() => Settled(game) && Find("MultiPlaySelectDeck") != null && Find("FriendSearching") == null));
+            PhotonController photonController = GameObject.FindWithTag("PhotonController").GetComponent<PhotonController>();
+            Click(Find("MultiPlaySelectDeck").transform.Find("JoinButton").GetComponent<Button>(), Object.FindObjectOfType<MultiPlaySelectDeck>().OnClickDecisionButton);
+
+            Assert.True(Until(() => photonController.InRoom));
+            Assert.Equal("24680", photonController.Room.Name);
+            Assert.True(Until(() => bob.Last("enter") != null));
+            Assert.Empty(EngineHost.Exceptions);
+        }
+        photon.Stop();
     }
 }
