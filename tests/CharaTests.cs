@@ -15,7 +15,7 @@ public class CharaTests
     private const string ListWindow = "SamplePanels/Main/Party/Window/ListWindow";
 
     /// <summary>The character list window prefab and its row and cell prefabs.</summary>
-    private static GameObject CharaListPrefabs(string path = ListWindow, eBaseType baseType = eBaseType.list, params System.Type[] more)
+    internal static GameObject CharaListPrefabs(string path = ListWindow, eBaseType baseType = eBaseType.list, params System.Type[] more)
     {
         GameObject cell = Prefab<ListCharaBase>("SamplePanels/Main/Party/Window/CharaBase");
         cell.AddComponent<Image>();
@@ -28,7 +28,7 @@ public class CharaTests
         return window;
     }
 
-    private static ListCharaBase Cell(int userCharacterId)
+    internal static ListCharaBase Cell(int userCharacterId)
     {
         return Object.FindObjectsOfType<ListCharaBase>().First(c => c.gameObject.activeInHierarchy && (int)Field(c, "setId") == userCharacterId);
     }
@@ -246,7 +246,7 @@ public class CharaTests
     private const string ChangeDicePath = "SamplePanels/Main/Party/Window/ChangeDice";
 
     /// <summary>The change-dice window prefab with its dice list rows and cells.</summary>
-    private static void ChangeDicePrefabs(eBaseType baseType = eBaseType.DiceSelect)
+    internal static void ChangeDicePrefabs(eBaseType baseType = eBaseType.DiceSelect)
     {
         GameObject cell = Prefab<ListDiceBase>("SamplePanels/Main/Party/Window/DiceBase");
         cell.AddComponent<TransitionButton>();
@@ -258,7 +258,7 @@ public class CharaTests
         EngineHost.SetField(window.GetComponent<DiceList>(), "baseType", baseType);
     }
 
-    private static ListDiceBase DiceCell(int userDiceId)
+    internal static ListDiceBase DiceCell(int userDiceId)
     {
         return Object.FindObjectsOfType<ListDiceBase>().First(c => c.gameObject.activeInHierarchy && c.userDiceId == userDiceId);
     }

@@ -227,4 +227,102 @@ public class FriendJobTests
         }
         photon.Stop();
     }
+
+    // ---- the character and die lent to friends ------------------------------------------------
+
+    private const string PartyDeckPath = "SamplePanels/Main/Party/Window/PartyDeck";
+    private const string ChangeDicePath = "SamplePanels/Main/Party/Window/ChangeDice";
+    private const string EquipPopupPath = "SamplePanels/Main/Party/Popup/EquipmentConfirmPopup";
+
+    /// <summary>
+    /// The party's deck screen with the friend slot (the lent character and die, each a touch button),
+    /// the character list the slot opens with its back button, the change-dice window and its confirm popup.
+    /// </summary>
+    private static void RegisterLending()
+    {
+        GameObject deck = CharaScreens.DeckPrefabs(PartyDeckPath, eShowDeckType.party, "PartyDeckMask/PartyDeckList", typeof(DispUseFriendChara));
+        EngineHost.SetField(deck.GetComponent<GetDeckData>(), "isDispUseFriendChara", true);
+        GameObject chara = Child(deck, "FriendChara", typeof(FriendCharaButton), typeof(TransitionButton), typeof(SetDeckCharaId));
+        GameObject dice = Child(deck, "FriendDice", typeof(FriendDiceButton), typeof(TransitionButton), typeof(SelectDeckDice), typeof(SetDeckDiceId));
+        foreach (GameObject slot in new[] { chara, dice })
+        {
+            slot.GetComponent<TransitionButton>().PathList = new List<string> { "", "", "" };
+            foreach (Component c in slot.GetComponents<Component>().Where(c => c is SetDeckCharaId || c is SelectDeckDice || c is SetDeckDiceId))
+                EngineHost.SetField(c, "transitionButton", slot.GetComponent<TransitionButton>());
+        }
+        EngineHost.SetField(chara.GetComponent<SetDeckCharaId>(), "charaIdParam", deck.transform.Find("charaIdParam").GetComponent<Text>());
+        EngineHost.SetField(dice.GetComponent<SetDeckDiceId>(), "diceIdParam", deck.transform.Find("diceIdParam").GetComponent<Text>());
+
+        GameObject list = CharaTests.CharaListPrefabs("SamplePanels/Main/Party/Window/UseFriendCharaSelect", eBaseType.UseFriendCharaSelect);
+        Transition(Child(list, "BackButton"), TransitionMode.Transition).PathList = new List<string> { PartyDeckPath };
+
+        CharaTests.ChangeDicePrefabs();
+        Transition(Resources.Load<GameObject>(ChangeDicePath).transform.Find("changeButton").gameObject, TransitionMode.OpenPopup, EquipPopupPath);
+        GameObject popup = CharaScreens.Prefab(EquipPopupPath, typeof(EquipmentConfirmPopup));
+        Transition(popup, TransitionMode.ClosePopup, null, popup);
+        Child(popup, "YesButton", typeof(Button));
+    }
+
+    /// <summary>The decks answer with the character and die lent to friends.</summary>
+    private static string DecksLending(int userCharacterId, int level, int userDiceId)
+    {
+        return CharaData.Decks(Enumerable.Repeat(CharaData.DeckLine(11, 0, 0), 5).ToArray()).Replace("\"use_friend_character\":null", "\"use_friend_character\":{\"user_character_id\":\"" + userCharacterId
+            + "\",\"character_id\":\"5\",\"character_name\":\"Gale\",\"job_id\":\"2\",\"base_job_id\":\"0\",\"job_name\":\"Knight\",\"job_image\":\"Job/j1\",\"level\":\"" + level
+            + "\",\"character_type\":\"1\",\"hitpoint\":\"1\",\"attack\":\"1\",\"defense\":\"1\",\"heal\":\"1\",\"agility\":\"1\",\"potential_level_id\":\"1\",\"potential_level\":\"E\""
+            + ",\"user_dice_id\":\"" + userDiceId + "\",\"dice_type_id\":\"2\",\"image1\":\"\",\"image2\":\"Chara/c\",\"image3\":\"\",\"image4\":\"\",\"image5\":\"\",\"dice_image1\":\"Dice/d\",\"dice_level\":\"4\"}");
+    }
+
+    /// <summary>A finger put down on the object and lifted at the same place.</summary>
+    private static void Tap(InputTouchBase touch)
+    {
+        touch.OnPointerDown(new PointerEventData(EventSystem.current) { position = new Vector2(100, 100) });
+        touch.OnPointerUp(new PointerEventData(EventSystem.current) { position = new Vector2(100, 100) });
+    }
+
+    private static string Shown(string field)
+    {
+        return Find("PartyDeck").transform.Find(field).GetComponent<Text>().text;
+    }
+
+    [Fact]
+    public void TheFriendSlotLendsTheChosenCharacterAndDieToFriends()
+    {
+        using (GameHarness game = Home())
+        {
+            game.SetAnswer("user/decks/all", DecksLending(31, 10, 5));
+            game.SetAnswer("user/characters/all", CharaData.CharaList(CharaData.Chara(31, 10, 1, 0, "2020-01-01"), CharaData.Chara(32, 20, 2, 0, "2020-01-02")));
+            game.SetAnswer("user/characters/use_friend", "{}");
+            game.SetAnswer("user/dices/all", CharaData.DiceList(CharaData.Dice(5, 1, 1, 0), CharaData.Dice(6, 2, 3, 0)));
+            game.SetAnswer("user/characters/use_friend_dice", "{}");
+            RegisterLending();
+            Open(game, PartyDeckPath);
+            Assert.Equal(new[] { "31", "5", "Lv.", "4" }, new[] { "charaIdParam", "diceIdParam", "diceLevelText", "diceLevelParam" }.Select(Shown));
+
+            // The character: the lent one cannot be picked again; another is posted and shown.
+            Tap(Find("FriendChara").GetComponent<FriendCharaButton>());
+            Assert.True(game.RunUntil(() => Settled(game) && Find("UseFriendCharaSelect") != null && CharaTests.Cell(32) != null));
+            Assert.True(CharaTests.Cell(31).transform.Find("useFriendImage").gameObject.activeSelf);
+            Tap(CharaTests.Cell(31));
+            game.SetAnswer("user/decks/all", DecksLending(32, 20, 5));
+            Tap(CharaTests.Cell(32));
+            Assert.True(game.RunUntil(() => Settled(game) && Find("PartyDeck") != null && Find("UseFriendCharaSelect") == null));
+            Assert.Equal("32", game.Server.ReceivedPosts.Single(p => p.Path.StartsWith("user/characters/use_friend/")).Fields["user_character_id"]);
+            Assert.Equal("32", Shown("charaIdParam"));
+
+            // The die: the change-dice window for the friend slot, a die picked and confirmed.
+            Tap(Find("FriendDice").GetComponent<FriendDiceButton>());
+            Assert.True(game.RunUntil(() => Settled(game) && Find("ChangeDice") != null && CharaTests.DiceCell(6) != null));
+            Tap(CharaTests.DiceCell(6));
+            ClickTransition(Find("changeButton").GetComponent<Button>());
+            Assert.True(game.RunUntil(() => Settled(game) && Find("EquipmentConfirmPopup") != null));
+            game.SetAnswer("user/decks/all", DecksLending(32, 20, 6));
+            Click(Find("YesButton").GetComponent<Button>(), Object.FindObjectOfType<EquipmentConfirmPopup>().OnclickYESButton);
+            Assert.True(game.RunUntil(() => Settled(game) && Find("EquipmentConfirmPopup") == null));
+
+            Assert.Equal("6", LastPost(game, "user/characters/use_friend_dice/U0001").Fields["udid"]);
+            Assert.DoesNotContain(game.Server.ReceivedPosts, p => p.Path.StartsWith("user/decks/dice"));
+            Assert.False(Find("changeButton").GetComponent<Button>().interactable);
+            Assert.Empty(EngineHost.Exceptions);
+        }
+    }
 }

@@ -9,8 +9,8 @@ using UnityEngine.UI;
 using Xunit;
 
 /// <summary>
-/// The friends area: friend list, search and request, pending requests, deletion, helpers and the
-/// character and die friends may borrow. Screens are the prefabs of the missing scene, built here
+/// The friends area: friend list, search and request, pending requests, deletion and helpers
+/// (the other friends' jobs are in FriendJobTests). Screens are the prefabs of the missing scene, built here
 /// as the prefab files would hold them and registered under the paths the game loads.
 /// </summary>
 public class FriendTests
@@ -691,84 +691,6 @@ public class FriendTests
             Assert.Equal("0", post.Fields["isf"]);
             Assert.Equal("2", post.Fields["sid"]);
             Assert.Equal("7", post.Fields["udid"]);
-            Assert.Empty(EngineHost.Exceptions);
-        }
-    }
-
-    /// <summary>A tile of the UseFriendCharaSelect character list, as its prefab holds it, set up as the list does.</summary>
-    private static ListCharaBase FriendCharaTile(int index)
-    {
-        GameObject tile = EngineHost.CreateUIObject("Tile" + index, GameObject.FindWithTag("PanelRoot").transform);
-        tile.AddComponent<Image>();
-        tile.AddComponent<TransitionButton>();
-        ListCharaBase chara = tile.AddComponent<ListCharaBase>();
-        Objects(chara, "disableImage", "equipmentMark", "lockImage", "useFriendImage", "selectedImage", "flashAnime");
-        Fields<Text>(chara, "levelParam");
-        Fields<Image>(chara, "charaImage", "frame", "jobIcon");
-        Fields<RawImage>(chara, "iconLight");
-        chara.CharaBaseInit(null);
-        chara.SetCharaBaseParam(eBaseType.UseFriendCharaSelect, index);
-        return chara;
-    }
-
-    private const string FriendDeck = "{\"user_decks\":[{\"id\":\"7\",\"user_id\":\"1\",\"name\":\"A\",\"created_at\":\"\",\"updated_at\":\"\",\"user_deck_characters\":[]}]"
-        + ",\"use_friend_character\":{\"user_character_id\":\"32\",\"character_id\":\"5\",\"character_name\":\"Gale\",\"job_id\":\"1\",\"base_job_id\":\"0\",\"job_name\":\"Knight\""
-        + ",\"job_image\":\"Job/j1\",\"level\":\"20\",\"character_type\":\"1\",\"hitpoint\":\"1\",\"attack\":\"1\",\"defense\":\"1\",\"heal\":\"1\",\"agility\":\"1\""
-        + ",\"potential_level_id\":\"1\",\"potential_level\":\"E\",\"user_dice_id\":\"73\",\"dice_type_id\":\"2\",\"image1\":\"\",\"image2\":\"Chara/c32\",\"image3\":\"\""
-        + ",\"image4\":\"\",\"image5\":\"\",\"dice_image1\":\"Dice/d73\",\"dice_level\":\"4\"}}";
-
-    [Fact]
-    public void FriendsBorrowTheChosenCharacterAndDie()
-    {
-        using (GameHarness game = Home())
-        {
-            game.SetAnswer("user/characters/use_friend", "{}");
-            game.SetAnswer("user/characters/use_friend_dice", "{}");
-            game.SetAnswer("user/decks/all", FriendDeck);
-            DataContainer data = DataContainer.Instance;
-            data.charaListData.userCharacters = new[] { new UserCharacters { id = 31, level = 10, image2 = "Chara/c31", jobImage1 = "Job/j1" }, new UserCharacters { id = 32, level = 20, image2 = "Chara/c32", jobImage1 = "Job/j1" } };
-            data.charaListData.charaListIndex = new[] { 0, 1 };
-            data.deckData.userFriendCharacter.userCharacterId = 31;
-
-            // The character list: the one lent now cannot be picked; the other is sent, then back.
-            GameObject back = EngineHost.CreateUIObject("BackButton", GameObject.FindWithTag("PanelRoot").transform);
-            Transition(back, TransitionMode.OpenPopup, "SamplePanels/Main/Party/Window/PartyBack");
-            ListCharaBase lent = FriendCharaTile(0), other = FriendCharaTile(1);
-            EngineHost.RunFrames(1);
-            lent.CharaBaseAction();
-            Assert.True(lent.transform.Find("useFriendImage").gameObject.activeSelf);
-            other.CharaBaseAction();
-            Assert.True(game.RunUntil(() => Settled(game) && Find("PartyBack") != null));
-            Assert.Equal("32", LastPost(game, "user/characters/use_friend/U0001").Fields["user_character_id"]);
-            Assert.Single(game.Server.ReceivedPosts, p => p.Path.StartsWith("user/characters/use_friend/"));
-
-            // The die screen for the friend slot: the confirm popup sends the die, the decks come back.
-            data.diceListData.isFriend = true;
-            data.diceListData.userDices = new[] { new UserDices { id = 73, image1 = "Dice/d73" } };
-            data.diceListData.selectDiceId = 73;
-            bool listUpdated = false;
-            data.listWindowData.UpdateDiceListAction = () => listUpdated = true;
-            GameObject changeDice = EngineHost.CreateUIObject("ChangeDice", GameObject.FindWithTag("PanelRoot").transform);
-            ShowChangeDiceWindow window = changeDice.AddComponent<ShowChangeDiceWindow>();
-            Fields<Image>(window, "beforeDiceImage", "afterDiceImage", "beforeDiceFrame", "afterDiceFrame");
-            Fields<Button>(window, "changeButton");
-            Objects(window, "disableImage");
-            GameObject confirm = Prefab("EquipmentConfirmPopup", typeof(EquipmentConfirmPopup));
-            Fields<Text>(confirm.GetComponent<EquipmentConfirmPopup>(), "selectDiceName");
-            Transition(confirm, TransitionMode.ClosePopup, null, confirm);
-            EngineHost.RegisterAsset("SamplePanels/Main/Party/Popup/EquipmentConfirmPopup", confirm);
-            TransitionManager.Instance.OpenPopup("SamplePanels/Main/Party/Popup/EquipmentConfirmPopup", null);
-            Assert.True(game.RunUntil(() => Settled(game)));
-
-            Find("EquipmentConfirmPopup").GetComponent<EquipmentConfirmPopup>().OnclickYESButton();
-            Assert.True(game.RunUntil(() => Settled(game) && Find("EquipmentConfirmPopup") == null));
-
-            Assert.Equal("73", LastPost(game, "user/characters/use_friend_dice/U0001").Fields["udid"]);
-            Assert.DoesNotContain(game.Server.ReceivedPosts, p => p.Path.StartsWith("user/decks/dice"));
-            Assert.True(listUpdated);
-            Assert.Equal(32, data.deckData.userFriendCharacter.userCharacterId);
-            Assert.Equal(73, data.diceListData.equipmentDiceId);
-            Assert.False(window.transform.Find("changeButton").GetComponent<Button>().interactable);
             Assert.Empty(EngineHost.Exceptions);
         }
     }
