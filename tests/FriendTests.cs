@@ -9,15 +9,15 @@ using UnityEngine.UI;
 using Xunit;
 
 /// <summary>
-/// The friends area: friend list, search and request, pending requests, deletion, helpers and the
-/// character and die friends may borrow. Screens are the prefabs of the missing scene, built here
+/// The friends area: friend list, search and request, pending requests, deletion and helpers
+/// (the other friends' jobs are in FriendJobTests). Screens are the prefabs of the missing scene, built here
 /// as the prefab files would hold them and registered under the paths the game loads.
 /// </summary>
 public class FriendTests
 {
     // ---- the game, logged in, on the home screen ----------------------------------------------
 
-    private static GameHarness Home()
+    internal static GameHarness Home()
     {
         GameHarness game = new GameHarness();
         game.SetAnswer("daily/bonuses/get", "{\"daily_bonus_acquired_flag\":\"false\",\"acquired_daily_bonus\":{},\"daily_bonuses_histories\":[],\"special_daily_bonuses\":[]}");
@@ -32,30 +32,30 @@ public class FriendTests
         return game;
     }
 
-    private static GameObject Find(string name)
+    internal static GameObject Find(string name)
     {
         Transform t = UnityEngine.Object.FindObjectsOfType<Transform>().FirstOrDefault(x => x.name == name);
         return t == null ? null : t.gameObject;
     }
 
-    private static bool Settled(GameHarness game)
+    internal static bool Settled(GameHarness game)
     {
         return !TransitionManager.Instance.IsTransitioning && !ServerConnectionManager.Instance.IsConnecting;
     }
 
-    private static void Open(GameHarness game, string path)
+    internal static void Open(GameHarness game, string path)
     {
         TransitionManager.Instance.StartTransition(new List<string> { path }, null);
         Assert.True(game.RunUntil(() => Settled(game)));
     }
 
-    private static void Click(Button button, UnityAction handler)
+    internal static void Click(Button button, UnityAction handler)
     {
         button.onClick.AddListener(handler);
         button.OnPointerClick(new PointerEventData(EventSystem.current));
     }
 
-    private static ReceivedPost LastPost(GameHarness game, string path)
+    internal static ReceivedPost LastPost(GameHarness game, string path)
     {
         return game.Server.ReceivedPosts.Last(p => p.Path.StartsWith(path));
     }
@@ -67,37 +67,37 @@ public class FriendTests
 
     // ---- prefabs ------------------------------------------------------------------------------
 
-    private static GameObject Prefab(string name, params Type[] components)
+    internal static GameObject Prefab(string name, params Type[] components)
     {
         GameObject go = EngineHost.CreatePrefab(name, new[] { typeof(RectTransform) }.Concat(components).ToArray());
         go.layer = LayerMask.NameToLayer("UI");
         return go;
     }
 
-    private static GameObject Child(GameObject parent, string name, params Type[] components)
+    internal static GameObject Child(GameObject parent, string name, params Type[] components)
     {
         GameObject go = EngineHost.CreateUIObject(name, parent.transform);
         foreach (Type t in components) go.AddComponent(t);
         return go;
     }
 
-    private static T Child<T>(GameObject parent, string name) where T : Component
+    internal static T Child<T>(GameObject parent, string name) where T : Component
     {
         return Child(parent, name, typeof(T)).GetComponent<T>();
     }
 
     /// <summary>Sets each named serialized field of component to a new child holding type T.</summary>
-    private static void Fields<T>(Component component, params string[] names) where T : Component
+    internal static void Fields<T>(Component component, params string[] names) where T : Component
     {
         foreach (string name in names) EngineHost.SetField(component, name, Child<T>(component.gameObject, name));
     }
 
-    private static void Objects(Component component, params string[] names)
+    internal static void Objects(Component component, params string[] names)
     {
         foreach (string name in names) EngineHost.SetField(component, name, Child(component.gameObject, name));
     }
 
-    private static TransitionButton Transition(GameObject go, TransitionMode mode, string path = null, GameObject close = null)
+    internal static TransitionButton Transition(GameObject go, TransitionMode mode, string path = null, GameObject close = null)
     {
         TransitionButton button = go.GetComponent<TransitionButton>() ?? go.AddComponent<TransitionButton>();
         EngineHost.SetField(button, "transitionMode", mode);
@@ -128,14 +128,14 @@ public class FriendTests
         return scroll;
     }
 
-    private const string FriendListPath = "SamplePanels/Main/Friend/Window/FriendList";
+    internal const string FriendListPath = "SamplePanels/Main/Friend/Window/FriendList";
     private const string FriendLabelPath = "SamplePanels/Main/Friend/Window/FriendLabel";
     private const string FriendOrderPopupPath = "SamplePanels/Main/Friend/Popup/FriendOrderSelectPopup";
     private const string FriendSelectPopupPath = "SamplePanels/Main/Friend/Popup/FriendSelectPopup";
     private const string FriendDeletePopupPath = "SamplePanels/Main/Friend/Popup/FriendDeletePopup";
 
     /// <summary>The friend list window, its row, the sort popup and the friend's popup.</summary>
-    private static void RegisterFriendList()
+    internal static void RegisterFriendList()
     {
         GameObject window = Prefab("FriendList", typeof(ShowFriendListWindow), typeof(FriendList));
         FriendList list = window.GetComponent<FriendList>();
@@ -296,11 +296,11 @@ public class FriendTests
             + ",\"job_image\":\"Job/j3\",\"character_type\":\"1\",\"requested_at\":\"2017-05-0" + (i + 1) + "\"}")) + "]}";
     }
 
-    private const string HelperListPath = "SamplePanels/Main/Quest/NormalQuest/Window/HelperSelect";
+    internal const string HelperListPath = "SamplePanels/Main/Quest/NormalQuest/Window/HelperSelect";
     private const string HelperOrderPopupPath = "SamplePanels/Main/Quest/NormalQuest/Popup/HelperOrderSelectPopup";
 
     /// <summary>The helper list window, its row, the sort popup and the chosen helper's popup.</summary>
-    private static void RegisterHelperList()
+    internal static void RegisterHelperList()
     {
         GameObject window = Prefab("HelperSelect", typeof(ShowHelperListWindow), typeof(HelperSelect));
         EngineHost.SetField(window.GetComponent<HelperSelect>(), "commonScroll", Scroll(window));
@@ -340,11 +340,35 @@ public class FriendTests
             + "\",\"dice_id\":\"2\",\"dice_level\":\"3\",\"dice_image1\":\"Dice/d\",\"dice_image2\":\"Dice/d2\",\"job_image\":\"Job/j1\"}";
     }
 
-    private static readonly string ThreeHelpers = "{\"helpers\":[" + Helper("H1", 1, 20, 300, 71) + "," + Helper("H2", 0, 60, 100, 72) + "," + Helper("H3", 0, 40, 200, 73) + "]}";
+    internal static readonly string ThreeHelpers = "{\"helpers\":[" + Helper("H1", 1, 20, 300, 71) + "," + Helper("H2", 0, 60, 100, 72) + "," + Helper("H3", 0, 40, 200, 73) + "]}";
 
     private static HelperLabel[] HelperRows()
     {
         return Find("Content").GetComponentsInChildren<HelperLabel>();
+    }
+
+    /// <summary>Taps the helper shown in row of the open helper list; its popup opens.</summary>
+    internal static void ChooseHelper(GameHarness game, int row)
+    {
+        HelperLabel label = HelperRows()[row];
+        Click(label.GetComponent<Button>(), label.OnClickButton);
+        Assert.True(game.RunUntil(() => Settled(game) && Find("HelperSelectPopup") != null));
+    }
+
+    /// <summary>The party screen's start button for stage 2 with deck 7 (what the quest and party screens leave), clicked until the start is posted.</summary>
+    internal static void ClickQuestStart(GameHarness game)
+    {
+        DataContainer data = DataContainer.Instance;
+        data.questData.questType = eQuestType.single;
+        data.questData.stageId = 2;
+        data.deckData.userDecks = new[] { new UserDecks { id = 7 } };
+        GameObject start = EngineHost.CreateUIObject("QuestStartButton", GameObject.FindWithTag("PanelRoot").transform);
+        start.AddComponent<Button>();
+        start.AddComponent<TransitionButton>();
+        QuestStart questStart = start.AddComponent<QuestStart>();
+        EngineHost.RunFrames(1);
+        Click(start.GetComponent<Button>(), questStart.QuestStartRun);
+        Assert.True(game.RunUntil(() => game.Server.ReceivedPosts.Any(p => p.Path.StartsWith("quests/start")) && Settled(game)));
     }
 
     private static string Friend(int id, string name, int level, int rank, int hp, int seq, int locked = 0)
@@ -360,7 +384,7 @@ public class FriendTests
         return "{\"time\":1700000000,\"user_friends\":[" + string.Join(",", friends) + "]}";
     }
 
-    private static readonly string ThreeFriends = Friends(Friend(11, "Alice", 30, 10, 300, 1), Friend(12, "Bob", 50, 20, 100, 2), Friend(13, "Cara", 40, 15, 200, 3));
+    internal static readonly string ThreeFriends = Friends(Friend(11, "Alice", 30, 10, 300, 1), Friend(12, "Bob", 50, 20, 100, 2), Friend(13, "Cara", 40, 15, 200, 3));
 
     private static FriendLabel[] Rows()
     {
@@ -656,107 +680,17 @@ public class FriendTests
             Assert.True(game.RunUntil(() => Settled(game) && Find("HelperOrderSelectPopup") == null));
             Assert.Equal("H1,H3,H2", Texts(HelperRows(), "userName"));
 
-            HelperLabel h3 = HelperRows()[1];
-            Click(h3.GetComponent<Button>(), h3.OnClickButton);
-            Assert.True(game.RunUntil(() => Settled(game) && Find("HelperSelectPopup") != null));
+            ChooseHelper(game, 1);
             Assert.Equal("H3", Find("helperName").GetComponent<Text>().text);
 
             // The party screen's start button sends the chosen helper with the quest start.
-            DataContainer data = DataContainer.Instance;
-            data.questData.questType = eQuestType.single;
-            data.questData.stageId = 2;
-            data.deckData.userDecks = new[] { new UserDecks { id = 7 } };
-            GameObject start = EngineHost.CreateUIObject("QuestStartButton", GameObject.FindWithTag("PanelRoot").transform);
-            start.AddComponent<Button>();
-            start.AddComponent<TransitionButton>();
-            QuestStart questStart = start.AddComponent<QuestStart>();
-            EngineHost.RunFrames(1);
-            Click(start.GetComponent<Button>(), questStart.QuestStartRun);
-            Assert.True(game.RunUntil(() => game.Server.ReceivedPosts.Any(p => p.Path.StartsWith("quests/start"))));
+            ClickQuestStart(game);
 
             ReceivedPost post = LastPost(game, "quests/start/U0001");
             Assert.Equal("H3", post.Fields["huid"]);
             Assert.Equal("0", post.Fields["isf"]);
             Assert.Equal("2", post.Fields["sid"]);
             Assert.Equal("7", post.Fields["udid"]);
-            Assert.Empty(EngineHost.Exceptions);
-        }
-    }
-
-    /// <summary>A tile of the UseFriendCharaSelect character list, as its prefab holds it, set up as the list does.</summary>
-    private static ListCharaBase FriendCharaTile(int index)
-    {
-        GameObject tile = EngineHost.CreateUIObject("Tile" + index, GameObject.FindWithTag("PanelRoot").transform);
-        tile.AddComponent<Image>();
-        tile.AddComponent<TransitionButton>();
-        ListCharaBase chara = tile.AddComponent<ListCharaBase>();
-        Objects(chara, "disableImage", "equipmentMark", "lockImage", "useFriendImage", "selectedImage", "flashAnime");
-        Fields<Text>(chara, "levelParam");
-        Fields<Image>(chara, "charaImage", "frame", "jobIcon");
-        Fields<RawImage>(chara, "iconLight");
-        chara.CharaBaseInit(null);
-        chara.SetCharaBaseParam(eBaseType.UseFriendCharaSelect, index);
-        return chara;
-    }
-
-    private const string FriendDeck = "{\"user_decks\":[{\"id\":\"7\",\"user_id\":\"1\",\"name\":\"A\",\"created_at\":\"\",\"updated_at\":\"\",\"user_deck_characters\":[]}]"
-        + ",\"use_friend_character\":{\"user_character_id\":\"32\",\"character_id\":\"5\",\"character_name\":\"Gale\",\"job_id\":\"1\",\"base_job_id\":\"0\",\"job_name\":\"Knight\""
-        + ",\"job_image\":\"Job/j1\",\"level\":\"20\",\"character_type\":\"1\",\"hitpoint\":\"1\",\"attack\":\"1\",\"defense\":\"1\",\"heal\":\"1\",\"agility\":\"1\""
-        + ",\"potential_level_id\":\"1\",\"potential_level\":\"E\",\"user_dice_id\":\"73\",\"dice_type_id\":\"2\",\"image1\":\"\",\"image2\":\"Chara/c32\",\"image3\":\"\""
-        + ",\"image4\":\"\",\"image5\":\"\",\"dice_image1\":\"Dice/d73\",\"dice_level\":\"4\"}}";
-
-    [Fact]
-    public void FriendsBorrowTheChosenCharacterAndDie()
-    {
-        using (GameHarness game = Home())
-        {
-            game.SetAnswer("user/characters/use_friend", "{}");
-            game.SetAnswer("user/characters/use_friend_dice", "{}");
-            game.SetAnswer("user/decks/all", FriendDeck);
-            DataContainer data = DataContainer.Instance;
-            data.charaListData.userCharacters = new[] { new UserCharacters { id = 31, level = 10, image2 = "Chara/c31", jobImage1 = "Job/j1" }, new UserCharacters { id = 32, level = 20, image2 = "Chara/c32", jobImage1 = "Job/j1" } };
-            data.charaListData.charaListIndex = new[] { 0, 1 };
-            data.deckData.userFriendCharacter.userCharacterId = 31;
-
-            // The character list: the one lent now cannot be picked; the other is sent, then back.
-            GameObject back = EngineHost.CreateUIObject("BackButton", GameObject.FindWithTag("PanelRoot").transform);
-            Transition(back, TransitionMode.OpenPopup, "SamplePanels/Main/Party/Window/PartyBack");
-            ListCharaBase lent = FriendCharaTile(0), other = FriendCharaTile(1);
-            EngineHost.RunFrames(1);
-            lent.CharaBaseAction();
-            Assert.True(lent.transform.Find("useFriendImage").gameObject.activeSelf);
-            other.CharaBaseAction();
-            Assert.True(game.RunUntil(() => Settled(game) && Find("PartyBack") != null));
-            Assert.Equal("32", LastPost(game, "user/characters/use_friend/U0001").Fields["user_character_id"]);
-            Assert.Single(game.Server.ReceivedPosts, p => p.Path.StartsWith("user/characters/use_friend/"));
-
-            // The die screen for the friend slot: the confirm popup sends the die, the decks come back.
-            data.diceListData.isFriend = true;
-            data.diceListData.userDices = new[] { new UserDices { id = 73, image1 = "Dice/d73" } };
-            data.diceListData.selectDiceId = 73;
-            bool listUpdated = false;
-            data.listWindowData.UpdateDiceListAction = () => listUpdated = true;
-            GameObject changeDice = EngineHost.CreateUIObject("ChangeDice", GameObject.FindWithTag("PanelRoot").transform);
-            ShowChangeDiceWindow window = changeDice.AddComponent<ShowChangeDiceWindow>();
-            Fields<Image>(window, "beforeDiceImage", "afterDiceImage", "beforeDiceFrame", "afterDiceFrame");
-            Fields<Button>(window, "changeButton");
-            Objects(window, "disableImage");
-            GameObject confirm = Prefab("EquipmentConfirmPopup", typeof(EquipmentConfirmPopup));
-            Fields<Text>(confirm.GetComponent<EquipmentConfirmPopup>(), "selectDiceName");
-            Transition(confirm, TransitionMode.ClosePopup, null, confirm);
-            EngineHost.RegisterAsset("SamplePanels/Main/Party/Popup/EquipmentConfirmPopup", confirm);
-            TransitionManager.Instance.OpenPopup("SamplePanels/Main/Party/Popup/EquipmentConfirmPopup", null);
-            Assert.True(game.RunUntil(() => Settled(game)));
-
-            Find("EquipmentConfirmPopup").GetComponent<EquipmentConfirmPopup>().OnclickYESButton();
-            Assert.True(game.RunUntil(() => Settled(game) && Find("EquipmentConfirmPopup") == null));
-
-            Assert.Equal("73", LastPost(game, "user/characters/use_friend_dice/U0001").Fields["udid"]);
-            Assert.DoesNotContain(game.Server.ReceivedPosts, p => p.Path.StartsWith("user/decks/dice"));
-            Assert.True(listUpdated);
-            Assert.Equal(32, data.deckData.userFriendCharacter.userCharacterId);
-            Assert.Equal(73, data.diceListData.equipmentDiceId);
-            Assert.False(window.transform.Find("changeButton").GetComponent<Button>().interactable);
             Assert.Empty(EngineHost.Exceptions);
         }
     }
