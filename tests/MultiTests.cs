@@ -371,7 +371,8 @@ public class MultiTests
         using (GameHarness game = Boot(photon))
         using (PhotonTestClient guest = new PhotonTestClient(photon.Address, "U0002"))
         {
-            game.SetAnswer("multi/quests/result", "{\"rank_up\":0,\"before_user_exp\":0,\"before_next_rank_exp\":0,\"before_current_rank_exp\":0}");
+            game.SetAnswer("multi/quests/result", "{\"rank_up\":0,\"before_user_exp\":0,\"before_next_rank_exp\":0,\"before_current_rank_exp\":0,"
+                + "\"got_rewards\":{\"reward_exp\":\"10\",\"reward_coin\":\"50\",\"reward_ability_stone\":\"1\"},\"cleared_quest\":{\"cleared_stage_id\":\"2\",\"user_stage_id\":\"2\"}}");
             DataContainer.Instance.questData.questType = eQuestType.multi;
             DataContainer.Instance.questData.stageId = 2;
             BossScreen.RegisterResult();
@@ -401,6 +402,7 @@ public class MultiTests
             GameServer.ReceivedPost post = game.Server.ReceivedPosts.Single(p => p.Path.StartsWith("multi/quests/result/"));
             Assert.Equal(("QC-0001", "1", "U0002"), (post.Fields["code"], post.Fields["result"], post.Fields["uids"]));
             Assert.NotNull(guest.Last("rpc", m => (string)m["method"] == "PhotonMoveResult"));
+            Assert.True(Until(() => DataContainer.Instance.resultData.gotRewards.rewardCoin == 50));
             Assert.Empty(EngineHost.Exceptions);
         }
         photon.Stop();
