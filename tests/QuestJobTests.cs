@@ -63,6 +63,22 @@ public class QuestJobTests
 
     // ---- quest top ----
 
+    /// <summary>The quest top with its normal, multi and event buttons wired as the Inspector does.</summary>
+    private static void RegisterQuestTop()
+    {
+        ShopScreens.Prefab(QuestTop, top =>
+        {
+            QuestSelect select = top.GetComponent<QuestSelect>();
+            EngineHost.SetField(top.GetComponent<SetQuestType>(), "questType", eQuestType.single);
+            Route((TransitionButton)ShopScreens.Field(select, "normalQuestButton"), TransitionMode.Transition, Footer, HeaderPanel.Path, "");
+            Route((TransitionButton)ShopScreens.Field(select, "multiQuestButton"), TransitionMode.Transition, Footer, HeaderPanel.Path, MultiTop);
+            Route((TransitionButton)ShopScreens.Field(select, "eventQuestButton"), TransitionMode.Transition, Footer, HeaderPanel.Path, EventList);
+            Button(top, "Normal", select.OnClickNormalQuestButton);
+            Button(top, "Multi", select.OnClickMultiQuestButton);
+            Button(top, "Event", select.OnClickEventQuestButton);
+        }, typeof(QuestSelect), typeof(SetQuestType));
+    }
+
     [Fact]
     public void QuestTopOpensTheWorldOrTheMultiQuestsAndTheStageListsTopButtonReturnsToTheOneOfThatMode()
     {
@@ -73,15 +89,7 @@ public class QuestJobTests
                 .Replace("\"Meadow Road\",\"single_cleared_flag\":\"1\"", "\"Meadow Road\",\"single_cleared_flag\":\"0\""));
             QuestTests.BootHome(game);
             HeaderPanel.Register();
-            ShopScreens.Prefab(QuestTop, top =>
-            {
-                QuestSelect select = top.GetComponent<QuestSelect>();
-                EngineHost.SetField(top.GetComponent<SetQuestType>(), "questType", eQuestType.single);
-                Route((TransitionButton)ShopScreens.Field(select, "normalQuestButton"), TransitionMode.Transition, Footer, HeaderPanel.Path, "");
-                Route((TransitionButton)ShopScreens.Field(select, "multiQuestButton"), TransitionMode.Transition, Footer, HeaderPanel.Path, MultiTop);
-                Button(top, "Normal", select.OnClickNormalQuestButton);
-                Button(top, "Multi", select.OnClickMultiQuestButton);
-            }, typeof(QuestSelect), typeof(SetQuestType));
+            RegisterQuestTop();
             QuestTests.RegisterDungeonList(0);
             ShopScreens.Prefab(MultiTop, multi =>
             {
@@ -128,12 +136,13 @@ public class QuestJobTests
     private static readonly string SingleAndMultiEvents = QuestTests.EventAnswer.Replace("]}]}}", "]}],\"2\":"
         + QuestTests.EventAnswer.Substring(QuestTests.EventAnswer.IndexOf('[')).Replace("\"clearable_count\":2", "\"clearable_count\":5").Replace("\"event_quest_id\":\"7\"", "\"event_quest_id\":\"8\""));
 
-    /// <summary>A player at home opens the event list (its prefab with the mode buttons wired and the row prefab registered).</summary>
-    private static void OpenEventList(GameHarness game)
+    /// <summary>A player at home opens the quest top and its event button opens the event list (its prefab with the mode buttons wired and the row prefab registered).</summary>
+    private static void OpenEventList(GameHarness game, string events = null)
     {
-        game.SetAnswer("quests/event", SingleAndMultiEvents);
+        game.SetAnswer("quests/event", events ?? SingleAndMultiEvents);
         QuestTests.BootHome(game);
         HeaderPanel.Register();
+        RegisterQuestTop();
         QuestTests.RegisterEventLabel();
         ShopScreens.Prefab(EventList, window =>
         {
@@ -144,7 +153,8 @@ public class QuestJobTests
             UnityEventTools.AddIntPersistentListener(((Button)ShopScreens.Field(list, "singlePlayButton")).onClick, list.OnClickSwitchPlayModeButton, 1);
             UnityEventTools.AddIntPersistentListener(((Button)ShopScreens.Field(list, "multiPlayButton")).onClick, list.OnClickSwitchPlayModeButton, 2);
         }, typeof(EventListWindow), typeof(EventQuestList));
-        Open(game, TransitionMode.Transition, Footer, HeaderPanel.Path, EventList);
+        Open(game, TransitionMode.Transition, Footer, HeaderPanel.Path, QuestTop);
+        Click(game, "Quest", "Event");
     }
 
     /// <summary>The plays left on each shown row.</summary>
@@ -188,6 +198,33 @@ public class QuestJobTests
             CharaScreens.Click(GameObject.Find("EventQuest").GetComponentInChildren<EventQuestLabel>().transform.Find("Detail").gameObject);
 
             Assert.Equal(game.Server.BaseUrl + "web/notice/detail/55", ShownPage(game, "EventQuestWebPopup"));
+            Assert.Empty(EngineHost.Exceptions);
+        }
+    }
+
+    [Theory]
+    [InlineData(false, "\"single_consume_coin\":\"0\"", "\"single_consume_coin\":\"5000\"", "コインが足りません。")]
+    [InlineData(true, "\"name_color\"", "\"multi_consume_ability_stone\":\"500\",\"name_color\"", "解放石が足りません。")]
+    public void EventDifficultyCostingMoreCoinsOrStonesThanTheUserHasOpensThePopupSayingWhichAndStartsNothing(bool multi, string from, string to, string says)
+    {
+        using (GameHarness game = new GameHarness())
+        {
+            OpenEventList(game, SingleAndMultiEvents.Replace(from, to));    // the user has 1200 coins and 150 stones
+            QuestTests.RegisterEventDifficultySelect();
+            ShopScreens.Prefab("SamplePanels/Main/Quest/Popup/LackConditionPopup", null, typeof(LackConditionPopup));
+            if (multi) Click(game, "EventQuest", "multiPlayButton");
+            CharaScreens.Click(GameObject.Find("EventQuest").GetComponentInChildren<EventQuestLabel>().transform.Find("Button").gameObject);
+            Assert.True(game.RunUntil(() => Shown("EventDifficultySelect") && !TransitionManager.Instance.IsTransitioning));
+            int posts = game.Server.ReceivedPosts.Count;
+
+            Click(game, "EventDifficultySelect", "Difficulty0");
+
+            Assert.True(game.RunUntil(() => Shown("LackConditionPopup")));
+            EngineHost.RunFrames(2);
+            Assert.Equal(says, GameObject.Find("LackConditionPopup").transform.Find("lackDescription").GetComponent<Text>().text);
+            Assert.True(Shown("EventDifficultySelect"));
+            Assert.False(Shown("HelperSelect") || Shown("MultiPlayStandby"));
+            Assert.Equal(posts, game.Server.ReceivedPosts.Count);
             Assert.Empty(EngineHost.Exceptions);
         }
     }

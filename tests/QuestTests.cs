@@ -160,7 +160,9 @@ public class QuestTests
         EventQuestLabel label = row.AddComponent<EventQuestLabel>();
         foreach (string name in new[] { "EndTime", "limitCount", "eventNote" }) EngineHost.SetField(label, name, UI<Text>(name, row.transform));
         foreach (string name in new[] { "clearImage", "disableImage", "limitClearBackground", "limitPlayBackground" }) EngineHost.SetField(label, name, UI(name, row.transform));
-        EngineHost.SetField(label, "eventButton", UI<Button>("Button", row.transform));
+        Button choose = UI<Button>("Button", row.transform);
+        EngineHost.SetField(label, "eventButton", choose);
+        UnityEditor.Events.UnityEventTools.AddPersistentListener(choose.onClick, label.OnClickLabelButton);
         EngineHost.SetField(label, "background", UI<Image>("Background", row.transform));
         TransitionButton toDifficulty = UI<TransitionButton>("ToDifficulty", row.transform);
         toDifficulty.PathList = new List<string> { "SamplePanels/Main/Footer", "SamplePanels/Main/Header", EventDifficultyPath };
@@ -174,12 +176,13 @@ public class QuestTests
     }
 
     /// <summary>The difficulty choice screen with three slots, opened from an event row.</summary>
-    private static void RegisterEventDifficultySelect()
+    internal static void RegisterEventDifficultySelect()
     {
         GameObject screen = UI("EventDifficultySelect");
         screen.SetActive(false);
         EventDifficultySelect select = screen.AddComponent<EventDifficultySelect>();
-        GameObject[] buttons = Many(3, i => { GameObject b = UI("Difficulty" + i, screen.transform); b.AddComponent<Image>(); b.AddComponent<DrataniaButton>(); return b; });
+        GameObject[] buttons = Many(3, i => { GameObject b = UI("Difficulty" + i, screen.transform); b.AddComponent<Image>();
+            UnityEditor.Events.UnityEventTools.AddIntPersistentListener(b.AddComponent<DrataniaButton>().onClick, select.OnClickDifficultyButton, i); return b; });
         EngineHost.SetField(select, "difficultyButton", buttons);
         foreach (string name in new[] { "clearImage", "limitBackground", "limitPlayBackground", "disableImage" }) EngineHost.SetField(select, name, Children(3, name, screen.transform));
         foreach (string name in new[] { "difficultyName", "limitCount", "consumablesParam" }) EngineHost.SetField(select, name, Children<Text>(3, name, screen.transform));
@@ -232,7 +235,6 @@ public class QuestTests
             Assert.Equal("残り1日", row.transform.Find("EndTime").GetComponent<Text>().text);
             Button rowButton = row.transform.Find("Button").GetComponent<Button>();
             Assert.True(rowButton.interactable);
-            rowButton.onClick.AddListener(row.OnClickLabelButton);
             rowButton.OnPointerClick(new UnityEngine.EventSystems.PointerEventData(UnityEngine.EventSystems.EventSystem.current));
 
             Assert.True(game.RunUntil(() => UnityEngine.Object.FindObjectOfType<EventDifficultySelect>() != null));
@@ -244,7 +246,6 @@ public class QuestTests
             Assert.Equal(new[] { true, false }, Enumerable.Range(0, 2).Select(i => select.transform.Find("clearImage" + i).gameObject.activeSelf));
 
             Button choice = select.transform.Find("Difficulty" + difficulty).GetComponent<Button>();
-            choice.onClick.AddListener(() => select.OnClickDifficultyButton(difficulty));
             choice.OnPointerClick(new UnityEngine.EventSystems.PointerEventData(UnityEngine.EventSystems.EventSystem.current));
 
             Assert.Equal(71 + difficulty, DataContainer.Instance.questData.stageId);
