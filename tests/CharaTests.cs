@@ -220,14 +220,18 @@ public class CharaTests
 
     internal const string ChangeDicePath = "SamplePanels/Main/Party/Window/ChangeDice";
 
-    /// <summary>The change-dice window prefab with its dice list rows and cells.</summary>
+    /// <summary>The change-dice window prefab with its dice list rows and cells, and its back button to the window it was opened from.</summary>
     internal static void ChangeDicePrefabs(eBaseType baseType = eBaseType.DiceSelect)
     {
         GameObject cell = Prefab<ListDiceBase>("SamplePanels/Main/Party/Window/DiceBase");
         cell.AddComponent<TransitionButton>();
         cell.AddComponent<Image>();
         Prefab<DiceParam>("SamplePanels/Main/Party/Window/DiceListBase");
-        GameObject window = CharaScreens.Prefab(ChangeDicePath, typeof(ShowChangeDiceWindow), typeof(DiceList), typeof(CommonScroll), typeof(ChangeDiceAction));
+        GameObject window = CharaScreens.Prefab(ChangeDicePath, typeof(ShowChangeDiceWindow), typeof(DiceList), typeof(CommonScroll), typeof(ChangeDiceAction), typeof(ChangeDice));
+        GameObject back = window.transform.Find("backButton").gameObject;
+        back.AddComponent<ReplaceTransitionPath>().ThisWindowType = eTransitionSource.ChangeDice;
+        // The handler replaces the button's path and then makes its transition itself.
+        UnityEventTools.AddPersistentListener(back.AddComponent<Button>().onClick, window.GetComponent<ChangeDice>().OnClickBackButton);
         Scroll(window.GetComponent<CommonScroll>());
         EngineHost.SetField(window.GetComponent<DiceList>(), "commonScroll", window.GetComponent<CommonScroll>());
         EngineHost.SetField(window.GetComponent<DiceList>(), "baseType", baseType);

@@ -34,7 +34,7 @@ public class DeckTests
     }
 
     /// <summary>A finger put down on a touchable and lifted, at once or after holding still.</summary>
-    private static void Touch(GameObject target, float holdSeconds = 0f)
+    internal static void Touch(GameObject target, float holdSeconds = 0f)
     {
         InputTouchBase touch = target.GetComponent<InputTouchBase>();
         PointerEventData finger = new PointerEventData(EventSystem.current) { position = new Vector2(540, 960) };
@@ -331,6 +331,16 @@ public class DeckTests
         string line = CharaData.DeckChara(1, 12, 6) + "," + CharaData.DeckChara(2, 13, 6) + "," + CharaData.DeckChara(3, 14, 6);
         game.SetAnswer("user/decks/all", CharaData.Decks(Enumerable.Repeat(line, 5).ToArray()));
         DeckPrefabs(DeckPath, eShowDeckType.party, "PartyDeckMask/PartyDeckList");
+        TouchableSlots();
+        Prefab("SamplePanels/Main/Footer", null);
+        HeaderPanel.Register();
+        ShopScreens.Show(game, DeckPath);
+        Assert.True(game.RunUntil(() => Object.FindObjectOfType<DispDeckData>()?.decks != null && !TransitionManager.Instance.IsTransitioning));
+    }
+
+    /// <summary>The DeckList prefab's slot buttons as they take taps and holds (registered by DeckPrefabs).</summary>
+    internal static void TouchableSlots()
+    {
         foreach (Transform slot in ((GameObject)Resources.Load("SamplePanels/Main/Party/Window/DeckList")).transform)
         {
             GameObject chara = slot.Find("CharaButton").gameObject, dice = slot.Find("DiceButton").gameObject;
@@ -348,10 +358,6 @@ public class DeckTests
             EngineHost.SetField(diceId, "transitionButton", toDice);
             EngineHost.SetField(diceId, "diceIdParam", dice.transform.Find("DiceIdParam").GetComponent<Text>());
         }
-        Prefab("SamplePanels/Main/Footer", null);
-        HeaderPanel.Register();
-        ShopScreens.Show(game, DeckPath);
-        Assert.True(game.RunUntil(() => Object.FindObjectOfType<DispDeckData>()?.decks != null && !TransitionManager.Instance.IsTransitioning));
     }
 
     /// <summary>The first slot's chara or dice button of the deck in the middle of the strip.</summary>

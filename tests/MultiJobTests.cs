@@ -232,10 +232,11 @@ public class MultiJobTests
         photon.Stop();
     }
 
-    /// <summary>Opens the master's standby window from the stage's button (as SetStageId points it) and waits for its room.</summary>
-    private static string OpenStandby()
+    /// <summary>Opens the master's standby window from the stage's button (as SetStageId points it) and waits for its room; more adds to the registered prefabs first.</summary>
+    private static string OpenStandby(System.Action more = null)
     {
         RegisterStandby();
+        more?.Invoke();
         GameObject button = EngineHost.CreateUIObject("StageButton", GameObject.FindWithTag("PanelRoot").transform);
         CharaScreens.Click(Wire(button, To(button, Footer, HeaderPanel.Path, MultiTests.StandbyPath).DoTransition));
         Assert.True(MultiTests.Until(() => RoomCode() != null && RoomCode().StartsWith("部屋ID:") && Idle));
@@ -320,6 +321,31 @@ public class MultiJobTests
 
             Assert.True(MultiTests.Until(() => Find<MultiQuest>() != null && Find<PhotonDisconnectPopup>() == null && Idle));
             master.Dispose();
+            Assert.Empty(EngineHost.Exceptions);
+        }
+        photon.Stop();
+    }
+
+    /// <summary>The master's deck slot die opens the change-dice window; its back button returns to the standby window of the same room, still connected.</summary>
+    [Fact]
+    public void BackFromTheChangeDiceOpenedFromTheStandbysDeckSlotReturnsToTheSameRoomStillConnected()
+    {
+        StandInPhotonServer photon = new StandInPhotonServer(0);
+        photon.Start();
+        using (GameHarness game = Boot(photon))
+        {
+            game.SetAnswer("user/dices/all", CharaData.DiceList(CharaData.Dice(5, 1, 1, 0), CharaData.Dice(6, 2, 3, 0)));
+            CharaTests.ChangeDicePrefabs();
+            string room = OpenStandby(DeckTests.TouchableSlots);
+
+            DeckTests.Touch(Find<DispDeckData>().decks[1].transform.Find("DeckBase1/DiceButton").gameObject);
+            Assert.True(MultiTests.Until(() => Object.FindObjectsOfType<ListDiceBase>().Count(c => c.gameObject.activeInHierarchy) == 2 && Find<MultiPlayStandby>() == null && Idle));
+            Assert.True(((GameObject)ShopScreens.Field(CharaTests.DiceCell(5), "equipmentText")).activeSelf);
+            CharaScreens.Click(GameObject.Find("ChangeDice").transform.Find("backButton").gameObject);
+
+            Assert.True(MultiTests.Until(() => RoomCode() == "部屋ID:" + room && Find<ChangeDice>() == null && Idle));
+            EngineHost.RunSeconds(0.5f);   // a master dropping the connection goes once its room is empty
+            Assert.True(Photon.IsConnect && Photon.InRoom);
             Assert.Empty(EngineHost.Exceptions);
         }
         photon.Stop();
