@@ -42,27 +42,38 @@ public class CharaJobTests
         list.Add(new TransitionSource.SourcePath { windowType = window, pathList = new List<string> { "SamplePanels/Main/Footer", HeaderPanel.Path, path } });
     }
 
+    /// <summary>Home, with the list holding character 3 (level 5, unlocked) and the status screen's prefabs.</summary>
+    private static CharacterStatusDisp StatusPrefab(GameHarness game)
+    {
+        BootToHome(game);
+        game.SetAnswer("user/characters/all", CharaData.CharaList(CharaData.Chara(3, 5, 2, 0, "2020-01-01")));
+        game.SetAnswer("user/characters/get", "{\"user_character\":" + CharaData.UserChara(3, 7, 0) + "}");
+        return CharaStatusPrefabs();
+    }
+
+    /// <summary>The character list from the menu, then character 3's status screen by a tap on its tile.</summary>
+    private static CharacterStatusDisp ToStatusScreen(GameHarness game)
+    {
+        GoTo(ListWindow);
+        Assert.True(game.RunUntil(() => Cells().Length == 1 && !TransitionManager.Instance.IsTransitioning));
+        Assert.Equal(new[] { "5" }, Cells());
+        Tap(Cell(3));
+        Assert.True(game.RunUntil(() => Object.FindObjectOfType<CharacterStatusDisp>() != null && !TransitionManager.Instance.IsTransitioning));
+        return Object.FindObjectOfType<CharacterStatusDisp>();
+    }
+
     [Fact]
     public void FlippingTheStatusScreensLockAndGoingBackPostsTheLockAndShowsItInTheList()
     {
         using (GameHarness game = new GameHarness())
         {
-            BootToHome(game);
-            game.SetAnswer("user/characters/all", CharaData.CharaList(CharaData.Chara(3, 5, 2, 0, "2020-01-01")));
-            game.SetAnswer("user/characters/get", "{\"user_character\":" + CharaData.UserChara(3, 7, 0) + "}");
+            CharacterStatusDisp statusPrefab = StatusPrefab(game);
             game.SetAnswer("user/characters/lock", "{}");
-            CharacterStatusDisp statusPrefab = CharaStatusPrefabs();
             GameObject back = Wire((GameObject)Field(statusPrefab, "backButtonObject"), statusPrefab.BackTransition);
             back.AddComponent<TransitionButton>().TransitionMode = TransitionMode.Transition;
             back.AddComponent<ReplaceTransitionPath>().ThisWindowType = eTransitionSource.CharaStatus;
             SourcePath(eTransitionSource.ListWindow, ListWindow);
-            GoTo(ListWindow);
-            Assert.True(game.RunUntil(() => Cells().Length == 1 && !TransitionManager.Instance.IsTransitioning));
-            Assert.Equal(new[] { "5" }, Cells());
-
-            Tap(Cell(3));
-            Assert.True(game.RunUntil(() => Object.FindObjectOfType<CharacterStatusDisp>() != null && !TransitionManager.Instance.IsTransitioning));
-            CharacterStatusDisp status = Object.FindObjectOfType<CharacterStatusDisp>();
+            CharacterStatusDisp status = ToStatusScreen(game);
             Toggle lockToggle = ((GameObject)Field(status, "lockStateObject")).GetComponent<Toggle>();
             lockToggle.onValueChanged.AddListener(status.ChangeLockState);   // the toggle's inspector-wired event
             Assert.False(lockToggle.isOn);
@@ -74,6 +85,36 @@ public class CharaJobTests
             GameServer.ReceivedPost post = game.Server.ReceivedPosts.Single(p => p.Path == "user/characters/lock/U0001");
             Assert.Equal(new[] { "3", "1" }, new[] { post.Fields["ucids"], post.Fields["flags"] });
             Assert.Equal(new[] { "5L" }, Cells());
+            Assert.Empty(EngineHost.Exceptions);
+        }
+    }
+
+    [Fact]
+    public void TheStatusScreensDiceButtonOpensTheChangeDiceListForItsCharacter()
+    {
+        using (GameHarness game = new GameHarness())
+        {
+            CharacterStatusDisp statusPrefab = StatusPrefab(game);
+            // Its die 5, another die for its job (2) and one for job 9.
+            game.SetAnswer("user/dices/all", CharaData.DiceList(CharaData.Dice(5, 2, 2, 0), CharaData.Dice(6, 2, 3, 0, 2), CharaData.Dice(7, 2, 1, 0, 9)));
+            // The decks, as the party screens load them: the dice list checks each die against the chosen deck.
+            game.SetAnswer("user/decks/all", CharaData.Decks(CharaData.DeckLine(3, 0, 0)));
+            Run(game, (ok, ng) => Request().GetUserDecks(ok, ng));
+            statusPrefab.gameObject.AddComponent<SetChangeDiceParam>();
+            TransitionButton toDice = statusPrefab.gameObject.AddComponent<TransitionButton>();
+            toDice.PathList = new List<string> { "SamplePanels/Main/Footer", HeaderPanel.Path, ChangeDicePath };
+            UnityEventTools.AddIntPersistentListener(Child(statusPrefab.transform, "DiceButton", typeof(Button)).GetComponent<Button>().onClick, statusPrefab.NextTransition, 2);
+            ChangeDicePrefabs();
+            CharacterStatusDisp status = ToStatusScreen(game);
+
+            Click(status.transform.Find("DiceButton").gameObject);
+
+            // Its own die marked worn and its job's die to pick; the other job's die is left out.
+            Assert.True(game.RunUntil(() => GameObject.Find("ChangeDice") != null && !TransitionManager.Instance.IsTransitioning));
+            Assert.Null(Object.FindObjectOfType<CharacterStatusDisp>());
+            Assert.Equal(new[] { 5, 6 }, Object.FindObjectsOfType<ListDiceBase>().Where(c => c.gameObject.activeInHierarchy).Select(c => c.userDiceId).OrderBy(id => id));
+            Assert.Equal(new[] { true, false }, new[] { 5, 6 }.Select(id => ((GameObject)Field(DiceCell(id), "equipmentText")).activeSelf));
+            Assert.False(((GameObject)Field(DiceCell(6), "disableImage")).activeSelf);
             Assert.Empty(EngineHost.Exceptions);
         }
     }

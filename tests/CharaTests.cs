@@ -1,6 +1,7 @@
 using System.Linq;
 using UnityEditor.Events;
 using UnityEngine;
+using UnityEngine.EventSystems;
 using UnityEngine.UI;
 using Xunit;
 using static CharaScreens;
@@ -176,7 +177,7 @@ public class CharaTests
         return popup;
     }
 
-    private static void Run(GameHarness game, System.Action<System.Action, System.Action<string>> request)
+    internal static void Run(GameHarness game, System.Action<System.Action, System.Action<string>> request)
     {
         bool done = false;
         request(() => done = true, e => { throw new System.InvalidOperationException(e); });
@@ -423,6 +424,7 @@ public class CharaTests
     {
         GameObject cell = Prefab<ListItemBase>("SamplePanels/Main/Party/Window/ItemBase");
         cell.AddComponent<TransitionButton>();
+        cell.AddComponent<SetListItemId>();   // a held tile of the sell list opens the detail
         Prefab<ItemParam>("SamplePanels/Main/Party/Window/ItemListBase");
         GameObject window = CharaScreens.Prefab(path, new[] { typeof(ShowItemListWindow), typeof(ItemList), typeof(CommonScroll), typeof(MultipleSelectClear) }.Concat(more).ToArray());
         Scroll(window.GetComponent<CommonScroll>());
@@ -459,6 +461,7 @@ public class CharaTests
             EngineHost.CreateUIObject("ItemImage", EngineHost.CreateUIObject("ImageMask", sellBase.transform).transform).AddComponent<Image>();
             EngineHost.CreateUIObject("ItemCountParam", sellBase.transform).AddComponent<Text>();
             ClosingPopup<SellItem>("SamplePanels/Main/Party/Popup/SellItemPopup");
+            EngineHost.SetField(Prefab<DispItemDetail>("SamplePanels/Main/Party/Popup/ItemDetailPopup").GetComponent<DispItemDetail>(), "useButton", null);
             Open("SamplePanels/Main/Party/Window/SellItemWindow");
             Assert.True(game.RunUntil(() => ItemCells().Length == 2 && !TransitionManager.Instance.IsTransitioning));
             game.SetAnswer("user/items/all", CharaData.ItemList(CharaData.Item(1, 2, 1, 0), CharaData.Item(2, 2, 1, 1)));
@@ -475,6 +478,15 @@ public class CharaTests
             GameServer.ReceivedPost post = game.Server.ReceivedPosts.Single(p => p.Path == "user/items/sell/U0001");
             Assert.Equal(new[] { "1", "2" }, new[] { post.Fields["uiids"], post.Fields["uics"] });
             Assert.Equal(new[] { "1", "1L" }, ItemCells());
+
+            // Holding an item shows its detail and leaves it unpicked.
+            PointerEventData finger = new PointerEventData(EventSystem.current) { position = new Vector2(100, 100) };
+            ItemCell(1).OnPointerDown(finger);
+            EngineHost.RunSeconds(1.2f);
+            ItemCell(1).OnPointerUp(finger);
+            Assert.True(game.RunUntil(() => Object.FindObjectOfType<DispItemDetail>() != null && !TransitionManager.Instance.IsTransitioning));
+            Assert.Equal(new[] { "Item1", "1" }, new[] { Text(Object.FindObjectOfType<DispItemDetail>(), "itemName"), Text(Object.FindObjectOfType<DispItemDetail>(), "itemCount") });
+            Assert.False(((GameObject)Field(ItemCell(1), "sellMark")).activeSelf);
             Assert.Empty(EngineHost.Exceptions);
         }
     }
@@ -603,7 +615,7 @@ public class CharaTests
         EngineHost.SetField(cellPrefab, "registTransitionSource", regist);
         CharaScreens.Prefab("SamplePanels/Main/Header");
         GameObject statusPrefab = CharaScreens.Prefab("SamplePanels/Main/Party/WIndow/CharaStatus", typeof(Animation), typeof(CharaStatusDisp), typeof(CharacterStatusDisp), typeof(TransitionAnimation));
-        EngineHost.SetField(statusPrefab.GetComponent<CharacterStatusDisp>(), "VoiceObject", null);
+        Fill(((GameObject)Field(statusPrefab.GetComponent<CharacterStatusDisp>(), "VoiceObject")).AddComponent<VoicePlay>());
         ((GameObject)Field(statusPrefab.GetComponent<CharacterStatusDisp>(), "lockStateObject")).AddComponent<Toggle>();
         return statusPrefab.GetComponent<CharacterStatusDisp>();
     }
@@ -618,7 +630,7 @@ public class CharaTests
             const string stats = "\"hitpoint\":\"100\",\"attack\":\"20\",\"defense\":\"10\",\"heal\":\"5\",\"agility\":\"7\"";
             const string chart = "\"hitpoint\":\"15000\",\"attack\":\"7500\",\"defense\":\"3750\",\"heal\":\"0\",\"agility\":\"7500\"";
             game.SetAnswer("user/characters/all", CharaData.CharaList(CharaData.Chara(3, 5, 2, 1, "2020-01-01")).Replace(stats, chart));
-            game.SetAnswer("user/characters/get", "{\"user_character\":" + CharaData.UserChara(3, 7, 1).Replace(stats, chart).Replace("\"description\"", "\"skills\":[{\"id\":\"1\",\"name\":\"Guard\",\"description\":\"\",\"secret_flag\":\"0\",\"learned_flag\":\"1\"}],\"description\"") + "}");
+            game.SetAnswer("user/characters/get", "{\"user_character\":" + CharaData.UserChara(3, 7, 1).Replace(stats, chart).Replace("\"sound4\":\"\",\"character_voice\":\"\"", "\"sound4\":\"Voice/c3\",\"character_voice\":\"Rin\"").Replace("\"description\"", "\"skills\":[{\"id\":\"1\",\"name\":\"Guard\",\"description\":\"\",\"secret_flag\":\"0\",\"learned_flag\":\"1\"}],\"description\"") + "}");
             CharaStatusPrefabs();
             Open(ListWindow);
             Assert.True(game.RunUntil(() => Cells().Length == 1 && !TransitionManager.Instance.IsTransitioning));
@@ -635,6 +647,9 @@ public class CharaTests
             Assert.Equal(new[] { (0d, 90d), (171.2, 55.6), (52.9, -72.8), (0d, 0d), (-171.2, 55.6) }, ChartPoints(drawn));
             Assert.True(((GameObject)Field(status, "lockStateObject")).GetComponent<Toggle>().isOn);
             Assert.Equal(eTransitionSource.ListWindow, TransitionSource.Instance.GetTransitionSource(eTransitionSource.CharaStatus));
+            // The character's voice plays once the screen is in, its actor named.
+            Assert.Equal("Rin", Text(((GameObject)Field(status, "VoiceObject")).GetComponent<VoicePlay>(), "VoiceActerNameText"));
+            Assert.True(game.RunUntil(() => AudioManager.Instance.IsVoicePlaying("Voice/c3")));
             Assert.Empty(EngineHost.Exceptions);
         }
     }

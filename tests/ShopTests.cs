@@ -108,6 +108,19 @@ public class ShopTests
             Assert.Equal("300", Section(shop, "diceContent", 0).transform.Find("PriceText").GetComponent<Text>().text);
             Assert.Equal(2, DataContainer.Instance.shopData.diceData[0].level);
             Assert.Equal(4, DataContainer.Instance.shopData.diceData[0].maxPurchasableCount);
+
+            // The strengthen popup names the die; its yes leads to the owned dice, on the list window's dice tab.
+            Settle(game);
+            ShopDiceStrengthPopup strength = GameObject.Find("ShopDiceStrengthPopup").GetComponent<ShopDiceStrengthPopup>();
+            Assert.Equal("Red", ((Text)Field(strength, "diceName")).text);
+            CharaTests.DiceListPrefabs();
+            game.SetAnswer("user/characters/all", CharaData.CharaList(CharaData.Chara(1, 3, 1, 0, "2020-01-01")));
+            game.SetAnswer("user/dices/all", CharaData.DiceList(CharaData.Dice(55, 1, 2, 0)));
+            Click(strength.transform.Find("YESButton").gameObject);
+            Assert.True(game.RunUntil(() => CharaTests.DiceCells().Length == 1 && !Exists("Shop") && !Exists("ShopDiceStrengthPopup") && !TransitionManager.Instance.IsTransitioning));
+            ShiftListWindow tabs = GameObject.Find("ListWindow").GetComponent<ShowListWindow>().shiftListWindow;
+            Assert.True(game.RunUntil(() => ((GameObject)Field(tabs, "diceNum")).activeSelf));
+            Assert.Equal(new[] { "2" }, CharaTests.DiceCells());
             Assert.Empty(EngineHost.Exceptions);
         }
     }
