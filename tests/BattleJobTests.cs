@@ -3,7 +3,7 @@ using UnityEngine;
 using UnityEngine.UI;
 using Xunit;
 
-/// <summary>What the player does in a battle besides throwing: the dice info, the release phase's flags and its time-up, not giving up.</summary>
+/// <summary>What the player does in a battle besides throwing: the dice info, the release phase's flags and its time-up, not giving up; and what doubles show.</summary>
 public class BattleJobTests
 {
     private static string Text(Component owner, string child) { return owner.transform.Find(child).GetComponent<Text>().text; }
@@ -117,6 +117,39 @@ public class BattleJobTests
             Assert.True(phase != null && phase.gameObject.activeInHierarchy);
             Assert.NotEqual(BossPhase.BossPhaseMainState.done, phase.mainState);
             Assert.DoesNotContain(game.Server.ReceivedPosts, p => p.Path.StartsWith("quests/result"));
+            Assert.Empty(EngineHost.Exceptions);
+        }
+    }
+
+    [Fact]
+    public void DoublesShowTheDrataniaLogoAndMissDoublesShowItRedAndCostTheHeroATenthOfItsHp()
+    {
+        using (GameHarness game = new GameHarness())
+        {
+            Battle.StartQuest(game, Battle.QuestStartJson.Replace("\"action_type_id\": \"3\"", "\"action_type_id\": \"5\""));   // face 2 misses
+            // The pooled logo: its three letter images, and the shaker it hits the panel with.
+            GameObject logo = EngineHost.CreatePrefab("drataniaLogoEffectBase", typeof(RectTransform), typeof(ObjectShaker), typeof(LogoDRATANIAEffectControl));
+            EngineHost.SetField(logo.GetComponent<LogoDRATANIAEffectControl>(), "childLogo", Enumerable.Range(0, 3).Select(i => EngineHost.CreateUIObject("Logo" + i, logo.transform).AddComponent<Image>().gameObject).ToArray());
+            EngineHost.RegisterAsset("Bossphase/DrataniaEffect/Prefabs/drataniaLogoEffectBase", logo);
+            BossPhase phase = BossScreen.Build(game);
+            BattleControl control = phase.GetComponent<BattleControl>();
+            Transform shown = GameObject.FindWithTag("SubCanvas").GetComponentInChildren<LogoDRATANIAEffectControl>(true).transform;
+            System.Func<Color> middle = () => shown.GetChild(1).GetComponent<Image>().color;
+            Assert.True(game.RunUntil(() => phase.mainState == BossPhase.BossPhaseMainState.Update && phase.userControls, 1500));
+
+            phase.SetForceDiceNumberDebug(new[] { 2, 2 });           // hero 1 rolls two misses
+            BossPhaseTests.Throw(phase);
+            Assert.True(game.RunUntil(() => shown.gameObject.activeSelf && middle().a > 0f));
+            Assert.Equal((1f, 0f, 0f), (middle().r, middle().g, middle().b));
+            Assert.True(game.RunUntil(() => !shown.gameObject.activeSelf && phase.nextChara == 2 && phase.mainState == BossPhase.BossPhaseMainState.Update && phase.userControls, 3000));
+            Assert.Equal(90, control.GetUnitCurrentHp(1));
+
+            phase.SetForceDiceNumberDebug(new[] { 1, 1 });           // hero 2 rolls two attacks
+            BossPhaseTests.Throw(phase);
+            Assert.True(game.RunUntil(() => shown.gameObject.activeSelf && middle().a > 0f));
+            Assert.Equal((1f, 1f, 1f), (middle().r, middle().g, middle().b));
+            Assert.True(game.RunUntil(() => !shown.gameObject.activeSelf && control.GetUnitCurrentHp(Battle.Boss) < 500, 3000));
+            Assert.Equal(340, control.GetUnitCurrentHp(Battle.Boss));
             Assert.Empty(EngineHost.Exceptions);
         }
     }

@@ -262,6 +262,7 @@ internal static class BossScreen
         EngineHost.SetField(shoot, "battleControl", control);
         EngineHost.SetField(shoot, "battleEffectControl", effects);
         EngineHost.SetField(shoot, "diceNumRatations", new Vector3[7]);
+        EngineHost.SetField(shoot, "limitSecond", 20f);   // a multiplayer turn's time to throw
         EngineHost.SetField(shoot, "createDicePathList", "Bossphase/Dice/Prefabs/Dice");
         Battle.Wire(shoot);
         GameObject numbers = Child(shoot.transform.Find("rollCounter").gameObject, "Numbers");

@@ -11,7 +11,7 @@ using Xunit;
 /// <summary>
 /// The multiplayer jobs as a player does them from the buttons: joining by a room's number, making a
 /// room on a stage, the standby window's toggles and back button, the deck chosen before joining, and
-/// a member losing the room in the boss phase. The other phone is a raw client (PhotonTestClient).
+/// a member losing the room in the boss phase, the master's first turn there. The other phone is a raw client (PhotonTestClient).
 /// </summary>
 public class MultiJobTests
 {
@@ -320,6 +320,40 @@ public class MultiJobTests
 
             Assert.True(MultiTests.Until(() => Find<MultiQuest>() != null && Find<PhotonDisconnectPopup>() == null && Idle));
             master.Dispose();
+            Assert.Empty(EngineHost.Exceptions);
+        }
+        photon.Stop();
+    }
+
+    [Fact]
+    public void MastersFirstTurnShowsTheYourTurnBannerAndThenTheMastersThrowHitsTheBossForAll()
+    {
+        StandInPhotonServer photon = new StandInPhotonServer(0);
+        photon.Start();
+        using (GameHarness game = Boot(photon))
+        using (PhotonTestClient guest = new PhotonTestClient(photon.Address, "U0002"))
+        {
+            // The banner prefab: its Animation (the slide-in clip) and YourTurnDisp playing it.
+            GameObject banner = EngineHost.CreatePrefab("YourTurnDisp", typeof(RectTransform), typeof(Animation), typeof(YourTurnDisp));
+            EngineHost.SetField(banner.GetComponent<YourTurnDisp>(), "anim", banner.GetComponent<Animation>());
+            EngineHost.RegisterAsset(BossScreen.Dungeon + "BossPhase/YourTurnDisp", banner);
+            DataContainer.Instance.questData.questType = eQuestType.multi;
+            DataContainer.Instance.questData.stageId = 2;
+            // Hero 0, the master's, is the fastest.
+            BossPhase phase = MultiTests.StartMultiBossPhase(game, guest, Battle.QuestStartJson.Replace("\"agility\": \"30\"", "\"agility\": \"60\""));
+            Transform subPanelRoot = GameObject.FindWithTag("SubCanvas").transform.Find("SubPanelRoot");
+            Assert.True(MultiTests.Until(() => Find<YourTurnDisp>()?.transform.parent == subPanelRoot));
+            Assert.True(GameObject.Find("ButtonBlocker").transform.Find("Block").gameObject.activeSelf);   // no input while it slides in
+            Assert.False(phase.userControls);
+
+            Assert.True(MultiTests.Until(() => Find<YourTurnDisp>() == null && phase.userControls));
+            Assert.False(GameObject.Find("ButtonBlocker").transform.Find("Block").gameObject.activeSelf);
+            Assert.Equal(0, phase.nextChara);
+            phase.SetForceDiceNumberDebug(new[] { 1, 2 });
+            BossPhaseTests.Throw(phase);
+            Assert.True(MultiTests.Until(() => MultiTests.LastRpc(guest, "PhotonDiceResult") != null && phase.GetComponent<BattleControl>().GetUnitCurrentHp(Battle.Boss) < 500));
+            Assert.Equal(0, (int)MultiTests.LastRpc(guest, "PhotonDiceResult")["args"][1]["v"]);
+            Assert.Equal(460, phase.GetComponent<BattleControl>().GetUnitCurrentHp(Battle.Boss));
             Assert.Empty(EngineHost.Exceptions);
         }
         photon.Stop();

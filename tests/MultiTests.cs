@@ -347,8 +347,9 @@ public class MultiTests
         Assert.Equal(new[] { 1, 2, 1, 2 }, DataContainer.Instance.dungeonMultiData.PlayerNumToPIdList);
     }
 
-    /// <summary>The multi quest started as above, then the boss phase screen made, with the guest answering its barriers.</summary>
-    private static BossPhase StartMultiBossPhase(GameHarness game, PhotonTestClient guest, string questStart)
+    /// <summary>The multi quest started as above, then the boss phase screen made, with the guest answering its barriers;
+    /// returns once the turn is set (or the master's "your turn" banner is up).</summary>
+    internal static BossPhase StartMultiBossPhase(GameHarness game, PhotonTestClient guest, string questStart)
     {
         StartMultiQuest(game, guest, questStart);
         BossScreen.RegisterPrefabs();
@@ -359,7 +360,7 @@ public class MultiTests
         guest.Rpc(bossView, "PhotonConnectingClient", "MasterClient", PhotonTestClient.Int(2));
         Assert.True(Until(() => guest.Last("rpc", m => (string)m["method"] == "PhotonBossPhaseAllDataSync") != null));
         guest.Rpc(bossView, "PhotonBossPhaseHostSyncCheck", "MasterClient", PhotonTestClient.Bool(false));
-        Assert.True(Until(() => phase.mainState == BossPhase.BossPhaseMainState.EnemyTurn));
+        Assert.True(Until(() => phase.mainState == BossPhase.BossPhaseMainState.EnemyTurn || phase.mainState == BossPhase.BossPhaseMainState.DispYourTurn));
         return phase;
     }
 
