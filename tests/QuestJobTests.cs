@@ -128,6 +128,88 @@ public class QuestJobTests
         }
     }
 
+    // ---- picking a stage ----
+
+    /// <summary>
+    /// With the stamina and the characters in the box the server answers, the user goes from the quest
+    /// top to world 0's first dungeon and clicks its stage 2 (costing 5 stamina; the box holds 100);
+    /// the number of posts before the click is returned.
+    /// </summary>
+    private static int PickStage(GameHarness game, int stamina, int characters)
+    {
+        game.SetAnswer("users/get", System.IO.File.ReadAllText(System.IO.Path.Combine(game.DataDir, "users", "get.json"))
+            .Replace("\"stamina\": \"25\"", "\"stamina\": \"" + stamina + "\"").Replace("\"user_character_count\": \"6\"", "\"user_character_count\": \"" + characters + "\""));
+        QuestTests.BootHome(game);
+        HeaderPanel.Register();
+        RegisterQuestTop();
+        QuestTests.RegisterDungeonList(0);
+        GameObject world = (GameObject)Resources.Load(QuestTests.DungeonPrefab + "Map0_World0");
+        UnityEventTools.AddIntPersistentListener(world.transform.Find("Dungeon0").GetComponent<Button>().onClick, world.GetComponent<SwitchDungeonButton>().OnClickDungeonButton, 0);
+        ShopScreens.Prefab(QuestTests.DungeonPrefab + "SelectStageWindow", stages =>
+        {
+            Route(CharaScreens.Child(stages.transform, "Stage2", typeof(TransitionButton)).GetComponent<TransitionButton>(), TransitionMode.Transition, "", "", "");
+            SetStageId stage = CharaScreens.Child(stages.transform, "Stage2", typeof(SetStageId)).GetComponent<SetStageId>();
+            EngineHost.SetField(stage, "stageNum", 1);
+            ShopScreens.Fill(stage);
+            Button(stages, "Stage2", stage.SetStageIdRun);
+        });
+        Open(game, TransitionMode.Transition, Footer, HeaderPanel.Path, QuestTop);
+        Click(game, "Quest", "Normal");
+        Click(game, "Map0_World0", "Dungeon0");
+        int posts = game.Server.ReceivedPosts.Count;
+        Click(game, "SelectStageWindow", "Stage2");
+        return posts;
+    }
+
+    [Theory]
+    [InlineData(4, "RecoveryStaminaConfirmPopup")]
+    [InlineData(5, "HelperSelect")]
+    public void StageNeedingMoreStaminaThanTheUserHasAsksForStaminaElseItOpensTheHelperChoice(int stamina, string opened)
+    {
+        using (GameHarness game = new GameHarness())
+        {
+            PickStage(game, stamina, 6);
+
+            Assert.True(game.RunUntil(() => Shown(opened)));
+            Assert.Equal(opened == "HelperSelect", !Shown("SelectStageWindow"));
+            Assert.Equal(2, DataContainer.Instance.questData.stageId);
+            Assert.Empty(EngineHost.Exceptions);
+        }
+    }
+
+    [Fact]
+    public void StageWithMoreCharactersThanTheBoxHoldsOpensTheOverPopupWhoseExtendButtonOpensTheShopAtTheExtensions()
+    {
+        using (GameHarness game = new GameHarness())
+        {
+            PlayerPrefs.SetInt("TutorialGuideShop", 1);
+            ShopScreens.RegisterShop();
+            game.SetAnswer("shop/all", "{\"age_type\":1,\"monthly_purchase\":0,\"sapphires\":[],\"coins\":[],\"dices\":[],\"dice_levels\":[],\"extensions\":[]}");
+            ShopScreens.Prefab("SamplePanels/Main/Quest/Popup/CharaOverConfirmPopup", popup =>
+            {
+                OverCharacterPopup over = popup.GetComponent<OverCharacterPopup>();
+                Button extend = (Button)ShopScreens.Field(over, "extendButton");
+                Route(extend.gameObject.AddComponent<TransitionButton>(), TransitionMode.ClosePopupAndTransition, Footer, HeaderPanel.Path, ShopScreens.Shop).ClosePopup = popup;
+                UnityEventTools.AddPersistentListener(extend.onClick, over.OnClickExtendButton);
+            }, typeof(OverCharacterPopup));
+
+            int posts = PickStage(game, 25, 101);
+
+            Assert.True(game.RunUntil(() => Shown("CharaOverConfirmPopup")));
+            Assert.True(Shown("SelectStageWindow"));
+            Assert.False(Shown("HelperSelect"));
+            Assert.Equal(posts, game.Server.ReceivedPosts.Count);
+
+            Click(game, "CharaOverConfirmPopup", "extendButton");
+            Assert.True(Shown("Shop"));
+            Assert.False(Shown("CharaOverConfirmPopup") || Shown("SelectStageWindow"));
+            // The extension section, low in the content, is shown once the shop has scrolled to its end.
+            RectTransform content = (RectTransform)ShopScreens.Field(GameObject.Find("Shop").GetComponent<Shop>(), "contentRectTransform");
+            Assert.True(game.RunUntil(() => content.anchoredPosition.y == 2000f, 300));
+            Assert.Empty(EngineHost.Exceptions);
+        }
+    }
+
     // ---- event quests ----
 
     private const string EventList = "SamplePanels/Main/Quest/EventQuest/Window/EventQuest";

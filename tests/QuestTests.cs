@@ -96,37 +96,6 @@ public class QuestTests
         }
     }
 
-    [Theory]
-    [InlineData(4, "SamplePanels/Main/Quest/Popup/RecoveryStaminaConfirmPopup", "OpenPopup")]
-    [InlineData(5, "SamplePanels/Main/Quest/NormalQuest/Window/HelperSelect", "Transition")]
-    public void StageButtonIsRefusedForWantOfStamina(int stamina, string opened, string mode)
-    {
-        using (GameHarness game = new GameHarness())
-        {
-            BootHome(game);
-            DataContainer data = DataContainer.Instance;
-            data.questData.questType = eQuestType.single;
-            data.questData.SingleMapNum = 0; data.questData.SingleWorldNum = 0; data.questData.SingleDungeonNum = 0;
-            data.questData.IsHardMode = 0;
-            data.userData.Stamina = stamina;      // stage 2 costs 5
-
-            GameObject button = UI("Stage2");
-            SetStageId setStage = button.AddComponent<SetStageId>();
-            TransitionButton transition = button.AddComponent<TransitionButton>();
-            transition.PathList = new List<string> { "", "", "" };
-            EngineHost.SetField(setStage, "stageNum", 1);
-            EngineHost.SetField(setStage, "stageName", UI<Text>("Name", button.transform));
-            EngineHost.RunFrames(1);
-
-            setStage.SetStageIdRun();
-
-            Assert.Equal(2, data.questData.stageId);
-            Assert.False(data.questData.isStageCleared);
-            Assert.Equal(mode, transition.TransitionMode.ToString());
-            Assert.Equal(opened, mode == "OpenPopup" ? transition.Path : transition.PathList[2]);
-        }
-    }
-
     [Fact]
     public void SingleQuestStartPostsStageHelperAndDeckAndKeepsTheQuestCode()
     {
