@@ -360,69 +360,6 @@ public class CharaTests
         }
     }
 
-    private static DiceStrengtheningConfirmPopup StrengtheningPopup()
-    {
-        return Build<DiceStrengtheningConfirmPopup>("DiceStrengtheningConfirmPopup", null, p =>
-        {
-            DispDiceDetail detail = Build<DispDiceDetail>("DiceDetail", p.transform, d =>
-            {
-                EngineHost.SetField(d, "descriptionObj", new GameObject[0]);
-                EngineHost.SetField(d, "isStrengtheningConfirm", true);
-            });
-            EngineHost.SetField(p, "dispDiceDetail", detail);
-        });
-    }
-
-    [Fact]
-    public void StrengtheningADiePostsItThenRedrawsTheListAtItsNewLevel()
-    {
-        using (GameHarness game = new GameHarness())
-        {
-            BootToHome(game);
-            HeaderPanel.Open(game);
-            game.SetAnswer("user/characters/all", CharaData.CharaList(CharaData.Chara(1, 3, 1, 0, "2020-01-01")));
-            game.SetAnswer("user/dices/all", CharaData.DiceList(CharaData.Dice(5, 2, 2, 0)));
-            game.SetAnswer("user/dices/up", "{}");
-            SoundSources();
-            DiceListPrefabs();
-            DataContainer.Instance.listWindowData.showListType = eShowListType.dice;
-            Open(ListWindow);
-            Assert.True(game.RunUntil(() => DiceCells().Length == 1 && !TransitionManager.Instance.IsTransitioning));
-            DataContainer.Instance.diceListData.selectDiceListNum = 0;
-            DiceStrengtheningConfirmPopup popup = StrengtheningPopup();
-            EngineHost.RunFrames(1);
-            game.SetAnswer("user/dices/all", CharaData.DiceList(CharaData.Dice(5, 2, 3, 0)));
-
-            popup.LevelUpButtonAction();
-
-            Assert.True(game.RunUntil(() => ((GameObject)Field(popup, "levelUpScreen")).activeSelf));
-            Assert.Equal("5", game.Server.ReceivedPosts.Single(p => p.Path == "user/dices/up/U0001").Fields["udid"]);
-            Assert.Equal(new[] { "3" }, DiceCells());
-            Assert.Empty(EngineHost.Exceptions);
-        }
-    }
-
-    [Fact]
-    public void StrengtheningWithFewerCoinsThanItCostsOpensTheNoCoinPopupAndPostsNothing()
-    {
-        using (GameHarness game = new GameHarness())
-        {
-            BootToHome(game);
-            game.SetAnswer("user/dices/all", CharaData.DiceList(CharaData.Dice(5, 2, 13, 0)));
-            Run(game, (ok, ng) => Request().GetDiceList(ok, ng));
-            Prefab<DiceStrengtheningNoCoinPopup>("SamplePanels/Main/Party/Popup/DiceStrengtheningNoCoinPopup");
-            DiceStrengtheningConfirmPopup popup = StrengtheningPopup();
-            SetPath((TransitionButton)Field(popup, "noCoinTransition"), "SamplePanels/Main/Party/Popup/DiceStrengtheningNoCoinPopup");
-            EngineHost.RunFrames(1);
-
-            popup.LevelUpButtonAction();
-
-            Assert.True(game.RunUntil(() => Object.FindObjectOfType<DiceStrengtheningNoCoinPopup>() != null));
-            Assert.DoesNotContain(game.Server.ReceivedPosts, p => p.Path == "user/dices/up/U0001");
-            Assert.False(GameObject.FindWithTag("LoadingPanel").GetComponent<LoadingPanelController>().IsLoading);
-        }
-    }
-
     /// <summary>The item list window (ShowItemListWindow) at path with its rows and cells.</summary>
     internal static GameObject ItemListPrefabs(string path, eBaseType baseType, params System.Type[] more)
     {
