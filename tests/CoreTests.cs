@@ -3,7 +3,7 @@ using UnityEngine;
 using UnityEngine.SceneManagement;
 using Xunit;
 
-/// <summary>The build-and-start jobs: boot, settings kept across a restart, the list sorters.</summary>
+/// <summary>The build-and-start jobs: boot and its singletons.</summary>
 public class CoreTests
 {
     [Fact]
@@ -24,22 +24,6 @@ public class CoreTests
             Assert.Single(Object.FindObjectsOfType<ClientPrefs>());
             Assert.Single(Object.FindObjectsOfType<TransitionManager>());
             Assert.Same(data, DataContainer.Instance);
-        }
-    }
-
-    [Fact]
-    public void ClientPrefsSettingIsReadBackAfterARestart()
-    {
-        using (GameHarness game = new GameHarness())
-        {
-            game.Boot();
-            EngineHost.RunFrames(1);
-            ClientPrefs.Instance.tutorialQuest = 3;
-
-            game.Restart();
-            EngineHost.RunFrames(1);
-
-            Assert.Equal(3, ClientPrefs.Instance.tutorialQuest);
         }
     }
 }

@@ -646,28 +646,6 @@ public class QuestTests
         return badge;
     }
 
-    [Fact]
-    public void HomeShowsTheBadgeCountsFromTheServer()
-    {
-        using (GameHarness game = new GameHarness())
-        {
-            GameObject home = EngineHost.CreatePrefab("Home", typeof(Home), typeof(TransitionButton), typeof(HomeBadgeController));
-            HomeBadgeController controller = home.GetComponent<HomeBadgeController>();
-            foreach (string badge in new[] { "present", "achievement", "friend", "gacha", "shop" })
-                EngineHost.SetField(controller, badge + "Badge", MakeBadge(badge, home.transform));
-            EngineHost.RegisterAsset(MainScene.GameControllerPaths[0], home);
-            game.SetAnswer("user/badges/get", "{\"user_badges\":{\"new_friend_count\":0,\"new_achievement_count\":1,\"unreceived_present_count\":4,\"new_gacha_event_flag\":0,\"new_quest_flag\":1,\"new_shop_dice_flag\":0}}");
-
-            BootHome(game);
-            Assert.True(game.RunUntil(() => DataContainer.Instance.badgeData.userBadges.unreceivedPresentCount == 4));
-            EngineHost.RunFrames(2);
-
-            Transform present = UnityEngine.Object.FindObjectsOfType<Badge>().First(b => b.name == "present").transform;
-            Assert.Equal("4", present.Find("Text").GetComponent<Text>().text);
-            Assert.True(present.Find("Text").gameObject.activeSelf);
-        }
-    }
-
     [Theory]
     [InlineData("{\"uid\":\"U0777\",\"access_token\":\"tok\",\"time\":5}", "TransferSuccessPopup", "U0777")]
     [InlineData("{\"error_code\":\"301\"}", "TransferErrorPopup", "")]

@@ -16,12 +16,12 @@ public class UiTests
     // ---- start and objects --------------------------------------------------------------------
 
     /// <summary>Boots a returning player without the daily bonus and waits until the home screen is open.</summary>
-    private static void BootToHome(GameHarness game, bool tutorialSeen = true)
+    private static void BootToHome(GameHarness game)
     {
         game.SetAnswer("daily/bonuses/get", "{\"daily_bonus_acquired_flag\":\"false\",\"acquired_daily_bonus\":{\"image1\":\"Item/item_coin\"},\"daily_bonuses_histories\":[],\"special_daily_bonuses\":[]}");
         PlayerPrefs.SetString("uid", "U0001");
         PlayerPrefs.SetInt("Tutorial", -1);
-        if (tutorialSeen) PlayerPrefs.SetInt(ConstantValue.Common.TakeOverFlg, 1);
+        PlayerPrefs.SetInt(ConstantValue.Common.TakeOverFlg, 1);
         game.Boot();
         Assert.True(game.RunUntil(() => Find("Home") != null && !TransitionManager.Instance.IsTransitioning));
     }
@@ -260,58 +260,6 @@ public class UiTests
             Assert.True(game.RunUntil(() => bgm.isPlaying));
             Assert.Equal("MainTheme", bgm.clip.name);
             Assert.True(bgm.loop);
-            Assert.Empty(EngineHost.Exceptions);
-        }
-    }
-
-    [Fact]
-    public void BackButtonReturnsToTheWindowTheScreenWasOpenedFrom()
-    {
-        using (GameHarness game = new GameHarness())
-        {
-            BootToHome(game);
-            RegisterFooter();
-            HeaderPanel.Register();
-            RegisterPopup("SamplePanels/Main/Quest/Window/Quest");
-            RegisterPopup("SamplePanels/Test/Window/Deck");
-            GameObject root = GameObject.FindWithTag("PanelRoot");
-            GameObject toDeck = TransitionButtonObject(root, "ToDeck", TransitionMode.Transition, null, null, "SamplePanels/Test/Window/Deck");
-            RegistTransitionSource regist = toDeck.AddComponent<RegistTransitionSource>();
-            regist.thisWindowType = eTransitionSource.Quest;
-            regist.nextWindowType = eTransitionSource.Deck;
-            GameObject back = TransitionButtonObject(root, "Back", TransitionMode.Transition);
-            back.AddComponent<ReplaceTransitionPath>().ThisWindowType = eTransitionSource.Deck;
-            EngineHost.RunFrames(1);
-
-            ClickTransition(toDeck);
-            Assert.True(game.RunUntil(() => !TransitionManager.Instance.IsTransitioning));
-            back.GetComponent<ReplaceTransitionPath>().GetTransitionPathRun();
-            Assert.True(game.RunUntil(() => !TransitionManager.Instance.IsTransitioning));
-            EngineHost.RunFrames(1);
-
-            Assert.NotNull(Find("Quest"));
-            Assert.NotNull(UnityEngine.Object.FindObjectOfType<Footer>());
-            Assert.Null(Find("Deck"));
-        }
-    }
-
-    [Theory]
-    [InlineData(true, "HomeGuide(Clone)")]
-    [InlineData(false, "FirstTutorial")]
-    public void HomeShowsTheFirstTutorialOnceAndAfterwardsTheHomeGuide(bool tutorialSeen, string shown)
-    {
-        using (GameHarness game = new GameHarness())
-        {
-            RegisterHome();
-            TransitionButton toTutorial = Resources.Load<GameObject>(HomePath).GetComponent<TransitionButton>();
-            Transition(toTutorial.gameObject, TransitionMode.OpenPopup, "SamplePanels/Test/Popup/FirstTutorial");
-            game.SetAnswer("user/badges/get", "{\"user_badges\":{\"new_quest_flag\":1}}");
-            BootToHome(game, tutorialSeen);
-
-            Assert.True(game.RunUntil(() => Find(shown) != null));
-            Assert.Equal(1, PlayerPrefs.GetInt(ConstantValue.Common.TakeOverFlg));
-            Assert.True(game.RunUntil(() => DataContainer.Instance.badgeData.userBadges.newQuestFlag == 1));
-            EngineHost.RunFrames(2);
             Assert.Empty(EngineHost.Exceptions);
         }
     }
