@@ -7,9 +7,10 @@ using UnityEngine;
 /// up and the others clockwise from it. A point lies size * value / limit from the centre, the
 /// limits being the base ability limits of ConstantValue.CharaState (a larger value stays on the
 /// edge). The chart is made beside the object at objectPath (a path below this object), at the
-/// given local position, and moved onto the sub canvas, keeping its place, when asked. The gains
-/// of the ability board are laid over it as a second chart of the values with the gains added,
-/// set just behind the first so that the gains show round it.
+/// given local position, and moved onto the sub canvas, keeping its place, when asked. The values
+/// passed in already hold the gains of the ability board: a second chart of those values is set
+/// just behind the first, and the first is redrawn at the values less the gains, so that the
+/// gains show as the band between the two.
 /// </summary>
 public class UseStatusChart : MonoBehaviour
 {
@@ -46,7 +47,7 @@ public class UseStatusChart : MonoBehaviour
 	}
 
 	/// <summary>
-	/// Lays the gained values over the chart made last.
+	/// Shows the gains held in the values of the chart made last.
 	/// </summary>
 	public void SetUpStatusValue(int[] upStatus, string objectPath)
 	{
@@ -55,12 +56,13 @@ public class UseStatusChart : MonoBehaviour
 		{
 			Destroy(upChartObject);
 		}
-		int[] total = new int[statusLimits.Length];
-		for (int i = 0; i < total.Length; i++)
+		int[] before = new int[statusLimits.Length];
+		for (int i = 0; i < before.Length; i++)
 		{
-			total[i] = ValueAt(statusValues, i) + ValueAt(upStatus, i);
+			before[i] = ValueAt(statusValues, i) - ValueAt(upStatus, i);
 		}
-		this.upChartObject = CreateChart("UpStatusChart", total, objectPath, chartPosition + new Vector3(0f, 0f, upChartDepth));
+		this.upChartObject = CreateChart("UpStatusChart", statusValues, objectPath, chartPosition + new Vector3(0f, 0f, upChartDepth));
+		chartObject.GetComponent<MeshFilter>().mesh = ChartMesh(before);
 	}
 
 	/// <summary>
@@ -95,7 +97,15 @@ public class UseStatusChart : MonoBehaviour
 		{
 			chart.transform.SetParent(GameObject.FindWithTag("SubCanvas").transform, true);
 		}
+		chart.GetComponent<MeshFilter>().mesh = ChartMesh(values);
+		return chart;
+	}
 
+	/// <summary>
+	/// チャートのメッシュ生成
+	/// </summary>
+	private Mesh ChartMesh(int[] values)
+	{
 		Vector3[] vertices = new Vector3[statusLimits.Length + 1];
 		int[] triangles = new int[statusLimits.Length * 3];
 		vertices[0] = Vector3.zero;
@@ -112,8 +122,7 @@ public class UseStatusChart : MonoBehaviour
 		Mesh mesh = new Mesh();
 		mesh.vertices = vertices;
 		mesh.triangles = triangles;
-		chart.GetComponent<MeshFilter>().mesh = mesh;
-		return chart;
+		return mesh;
 	}
 
 	private static int ValueAt(int[] values, int index)

@@ -509,8 +509,18 @@ public class CharaTests
             BootToHome(game);
             game.SetAnswer("user/abilityboards/get", CharaData.Abilityboard(25, 3));
             game.SetAnswer("user/characters/get", "{\"user_character\":" + CharaData.UserChara(3, 5, 0) + "}");
-            game.SetAnswer("user/abilityboards/open", "{\"ability_stone\":5,\"abilityboard_round\":1,\"after_user_character\":" + CharaData.UserChara(3, 6, 0) + "}");
+            // The two squares (attack and defence) gave 750 and 1500; the values after hold the gains.
+            string after = CharaData.UserChara(3, 6, 0).Replace("\"hitpoint\":\"100\",\"attack\":\"20\",\"defense\":\"10\",\"heal\":\"5\",\"agility\":\"7\"", "\"hitpoint\":\"15000\",\"attack\":\"3750\",\"defense\":\"3600\",\"heal\":\"1950\",\"agility\":\"7500\"");
+            game.SetAnswer("user/abilityboards/open", "{\"ability_stone\":5,\"abilityboard_round\":1,\"after_user_character\":" + after
+                + ",\"opened_abilities\":[{\"ability_type_id\":\"2\",\"ability_name\":\"Up1\",\"up_ability_point\":\"750\"},{\"ability_type_id\":\"3\",\"ability_name\":\"Up2\",\"up_ability_point\":\"1500\"}]}");
             AbilityBoardPrefabs();
+            // The level-up status screen that the board opens once the squares' effects end.
+            const string levelUpStatusPath = "SamplePanels/Main/AbilityBoard/Window/LevelUpCharacterStatus";
+            SetPath((TransitionButton)Field(((GameObject)Resources.Load(BoardPath)).GetComponent<AbilityBoardTopDisp>(), "levelUpStatusTransition"), levelUpStatusPath);
+            GameObject levelUpStatus = CharaScreens.Prefab(levelUpStatusPath, typeof(LevelUpCharacterStatus), typeof(CharacterStatusDisp), typeof(TransitionAnimation), typeof(Animation));
+            EngineHost.SetField(levelUpStatus.GetComponent<LevelUpCharacterStatus>(), "charaStatusDisp", levelUpStatus.GetComponent<CharacterStatusDisp>());
+            EngineHost.SetField(levelUpStatus.GetComponent<CharacterStatusDisp>(), "VoiceObject", null);
+            ((GameObject)Field(levelUpStatus.GetComponent<CharacterStatusDisp>(), "lockStateObject")).AddComponent<Toggle>();
             SoundSources();
             DataContainer.Instance.abilityBoardTransitionData.selectCharacterId = 3;
             Open(BoardPath);
@@ -540,6 +550,11 @@ public class CharaTests
             Assert.Equal(6, DataContainer.Instance.abilityboardData.abilityUserCharacter.level);
             Assert.True(game.RunUntil(() => DataContainer.Instance.abilityboardData.abilityboard.abilities[2].learnedFlag == "1" && !((GameObject)Field(board, "blockPanel")).activeSelf));
             Assert.False(Square(1).interactable);
+            // The status screen's gains chart, behind, reaches the values; the character's chart, in front, the values less the gains.
+            Assert.True(game.RunUntil(() => GameObject.Find("UpStatusChart") != null && !TransitionManager.Instance.IsTransitioning));
+            Assert.NotNull(Object.FindObjectOfType<LevelUpCharacterStatus>());
+            Assert.Equal(new[] { (0d, 90d), (85.6, 27.8), (50.8, -69.9), (-27.5, -37.9), (-171.2, 55.6) }, ChartPoints(GameObject.Find("UpStatusChart").GetComponent<MeshFilter>()));
+            Assert.Equal(new[] { (0d, 90d), (68.5, 22.2), (29.6, -40.8), (-27.5, -37.9), (-171.2, 55.6) }, ChartPoints(GameObject.Find("StatusChart").GetComponent<MeshFilter>()));
             Assert.Empty(EngineHost.Exceptions);
         }
     }
