@@ -267,8 +267,8 @@ public class MultiTests
         EngineHost.RegisterAsset("SamplePanels/Main/Quest/MultiQuest/Window/MultiPlayerLabel", label);
     }
 
-    /// <summary>The master's standby room (MultiQuestAccept) with its start button (QuestStart), which moves on to the release phase.</summary>
-    private static MultiQuestAccept StandbyScreen()
+    /// <summary>The standby room (MultiQuestAccept) with its start button (QuestStart), which moves on to the release phase; the master's unless a guest's cancel button is given.</summary>
+    private static MultiQuestAccept StandbyScreen(GameObject cancel = null)
     {
         RegisterPlayerLabel();
         GameObject accept = EngineHost.CreateUIObject("MultiQuestAccept", GameObject.FindWithTag("PanelRoot").transform);
@@ -279,7 +279,7 @@ public class MultiTests
         EngineHost.CreateUIObject("PlayerListVertical", accept.transform);
         MultiQuestAccept screen = accept.AddComponent<MultiQuestAccept>();
         EngineHost.SetField(screen, "roomIdText", EngineHost.CreateUIObject("RoomId", accept.transform).AddComponent<Text>());
-        EngineHost.SetField(screen, "cancelButton", UI<TransitionButton>("Cancel").gameObject);
+        EngineHost.SetField(screen, "cancelButton", cancel ?? UI<TransitionButton>("Cancel").gameObject);
         EngineHost.SetField(screen, "dechSelectButton", EngineHost.CreateUIObject("DeckSelect"));
         EngineHost.RunFrames(2);
         return screen;
@@ -586,23 +586,11 @@ public class MultiTests
     /// <summary>A guest's standby room (MultiQuestAccept): its start button (QuestStart, hidden for a guest) moves on to the release phase.</summary>
     private static MultiQuestAccept GuestStandbyScreen()
     {
-        RegisterPlayerLabel();
-        GameObject accept = EngineHost.CreateUIObject("MultiQuestAccept", GameObject.FindWithTag("PanelRoot").transform);
-        GameObject startButton = EngineHost.CreateUIObject("QuestStartButton", accept.transform);
-        startButton.AddComponent<Button>();
-        startButton.AddComponent<TransitionButton>().PathList = new System.Collections.Generic.List<string> { "SamplePanels/Main/Quest/Window/Dungeon/ReleasePhase/ReleasePhase" };
-        startButton.AddComponent<QuestStart>();
-        EngineHost.CreateUIObject("PlayerListVertical", accept.transform);
-        MultiQuestAccept screen = accept.AddComponent<MultiQuestAccept>();
         GameObject cancel = EngineHost.CreateUIObject("Cancel");
         cancel.AddComponent<TransitionButton>();
         cancel.AddComponent<ReplaceTransitionPath>();
         EngineHost.CreateUIObject("TextImage", cancel.transform).AddComponent<Image>();
-        EngineHost.SetField(screen, "roomIdText", UI<Text>("RoomId"));
-        EngineHost.SetField(screen, "cancelButton", cancel);
-        EngineHost.SetField(screen, "dechSelectButton", EngineHost.CreateUIObject("DeckSelect"));
-        EngineHost.RunFrames(2);
-        return screen;
+        return StandbyScreen(cancel);
     }
 
     [Fact]

@@ -150,7 +150,7 @@ public class QuestJobTests
             Route(CharaScreens.Child(stages.transform, "Stage2", typeof(TransitionButton)).GetComponent<TransitionButton>(), TransitionMode.Transition, "", "", "");
             SetStageId stage = CharaScreens.Child(stages.transform, "Stage2", typeof(SetStageId)).GetComponent<SetStageId>();
             EngineHost.SetField(stage, "stageNum", 1);
-            ShopScreens.Fill(stage);
+            CharaScreens.Fill(stage);
             Button(stages, "Stage2", stage.SetStageIdRun);
         });
         Open(game, TransitionMode.Transition, Footer, HeaderPanel.Path, QuestTop);
