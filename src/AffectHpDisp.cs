@@ -51,9 +51,9 @@ public class AffectHpDisp : MonoBehaviour
 		}
 		else
 		{
-			// Digit count, e.g. 305 gives log10 about 2.48, so 3 digits; a value below 1 does not
-			// give a valid count here.
-			int count = (int)Mathf.Log10 (num) + 1;
+			// Digit count, e.g. 305 gives log10 about 2.48, so 3 digits; zero is counted as a
+			// single digit.
+			int count = (num == 0) ? 1 : (int)Mathf.Log10 (num) + 1;
 			int[] numType = new int[count];
 
 			int mathNum = num;
