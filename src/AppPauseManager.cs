@@ -12,21 +12,21 @@ public class AppPauseManager : MonoBehaviour
 	/// <summary>
 	/// 中断時に実行する動作
 	/// </summary>
-	private List<UnityAction> SuspendActions { get; set; }
+	private List<UnityAction> SuspendActions { get; set; } = new List<UnityAction>();
 	/// <summary>
 	/// 再開時に実行する動作
 	/// </summary>
-	private List<UnityAction> ResumeActions { get; set; }
+	private List<UnityAction> ResumeActions { get; set; } = new List<UnityAction>();
 
 	/// <summary>
 	/// コンストラクタ
 	/// </summary>
 	private void Awake()
 	{
-		// Both lists must exist before any AddAction call; callers adding from their own Awake may
-		// run before this one, in which case Add would hit a null list.
-		SuspendActions = new List<UnityAction>();
-		ResumeActions = new List<UnityAction>();
+		// Both lists are created at declaration, so callers adding from their own Awake before this
+		// one still find them; entries added earlier are kept here.
+		SuspendActions = SuspendActions ?? new List<UnityAction>();
+		ResumeActions = ResumeActions ?? new List<UnityAction>();
 	}
 
 	/// <summary>
