@@ -80,6 +80,7 @@ public class AudioManager : SingletonMonoBehaviour<AudioManager>
     private bool bgmSaveControlFlag = false;
     private Coroutine fadeCor = null;
     private Coroutine bgmSaveCor = null;
+    private float bgmSaveStartVolume = 0f;
 
     /// <summary>
     /// 初期化処理
@@ -319,11 +320,15 @@ public class AudioManager : SingletonMonoBehaviour<AudioManager>
         // Set before the coroutine starts so callers see the ducking state at once.
         bgmSaveControlFlag = true;
 
-        // Restarting captures the current, possibly already lowered, mixer volume as the start
-        // volume, so the later fade-in only returns to that level.
+        // Restarting keeps the volume captured before the first ducking, so the later fade-in
+        // returns to that level.
         if (null != bgmSaveCor)
         {
             StopCoroutine(bgmSaveCor);
+        }
+        else
+        {
+            bgmSaveStartVolume = GetMixerVolume(BGM_MIXER_NAME);
         }
 
         bgmSaveCor = StartCoroutine(bgmVolumeControl(argsSoundID));
@@ -331,7 +336,7 @@ public class AudioManager : SingletonMonoBehaviour<AudioManager>
 
     private IEnumerator bgmVolumeControl(string argsSoundID)
     {
-        float bgmStartVolume = GetMixerVolume(BGM_MIXER_NAME);
+        float bgmStartVolume = bgmSaveStartVolume;
         float bgmMixerVolume = bgmStartVolume;
 
         // BGM音量フェードアウト
@@ -393,6 +398,7 @@ public class AudioManager : SingletonMonoBehaviour<AudioManager>
 
             yield return null;
         }
+        bgmSaveCor = null;
     }
     #endregion
 
