@@ -37,6 +37,8 @@ public class AutoScalePopup : TransitionPanel
 	// デフォルトの行数
 	[SerializeField]
 	private int defaultLineNum = 4;
+	// デフォルトのウィンドウの高さ
+	private float defaultWindowHeight = -1f;
 
 	/// <summary>
 	/// Resets the line count to the default before resizing, so the height change is measured
@@ -47,6 +49,10 @@ public class AutoScalePopup : TransitionPanel
 	{
 		// 行数の初期化
 		currentLineNum = defaultLineNum;
+		if (defaultWindowHeight < 0f) {
+			defaultWindowHeight = window.sizeDelta.y;
+		}
+		window.sizeDelta = new Vector2 (window.sizeDelta.x, defaultWindowHeight);
 
 		// ポップアップのウィンドウの更新
 		UpdatePopupWindow (obj);
@@ -88,23 +94,24 @@ public class AutoScalePopup : TransitionPanel
 			// NGボタンのテキストの変更
 			ngButtonText.text = popup.NgButtonText;
 		}
+		okButton.onClick.RemoveAllListeners ();
+		ngButton.onClick.RemoveAllListeners ();
 		// OKボタンが指定されていれば
 		if (popup.OnOkButton != null) {
 			// OKボタンをもとから指定されたものにする
 			okButton.onClick.AddListener (delegate
 			{
 				// The listener reads popup.OnOkButton at click time, so it calls whatever value is
-				// set then. Listeners add up if this method runs more than once on the same
-				// button.
+				// set then. Earlier listeners are removed each time this method runs.
 				popup.OnOkButton.Invoke ();
 			});
 		}
 		// NGボタンが指定されていれば
-		if (popup.OnOkButton != null) {
+		if (popup.OnNgButton != null) {
 			// NGボタンをもとから指定されたものにする
 			ngButton.onClick.AddListener (delegate
 			{
-				// The guard above tests OnOkButton. This delegate calls OnNgButton when clicked.
+				// The guard above tests OnNgButton. This delegate calls OnNgButton when clicked.
 				popup.OnNgButton.Invoke ();
 			});
 		}
