@@ -637,6 +637,9 @@ public class BattleControl : MonoBehaviour
 			switch(targetEbuffType) {
 				case eBuffType.Poison:
 					fieldData.unitHitpoint[ unitIndex ] -= buffInfo.buffValue;
+					if(fieldData.unitHitpoint[ unitIndex ] < 0) {
+						fieldData.unitHitpoint[ unitIndex ] = 0;
+					}
 					updateFlag = true;
 					break;
 				case eBuffType.Paralysis:
@@ -1995,10 +1998,9 @@ public class BattleControl : MonoBehaviour
 			default:	
 				forwardNum += 1;
 				// Unknown position ids are counted as forward and written back as forward. The
-				// write uses index, which here is the position in the alive list, not the chara
-				// index.
-				Debug.LogWarning ("GetTargetCharaNum::GetTargetCharaNum() positionID=" + charaStatuses [index].battlePositionId);
-				charaStatuses [index].battlePositionId = (int)ConstantValue.BossPhase.BattlePositionID.forward;
+				// write uses the chara index taken from the alive list.
+				Debug.LogWarning ("GetTargetCharaNum::GetTargetCharaNum() positionID=" + charaStatuses [alivePlayerCharaNumList [index]].battlePositionId);
+				charaStatuses [alivePlayerCharaNumList [index]].battlePositionId = (int)ConstantValue.BossPhase.BattlePositionID.forward;
 				break;
 			}
 		}
