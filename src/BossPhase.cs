@@ -1224,7 +1224,7 @@ public class BossPhase : MonoBehaviour
                 }
                 while (battleEffectControl.IsAnimetion);
                 // A paralysed enemy loses its action, and its buffs count down here.
-                battleControl.DecrementBuffs(thisEnemyIndex);
+                battleControl.DecrementBuffs(thisUnitIndex);
                 yield return StartCoroutine(enemyTurnExitProc());
             }
             else
