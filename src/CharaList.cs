@@ -175,7 +175,7 @@ public class CharaList : MonoBehaviour
             for (int i = 0; i < viewCount; i++) {
                 charaParam[i].transform.SetSiblingIndex(i + 1);
                 if (i == 0) {
-                    charaParam[i].UpdateChara(i + headCount, allCount ,baseType);
+                    charaParam[i].UpdateChara(i - 1 + headCount, allCount ,baseType);
                     upCharaCount = i + headCount;
                 } else {
                     charaParam[i].UpdateChara(i - 1 + headCount, allCount, baseType);
