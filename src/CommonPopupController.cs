@@ -357,6 +357,7 @@ public class CommonPopupOpen : TransitionPanel
                     // A button with no persistent listeners closes the popup through this panel's
                     // TransitionButton, which matches the default close name.
                     button.onClick.AddListener (() => {
+                        commonButton.unityEvent.Invoke ();
                         GetComponent<TransitionButton> ().DoTransition ();
                     }
                     );
