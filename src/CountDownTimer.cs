@@ -103,6 +103,7 @@ public class CountDownTimer : Photon.PunBehaviour
 	public void ReStartTimer (int time)
 	{
 		currentTime = time;
+		masterTime = currentTime;
 	}
 
 	// カウントルーチン.
