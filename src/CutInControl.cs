@@ -178,7 +178,7 @@ public class CutInControl : MonoBehaviour
                 if (!isPlayingVoice)
                 {
                     //　音声待機のコルーチンを開始
-                    StartCoroutine(PlayMasteryCutInVoice(voiceID));
+                    StartCoroutine(PlayCutInVoice(voiceID));
                 }
                 break;
             // Nothing happens here; WaiteEffect moves the phase on after its 1.5 s wait.
@@ -334,7 +334,7 @@ public class CutInControl : MonoBehaviour
         //　音声のIDを代入
         voiceID = soundID;
         //　演出エフェクトのデータを読む
-        SingletonMonoBehaviour<ResourceManager>.Instance.GetPrefab("BossPhase/CutIn/MateryCutInEffect");
+        Instantiate(SingletonMonoBehaviour<ResourceManager>.Instance.GetPrefab("BossPhase/CutIn/MateryCutInEffect"), transform);
         //　1.5秒待つ
         yield return new WaitForSeconds(1.5f);
         //　演出の初期化
