@@ -22,6 +22,7 @@ public class DiceList : MonoBehaviour
     void Init()
     {
         // Initialize
+        viewCount = 6;
         dataContainer = SingletonMonoBehaviour<DataContainer>.Instance;
         // Stored in shared data so the row objects and later redraws use the same layout.
         dataContainer.listWindowData.diceBaseType = baseType;
