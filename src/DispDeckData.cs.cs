@@ -478,8 +478,8 @@ public class DispDeckData : MonoBehaviour
 	{
 		for (int i = 0; i < ConstantValue.Party.deckCharaMaxNum; i++)
 		{
-			// A deck whose userDeckCharacters is null leaves the slot's texts and images unchanged
-			// and only disables both buttons. Otherwise userDeckCharacters[i] is read for every
+			// A deck whose userDeckCharacters is null clears the slot's texts and images and
+			// disables both buttons. Otherwise userDeckCharacters[i] is read for every
 			// slot, so a non-null list must hold at least deckCharaMaxNum entries.
 			if (this.dataContainer.deckData.userDecks[deckNo].userDeckCharacters != null)
 			{
@@ -526,6 +526,15 @@ public class DispDeckData : MonoBehaviour
 			{
 				this.deckCharas[num][i].transform.Find("CharaButton").GetComponent<Button>().interactable = false;
 				this.deckCharas[num][i].transform.Find("DiceButton").GetComponent<Button>().interactable = false;
+				this.deckCharas[num][i].transform.Find("CharaButton/CharaIdParam").GetComponent<Text>().text = string.Empty;
+				this.deckCharas[num][i].transform.Find("CharaButton/ImageMask/CharaImage").GetComponent<Image>().sprite = null;
+				this.deckCharas[num][i].transform.Find("CharaButton/CharaLevelParam").GetComponent<Text>().text = string.Empty;
+				this.deckCharas[num][i].transform.Find("CharaButton/JobImage").GetComponent<Image>().sprite = null;
+				this.deckCharas[num][i].transform.Find("CharaButton/ImageMask/BackPattern").gameObject.SetActive(false);
+				this.deckCharas[num][i].transform.Find("DiceButton/DiceLevelParam").GetComponent<Text>().text = string.Empty;
+				this.deckCharas[num][i].transform.Find("DiceButton/DiceLevelText").GetComponent<Text>().text = string.Empty;
+				this.deckCharas[num][i].transform.Find("DiceButton/DiceIdParam").GetComponent<Text>().text = string.Empty;
+				this.deckCharas[num][i].transform.Find("DiceButton/ImageMask/DiceImage").GetComponent<Image>().sprite = null;
 			}
 			this.deckCharas[num][i].transform.Find("CharaButton/DeckBaseNum").GetComponent<Text>().text = i.ToString();
 		}
