@@ -155,7 +155,7 @@ public class DispDiceDetail : MonoBehaviour
 				for(int j = 0;j < descriptionParamObject[i].Length;j++){
 					if(j < selectedUserDice.numbers[i].diceActions.Length){
 						descriptionParamObject[i][j].SetActive(true);
-						descriptionParam[i][j].text += selectedUserDice.numbers[i].diceActions[j].actionName;
+						descriptionParam[i][j].text = selectedUserDice.numbers[i].diceActions[j].actionName;
 					}else{
 						descriptionParamObject[i][j].SetActive(false);
 					}
@@ -218,7 +218,9 @@ public class DispDiceDetail : MonoBehaviour
 							descriptionParam[i][j].text = dispDiceActions[j].actionName;
 
 							//前回と内容が違うものは色を変える
-							if(selectedUserDice.numbers[i].diceActions[j].actionPoint != selectedUserDice.numbers[i].nextLevelActions[j].actionPoint){
+							if(selectedUserDice.numbers[i].diceActions != null && selectedUserDice.numbers[i].nextLevelActions != null
+								&& j < selectedUserDice.numbers[i].diceActions.Length && j < selectedUserDice.numbers[i].nextLevelActions.Length
+								&& selectedUserDice.numbers[i].diceActions[j].actionPoint != selectedUserDice.numbers[i].nextLevelActions[j].actionPoint){
 								if(isBefore){
 									descriptionParam[i][j].color = Color.white;
 								}else{
