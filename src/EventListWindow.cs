@@ -128,11 +128,18 @@ public class EventListWindow : TransitionPanel
 
     private void ResumeAction()
     {
-        // Rebuilds the list through the shared reference after resume, assuming its obj array has
-        // been filled.
-        for (int i = 0; i < dataContainer.listWindowData.eventQuestList.obj.Length; ++i)
+        // Rebuilds the list through the shared reference after resume, once the list has been set.
+        if (dataContainer.listWindowData.eventQuestList == null)
         {
-            Destroy(dataContainer.listWindowData.eventQuestList.obj[i]);
+            return;
+        }
+
+        if (dataContainer.listWindowData.eventQuestList.obj != null)
+        {
+            for (int i = 0; i < dataContainer.listWindowData.eventQuestList.obj.Length; ++i)
+            {
+                Destroy(dataContainer.listWindowData.eventQuestList.obj[i]);
+            }
         }
 
         dataContainer.listWindowData.eventQuestList.Content.transform.localPosition = new Vector3(0f, 0f, 0f);
