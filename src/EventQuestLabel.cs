@@ -63,6 +63,10 @@ public class EventQuestLabel : MonoBehaviour
         {
             this.eventNote.text = eventList.note;
         }
+        else
+        {
+            this.eventNote.text = string.Empty;
+        }
 
         // イベント回数制限有りマルチと制限無しのマルチで背景を分ける
         // クリア用
@@ -156,6 +160,8 @@ public class EventQuestLabel : MonoBehaviour
         {
             isSelect = false;
         }
+
+        StopAllCoroutines();
 
         // 挑戦フラグが1でなければ選択不可
         if (1 != eventList.isChallengeable)
