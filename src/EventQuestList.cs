@@ -58,15 +58,17 @@ public class EventQuestList : MonoBehaviour
                     }
                     else
                     {
-                        // An empty or missing list returns before the scroll is built, so any rows
-                        // from an earlier build stay as they were.
+                        // An empty or missing list hides the rows of an earlier build and returns
+                        // before the scroll is built.
                         singleEventQuestNoneText.SetActive(true);
+                        ClearRows();
                         return;
                     }
                 }
                 else
                 {
                     singleEventQuestNoneText.SetActive(true);
+                    ClearRows();
                     return;
                 }
 
@@ -87,12 +89,14 @@ public class EventQuestList : MonoBehaviour
                     else
                     {
                         multiEventQuestNoneText.SetActive(true);
+                        ClearRows();
                         return;
                     }
                 }
                 else
                 {
                     multiEventQuestNoneText.SetActive(true);
+                    ClearRows();
                     return;
                 }
             }
@@ -136,7 +140,7 @@ public class EventQuestList : MonoBehaviour
     {
         // headCount is stored so that PublicUpdateList can redraw the same scroll position.
         headCount = cnt;
-        for (int i = 0; i < viewCount; i++)
+        for (int i = 0; i < Mathf.Min(viewCount, allCount, eventQuestLabel.Length); i++)
         {
             // Row i shows item headCount + i of the current list.
             eventQuestLabel[i].UpdateEventLabel(i + headCount, dataContainer.eventQuestListData, allCount);
@@ -149,5 +153,15 @@ public class EventQuestList : MonoBehaviour
     public void PublicUpdateList()
     {
         UpdateList(headCount);
+    }
+
+    private void ClearRows()
+    {
+        allCount = 0;
+        if (obj == null) return;
+        foreach (GameObject row in obj)
+        {
+            if (row != null) row.SetActive(false);
+        }
     }
 }
