@@ -32,15 +32,14 @@ public class FriendList : MonoBehaviour
     private GameObject friendNoneText;
 
     /// <summary>
-    /// friendList.Length is read here before SetScroll's null check, so a null friendList throws
-    /// first.
+    /// friendList is read here before SetScroll's null check, so a null friendList is shown as zero.
     /// </summary>
     private void Init()
     {
         dataContainer = SingletonMonoBehaviour<DataContainer>.Instance.GetComponent<DataContainer>();
         friendNoneText = this.transform.Find("FriendNoneBack").gameObject;
 
-        friendNum.text = dataContainer.friendData.friendList.Length.ToString();
+        friendNum.text = (dataContainer.friendData.friendList != null ? dataContainer.friendData.friendList.Length : 0).ToString();
         friendMaxNum.text = dataContainer.userData.MaxFriend.ToString();
     }
 
