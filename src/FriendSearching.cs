@@ -219,8 +219,8 @@ public class FriendSearching : MonoBehaviour
         Debug.Log("FriendSearching::UpdateList() cnt:" + cnt +", headCount:" + headCount);
         headCount = cnt;
 
-        //　前回と部屋数表示数が被っていたらスクロールを作り直す
-        if (listMaxCount > dataContainer.dungeonMultiData.MultiRoomInfo.Length && multiRoomLabelObject.Length != dataContainer.dungeonMultiData.MultiRoomInfo.Length)
+        //　部屋数が変わった、またはラベルが未生成ならスクロールを作り直す
+        if (multiRoomLabel == null || listAllCount != dataContainer.dungeonMultiData.MultiRoomInfo.Length)
         {
             listViewCount = dataContainer.dungeonMultiData.MultiRoomInfo.Length;
             SetScroll();
