@@ -48,12 +48,12 @@ public class GeneralPopup : MonoBehaviour
     /// </summary>
     public void OpenGeneralPopup(string mainText, System.Action onOkButton)
     {
-        OpenGeneralPopup(mainText, okButtonText, ngButtonText, onOkButton, onNgButton);
+        OpenGeneralPopup(mainText, okButtonText, ngButtonText, onOkButton, null);
     }
 
     public void OpenGeneralPopup(string mainText, string okButtonText, string ngButtonText, System.Action onOkButton)
     {
-        OpenGeneralPopup(mainText, okButtonText, ngButtonText, onOkButton, onNgButton);
+        OpenGeneralPopup(mainText, okButtonText, ngButtonText, onOkButton, null);
     }
 
 	public void OpenGeneralPopup(string mainText, string okButtonText, string ngButtonText, System.Action onOkButton, System.Action onNgButton)
