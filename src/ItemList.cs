@@ -83,7 +83,7 @@ public class ItemList : MonoBehaviour {
         // Stored so PublicUpdateList redraws from the same head position.
         headCount = cnt;
         for(int i = 0 ; i < viewCount ; i++) {
-            itemParam[i].UpdateItem(i, dataContainer.itemListData, allCount, baseType);
+            itemParam[i].UpdateItem(cnt + i, dataContainer.itemListData, allCount, baseType);
         }
     }
 
