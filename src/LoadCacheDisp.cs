@@ -48,7 +48,11 @@ public class LoadCacheDisp : TransitionPanel
 
 		// Androidは"1"、iOSは"2"をサーバーリクエストに入れて情報を取得する
 		string platformCategory = PLATFORM_ANDROID;			// default Android
+#if UNITY_IOS
+		platformCategory = PLATFORM_IOS;					// iOS
+#else
 		platformCategory = PLATFORM_ANDROID;				// Android
+#endif
 		
 		
 		string appVersion = AppVersionManager.GetVersion();			//アプリケーションバージョンを取得して
