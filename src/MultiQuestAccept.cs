@@ -333,15 +333,17 @@ public class MultiQuestAccept : MonoBehaviour {
     private void SetBlockerEnable(bool argsEnable) {
 
         //ヘッダータグ
-        Header tmpHeader = GameObject.FindWithTag("Header").GetComponent<Header>();
-        // FindWithTag returns null if no object has the tag, and the GetComponent call before this
-        // check would then throw.
+        GameObject headerObj = GameObject.FindWithTag("Header");
+        Header tmpHeader = (headerObj != null) ? headerObj.GetComponent<Header>() : null;
+        // FindWithTag returns null if no object has the tag, so the object is checked before
+        // GetComponent is called.
         if (null != tmpHeader) {
             tmpHeader.SetButtonBlocker(argsEnable);
         }
 
         //フッタータグ
-        Footer tmpFooter = GameObject.FindWithTag("Footer").GetComponent<Footer>();
+        GameObject footerObj = GameObject.FindWithTag("Footer");
+        Footer tmpFooter = (footerObj != null) ? footerObj.GetComponent<Footer>() : null;
         if (null != tmpFooter) {
             tmpFooter.SetButtonBlocker(argsEnable);
         }
