@@ -36,7 +36,7 @@ public class PhotonAliveManager : PunBehaviour {
     }
 
 	public void StartKeepAlive() {		
-		KeepAliveCount = 0;
+		KeepAliveCount = keepAliveTiming;
 	}
 
 	public void StopKeepAlive() {
