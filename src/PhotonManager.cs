@@ -303,8 +303,8 @@ public class PhotonManager : Photon.PunBehaviour
         if (PhotonNetwork.isMasterClient)
         {
             waitMemberCount = 0;
-            // Recounts members, because players may have left during the boss fight.
-            dungeonMultiData.PlayerCount = photonController.RoomMenberCount;
+            // Recounts members, adding those who left, because the barrier counts leavers as answered.
+            dungeonMultiData.PlayerCount = photonController.RoomMenberCount + photonController.LeaveMemberCount;
             // The cleared flag travels as 1 or 0 and is read back as cleared == 1.
             int clearedFlagToInt = clearedFlag ? 1 : 0;
             dungeonMultiData.IsQuestCleared = clearedFlag;
@@ -322,8 +322,8 @@ public class PhotonManager : Photon.PunBehaviour
             return;
         }
         Debug.Log("PhotonManager::SndWaitServerData() PhotonNetwork.isMasterClient:" + PhotonNetwork.isMasterClient);
-        // This passes one argument, but PhotonMoveCompReleasePhase takes two.
-        mngPhotonView.RPC("PhotonMoveCompReleasePhase", PhotonTargets.MasterClient, PhotonNetwork.player.ID);
+        // Passes the player ID and whether this client is the master, as PhotonMoveCompReleasePhase expects.
+        mngPhotonView.RPC("PhotonMoveCompReleasePhase", PhotonTargets.MasterClient, PhotonNetwork.player.ID, PhotonNetwork.isMasterClient);
     }
     //部屋の人数一致チェック
     public void SyncMoveCompReleasePhase()
