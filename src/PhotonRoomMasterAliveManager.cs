@@ -27,9 +27,8 @@ public class PhotonRoomMasterAliveManager : Photon.PunBehaviour
 		{
 			yield return new WaitForSeconds(loopWaitSec);
 			var findFlag = false;
-			// Checks player IDs from 0 to MaxPlayers - 1.
-			for(var i=0; i<photonController.Room.MaxPlayers; i++){
-				var mcp = PhotonPlayer.Find(i);
+			// Checks every player currently in the room.
+			foreach(var mcp in PhotonNetwork.playerList){
 				if(mcp != null){
 					if(mcp.IsMasterClient) {
 						findFlag = true;
