@@ -19,10 +19,11 @@ public class PresentBoxList : MonoBehaviour {
 	int allCount;
 	int headCount;
 	/// <summary>
-	/// This is the number of pooled labels. It is shrunk to allCount on a short list, and that
-	/// value persists across later SetScroll calls.
+	/// This is the number of pooled labels. It is shrunk to allCount on a short list, and is
+	/// recomputed on each SetScroll call.
 	/// </summary>
-	int viewCount = 10;
+	const int maxViewCount = 10;
+	int viewCount = maxViewCount;
 
 	void Init(){
 		Debug.Log("PresentBoxList::Init() ");
@@ -39,9 +40,7 @@ public class PresentBoxList : MonoBehaviour {
 			if(dataContainer.presentBoxData.userPresents.Length != 0) {
 				presentNoneText.SetActive(false);
 				allCount = dataContainer.presentBoxData.userPresents.Length;
-				if (viewCount > allCount) {
-					viewCount = allCount;
-				}
+				viewCount = Mathf.Min(maxViewCount, allCount);
 				var prefabPath = "SamplePanels/Main/Home/Window/PresentLabel";
 				obj = commonScroll.CreateScroll(prefabPath, viewCount, allCount, UpdateList);
 				presentLabel = new PresentLabel[obj.Length];
