@@ -188,10 +188,10 @@ public class RandomMatching : MonoBehaviour {
 
         headCount = cnt;
 
-        //ルームの数が6以下
-        if(listMaxCount > dataContainer.dungeonMultiData.MultiRoomInfo.Length
-            && multiRoomLabelObject.Length != dataContainer.dungeonMultiData.MultiRoomInfo.Length) {
-            // When there are fewer than six rooms and the label count no longer matches, the whole
+        //ルームの数が変わった、またはラベルが未生成
+        if(multiRoomLabel == null
+            || listAllCount != dataContainer.dungeonMultiData.MultiRoomInfo.Length) {
+            // When the room count no longer matches the scroll total, or no labels exist yet, the whole
             // scroll is rebuilt instead of rewriting labels.
             listViewCount = dataContainer.dungeonMultiData.MultiRoomInfo.Length;
             //リストを再生成
