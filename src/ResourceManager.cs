@@ -379,7 +379,7 @@ public class ResourceManager : SingletonMonoBehaviour<ResourceManager>
             if (null == asset)
             {
                 // キャッシュされていない場合はBundleから読み込む
-                asset = (T)LoadBundleObject(bundle, cache.assetName, cache.type);
+                asset = (T)LoadBundleObject(bundle, cache.assetName, typeof(T));
             }
             if (null == asset)
             {
