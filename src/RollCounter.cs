@@ -43,6 +43,7 @@ public class RollCounter : MonoBehaviour {
 	private bool enablePause;
 
 	private System.Action timeupCallback;
+	private Coroutine countCoroutine;
 
 	// Use this for initialization
 	void Start () {
@@ -108,7 +109,10 @@ public class RollCounter : MonoBehaviour {
 			timeupCallback = callback;
 			enablePause = false;
 			enableStop = false;
-			StartCoroutine (countDown ());
+			if (countCoroutine != null) {
+				StopCoroutine (countCoroutine);
+			}
+			countCoroutine = StartCoroutine (countDown ());
 		}
 	}
 
