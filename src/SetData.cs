@@ -3570,9 +3570,9 @@ public class SetData : MonoBehaviour
                 {
                     List<System.Object> childHelpDataList = helpDataListDict["child_helps"] as List<System.Object>;
 
-                    // A help entry whose children are null or have no "help" key skips straight to
+                    // A help entry whose children are null, empty or have no "help" key skips straight to
                     // the next entry and keeps no Children.
-                    if (childHelpDataList == null)
+                    if (childHelpDataList == null || childHelpDataList.Count == 0)
                     {
                         continue;
                     }
