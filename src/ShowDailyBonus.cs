@@ -133,6 +133,7 @@ public class ShowDailyBonus : TransitionPanel
             for (int Count = 0; Count < MAX_ITEM_NUM; Count++)
             {
                 icon[Count].gameObject.SetActive(true);
+                itemDayText[Count].text = (Count + 1) + "日目";
                 if (Count == 0)
                 {
                     icon[Count].transform.Find("GetItem").GetComponent<UnityEngine.UI.Image>().gameObject.SetActive(false);
