@@ -36,6 +36,10 @@ public class StatusBarHidden : ScriptableObject
         ApplicationChrome.statusBarState = ApplicationChrome.States.VisibleOverContent;
         break;
 
+      case Style.Hidden:
+        ApplicationChrome.statusBarState = ApplicationChrome.States.Hidden;
+        break;
+
       case Style.Unknown:
         ApplicationChrome.statusBarState = ApplicationChrome.States.Unknown;
         break;
