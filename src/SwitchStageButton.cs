@@ -234,15 +234,19 @@ public class SwitchStageButton : MonoBehaviour {
 						itemImage[i].sprite = null;
 					}
 				}
-				if(  null != questProgressData.maps[mapNum].worlds[worldNum]
+				limitFrame[i].SetActive(false);
+				foreach( Transform icon in limitIcons[i] ){
+					icon.gameObject.SetActive(false);
+				}
+				if(  isLimit && null != questProgressData.maps[mapNum].worlds[worldNum]
 					.dungeons[dungeonNum].stages[i+4].rewardIconIds){
 					
 					for(  int j = 0; j < questProgressData.maps[mapNum].worlds[worldNum]
 								.dungeons[dungeonNum].stages[i+4].rewardIconIds.Length; j++ ){
 					
 						// Each reward icon id is the name of a child under limitIcons[i]; a
-						// missing child would fail on Find. Icons are only switched on here, so
-						// icons left on from the other difficulty stay visible.
+						// missing child would fail on Find. All icons are switched off above
+						// before the ones for this difficulty are switched on.
 						limitIcons[i].Find(
 								questProgressData.maps[mapNum].worlds[worldNum]
 								.dungeons[dungeonNum].stages[i+4].rewardIconIds[j])
@@ -284,7 +288,11 @@ public class SwitchStageButton : MonoBehaviour {
 					}
 				}
 				
-				if(  null != questProgressData.maps[mapNum].worlds[worldNum]
+				limitFrame[i].SetActive(false);
+				foreach( Transform icon in limitIcons[i] ){
+					icon.gameObject.SetActive(false);
+				}
+				if(  isLimit && null != questProgressData.maps[mapNum].worlds[worldNum]
 					.dungeons[dungeonNum].stages[i].rewardIconIds){
 					
 					for(  int j = 0; j < questProgressData.maps[mapNum].worlds[worldNum]
