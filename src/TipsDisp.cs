@@ -42,6 +42,7 @@ public class TipsDisp : InputTouchBase
     int dispCharaIndex;                                 // 現在の表示キャラ
 
     bool waitImageFlag;
+    Coroutine imageLoad;
     Color32 enableColor = new Color32(255, 255, 255, 255);
     Color32 disableColor = new Color32(255, 255, 255, 0);
 
@@ -121,10 +122,11 @@ public class TipsDisp : InputTouchBase
     /// <param name="index">現在読み込んでいるデータの番号</param>
     void DispCharaInfo(int index)
     {
-        // The image loop runs while this is true. Next and Previous clear it and wait one frame,
-        // so the old loop has stopped before the new card starts its own.
+        // The image loop runs while this is true. Any earlier loop is stopped here before the
+        // new card starts its own.
+        if (imageLoad != null) { StopCoroutine(imageLoad); }
         waitImageFlag = true;
-        StartCoroutine(SetImageResource(tipsData[index].image));
+        imageLoad = StartCoroutine(SetImageResource(tipsData[index].image));
 
         characterName.text = tipsData[index].title;
         characterDescription.text = tipsData[index].tips;
