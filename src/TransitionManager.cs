@@ -159,8 +159,9 @@ public class TransitionManager : SingletonMonoBehaviour<TransitionManager>
 			return;
 		}
 
-		// Does not set currentTransitionMode or reset closeNotification, so Failed acts on
-		// whatever mode was set last.
+		// モード指定
+		currentTransitionMode = TransitionMode.OpenPopup;
+		// Does not reset closeNotification.
 		OpenCommonPopupProc (popupPath, delegate {
 			StartCoroutine (ContinueOpenPopup ());
 		}, new Action(Failed), obj, popupNum);
@@ -291,8 +292,10 @@ public class TransitionManager : SingletonMonoBehaviour<TransitionManager>
 
 		// もし読み込みが必要なパスが存在しなければ
 		if (needLoadPathList.Count == 0) {
-			// 終了
-			Finish ();
+			// 新たに開くパネルはなし
+			openPanelList.Clear ();
+			// 続きの処理へ
+			succeeded ();
 		} else {
 
 			// 更新開始
@@ -441,10 +444,10 @@ public class TransitionManager : SingletonMonoBehaviour<TransitionManager>
 	/// 遷移が次に進む前に
 	/// </summary>
 	private IEnumerator ContinueTransition(){
-		// 遷移先にロードしたパネルをリストに加える
+		// 前回失敗時にロードしたパネルを破棄する
 		if( nextPanelList.Count>0){
 			//nextpanelに入っていたら
-			openPanelList=new List<GameObject>(nextPanelList);
+			panelLoader.DeletePanels (nextPanelList);
 			//next初期化
 			nextPanelList.Clear();
 
@@ -511,8 +514,8 @@ public class TransitionManager : SingletonMonoBehaviour<TransitionManager>
 	{
 		// 遷移は続く
 		if (currentTransitionMode == TransitionMode.Transition || currentTransitionMode == TransitionMode.ClosePopupAndTransition) {
-			// After a failed screen transition, the loaded panels are kept and used as
-			// openPanelList by the next ContinueTransition.
+			// After a failed screen transition, the loaded panels are kept and destroyed by
+			// the next ContinueTransition.
 			nextPanelList = new List<GameObject> (openPanelList);
 		}
 		// The lock is released even on failure, so the user can retry.
