@@ -68,10 +68,10 @@ public class UseItemConfirmPopup : MonoBehaviour {
 
             switch(userItems.itemEffectId) {
                 case 1:
-                    // Effect 1 raises potential by one; at 5 or above nothing is assigned here, so
+                    // Effect 1 raises potential by one; at 6 or above nothing is assigned here, so
                     // the images keep whatever sprites they already hold. From 3 the images show C
                     // then B.
-                    if(dataContainer.itemListData.beforePotentialLevel < 5) {
+                    if(dataContainer.itemListData.beforePotentialLevel < 6) {
                         alertText.gameObject.SetActive(false);
                         beforePotentialImage.sprite = GetPotentialSprite(dataContainer.itemListData.beforePotentialLevel);
                         afterPotentialImage.sprite = GetPotentialSprite(dataContainer.itemListData.beforePotentialLevel + 1);
