@@ -43,8 +43,8 @@ public class WebViewController : MonoBehaviour
     private int right = 100;
 
     /// <summary>
-    /// Only the spinner instance is created here; each open reuses it until WebViewClose destroys
-    /// it, after which a further open would find it gone.
+    /// Only the spinner instance is created here; each open reuses it, and WebViewClose only
+    /// hides it.
     /// </summary>
     void Awake()
     {
@@ -148,7 +148,7 @@ public class WebViewController : MonoBehaviour
     /// </summary>
     public void WebViewClose(GameObject removeObject)
     {
-        // Closing destroys the spinner too.
+        // Closing hides the spinner too.
         if (removeObject.gameObject.GetComponent<DrataniaWebView>())
         {
             Destroy(removeObject.gameObject.GetComponent<DrataniaWebView>());
@@ -156,7 +156,7 @@ public class WebViewController : MonoBehaviour
 
         if (loadingAnime != null)
         {
-            Destroy(loadingAnime);
+            loadingAnime.SetActive(false);
         }
     }
     /// <summary>
