@@ -438,27 +438,44 @@ public class CharaTests
         using (GameHarness game = new GameHarness())
         {
             BootToHome(game);
-            game.SetAnswer("user/items/all", CharaData.ItemList(CharaData.Item(1, 2, 3, 0)));
+            // 40 items (count = id) fill 10 rows of four, more than the list's 6 row panels.
+            game.SetAnswer("user/items/all", CharaData.ItemList(Enumerable.Range(1, 40).Select(i => CharaData.Item(i, 2, i, 0)).ToArray()));
             game.SetAnswer("user/items/lock", "{}");
-            ItemListPrefabs("SamplePanels/Main/Party/Window/ItemListWindow", eBaseType.list);
+            GameObject window = ItemListPrefabs("SamplePanels/Main/Party/Window/ItemListWindow", eBaseType.list);
+            ScrollRect scrollRect = window.AddComponent<ScrollRect>();
+            scrollRect.content = (RectTransform)Field(window.GetComponent<CommonScroll>(), "contentRectTransform");
+            EngineHost.SetField(window.GetComponent<CommonScroll>(), "commonScrollRect", scrollRect);
             GameObject detail = Prefab<DispItemDetail>("SamplePanels/Main/Party/Popup/ItemSelectPopup");
             EngineHost.SetField(detail.GetComponent<DispItemDetail>(), "useButton", null);
             ((TransitionButton)Field(detail.GetComponent<DispItemDetail>(), "backButton")).TransitionMode = TransitionMode.ClosePopup;
             ((TransitionButton)Field(detail.GetComponent<DispItemDetail>(), "backButton")).ClosePopup = detail;
             Open("SamplePanels/Main/Party/Window/ItemListWindow");
-            Assert.True(game.RunUntil(() => ItemCells().Length == 1 && !TransitionManager.Instance.IsTransitioning));
+            Assert.True(game.RunUntil(() => ItemCells().Length == 24 && !TransitionManager.Instance.IsTransitioning));
+            Assert.Equal(Enumerable.Range(1, 24).Select(i => i.ToString()), ItemCells());
 
-            ItemCell(1).ItemBaseAction();
+            // Drag the list up by two and a half rows (100 each), hold, and let go: the panels show rows 2 to 7.
+            ScrollRect shownScroll = Object.FindObjectOfType<ItemList>().GetComponent<ScrollRect>();
+            PointerEventData finger = new PointerEventData(EventSystem.current) { position = new Vector2(100, 100) };
+            shownScroll.OnBeginDrag(finger);
+            finger.position = new Vector2(100, 350);
+            shownScroll.OnDrag(finger);
+            EngineHost.RunSeconds(1f);
+            shownScroll.OnEndDrag(finger);
+            EngineHost.RunSeconds(0.5f);
+            Assert.Equal(Enumerable.Range(9, 24).Select(i => i.ToString()), ItemCells());
+
+            ItemCell(30).ItemBaseAction();
             Assert.True(game.RunUntil(() => Object.FindObjectOfType<DispItemDetail>() != null && !TransitionManager.Instance.IsTransitioning));
             DispItemDetail shown = Object.FindObjectOfType<DispItemDetail>();
-            Assert.Equal(new[] { "Item1", "3" }, new[] { Text(shown, "itemName"), Text(shown, "itemCount") });
+            Assert.Equal(new[] { "Item30", "30" }, new[] { Text(shown, "itemName"), Text(shown, "itemCount") });
             shown.OnClickLockState(true);
             shown.ChangeLockStateAndTransition(0);
 
             Assert.True(game.RunUntil(() => Object.FindObjectOfType<DispItemDetail>() == null));
             GameServer.ReceivedPost post = game.Server.ReceivedPosts.Single(p => p.Path == "user/items/lock/U0001");
-            Assert.Equal(new[] { "1", "1" }, new[] { post.Fields["uiids"], post.Fields["flags"] });
-            Assert.Equal(new[] { "3L" }, ItemCells());
+            Assert.Equal(new[] { "30", "1" }, new[] { post.Fields["uiids"], post.Fields["flags"] });
+            // Redrawn at the same scroll position, item 30 marked.
+            Assert.Equal(Enumerable.Range(9, 24).Select(i => i == 30 ? "30L" : i.ToString()), ItemCells());
             Assert.Empty(EngineHost.Exceptions);
         }
     }

@@ -423,8 +423,11 @@ public class UiTests
         }
     }
 
-    [Fact]
-    public void CharacterVoiceLowersTheBgmWhileItPlaysAndRaisesItAgain()
+    [Theory]
+    [InlineData(0)]   // one voice
+    [InlineData(1)]   // a second voice while the first still lowers the BGM
+    [InlineData(2)]   // a second voice while the first plays
+    public void CharacterVoiceLowersTheBgmWhileItPlaysAndRaisesItAgain(int secondVoice)
     {
         using (GameHarness game = new GameHarness())
         {
@@ -432,11 +435,26 @@ public class UiTests
             EngineHost.RunFrames(2);
             Audio().playCharactorVoice("Voice/Attack");
             Assert.True(Audio().IsCharactorVoicePlayingState());
-            Assert.True(game.RunUntil(() => Audio().IsVoicePlaying("Voice/Attack")));
+            string last = "Voice/Attack";
+            if (secondVoice == 1)
+            {
+                EngineHost.RunFrames(3);
+                Assert.InRange(Mixer("BGM"), -19f, -0.1f);
+                Audio().playCharactorVoice(last = "Voice/Guard");
+            }
+            Assert.True(game.RunUntil(() => Audio().IsVoicePlaying(last)));
             Assert.Equal(-20f, Mixer("BGM"), 3);
+            if (secondVoice == 2)
+            {
+                Audio().playCharactorVoice(last = "Voice/Guard");
+                Assert.True(game.RunUntil(() => Audio().IsVoicePlaying(last)));
+                Assert.Equal(-20f, Mixer("BGM"), 3);
+            }
 
             Assert.True(game.RunUntil(() => !Audio().IsCharactorVoicePlayingState()));
-            Assert.True(game.RunUntil(() => Mixer("BGM") == 0f));
+            // The BGM comes back to its level from before the first voice.
+            game.RunUntil(() => Mixer("BGM") == 0f, 300);
+            Assert.Equal(0f, Mixer("BGM"), 3);
             Assert.Empty(EngineHost.Exceptions);
         }
     }
