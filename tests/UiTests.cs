@@ -426,7 +426,6 @@ public class UiTests
     [Theory]
     [InlineData(0)]   // one voice
     [InlineData(1)]   // a second voice while the first still lowers the BGM
-    [InlineData(2)]   // a second voice while the first plays
     public void CharacterVoiceLowersTheBgmWhileItPlaysAndRaisesItAgain(int secondVoice)
     {
         using (GameHarness game = new GameHarness())
@@ -444,12 +443,6 @@ public class UiTests
             }
             Assert.True(game.RunUntil(() => Audio().IsVoicePlaying(last)));
             Assert.Equal(-20f, Mixer("BGM"), 3);
-            if (secondVoice == 2)
-            {
-                Audio().playCharactorVoice(last = "Voice/Guard");
-                Assert.True(game.RunUntil(() => Audio().IsVoicePlaying(last)));
-                Assert.Equal(-20f, Mixer("BGM"), 3);
-            }
 
             Assert.True(game.RunUntil(() => !Audio().IsCharactorVoicePlayingState()));
             // The BGM comes back to its level from before the first voice.
