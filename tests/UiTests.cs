@@ -149,6 +149,24 @@ public class UiTests
             Assert.NotNull(Find("C"));
             Assert.Null(Find("SamplePopup"));
             Assert.False(Blocked());
+
+            // A popup whose button closes it and goes to a part of the current screen: the popup
+            // closes, and so does the panel no longer listed.
+            GameObject menu = Prefab("SamplePanels/Test/Popup/Menu");
+            TransitionButtonObject(menu, "ToC", TransitionMode.ClosePopupAndTransition, null, menu, "SamplePanels/Test/Window/C");
+            EngineHost.RegisterAsset("SamplePanels/Test/Popup/Menu", menu);
+            ClickTransition(TransitionButtonObject(from, "OpenMenu", TransitionMode.OpenPopup, "SamplePanels/Test/Popup/Menu"));
+            Assert.True(game.RunUntil(() => Find("Menu") != null && !manager.IsTransitioning));
+            GameObject c = Find("C");
+
+            ClickTransition(Find("Menu").transform.Find("ToC").gameObject);
+            Assert.True(game.RunUntil(() => !manager.IsTransitioning));
+            EngineHost.RunFrames(1);
+
+            Assert.Null(Find("Menu"));
+            Assert.Null(Find("B"));
+            Assert.Same(c, Find("C"));
+            Assert.False(Blocked());
         }
     }
 
@@ -158,6 +176,7 @@ public class UiTests
         using (GameHarness game = new GameHarness())
         {
             BootToHome(game);
+            RegisterPopup(MainScene.ConnectionErrorPopup);
             game.SetAnswer("users/get", "{\"error_code\":\"500\"}");
 
             HeaderPanel.Open(game);
@@ -166,6 +185,24 @@ public class UiTests
             Assert.Equal("", HeaderPanel.Text("textRank"));
             Assert.False(GameObject.FindWithTag("LoadingPanel").transform.Find("LoadingIcon").gameObject.activeSelf);
             Assert.True(game.RunUntil(() => !TransitionManager.Instance.IsTransitioning));
+
+            // The user closes the error popup and goes to another screen: it opens, and the header
+            // of the failed transition is gone.
+            ClickTransition(Find("ConnectionErrorPopup").transform.Find("Close").gameObject);
+            Assert.True(game.RunUntil(() => Find("ConnectionErrorPopup") == null && !TransitionManager.Instance.IsTransitioning));
+            RegisterPopup("SamplePanels/Test/Window/A");
+            ClickTransition(TransitionButtonObject(GameObject.FindWithTag("PanelRoot"), "ToA", TransitionMode.Transition, null, null, "SamplePanels/Test/Window/A"));
+            Assert.True(game.RunUntil(() => !TransitionManager.Instance.IsTransitioning));
+            EngineHost.RunFrames(1);
+
+            Assert.Null(Find("Header"));
+            GameObject a = Find("A");
+            Assert.Same(GameObject.FindWithTag("PanelRoot").transform, a.transform.parent);
+            Assert.True(a.activeInHierarchy);
+            Animation opened = a.GetComponentInChildren<Animation>();
+            Assert.Equal(1f, opened[opened.clip.name].speed);   // its open animation was played, not left at its first frame
+            Assert.False(Blocked());
+            Assert.Empty(EngineHost.Exceptions);
         }
     }
 
