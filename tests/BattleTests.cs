@@ -314,7 +314,7 @@ public class BossPhaseTests
     {
         using (GameHarness game = new GameHarness())
         {
-            Battle.StartQuest(game);
+            Battle.StartQuest(game, Battle.QuestStartJson.Replace("\"heal\": \"20\"", "\"heal\": \"0\""));   // heroes without healing power
             BossPhase phase = BossScreen.Build(game);
             Assert.True(game.RunUntil(() => phase.mainState == BossPhase.BossPhaseMainState.Update && phase.userControls, 1500));
             Assert.Equal(1, phase.nextChara);                      // the fastest hero first
@@ -325,6 +325,58 @@ public class BossPhaseTests
             Assert.True(game.RunUntil(() => phase.nextChara == 2 && phase.userControls, 3000));   // the next hero's turn
             Assert.Equal(460, control.GetUnitCurrentHp(Battle.Boss));
             Assert.Contains(control.GetFieldData().unitBuffs[1].buffList, b => b.buffType == BattleControl.eBuffType.AttackUp && b.buffValue == 20);
+
+            // Hero 2 heals for 0 and attacks: its label pops up the recovery digit 0, and the battle goes on.
+            AffectHpDisp popup = CharaLabel.GetCharaLabel(2).GetComponentInChildren<AffectHpDisp>(true);
+            Sprite zero = ((List<Sprite>)typeof(AffectHpDisp).GetField("recoveryNumList", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic).GetValue(popup))[0];
+            Assert.True(game.RunUntil(() => phase.mainState == BossPhase.BossPhaseMainState.Update && phase.userControls));
+            phase.SetForceDiceNumberDebug(new[] { 2, 1 });
+            Throw(phase);
+            Assert.True(game.RunUntil(() => popup.GetComponentsInChildren<Image>().Select(i => i.sprite).SequenceEqual(new[] { zero }), 3000));
+            Assert.True(game.RunUntil(() => control.GetUnitCurrentHp(Battle.Boss) == 420 && phase.nextChara == Battle.Boss, 3000));
+            Assert.Empty(EngineHost.Exceptions);
+        }
+    }
+
+    [Fact]
+    public void ParalysedBossLosesItsTurnAndOnlyWhatItCastCountsDown()
+    {
+        using (GameHarness game = new GameHarness())
+        {
+            // Face 5 paralyses the boss for 2 turns here; on each of its turns the boss raises its own attack (2 turns).
+            Battle.StartQuest(game, Battle.QuestStartJson.Replace("\"action_type_id\": \"31\"", "\"action_type_id\": \"26\"").Replace("\"condition_rate\": \"50\"", "\"condition_rate\": \"100\"")
+                .Replace("\"action_type_id\": \"25\",\n        \"battle_action_type_id\"", "\"action_type_id\": \"9\",\n        \"battle_action_type_id\""));
+            BossPhase phase = BossScreen.Build(game);
+            BattleControl control = phase.GetComponent<BattleControl>();
+            DiceShoot shoot = phase.transform.Find("DiceShootTrigger").GetComponent<DiceShoot>();
+            Action<int, int[]> turn = (hero, dice) =>
+            {
+                Assert.True(game.RunUntil(() => phase.nextChara == hero && phase.mainState == BossPhase.BossPhaseMainState.Update && phase.userControls && shoot.IsDiceEnable, 5000));
+                if (dice == null) return;
+                phase.SetForceDiceNumberDebug(dice);
+                Throw(phase);
+            };
+            Func<int, BattleControl.FieldData.UnitState.BuffsInfo> attackUp = unit => control.GetFieldData().unitBuffs[unit].buffList.SingleOrDefault(b => b.buffType == BattleControl.eBuffType.AttackUp);
+
+            // Round one: heroes 1 and 2 attack, the boss raises its attack, hero 0 raises its attack, hero 3 attacks.
+            turn(1, new[] { 1, 2 });
+            turn(2, new[] { 1, 2 });
+            turn(0, new[] { 3, 2 });
+            Assert.Equal(2, attackUp(Battle.Boss).stayTurn);
+            turn(3, new[] { 1, 2 });
+            // Round two: hero 1 paralyses the boss, hero 2 attacks, the boss loses its turn; then it is hero 0's turn.
+            turn(1, new[] { 5, 2 });
+            turn(2, new[] { 1, 2 });
+            turn(0, null);
+            Assert.Contains(BattleControl.eBuffType.Paralysis, Battle.Debuffs(control, Battle.Boss));
+
+            // The boss's turns counted its own attack up off; hero 0's has lost one turn only, at hero 0's own turn.
+            Assert.Null(attackUp(Battle.Boss));
+            Assert.Equal(1, attackUp(0).stayTurn);
+            int bossHp = control.GetUnitCurrentHp(Battle.Boss);
+            turn(0, new[] { 1, 2 });                                  // so hero 0 still hits with it: 40 + 20
+            Assert.True(game.RunUntil(() => control.GetUnitCurrentHp(Battle.Boss) < bossHp, 3000));
+            Assert.Equal(bossHp - 60, control.GetUnitCurrentHp(Battle.Boss));
             Assert.Empty(EngineHost.Exceptions);
         }
     }
