@@ -8,6 +8,8 @@ using UnityEngine.Events;
 /// </summary>
 public class AppPauseManager : MonoBehaviour
 {
+	// Both lists are created at declaration, so an AddAction from another component's Awake,
+	// which may run before this one's, finds them.
 
 	/// <summary>
 	/// 中断時に実行する動作
@@ -17,17 +19,6 @@ public class AppPauseManager : MonoBehaviour
 	/// 再開時に実行する動作
 	/// </summary>
 	private List<UnityAction> ResumeActions { get; set; } = new List<UnityAction>();
-
-	/// <summary>
-	/// コンストラクタ
-	/// </summary>
-	private void Awake()
-	{
-		// Both lists are created at declaration, so callers adding from their own Awake before this
-		// one still find them; entries added earlier are kept here.
-		SuspendActions = SuspendActions ?? new List<UnityAction>();
-		ResumeActions = ResumeActions ?? new List<UnityAction>();
-	}
 
 	/// <summary>
 	/// アプリ中断、再開イベント
