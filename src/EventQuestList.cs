@@ -58,17 +58,18 @@ public class EventQuestList : MonoBehaviour
                     }
                     else
                     {
-                        // An empty or missing list hides the rows of an earlier build and returns
-                        // before the scroll is built.
+                        // An empty or missing list empties the count, so a later refresh draws no
+                        // row (callers destroy the earlier rows), and returns before the scroll is
+                        // built.
                         singleEventQuestNoneText.SetActive(true);
-                        ClearRows();
+                        allCount = 0;
                         return;
                     }
                 }
                 else
                 {
                     singleEventQuestNoneText.SetActive(true);
-                    ClearRows();
+                    allCount = 0;
                     return;
                 }
 
@@ -89,14 +90,14 @@ public class EventQuestList : MonoBehaviour
                     else
                     {
                         multiEventQuestNoneText.SetActive(true);
-                        ClearRows();
+                        allCount = 0;
                         return;
                     }
                 }
                 else
                 {
                     multiEventQuestNoneText.SetActive(true);
-                    ClearRows();
+                    allCount = 0;
                     return;
                 }
             }
@@ -140,7 +141,7 @@ public class EventQuestList : MonoBehaviour
     {
         // headCount is stored so that PublicUpdateList can redraw the same scroll position.
         headCount = cnt;
-        for (int i = 0; i < Mathf.Min(viewCount, allCount, eventQuestLabel.Length); i++)
+        for (int i = 0; i < Mathf.Min(allCount, eventQuestLabel.Length); i++)
         {
             // Row i shows item headCount + i of the current list.
             eventQuestLabel[i].UpdateEventLabel(i + headCount, dataContainer.eventQuestListData, allCount);
@@ -153,15 +154,5 @@ public class EventQuestList : MonoBehaviour
     public void PublicUpdateList()
     {
         UpdateList(headCount);
-    }
-
-    private void ClearRows()
-    {
-        allCount = 0;
-        if (obj == null) return;
-        foreach (GameObject row in obj)
-        {
-            if (row != null) row.SetActive(false);
-        }
     }
 }
