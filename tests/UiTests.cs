@@ -461,9 +461,9 @@ public class UiTests
     }
 
     [Theory]
-    [InlineData(0)]   // one voice
-    [InlineData(1)]   // a second voice while the first still lowers the BGM
-    public void CharacterVoiceLowersTheBgmWhileItPlaysAndRaisesItAgain(int secondVoice)
+    [InlineData(false)]   // one voice
+    [InlineData(true)]    // a second voice while the first still lowers the BGM
+    public void CharacterVoiceLowersTheBgmWhileItPlaysAndRaisesItAgain(bool secondVoice)
     {
         using (GameHarness game = new GameHarness())
         {
@@ -472,7 +472,7 @@ public class UiTests
             Audio().playCharactorVoice("Voice/Attack");
             Assert.True(Audio().IsCharactorVoicePlayingState());
             string last = "Voice/Attack";
-            if (secondVoice == 1)
+            if (secondVoice)
             {
                 EngineHost.RunFrames(3);
                 Assert.InRange(Mixer("BGM"), -19f, -0.1f);
