@@ -86,7 +86,8 @@ public class MultiQuest : MonoBehaviour {
     private void ConnectPhoton() {
 
         // If already connected, only a lobby player sitting in a room is handled, by leaving it;
-        // any other connected state is only logged, and the caller's wait loop then keeps polling.
+        // any other connected state is only logged, and the caller's wait loop then keeps polling
+        // until its time limit.
         if (!photonController.IsConnect) {
             //接続してないなら
             photonController.Connect();
@@ -150,9 +151,11 @@ public class MultiQuest : MonoBehaviour {
         ConnectPhoton();
 
         //接続が出来たかどうかをチェック(接続出来たならtrue)
+        float startTime = Time.realtimeSinceStartup;
         while (!CheckPhotonConnection()){
-            // This polls once per frame with no timeout, so if Photon never reaches the
-            // lobby-and-not-in-room state the loading overlay stays up indefinitely.
+            // Polls once per frame; after ConstantValue.Common.timeOut seconds without the lobby
+            // it gives up with the connection error.
+            if (PhotonConnectionTimedOut(startTime)) yield break;
             yield return null;
         }
 
@@ -214,8 +217,10 @@ public class MultiQuest : MonoBehaviour {
         ConnectPhoton();
 
         //接続が出来たかどうかをチェック(接続出来たならtrue)
+        float startTime = Time.realtimeSinceStartup;
         while (!CheckPhotonConnection()) {
-            // Same unbounded per-frame wait as the code join.
+            // Same per-frame wait, with the same time limit, as the code join.
+            if (PhotonConnectionTimedOut(startTime)) yield break;
             yield return null;
         }
 
@@ -266,8 +271,10 @@ public class MultiQuest : MonoBehaviour {
         ConnectPhoton();
 
         //接続が出来たかどうかをチェック(接続出来たならtrue)
+        float startTime = Time.realtimeSinceStartup;
         while (!CheckPhotonConnection()) {
-            // Same unbounded per-frame wait as the code join.
+            // Same per-frame wait, with the same time limit, as the code join.
+            if (PhotonConnectionTimedOut(startTime)) yield break;
             yield return null;
         }
 
@@ -298,6 +305,20 @@ public class MultiQuest : MonoBehaviour {
         }
 
         return result;
+    }
+
+    /// <summary>ロビーに入れないまま時間切れなら、通信エラーを出してロード画面を消す</summary>
+    private bool PhotonConnectionTimedOut(float startTime) {
+
+        if (Time.realtimeSinceStartup - startTime <= ConstantValue.Common.timeOut) {
+            return false;
+        }
+
+        Debug.Log("MultiQuest::PhotonConnectionTimedOut() ");
+
+        serverRequest.gameObject.GetComponent<TransitionButton>().DoTransition();
+        loadingPanelController.DisableLoadingIconAndBackground();
+        return true;
     }
 
 

@@ -145,6 +145,27 @@ public class MultiJobTests
     }
 
     [Fact]
+    public void JoiningByCodeWhileThePhotonServerRefusesTheConnectionEndsInTheConnectionErrorPopup()
+    {
+        StandInPhotonServer photon = new StandInPhotonServer(0);
+        photon.Start();
+        photon.Stop();                                            // its port now refuses the connection
+        using (GameHarness game = Boot(photon))
+        {
+            Transform quest = OpenMultiQuest();
+            JoinByCode(quest, "24680");
+            LoadingPanelController loading = Find<LoadingPanelController>();
+            Assert.True(loading.IsLoading);
+
+            EngineHost.RunSeconds(ConstantValue.Common.timeOut + 1);
+            Assert.True(MultiTests.Until(() => CharaScreens.Exists("ConnectionErrorPopup") && Idle));
+            Assert.False(loading.IsLoading);
+            Assert.NotNull(Find<MultiQuest>());
+            Assert.Empty(EngineHost.Exceptions);
+        }
+    }
+
+    [Fact]
     public void DeckChosenBeforeJoiningIsTheOneTheMasterSeesTheGuestEnterWith()
     {
         StandInPhotonServer photon = new StandInPhotonServer(0);
