@@ -198,6 +198,8 @@ public class CutInControl : MonoBehaviour
                 cutInPhase = eCutInPhase.MasteryVoicePlaying;
                 break;
             case eCutInPhase.MasteryVoicePlaying:
+                //　コマのデータを取得、表示
+                SetMasteryFrameData();
                 //　音声再生中か
                 if (!isPlayingVoice)
                 {
@@ -348,8 +350,8 @@ public class CutInControl : MonoBehaviour
     /// </summary>
     private void InitializeMasteryGifFrame()
     {
-        // Mastery frames only advance here, once per start; after the last one the blink loop
-        // plays.
+        // Shows the first mastery frame; Update turns the rest while the voice plays, and after
+        // the last one the blink loop plays.
         masteryCutInObject.SetActive(true);
         masteryBackgroundImage1.sprite = masteryBackGroundImage;
         masteryBackgroundImage2.sprite = masteryBackGroundImage;

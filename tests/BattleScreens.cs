@@ -187,7 +187,8 @@ internal static class BossScreen
         EngineHost.SetField(control, "backgroundObject", background);
         EngineHost.SetField(control, "masteryCutinText", Battle.Wire(Child(cutIn, "MasteryCutinText").AddComponent<MasteryCutinText>()));
         Battle.Wire(control);
-        Sprite[] frames = { Sprite.Create(null, new Rect(0, 0, 10, 10), Vector2.zero) };
+        Sprite[] frames = { Sprite.Create(null, new Rect(0, 0, 10, 10), Vector2.zero), Sprite.Create(null, new Rect(0, 0, 10, 10), Vector2.zero) };
+        frames[1].name = "SecondFrame";
         foreach (string kind in new[] { "", "mastery" })
         {
             Func<string, GameObject> part = name => (GameObject)typeof(CutInControl).GetField(kind == "" ? name : kind + char.ToUpper(name[0]) + name.Substring(1), System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic).GetValue(control);

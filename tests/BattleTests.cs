@@ -447,6 +447,9 @@ public class BossPhaseTests
             Assert.Equal(new[] { "Skill1", "Skill2", "Ougi" }, UseSkill(game, 2, "Ougi", BossPhase.eBossPhaseSkill.Ougi));
             CutInControl mastery = Opened<CutInControl>(game);
             Assert.Equal("Finale", ((Text)typeof(CutInControl).GetField("masteryNameText", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic).GetValue(mastery)).text);
+            Image frame = mastery.transform.Find("masteryFrameObject").GetComponent<Image>();
+            Assert.True(game.RunUntil(() => frame.sprite?.name == "SecondFrame"));   // its frames turn, then the last one blinks
+            Assert.True(game.RunUntil(() => mastery.transform.Find("masteryFrameBlinkAnim").GetComponent<Animation>().isPlaying));
             Assert.True(game.RunUntil(() => control.GetUnitCurrentHp(Battle.Boss) < 380));
             Assert.Equal(260, control.GetUnitCurrentHp(Battle.Boss));
             Assert.True(control.charaStatuses[2].skillUsed[2]);
